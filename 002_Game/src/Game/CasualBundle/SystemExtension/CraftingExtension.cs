@@ -1,0 +1,78 @@
+using BaseGame;
+using BaseUI;
+using Game.CasualBundle.DataModel;
+using Game.CasualBundle.Define;
+using Game.CasualBundle.SceneExtension;
+using Game.CasualBundle.Service;
+using Game.CasualBundle.UI.Craft;
+using Game.GameBundle.Controller;
+using Game.GameBundle.Data;
+using Game.GameBundle.Define;
+using Game.GameBundle.Formula;
+using Game.GameBundle.Network;
+using Game.GameBundle.NotificationKey;
+using Game.GameBundle.Scene;
+using Service;
+using Service.Foundation;
+using Service.Scene;
+using UnityEngine;
+
+namespace Game.CasualBundle.SystemExtension
+{
+	public class CraftingExtension : BaseSystemExtension<MapScene>
+	{
+		Game.GameBundle.Controller.PacketController cPacket = null;
+		PacketBinder mPacketBinder;
+		public CraftingExtension(MapScene scene) : base(scene)
+		{
+		}
+		/// <summary>
+		/// Registers the three crafting panels that the packet handlers later look up.
+		/// </summary>
+		public override void Panel()
+		{
+			this.AddPanel<CraftListPanel>(null);
+			this.AddPanel<CraftDetailPanel>(null);
+			this.AddPanel<CraftPanel>(null);
+		}
+		public override void Init()
+		{
+			PacketEvent sEvent = cPacket.GetPacketEvent();
+			mPacketBinder = cPacket.CreateBinder();
+			// A finished craft action hides the craft panel. A sync message pushes durability,
+			// progress and success rate into it.
+			mPacketBinder.Add<System.Action<bool>>("CraftAction", sEvent.CraftAction, OnCraftAction);
+			mPacketBinder.Add<System.Action<PacketCraftSync>>("CraftSync", sEvent.CraftSync, OnCraftSync);
+			AddOnUpdate(OnUpdateFrame);
+		}
+		private void OnCraftSync(Game.GameBundle.Network.PacketCraftSync sync)
+		{
+			// The panel is fetched again on every sync. OnCraftAction relies on a sync having
+			// arrived first, because mCraftControl is set only here.
+			mCraftControl = GetPanel<CraftPanel>();
+			mCraftControl.Durability = sync.Durability;
+			mCraftControl.Progress = sync.Progress;
+			mCraftControl.Rate = sync.SuccessRate;
+			Debug.Log(sync.Durability + " : " + sync.Progress + " : " + sync.SuccessRate + " : " + sync.Mode);
+		}
+		private CraftPanel mCraftControl;
+		private void OnCraftAction(bool IsSuccess)
+		{
+			Debug.Log(IsSuccess);
+			mCraftControl.Hide();
+			Debug.Log("OnCraftAction :" + IsSuccess);
+		}
+		private void OnUpdateFrame()
+		{
+            
+		}
+		public override void Destroy()
+		{
+			// Unbinds the packet handlers before the base teardown so that no message reaches
+			// panels that are being removed.
+			mPacketBinder.Clear();
+			RemoveOnUpdate(OnUpdateFrame);
+			base.Destroy();
+		}
+	}
+}

@@ -1,0 +1,44 @@
+  using UnityEngine.Events;
+  using UnityEngine.UI;
+  using BaseGame;
+  using BaseUI;
+  using Service.Lang;
+  using Game.GameBundle.Network;
+  using Game.GameBundle.UI;
+  using Game.GameBundle.Controller;
+  using Game.GameBundle.Scene;
+
+  namespace Game.CasualBundle.UI.House {
+      /// <summary>
+      /// Decoration screen. It dispatches EVENT_CLOSE from its own close button or from event 10 of
+      /// the main menu.
+      /// </summary>
+      public class DecoratePanel : BaseUIPanel {
+          #region Events
+          public const int EVENT_CLOSE = 11;
+          #endregion
+
+          #region UI Parameters
+          [UIPath("CloseButton")]
+          private Button mCloseButton;
+          #endregion
+
+          public DecoratePanel() { }
+
+          public override void Init(object[] arguments) {
+              mCloseButton.onClick.AddListener(() => {
+                  Dispatch(EVENT_CLOSE);
+              });
+
+              var menu = this.GetPanel<MainMenuPanel>();
+              // Any event 10 from MainMenuPanel closes decoration too.
+              menu.AddListener(10, (evt, args) => {
+                  Dispatch(EVENT_CLOSE);
+              });
+          }
+
+          public override void Destroy() {
+              base.Destroy();
+          }
+      }
+  }

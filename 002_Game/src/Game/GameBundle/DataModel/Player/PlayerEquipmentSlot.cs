@@ -1,0 +1,7 @@
+using Service;
+
+namespace Game.GameBundle.DataModel.Player {
+    public class PlayerEquipmentSlot : PlayerViewSlot {
+        public EquipmentData Equipment;
+    }
+}

@@ -1,0 +1,40 @@
+using BaseUI;
+using UnityEngine.UI;
+
+namespace Game.OtherBundle.UI.QuestBar
+{
+    /// <summary>
+    /// Objective label in the quest bar; setting QuestComplete to true runs the completion styling.
+    /// </summary>
+    class ObjectiveInfo : BaseUI.BaseUI
+    {
+
+		[UIPath("")]
+        private Text  mDetail;
+
+        public int    maxRequire;
+
+        private bool  success;
+
+        public ObjectiveInfo() { }
+
+        public string Detail {
+            get { return mDetail.text; }
+                
+            set { mDetail.text = value; }
+        }
+
+        public bool QuestComplete {
+            get { return success; }
+
+            // Setting the property never stores the value in success, so the getter always returns
+            // false.
+            set {
+                if (value)
+                    SetTextColorComplete();
+            }
+        }
+
+        private void SetTextColorComplete() { }
+    }
+}
