@@ -43,6 +43,12 @@ namespace Libraries
 		/// <summary>
 		/// get Iso distance between two points
 		/// </summary>
+		/// <summary>
+		/// Iso distance with the map's 64 by 32 tile.
+		/// </summary>
+		public static float GetIsoDistance (Vector2 p1, Vector2 p2) {
+			return GetIsoDistance (p1.x, p1.y, p2.x, p2.y, 64, 32);
+		}
 		public static float GetIsoDistance (Vector2 p1, Vector2 p2, float TileWidth, float TileHeight) {
 			return GetIsoDistance (p1.x, p1.y, p2.x, p2.y, TileWidth, TileHeight);
 		}

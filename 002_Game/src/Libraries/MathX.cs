@@ -16,6 +16,28 @@ namespace Libraries
 		}
 
 		/// <summary>
+		/// True when the segments a0-a1 and b0-b1 meet; cross is where they meet.
+		/// </summary>
+		public static bool Get2LinesCross (Vector2 a0, Vector2 a1, Vector2 b0, Vector2 b1, out Vector2 cross)
+		{
+			cross = Vector2.zero;
+			Vector2 r = a1 - a0;
+			Vector2 s = b1 - b0;
+			float denom = r.x * s.y - r.y * s.x;
+			if (Mathf.Abs (denom) < 1e-6f) {
+				return false;
+			}
+			Vector2 d = b0 - a0;
+			float t = (d.x * s.y - d.y * s.x) / denom;
+			float u = (d.x * r.y - d.y * r.x) / denom;
+			if (t < 0 || t > 1 || u < 0 || u > 1) {
+				return false;
+			}
+			cross = a0 + r * t;
+			return true;
+		}
+
+		/// <summary>
 		/// Gets the center point in points to create a Poly 2d.
 		/// </summary>
 		/// <returns><c>true</c>, if center point in poly was gotten, <c>false</c> otherwise.</returns>

@@ -108,7 +108,7 @@ namespace UnityPluginForWindowsPhone
 			else
 			{
 				OnConnect(false);
-				OnError(e.SocketError);
+				OnError((SocketClientError)e.SocketError);
 			}
 		}
 		
@@ -123,7 +123,7 @@ namespace UnityPluginForWindowsPhone
 				}
 				else
 				{
-					OnError(e.SocketError);
+					OnError((SocketClientError)e.SocketError);
 				}
 			}
 			else
@@ -143,7 +143,7 @@ namespace UnityPluginForWindowsPhone
 				}
 				else
 				{
-					OnError(e.SocketError);
+					OnError((SocketClientError)e.SocketError);
 				}
 			}
 		}

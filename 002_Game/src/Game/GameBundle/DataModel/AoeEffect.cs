@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 
 using BaseGame;
-using BaseGame.Audios;
 
 using Libraries;
-using Libraries.Utils;
 using Libraries.Starling;
 using Libraries.Expands;
 
@@ -12,21 +10,14 @@ using Service;
 
 using Game.GameBundle;
 using Game.GameBundle.Map;
-using Game.GameBundle.Utils;
-using Game.GameBundle.Scripts;
 using Game.GameBundle.DataModel;
 using Game.GameBundle.DataModel.Unit;
-using Game.GameBundle.DataModel.Animation;
 using Game.GameBundle.DataModel.Player;
-using Game.GameBundle.Components;
-using Game.GameBundle.Utils.Primitive;
+using Components;
 
 using UnityEngine;
 using Spine.Unity;
 
-using BN = Game.GameBundle.DataModel.MessageBundle.Notifications.Battle;
-using BR = Game.GameBundle.DataModel.MessageBundle.Requests.Battle;
-using Libraries.AStar;
 
 namespace Game.GameBundle.DataModel
 {

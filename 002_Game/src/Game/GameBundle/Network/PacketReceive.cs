@@ -9,11 +9,6 @@ using Game.GameBundle.DataModel.MMO;
 
 namespace Game.GameBundle.Network
 {
-	/// <summary>
-	/// 	서버에서 전송된 패킷에 대한 수신 내역
-	/// 
-	/// </summary>
-	public delegate int OnPacket(DataBuffer data);
 
 	/// <summary>
 	/// Packed layout: one success byte followed by a 90-byte message buffer, 91 bytes.

@@ -18,7 +18,6 @@ using Game.GameBundle.DataModel;
 using Game.GameBundle.UI.Community;
 using Game.GameBundle.UI.Quest;
 using BaseGame;
-using Core;
 using Libraries;
 using Facebook.Unity;
 using Components;

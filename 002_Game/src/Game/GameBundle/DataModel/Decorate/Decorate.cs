@@ -1,24 +1,17 @@
 using System;
 
 using BaseGame;
-using BaseGame.Audios;
 
 using Libraries;
-using Libraries.Utils;
 using Libraries.Starling;
 
 using Service;
 
 using Game.GameBundle;
 using Game.GameBundle.Map;
-using Game.GameBundle.Utils;
-using Game.GameBundle.Scripts;
 using Game.GameBundle.DataModel;
-using Game.GameBundle.DataModel.Animation;
 using Game.GameBundle.DataModel.Unit;
 
-using BN = Game.GameBundle.DataModel.MessageBundle.Notifications.Battle;
-using BR = Game.GameBundle.DataModel.MessageBundle.Requests.Battle;
 
 using UnityEngine;
 using Spine.Unity;

@@ -1,5 +1,4 @@
 using BaseUI;
-using Core;
 using Service;
 using System.Collections.Generic;
 using UnityEngine;

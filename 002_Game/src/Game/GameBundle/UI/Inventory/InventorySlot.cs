@@ -7,7 +7,6 @@ namespace Game.GameBundle.UI.Inventory
 	using BaseGame;
 	using Components;
 	using Service;
-	using Core;
 	using System.Linq.Expressions;
 	
 	/// <summary>

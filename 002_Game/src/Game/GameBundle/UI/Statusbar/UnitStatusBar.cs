@@ -14,7 +14,7 @@ namespace Game.GameBundle.UI.Statusbar
 	/// Bar shown above one unit with its name, HP fill and cast progress. It is kept on the unit's
 	/// "all_status" bone.
 	/// </summary>
-	public class UnitStatusBar : BaseUI
+	public class UnitStatusBar : BaseUI.BaseUI
 	{
 		[UIPath ("Status")]
 		private Image mStatus;

@@ -14,7 +14,7 @@ namespace Game.GameBundle.UI.Unit
 	/// Speech bubble that tracks a unit's status bar in screen space. It stays for 5 seconds, fades
 	/// over about one second, then destroys itself.
 	/// </summary>
-	public class UnitBalloonText : BaseUI
+	public class UnitBalloonText : BaseUI.BaseUI
 	{
 		[UIPath ("")]
 		private GameObject mBalloon;

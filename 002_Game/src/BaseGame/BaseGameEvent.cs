@@ -1,0 +1,7 @@
+namespace BaseGame
+{
+    public enum BaseGameEvent
+    {
+        Disconnect = 2
+    }
+}

@@ -1,0 +1,13 @@
+using UnityEngine;
+
+namespace BaseGame
+{
+    public interface IController
+    {
+        void OnListener();
+
+        void OnInit();
+
+        void OnDestroy();
+    }
+}

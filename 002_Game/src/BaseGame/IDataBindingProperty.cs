@@ -1,0 +1,9 @@
+using System;
+
+namespace BaseGame
+{
+    public interface IDataBindingProperty
+    {
+        event Action<object> OnPropertyChanged;
+    }
+}

@@ -1,0 +1,8 @@
+namespace BaseUI
+{
+    public enum BaseUIEvent
+    {
+        LeaveChannel = 19,
+        LoadDependencyInjection = 18
+    }
+}

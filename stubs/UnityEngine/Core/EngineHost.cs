@@ -1,0 +1,125 @@
+// Engine stand-in: what the host program (or a test) does in the engine's place: frames, input, the screen.
+using System;
+using System.Text;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace UnityEngine
+{
+    public static class EngineHost
+    {
+        /// <summary>Runs one frame; Time.time and Time.deltaTime advance by step.</summary>
+        public static void Frame(float step) { Engine.Frame(step); }
+
+        /// <summary>Runs frames of the given step until the given seconds have passed.</summary>
+        public static void Run(float seconds, float step = 0.05f)
+        {
+            for (float t = 0f; t < seconds; t += step) Engine.Frame(step);
+        }
+
+        /// <summary>Raises OnApplicationQuit on every script.</summary>
+        public static void Quit() { Engine.Quit(); }
+
+        /// <summary>Destroys the whole scene and restarts the clock.</summary>
+        public static void Clear() { Engine.Clear(); }
+
+        /// <summary>An object by its path from a root object, active or not; null when there is none.</summary>
+        public static GameObject Find(string path)
+        {
+            string p = path.TrimStart('/');
+            int slash = p.IndexOf('/');
+            string rootName = slash < 0 ? p : p.Substring(0, slash);
+            foreach (GameObject root in Engine.Roots())
+            {
+                if (root.name != rootName) continue;
+                if (slash < 0) return root;
+                Transform t = root.transform.FindExisting(p.Substring(slash + 1));
+                if (t != null) return t.gameObject;
+            }
+            return null;
+        }
+
+        static GameObject Shown(string path)
+        {
+            GameObject go = Find(path);
+            if (go == null) throw new ArgumentException("no object at " + path);
+            if (!go.activeInHierarchy) throw new InvalidOperationException("object is not shown: " + path);
+            return go;
+        }
+
+        static PointerEventData Pointer(GameObject go)
+        {
+            PointerEventData data = new PointerEventData(EventSystem.current);
+            Vector3 p = go.transform.position;
+            data.position = new Vector2(p.x, p.y);
+            data.pointerPress = go;
+            return data;
+        }
+
+        /// <summary>A click on the object: pointer down, up and click, each to the first handler up the tree.</summary>
+        public static void Click(string path) { Click(Shown(path)); }
+
+        public static void Click(GameObject go)
+        {
+            PointerEventData data = Pointer(go);
+            ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerDownHandler);
+            ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerUpHandler);
+            ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerClickHandler);
+        }
+
+        /// <summary>A drag from one object onto another.</summary>
+        public static void Drag(string from, string to)
+        {
+            GameObject source = Shown(from), target = Shown(to);
+            PointerEventData data = Pointer(source);
+            ExecuteEvents.ExecuteHierarchy(source, data, ExecuteEvents.pointerDownHandler);
+            ExecuteEvents.ExecuteHierarchy(source, data, ExecuteEvents.initializePotentialDrag);
+            data.pointerDrag = ExecuteEvents.ExecuteHierarchy(source, data, ExecuteEvents.beginDragHandler) ?? source;
+            ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.dragHandler);
+            Vector3 p = target.transform.position;
+            data.position = new Vector2(p.x, p.y);
+            data.pointerEnter = target;
+            ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.dropHandler);
+            ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.endDragHandler);
+            ExecuteEvents.ExecuteHierarchy(source, data, ExecuteEvents.pointerUpHandler);
+        }
+
+        /// <summary>Typing a line into an input field: its text is set, then Return ends the editing.</summary>
+        public static void Type(string path, string text)
+        {
+            GameObject go = Shown(path);
+            InputField field = go.GetComponent<InputField>() ?? go.GetComponentInChildren<InputField>();
+            if (field == null) throw new ArgumentException("no input field at " + path);
+            field.text = text;
+            Input.SetKey(KeyCode.Return, true);
+            field.onEndEdit.Invoke(text);
+            Input.SetKey(KeyCode.Return, false);
+        }
+
+        /// <summary>The active UI objects under the canvases, indented by depth, with their texts and shown sprites.</summary>
+        public static string Screen()
+        {
+            StringBuilder sb = new StringBuilder();
+            foreach (GameObject root in Engine.Roots())
+                if (root.activeInHierarchy && root.GetComponent<Canvas>() != null) List(root, 0, sb);
+            return sb.ToString();
+        }
+
+        static void List(GameObject go, int depth, StringBuilder sb)
+        {
+            sb.Append(' ', depth * 2).Append(go.name);
+            foreach (Component c in go.Components)
+            {
+                Behaviour b = c as Behaviour;
+                if (b != null && !b.enabled) continue;
+                if (c is Text) sb.Append(" \"").Append(((Text)c).text).Append('"');
+                else if (c is Image && ((Image)c).sprite != null) sb.Append(" <").Append(((Image)c).sprite.name).Append('>');
+                else if (c is InputField) sb.Append(" [").Append(((InputField)c).text).Append(']');
+                else if (c is Toggle) sb.Append(((Toggle)c).isOn ? " (on)" : " (off)");
+            }
+            sb.Append('\n');
+            foreach (Transform child in go.transform.Children.ToArray())
+                if (child.gameObject.activeSelf) List(child.gameObject, depth + 1, sb);
+        }
+    }
+}

@@ -1,0 +1,30 @@
+// Part of the engine stand-in (UnityEngine): handheld-device features; with no device, no movie plays.
+namespace UnityEngine
+{
+    public static class Handheld
+    {
+        public static bool PlayFullScreenMovie(string path)
+        {
+            return PlayFullScreenMovie(path, Color.black, FullScreenMovieControlMode.Full, FullScreenMovieScalingMode.AspectFit);
+        }
+
+        public static bool PlayFullScreenMovie(string path, Color bgColor)
+        {
+            return PlayFullScreenMovie(path, bgColor, FullScreenMovieControlMode.Full, FullScreenMovieScalingMode.AspectFit);
+        }
+
+        public static bool PlayFullScreenMovie(string path, Color bgColor, FullScreenMovieControlMode controlMode)
+        {
+            return PlayFullScreenMovie(path, bgColor, controlMode, FullScreenMovieScalingMode.AspectFit);
+        }
+
+        public static bool PlayFullScreenMovie(string path, Color bgColor, FullScreenMovieControlMode controlMode, FullScreenMovieScalingMode scalingMode)
+        {
+            return false;
+        }
+
+        public static void Vibrate()
+        {
+        }
+    }
+}
