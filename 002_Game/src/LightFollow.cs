@@ -1,6 +1,5 @@
 using UnityEngine;
 using Game.GameBundle.DataModel.Player;
-using Game.GameBundle.Controller.Player;
 using Spine.Unity;
 
 /// <summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Game.GameBundle.DataModel.Map;
 using Game.GameBundle.DataModel.NPC;
 using Game.GameBundle.DataModel.Unit;
 using UnityEngine;

@@ -5,7 +5,6 @@ using System.Text;
 using System;
 using Game.GameBundle;
 using Game.GameBundle.Map;
-using Game.Common;
 
 namespace Libraries
 {

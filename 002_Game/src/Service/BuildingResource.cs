@@ -124,7 +124,6 @@ namespace Service
 			{
 				var part = GetData(id, mPartList);	
 				data = new TextureObject();
-				// Call passes this stored Index to every callback queued on the object.
 				data.Index = index;
 				data.Loading = true;
 				data.Callback += callback;
@@ -164,7 +163,7 @@ namespace Service
 			else
 			{
 				if(data.Loading){
-					data.Callback += callback;
+					data.Callback += (texture, i) => callback(texture, index);
 				}
 				else{
 					callback(data, index);
@@ -216,7 +215,7 @@ namespace Service
 			else
 			{
 				if(data.Loading){
-					data.Callback += callback;
+					data.Callback += (texture, i) => callback(texture, index);
 				}
 				else{
 					callback(data, index);
@@ -298,7 +297,7 @@ namespace Service
 			else
 			{
 				if(data.Loading){
-					data.Callback += callback;
+					data.Callback += (texture, i) => callback(texture, index);
 				}
 				else
 					callback(data, index);
@@ -346,7 +345,7 @@ namespace Service
 			else
 			{
 				if(data.Loading){
-					data.Callback += callback;
+					data.Callback += (texture, i) => callback(texture, index);
 				}else{
 
 					callback(data, index);
@@ -413,9 +412,7 @@ namespace Service
 				data.PivotX = (int)((double)textureData["centerX"]);
 				data.PivotY = (int)((double)textureData["centerY"]);
 				
-				int id2 = (int)((double)childData["id"]);
-				// Stored under the part's id taken from the parts database.
-				mInitData[id2] = data;
+				mInitData[id] = data;
 			}
 			
 			return data;
@@ -444,8 +441,7 @@ namespace Service
 				data.PivotX = (int)((double)textureData["centerX"]);
 				data.PivotY = (int)((double)textureData["centerY"]);
 				
-				int id2 = (int)((double)childData["id"]);
-				mInitData[id2] = data;
+				mInitData[id] = data;
 			}
 			return data;
 		}

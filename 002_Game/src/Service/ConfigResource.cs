@@ -12,6 +12,9 @@ namespace Service
 
         public ConfigResource()
         {
+            if (Instance == null) Instance = this;
+            mSoundData = new ConfigSoundData();
+            mUserName = new ConfigUserNameData();
         }
 
         public static ConfigResource Instance { get; set; }

@@ -65,6 +65,8 @@ namespace Service
                 data.EmoText = (string) emoData["emo_text"];
                 data.EmoNum = (int)(double)emoData["emo_num"];
                 data.EmoAnim = Array.ConvertAll((double[]) ((ArrayList) emoData["emo_anim"]).ToArray(typeof (double)), x => (int) x);
+                data.Loading = true;
+                data.Callback += callback;
 
                 SystemResource.Instance.LoadAssetBundleAsync("gesture/emo/icon/" +
                                        data.Id,
@@ -115,7 +117,7 @@ namespace Service
             var Image = loader.asset as Texture2D;
             data.Image = Image;
             data.Loading = false;
-            callback(data);
+            data.Call();
             SystemResource.Instance.FreeAssetBundle(asset);
         }
 

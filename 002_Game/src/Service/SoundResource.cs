@@ -8,6 +8,11 @@ namespace Service
 {
     public class SoundResource
     {
+        /// <summary>
+        /// The sound_db id of the player's jump.
+        /// </summary>
+        public const int EFEECT_JUMP = 1014;
+
         private ArrayList mDataList;
 
         public bool mCloseSoundBG = false;
@@ -239,6 +244,8 @@ namespace Service
         public void StopSoundBG()
         {
             mSoundBg.Stop();
+            mSoundBg.clip = null;
+            mLastSoundBgName = string.Empty;
         }
         public void StopSoundClimate()
         {
@@ -380,12 +387,14 @@ namespace Service
 
         public void OnSoundActive(int soundId)
         {
+            if (mCloseSoundEffect)
+                return;
             AudioSource[] audio = mSoundEffect.GetComponents<AudioSource>();
             bool isSetSoundAble = false;
-            Instance.LoadSoundAsync(soundId, (sound) =>
+            SoundData data = Instance.LoadSoundAsync(soundId, (sound) =>
             {
                 int i = 0;
-                if (i < audio.Length - 1)
+                while (i < audio.Length - 1 && audio[i].isPlaying)
                 {
                     i++;
                 }
@@ -398,7 +407,7 @@ namespace Service
                     isSetSoundAble = true;
                 }
             });
-            if (!isSetSoundAble)
+            if (!isSetSoundAble && !data.Loading)
             {
                 AudioSource tempAudio = mSoundEffect.AddComponent<AudioSource>();
                 Instance.LoadSoundAsync(soundId, (sound) =>
@@ -413,6 +422,7 @@ namespace Service
         public AudioClip LoadAudioClipEffect(string audioName, Action<SoundData> callback = null)
         {
             Debug.Log(audioName);
+            if (!mAudioClipList.ContainsKey(audioName)) mAudioClipList[audioName] = Resources.Load<AudioClip>("Sound/" + audioName);
             return mAudioClipList[audioName];
         }
 
@@ -521,7 +531,8 @@ namespace Service
         /// </summary>
         public void checkFadeBGM()
         {
-            
+            if (mCloseSoundBG)
+                return;
             if (!mSoundBg.isPlaying)
             {
                 BGMround++;

@@ -538,12 +538,10 @@ namespace Service
 				}, delegate(SkeletonDataAsset[] skels, RuntimeAnimatorController[] ctrls, string db)
 				{
 					unitSkelDataAsset.SkelDataAsset = skels[0];
-					// These files use the shared NPC controller instead of their own. That field
-					// is set only by GetNPCAnimatorController, so it is null until that method has
-					// been called.
+					// These files use the shared NPC controller instead of their own.
 					if (file == "main" || file == "knight" || file == "AlcisStormway" || file == "ArinaGriffiths" || file == "Blackhood" || file == "Kinnexreynolds" || file == "LamerDurham" || file == "Lrvine" || file == "Robot" || file == "Spokesman" || file == "Stormway_Guard" || file == "Townsman" || file == "dunguard" || file == "coachman" || file == "malic" || file == "mila" || file == "pipin" || file == "tok")
 					{
-						unitSkelDataAsset.AnimatorController = this.mNPCAnimatorController;
+						unitSkelDataAsset.AnimatorController = this.GetNPCAnimatorController();
 					}
 					else
 					{
@@ -648,7 +646,7 @@ namespace Service
 						// Only the string "back" selects Back.
 						effectData.Attach = ((hashtable["attach"] == null) ? true : (bool)hashtable["attach"]);
 						effectData.Slot = ((hashtable["slot"] == null) ? string.Empty : (string)hashtable["slot"]);
-						effectData.Layer = ((hashtable["layer"] != null && (string)hashtable["layer"] == "back") ? Game.GameBundle.DataModel.EffectLayer.Back : Game.GameBundle.DataModel.EffectLayer.Front);
+						effectData.Layer = ((hashtable["layer"] != null && (string)hashtable["layer"] == "back") ? Game.GameBundle.DataModel.EffectLayer.BACK : Game.GameBundle.DataModel.EffectLayer.FRONT);
 						effectSkelDataAsset.EffectData[key] = effectData;
 					}
 					effectSkelDataAsset.SkelDataAsset = skels[0];

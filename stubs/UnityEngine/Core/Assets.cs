@@ -162,6 +162,9 @@ namespace UnityEngine
             return list.ToArray();
         }
 
+        /// <summary>The sub-assets (e.g. the sprites of a sheet): one per file of the folder, named after it.</summary>
+        public T[] LoadAssetWithSubAssets<T>(string assetName) where T : Object { return LoadAllAssets<T>(); }
+
         public AssetBundleRequest LoadAllAssetsAsync<T>() where T : Object { return LoadAllAssetsAsync(typeof(T)); }
         public AssetBundleRequest LoadAllAssetsAsync(Type type)
         {

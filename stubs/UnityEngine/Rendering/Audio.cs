@@ -42,9 +42,10 @@ namespace UnityEngine
         /// <summary>The playback position in seconds; it stays where Play or a script put it.</summary>
         public float time { get { return mTime; } set { mTime = value < 0f ? 0f : value; } }
 
-        /// <summary>Starts the clip from the beginning.</summary>
+        /// <summary>Starts the clip from the beginning; without a clip nothing plays.</summary>
         public void Play()
         {
+            if (mClip == null) return;
             mTime = 0f;
             mPlaying = true;
         }

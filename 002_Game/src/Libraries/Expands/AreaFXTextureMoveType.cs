@@ -3,7 +3,6 @@ using Game.GameBundle.Scene;
 using Game.GameBundle.UI;
 using UnityEngine;
 using Game.GameBundle.Controller;
-using Libraries.Asset;
 using Game.GameBundle.DataModel.Unit;
 using Libraries.Expands;
 

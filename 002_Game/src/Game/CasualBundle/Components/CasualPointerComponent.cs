@@ -9,9 +9,6 @@ using BaseGame;
 using Game.GameBundle;
 using Game.GameBundle.DataModel.Unit;
 using Game.GameBundle.Map;
-using Game.GameClient.Command;
-using Service.Models;
-using Service.Presenters;
 
 using Game.CasualBundle.DataModel;
 using Game.CasualBundle.DataModel.Building.House;

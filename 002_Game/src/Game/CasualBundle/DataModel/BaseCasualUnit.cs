@@ -6,10 +6,6 @@ using Game.GameBundle;
 using Game.GameBundle.DataModel.Unit;
 using Game.GameBundle.Map;
 
-using Service.Models.GameBundle.Map;
-using Service.Models;
-using Service.Presenters;
-using Service.Boundaries;
 
 namespace Game.CasualBundle.DataModel
 {

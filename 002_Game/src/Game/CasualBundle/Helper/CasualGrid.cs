@@ -155,9 +155,9 @@ namespace Game.CasualBundle.Helper
                 return;
             }
 
-            // The index x * Width + y must match the order CreateCasualGrid added colliders, which
+            // The index x * Height + y must match the order CreateCasualGrid added colliders, which
             // follows map.MapTile.Tiles, so this map must be the one the grid was built from.
-            int atVertex = atTile.x * map.MapTile.Width + atTile.y;
+            int atVertex = atTile.x * map.MapTile.Height + atTile.y;
             var previousCollider = this.allTileCollide[atVertex];
 
             
@@ -182,7 +182,7 @@ namespace Game.CasualBundle.Helper
         /// unit object and sets unit.Tile and unit.Direction. It returns false without touching the
         /// unit if pos is off the map or the footprint would pass index 0.
         /// </summary>
-        public bool UpdatePreviewOnGrid(BaseCasualUnit unit, Vector3 pos, int addDirection)
+        public bool UpdatePreviewOnGrid(BaseCasualUnit unit, Vector3 pos, int addDirection = 0)
         {
             if (this.PreviewGrid == null)
             {
@@ -233,7 +233,7 @@ namespace Game.CasualBundle.Helper
             }
             
             
-            // Offset from the anchor tile to the footprint centre, used for BOTTOM-anchored units.
+            // Offset from the anchor tile to the footprint centre, used for Center-anchored units.
             // Example: left extent 3, right extent 1 gives ((0.5 - 0) * 64, (0 + 0.5) * 32) = (32,
             // 16).
             Vector3 disXY = new Vector3(((OriginalWidthLeftData - 1) / 4f - (OriginalWidthRightData - 1) / 4f) * 64, ((OriginalWidthRightData - 1) / 4f + (OriginalWidthLeftData - 1) / 4f) * 32);
@@ -259,7 +259,7 @@ namespace Game.CasualBundle.Helper
             {
                 for (int y = moveTile.y; y >= 0 && y >= (moveTile.y - OriginalWidthRightData + 1); y--)
                 {
-                    int vertexID = x * mMap.MapTile.Width + y;
+                    int vertexID = x * mMap.MapTile.Height + y;
                     // Offsets are relative to the anchor because PreviewGrid is placed at the
                     // anchor point. One step lower in x gives (32, 16).
                     float tileX = (moveTile.x - x - (moveTile.y - y)) * 32;
@@ -365,9 +365,9 @@ namespace Game.CasualBundle.Helper
             float tmpTest = moveTile.Point.x;
             float tmpTest2 = moveTile.Point.y;
 
-            // Only BOTTOM-anchored units are shifted to the footprint centre; others sit on the
+            // Only Center-anchored units are shifted to the footprint centre; others sit on the
             // anchor point.
-            if (unit.mStartPoint == UnitStartPoint.BOTTOM)
+            if (unit.mStartPoint == UnitPoint.Center)
             {
                 tmpTest = moveTile.Point.x + disXY.x;
                 tmpTest2 = moveTile.Point.y + disXY.y;
@@ -408,7 +408,7 @@ namespace Game.CasualBundle.Helper
             {
                 for (int y = moveTile.y; y >= 0 && y >= (moveTile.y - WidthLeftData + 1); y--)
                 {
-                    int vertexID = x * map.MapTile.Width + y;
+                    int vertexID = x * map.MapTile.Height + y;
 
                     Tile toWallTile = map.MapTile.Tiles[vertexID];
                     // Height is raised before UpdateGrid so the moved collider sits at the new
@@ -455,7 +455,7 @@ namespace Game.CasualBundle.Helper
                             if (building is House)
                             {
                                 var house = (House)building;
-                                if (building.ConstructionState == BuildingUnit.State.BUILT)
+                                if (building.ConstructionState == BuildingState.Finished)
                                 {
                                     // The footprint border of a built house is blocked except for
                                     // an entrance when unlocked. Its inner tiles stay walkable. A
@@ -598,7 +598,7 @@ namespace Game.CasualBundle.Helper
         /// </summary>
         public void UpdatePivot(BaseCasualUnit unit)
         {
-            if (unit.mStartPoint != UnitStartPoint.BOTTOM)
+            if (unit.mStartPoint != UnitPoint.Center)
                 return;
 
             Tile moveTile = unit.Tile;

@@ -2,16 +2,12 @@ using BaseGame;
 using BaseUI;
 using Game.CasualBundle.Components;
 using Game.CasualBundle.DataModel;
-using Game.CasualBundle.Define;
-using Game.CasualBundle.Service;
 using Game.CasualBundle.SystemExtension;
 using Game.CasualBundle.UI;
 using Game.GameBundle.Controller;
-using Game.GameBundle.Formula;
 using Game.GameBundle.Network;
 using Game.GameBundle.Scene;
 using Service;
-using Service.Scene;
 using UnityEngine;
 
 namespace Game.CasualBundle.SceneExtension
@@ -89,11 +85,13 @@ namespace Game.CasualBundle.SceneExtension
 		public Game.CasualBundle.SystemExtension.FishingExtension mFishing;
 		public Game.CasualBundle.SystemExtension.CraftingExtension mCrafting;
 		/// <summary>
-		/// The house and pointer are not torn down here; only the casual-to-world switch removes
-		/// them.
+		/// Tears down the house and pointer as the casual-to-world switch does, and unbinds the
+		/// land-type packet.
 		/// </summary>
 		public override void Destroy()
 		{
+			OnGoToWorld();
+			mPacketBinder.Clear();
 			mFishing.Destroy();
 			mCrafting.Destroy();
 			base.Destroy();

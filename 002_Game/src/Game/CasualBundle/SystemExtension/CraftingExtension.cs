@@ -1,20 +1,12 @@
 using BaseGame;
 using BaseUI;
 using Game.CasualBundle.DataModel;
-using Game.CasualBundle.Define;
 using Game.CasualBundle.SceneExtension;
-using Game.CasualBundle.Service;
 using Game.CasualBundle.UI.Craft;
 using Game.GameBundle.Controller;
-using Game.GameBundle.Data;
-using Game.GameBundle.Define;
-using Game.GameBundle.Formula;
 using Game.GameBundle.Network;
-using Game.GameBundle.NotificationKey;
 using Game.GameBundle.Scene;
 using Service;
-using Service.Foundation;
-using Service.Scene;
 using UnityEngine;
 
 namespace Game.CasualBundle.SystemExtension
@@ -47,8 +39,7 @@ namespace Game.CasualBundle.SystemExtension
 		}
 		private void OnCraftSync(Game.GameBundle.Network.PacketCraftSync sync)
 		{
-			// The panel is fetched again on every sync. OnCraftAction relies on a sync having
-			// arrived first, because mCraftControl is set only here.
+			// The panel is fetched again on every sync.
 			mCraftControl = GetPanel<CraftPanel>();
 			mCraftControl.Durability = sync.Durability;
 			mCraftControl.Progress = sync.Progress;
@@ -59,7 +50,7 @@ namespace Game.CasualBundle.SystemExtension
 		private void OnCraftAction(bool IsSuccess)
 		{
 			Debug.Log(IsSuccess);
-			mCraftControl.Hide();
+			GetPanel<CraftPanel>().Hide();
 			Debug.Log("OnCraftAction :" + IsSuccess);
 		}
 		private void OnUpdateFrame()

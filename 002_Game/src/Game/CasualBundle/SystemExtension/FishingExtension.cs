@@ -17,7 +17,7 @@ namespace Game.CasualBundle.SystemExtension {
     using Service;
 
     public class FishingExtension : BaseSystemExtension<MapScene> {
-        private PacketController cPacket = PacketController.Instance;
+        private PacketController cPacket;
         private PacketBinder mPacketBinder;
         private Player mPlayer;
         private bool mIsFishing;
@@ -73,6 +73,7 @@ namespace Game.CasualBundle.SystemExtension {
                     SetFishing(false);
             } else {
                 AlertPanel.AlertShow(1, "Error", "error!");
+                SetFishing(false);
             }
         }
 

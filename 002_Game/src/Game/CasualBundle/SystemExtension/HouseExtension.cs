@@ -192,7 +192,7 @@ namespace Game.CasualBundle.SystemExtension
                     mScene.EditMode = true;
                     this.GetPanel<HouseManagePanel>().Hide();
                     this.GetPanel<MainMenuPanel>().Show();
-                    this.GetPanel<MiniInventoryPanel>().Show(TAB.FURNITURE, TAB.PLAN);
+                    this.GetPanel<MiniInventoryPanel>().Show(new TAB[] { TAB.FURNITURE, TAB.PLAN });
                     this.GetPanel<DecoratePanel>().Show();
                     break;
                 case Mode.Furnished:
@@ -257,7 +257,7 @@ namespace Game.CasualBundle.SystemExtension
                     this.GetPanel<HouseEquipmentPanel>().Show();
                     this.GetPanel<MainMenuPanel>().Show();
                     this.GetPanel<DescriptionPanel>().Show();
-                    this.GetPanel<MiniInventoryPanel>().Show(TAB.HOUSE);
+                    this.GetPanel<MiniInventoryPanel>().Show(new TAB[] { TAB.HOUSE });
                     break;
             }
         }
@@ -301,6 +301,15 @@ namespace Game.CasualBundle.SystemExtension
                 return;
 
             Furniture _furniture = (Furniture)evt.Arguments[0];
+            // A preview that was never saved has no place to go back to, so it is removed.
+            if (mSelectedUnit.Id == 0)
+            {
+                cMap.GetMapWorld().RemoveUnit(mSelectedUnit);
+                mSelectedUnit = null;
+                OnSelectItemFromWorld(_furniture);
+                return;
+            }
+
             // Dropped before warping, so the unit is back in its placed state when its tile is
             // updated.
             mSelectedUnit.SetState(UnitState.Drop);
@@ -527,8 +536,9 @@ namespace Game.CasualBundle.SystemExtension
             {
                 CasualGrid.Instance.DestroyCasualPreviewGrid();
                 // New placements are sent as UnderConstruction. OnBuild later sends Finished for
-                // the same unit.
-                cPacket.LandObjectSave(GetObjectPacket(mSelectedUnit, BuildingState.UnderConstruction));
+                // the same unit. A placed building that is moved keeps its state.
+                BuildingUnit _placed = mSelectedUnit as BuildingUnit;
+                cPacket.LandObjectSave(GetObjectPacket(mSelectedUnit, (_placed != null && _placed.Id != 0) ? _placed.ConstructionState : BuildingState.UnderConstruction));
                 // A unit with Id 0 is a client-only preview made from the inventory, so it is
                 // removed once its save is sent.
                 if (mSelectedUnit.Id == 0)
@@ -1046,7 +1056,7 @@ namespace Game.CasualBundle.SystemExtension
         }
         /// <summary>
         /// Removal is allowed only when no equipment remains and no furniture or player stands on
-        /// mHouse's tiles.
+        /// the selected building's tiles.
         /// </summary>
         private void OnRemoveBuilding(int evt, object[] arguments)
         {
@@ -1060,8 +1070,7 @@ namespace Game.CasualBundle.SystemExtension
             {
                 foreach (BaseUnit item in units)
                 {
-                    // Uses mHouse, not mSelectedUnit, to find the tiles to check.
-                    if (mHouse.OnTiles.Contains(item.Tile))
+                    if (mSelectedUnit.OnTiles.Contains(item.Tile))
                     {
                         isClear = false;
                         break;
@@ -1108,7 +1117,8 @@ namespace Game.CasualBundle.SystemExtension
             mMouseController.RemoveListener((int)EventType.CLICK_TO_SELECT_ITEMS, OnSelectItems);
             mMouseController.RemoveListener((int)EventType.CLICK_TO_TARGET_FURNITURE, OnTargetFurniture);
 
-            mScene.GetPlayer().RemoveListener((int)EventType.UPDATE_TILE, OnPlayerUpdateTile);
+            if (mScene.GetPlayer() != null)
+                mScene.GetPlayer().RemoveListener((int)EventType.UPDATE_TILE, OnPlayerUpdateTile);
             mScene.RemoveListener((int)MapScene.EventType.PLAYER_SPAWNED, OnPlayerSpawn);
             mScene.RemoveListener((int)MapScene.EventType.UNIT_SPAWNED, OnSpawnUnit);
             mScene.RemoveListener((int)MapScene.EventType.INTERACTIVE_UNIT_CASUAL, OnInterActiveUnitCasual);

@@ -2,26 +2,19 @@
   using System;
   using System.Collections.Generic;
   using System.Net.Sockets;
-  using MiniJSON;
 
   using BaseUI;
-  using Service.Lang;
-  using Service.Dict;
-  using Service.Data;
   using Game.GameBundle;
   using Game.GameBundle.Scene;
   using Game.GameBundle.UI;
-  using Game.GameBundle.Unit;
   using Game.GameBundle.Controller;
   using Game.GameBundle.Network;
   using Game.GameBundle.DataModel;
-  using Game.GameBundle.DataModel.QuestData;
   using Game.GameBundle.DataModel.Player;
   using Game.GameBundle.DataModel.Unit;
   using Game.GameBundle.DataModel.Item;
   using Game.GameBundle.Map;
   using Game.CasualBundle.UI.LiveStock;
-  using Scene = Game.GameBundle.Scene.BaseScene;
 
   using Game.CasualBundle.DataModel;
   using Game.CasualBundle.DataModel.LiveStock;
@@ -64,9 +57,7 @@
           public override void Init()
           {
               OpenFarmPanel openPanel = GetPanel<OpenFarmPanel>();
-              // The open panel is listened to with an event id from LiveStockPanel.Events, so that
-              // enum's value has to match what OpenFarmPanel dispatches.
-              openPanel.AddListener((int)LiveStockPanel.Events.EVENT_OPEN_FARM, OpenFarm);
+              openPanel.AddListener(OpenFarmPanel.EVENT_OPENFARM, OpenFarm);
 
               mFarmPanel = GetPanel<MammalFarmPanel>();
               mFarmPanel.AddListener((int)MammalFarmPanel.Events.EVENT_OPEN_INVENTORY, OpenInventoryFarmAndMonFarm);
@@ -246,6 +237,7 @@
 
 
           public override void Destroy() {
+              RemoveOnUpdate(OnUpdate);
               base.Destroy();
           }
       }

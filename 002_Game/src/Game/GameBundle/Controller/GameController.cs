@@ -2,18 +2,15 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using BaseGame;
-using Base.Core;
 using Libraries;
 using Service;
 using Game.GameBundle.Scene;
-using Game.GameBundle.DataModel.Scene;
 using Game.GameBundle.DataModel.MMO;
 using Game.GameBundle.DataModel.Monster;
 using Game.GameBundle.DataModel.NPC;
 using Game.GameBundle.DataModel.Player;
 using Game.GameBundle.Map;
 using Game.GameBundle.Network;
-using Game.GameBundle.NetworkController;
 using Game.GameBundle.UI.Inventory;
 
 namespace Game.GameBundle.Controller

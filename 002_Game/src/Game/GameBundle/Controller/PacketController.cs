@@ -6,30 +6,24 @@ namespace Game.GameBundle.Controller
 	using System.Collections.Generic;
 	using BaseGame;
 	using Game.GameBundle.DataModel;
-	using Game.GameBundle.DataModel.Padlock;
 	using Game.GameBundle.DataModel.Friend;
 	using Game.GameBundle.DataModel.Party;
 	using Game.GameBundle.DataModel.Guild;
 	using Game.GameBundle.DataModel.Item;
 	using Game.GameBundle.DataModel.MMO;
 	using Game.GameBundle.DataModel.Player;
-	using Game.GameBundle.DataModel.Pet;
 	using Game.GameBundle.DataModel.Skill;
 	using Game.GameBundle.DataModel.Unit;
 	using Game.GameBundle.Map;
-	using Game.GameBundle.Component;
 	using Game.GameBundle.Scene;
 	using Game.GameBundle.Network;
 	using Game.GameBundle.DataModel.Chat;
 	using Game.OtherBundle.DataModel;
-	using Game.OtherBundle.DataModel.Padlock;
 	using Game.OtherBundle.DataModel.Trade;
-	using Game.OtherBundle.DataModel.Vehicle;
 	using Game.GameBundle.DataModel.Quest;
 	using Game.GameBundle.DataModel.NPC;
     using Game.GameBundle.DataModel.Fish;
     using Game.GameBundle.DataModel.Craft;
-    using Game.OtherBundle.DataModel.RankingCompetition;
 	using Game.OtherBundle.DataModel.Stall;
 	using Components;
 	public class PacketController : BaseController
@@ -44,12 +38,15 @@ namespace Game.GameBundle.Controller
 		public int mPlayerCount { get; set; }
 		public int mPlyCountFix = 20;
 
+        public static PacketController Instance { get; private set; }
+
         public PacketController(IBundle bd) : base(bd)
         {
+            Instance = this;
         }
 		public override void OnListener()
 		{
-			mBundle.AddListener((int)GameEvent.SERVER_PACKET_ADD, OnAddPackets);
+			mBundle.AddListener(GameEvents.SERVER_PACKET_DEFINE, OnAddPackets);
 		}
 		public override void OnInit()
 		{
@@ -714,7 +711,7 @@ namespace Game.GameBundle.Controller
 		{
 			// The object data travels as JSON text, encoded to UTF-8 so that its byte length can
 			// be written ahead of it.
-			byte[] d = Encoding.UTF8.GetBytes(Game.Libraries.JSON.JsonEncode(packet.Data));
+			byte[] d = Encoding.UTF8.GetBytes(Libraries.JSON.JsonEncode(packet.Data));
 			// 15 = Int32 type + Int32 id + Int16 x + Int16 y + direction byte + Int16 JSON length.
 			Reqeust(PacketCommand.LAND_OBJECT_SAVE, 15 + d.Length);
 			mSend.WriteInt32((int)packet.Type);
@@ -1836,17 +1833,17 @@ namespace Game.GameBundle.Controller
 						}
 				}
 			}
-			// Gold, crystal and experience always come first, keyed by RewardType. The item
+			// Gold, crystal and experience always come first, keyed by QuestRewardType. The item
 			// rewards that follow are keyed by the id read from the packet.
 			quest.Rewards = new Dictionary<int, int>();
-			quest.Rewards.Add((int)RewardType.GOLD, data.ReadInt32());
-			quest.Rewards.Add((int)RewardType.CRYSTAL, data.ReadInt32());
-			quest.Rewards.Add((int)RewardType.EXP, data.ReadInt32());
+			quest.Rewards.Add((int)QuestRewardType.GOLD, data.ReadInt32());
+			quest.Rewards.Add((int)QuestRewardType.CRYSTAL, data.ReadInt32());
+			quest.Rewards.Add((int)QuestRewardType.EXP, data.ReadInt32());
 			int rewardCount = (int)data.ReadByte();
 			for (int i = 0; i < rewardCount; i++)
 			{
 				// Dictionary.Add throws if an item reward id repeats or matches one of the three
-				// RewardType keys above.
+				// QuestRewardType keys above.
 				quest.Rewards.Add(data.ReadInt32(),data.ReadInt32());
 			}
             // The trailing bool is read last, after all rewards.
@@ -2232,9 +2229,9 @@ namespace Game.GameBundle.Controller
 			quest.Rewards = new Dictionary<int, int>();
             // Gold is kept on the quest as well as in the reward table.
             quest.Gold = data.ReadInt32();
-            quest.Rewards.Add((int)RewardType.GOLD, quest.Gold);
-            quest.Rewards.Add((int)RewardType.CRYSTAL, data.ReadInt32());
-            quest.Rewards.Add((int)RewardType.EXP, data.ReadInt32());
+            quest.Rewards.Add((int)QuestRewardType.GOLD, quest.Gold);
+            quest.Rewards.Add((int)QuestRewardType.CRYSTAL, data.ReadInt32());
+            quest.Rewards.Add((int)QuestRewardType.EXP, data.ReadInt32());
 			int rewardCount = (int)data.ReadByte();
 			for (int i = 0; i < rewardCount; i++)
 			{
@@ -2561,7 +2558,7 @@ namespace Game.GameBundle.Controller
                 int x = data.ReadInt16();
                 int y = data.ReadInt16();
                 byte dir = data.ReadByte();
-                Hashtable data2 = (Hashtable)Game.Libraries.JSON.JsonDecode(data.ReadUTF8ShortLength());
+                Hashtable data2 = (Hashtable)Libraries.JSON.JsonDecode(data.ReadUTF8ShortLength());
                 // Direction and tile are written only when they differ. A warp happens only when
                 // the tile actually changes.
                 if (unit.Direction != dir)

@@ -5,7 +5,6 @@ using System.Reflection;
 using BaseGame;
 using BaseUI;
 using Game.GameBundle.DataModelHelper;
-using Game.GameBundle.Lobby;
 using Game.GameBundle.Scene;
 using UnityEngine;
 

@@ -29,9 +29,9 @@ namespace Game.GameBundle.DataModel
             mDataBindingBinder = new DataBindingBinder();
 
             mItemUsableList = new Dictionary<int, ItemUsable>();
-            mItems = new ItemInventory[(int)InventoryType.COUNT][];
+            mItems = new ItemInventory[(int)InventoryType.MAX][];
 
-            for (int i = 0, e = (int)InventoryType.COUNT; i < e; i++)
+            for (int i = 0, e = (int)InventoryType.MAX; i < e; i++)
             {
                 mItems[i] = new ItemInventory[0];
             }
@@ -158,7 +158,7 @@ namespace Game.GameBundle.DataModel
         /// </summary>
         public InventoryIterator Find(Predicate<ItemInventory> predicate)
         {
-            for (int i = 0, e = (int)InventoryType.COUNT; i < e; i++)
+            for (int i = 0, e = (int)InventoryType.MAX; i < e; i++)
             {
                 ItemInventory[] items = mItems[i];
 
@@ -214,7 +214,7 @@ namespace Game.GameBundle.DataModel
         {
             List<InventoryIterator> iterList = new List<InventoryIterator>();
 
-            for (int i = 0, e = (int)InventoryType.COUNT; i < e; i++)
+            for (int i = 0, e = (int)InventoryType.MAX; i < e; i++)
             {
                 ItemInventory[] items = mItems[i];
 
@@ -294,7 +294,7 @@ namespace Game.GameBundle.DataModel
             // The equipment type indexes the mask table, and any overlapping bit counts as a
             // match.
             var mask = (int)PlayerEquipment.EquipMask[(int)equip];
-            for (int i = 0, e = (int)InventoryType.COUNT; i < e; i++)
+            for (int i = 0, e = (int)InventoryType.MAX; i < e; i++)
             {
                 var iter = Find((InventoryType)i, (item) => (item.EquipMask & mask) != 0);
                 if (iter != null)
@@ -317,7 +317,7 @@ namespace Game.GameBundle.DataModel
             var mask = (int)PlayerEquipment.EquipMask[(int)equip];
 
             List<InventoryIterator> equipList = new List<InventoryIterator>();
-            for (int i = 0, e = (int)InventoryType.COUNT; i < e; i++)
+            for (int i = 0, e = (int)InventoryType.MAX; i < e; i++)
             {
                 var iterList = FindAll((InventoryType)i, (item) => (((int)item.EquipMask & mask) != 0));
                 if (iterList.Length > 0)
@@ -341,11 +341,11 @@ namespace Game.GameBundle.DataModel
             var mask = (int)HouseEquipment.EquipMask[(int)equip];
 
             List<InventoryIterator> equipList = new List<InventoryIterator>();
-            for (int i = 0, e = (int)InventoryType.COUNT; i < e; i++)
+            for (int i = 0, e = (int)InventoryType.MAX; i < e; i++)
             {
                 // A house item matches when its SubType equals the mask value exactly, not by bit
                 // test.
-                var iterList = FindAll((InventoryType)i, (item) => (((int)item.Type == (int)GameBundle.DataModel.Item.ItemType.HOUSE) && ((int)item.SubType == mask)));
+                var iterList = FindAll((InventoryType)i, (item) => (((int)item.Type == (int)ItemType.HOUSE) && ((int)item.SubType == mask)));
                 if (iterList.Length > 0)
                 {
                     equipList.AddRange(iterList);

@@ -1,4 +1,3 @@
-using Game.GameBundle.Helper.BaseData;
 
 namespace Game.GameBundle.DataModel
 {

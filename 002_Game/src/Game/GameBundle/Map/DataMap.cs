@@ -1,5 +1,4 @@
 using System;
-using Libraries.Datas;
 using Game.GameBundle.Controller;
 using Game.GameBundle.DataModel.MMO;
 

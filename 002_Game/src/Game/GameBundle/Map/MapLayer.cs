@@ -1,10 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Game.GameBundle.DataModel.Avatar;
 using Game.GameBundle.DataModel.Event;
-using Game.GameBundle.DataModel.Lobby;
-using Game.GameBundle.DataModel.Time;
 using Libraries;
 using Libraries.Starling;
 namespace Game.GameBundle.Map
@@ -157,7 +154,7 @@ namespace Game.GameBundle.Map
 				Material newMaterial = new Material(Shader.Find("Particles/Additive"));
 				newMaterial.SetTexture("_MainTex", textureAtlas.Material.mainTexture);
 				meshRenderer.sharedMaterial = new Material(newMaterial);
-				meshRenderer.sharedMaterial.SetColor("_TintColor", Game.GameBundle.Settings.ColorSettings.NORMAL_LIGHT_COLOR);
+				meshRenderer.sharedMaterial.SetColor("_TintColor", Settings.ColorSettings.NORMAL_LIGHT_COLOR);
 			}	
 		}
 

@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using SmartLocalization;
 using Game.GameBundle.DataModel.Unit;
-using Game.GameBundle.ControllerModel.Unit;
 
 namespace Game.GameBundle.Map
 {
@@ -78,7 +76,7 @@ namespace Game.GameBundle.Map
 			
 			//不要求找無法行走的地方
 			if (startTile == null || endTile == null
-			    || endTile.Type >= TileType.NO_WALK)
+			    || endTile.Type >= TileType.BLOCK)
 			{
 				return pathTiles.ToArray();
 			}
@@ -273,7 +271,7 @@ namespace Game.GameBundle.Map
 		{
 			// A step may climb or drop at most mMaxHeight (1) levels. Tiles out of bounds come
 			// back null and count as blocked.
-			return tile != null && tile.Type < TileType.NO_WALK && Mathf.Abs (tile.Height - height) <= mMaxHeight;
+			return tile != null && tile.Type < TileType.BLOCK && Mathf.Abs (tile.Height - height) <= mMaxHeight;
 		}
 		#endregion
 	}

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Libraries;
 using Game.GameBundle.DataModel.Unit;
-using Game.GameBundle.ControllerModel.Unit;
 
 namespace Game.GameBundle.Map
 {
@@ -14,6 +13,12 @@ namespace Game.GameBundle.Map
 		#region 常數宣告
 		// 尋找路徑格數
 		public const int FIND_PATH_LENGTH = 60;
+		// The four facings of the joystick control, as unit directions (UnitDirection): right is
+		// +y, back +x, left -y and front -x on the tile grid.
+		public const int DIRECTION_RIGHT = 0;
+		public const int DIRECTION_BACK = 2;
+		public const int DIRECTION_LEFT = 4;
+		public const int DIRECTION_FRONT = 6;
 		#region 地圖層
 		// 預設
 		public const string LAYER_DEFAULT = "default";

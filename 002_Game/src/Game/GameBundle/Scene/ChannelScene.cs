@@ -1,7 +1,6 @@
 using UnityEngine;
 using BaseUI;
 using BaseGame;
-using KIo;
 using Game.GameBundle.UI;
 using Game.GameBundle.UI.Channel;
 using Game.GameBundle.Controller;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using BaseUI;
 using BaseGame;
-using KIo;
 using Game.GameBundle.UI;
 using Game.GameBundle.UI.CharacterList;
 using Game.GameBundle.Controller;

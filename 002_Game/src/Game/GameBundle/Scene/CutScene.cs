@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
-using Game.GameBundle.Format;
 using Game.GameBundle.Network;
 using Game.GameBundle.DataModel.Item;
 using Game.GameBundle.DataModel.Player;
@@ -11,7 +10,6 @@ using Game.GameBundle.DataModel.Unit;
 using Game.GameBundle.Controller;
 using Game.GameBundle.DataModel.Monster;
 using Game.GameBundle.Map;
-using Game.GameBundle.VO;
 using Game.GameBundle.UI.CutScene;
 using Game.GameBundle.UI;
 using Game.GameBundle.DataModel;
@@ -26,7 +24,6 @@ using Game.OtherBundle.UI.Npc;
 using Service;
 using Spine.Unity;
 using Game.GameBundle.DataModel.NPC;
-using Game.GameBundle.DataModel.Monster.AI;
 
 namespace Game.GameBundle.Scene
 {
@@ -120,10 +117,9 @@ namespace Game.GameBundle.Scene
 			mChannel = mGame.getChannel;
 			mSlot = mGame.getPlySlot;
 
-			mScreenImagePanel.AddListener (ScreenImagePanel.EVENT_COMPLETE, OnScreenImageComplete);
-			mScreenFadePanel.AddListener (ScreenFadePanel.EVENT_FADE_IN_COMPLETE, OnScreenFadeComplete);
-			mScreenFadePanel.AddListener (ScreenFadePanel.EVENT_FADE_OUT_COMPLETE, OnScreenFadeComplete);
-			mScreenAnnouncePanel.AddListener (ScreenAnnouncePanel.EVENT_COMPLETE, OnScreenAnnounceComplete);
+			mScreenImagePanel.AddListener (ScreenImagePanel.EVENT_FADE_COMPLETE, OnScreenImageComplete);
+			mScreenFadePanel.AddListener (ScreenFadePanel.EVENT_FADE_COMPLETE, OnScreenFadeComplete);
+			mScreenAnnouncePanel.AddListener (ScreenAnnouncePanel.EVENT_SHOW_TEXT_COMPLETE, OnScreenAnnounceComplete);
 			mScreenCutscenePanel.AddListener (ScreenCutscenePanel.EVENT_SKIP, OnSkip);
 			GetPanel<ScreenCutscenePanel>().Show();
 			mScriptCommand = new Dictionary<string, Action<SceneState, object>> ();
@@ -347,7 +343,7 @@ namespace Game.GameBundle.Scene
 					if (equipment == 0) {
 						player.View.Equipment.SetView (mEquipment);
 					} else if (equipment == 1) {
-						if (player.Gender == VO.PlayerGenderType.FEMALE) {
+						if (player.Gender == DataModel.MMO.Gender.FEMALE) {
 							player.View.Equipment.SetView (PlayerEquipmentType.UPPER, 6003, Color.clear);
 							player.View.Equipment.SetView (PlayerEquipmentType.LOWER, 6005, Color.clear);
 							player.View.Equipment.SetView (PlayerEquipmentType.GLOVE, 6006, Color.clear);
@@ -1243,10 +1239,9 @@ namespace Game.GameBundle.Scene
 			MMOResource.Instance.Reset ();
 			SystemResource.Instance.Reset ();
 			Resources.UnloadUnusedAssets ();
-			mScreenImagePanel.RemoveListener (ScreenImagePanel.EVENT_COMPLETE, OnScreenImageComplete);
-			mScreenFadePanel.RemoveListener (ScreenFadePanel.EVENT_FADE_IN_COMPLETE, OnScreenFadeComplete);
-			mScreenFadePanel.RemoveListener (ScreenFadePanel.EVENT_FADE_OUT_COMPLETE, OnScreenFadeComplete);
-			mScreenAnnouncePanel.RemoveListener (ScreenAnnouncePanel.EVENT_COMPLETE, OnScreenAnnounceComplete);
+			mScreenImagePanel.RemoveListener (ScreenImagePanel.EVENT_FADE_COMPLETE, OnScreenImageComplete);
+			mScreenFadePanel.RemoveListener (ScreenFadePanel.EVENT_FADE_COMPLETE, OnScreenFadeComplete);
+			mScreenAnnouncePanel.RemoveListener (ScreenAnnouncePanel.EVENT_SHOW_TEXT_COMPLETE, OnScreenAnnounceComplete);
 			mPacketBinder.Clear();
 			cGame.FreeCamera();
 			cServer.JoinChannel(mChannel,cGame.getPlySlot);
@@ -1333,10 +1328,9 @@ namespace Game.GameBundle.Scene
 				MMOResource.Instance.Reset ();
 				SystemResource.Instance.Reset ();
 				Resources.UnloadUnusedAssets ();
-				mScreenImagePanel.RemoveListener (ScreenImagePanel.EVENT_COMPLETE, OnScreenImageComplete);
-				mScreenFadePanel.RemoveListener (ScreenFadePanel.EVENT_FADE_IN_COMPLETE, OnScreenFadeComplete);
-				mScreenFadePanel.RemoveListener (ScreenFadePanel.EVENT_FADE_OUT_COMPLETE, OnScreenFadeComplete);
-				mScreenAnnouncePanel.RemoveListener (ScreenAnnouncePanel.EVENT_COMPLETE, OnScreenAnnounceComplete);
+				mScreenImagePanel.RemoveListener (ScreenImagePanel.EVENT_FADE_COMPLETE, OnScreenImageComplete);
+				mScreenFadePanel.RemoveListener (ScreenFadePanel.EVENT_FADE_COMPLETE, OnScreenFadeComplete);
+				mScreenAnnouncePanel.RemoveListener (ScreenAnnouncePanel.EVENT_SHOW_TEXT_COMPLETE, OnScreenAnnounceComplete);
 				cGame.FreeCamera();
 				iTween.MoveTo (Camera.main.gameObject, iTween.Hash ("islocal", true, "x", 0,
 					"y", 0, "time", 0));

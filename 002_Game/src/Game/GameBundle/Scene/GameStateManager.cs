@@ -1,7 +1,6 @@
 using System;
 using Game.GameBundle.DataModel;
 using Game.GameBundle.UI;
-using Libraries.Datas;
 using UnityEngine;
 
 namespace Game.GameBundle.Scene

@@ -6,7 +6,6 @@ using Game.GameBundle.UI;
 using Game.GameBundle.DataModel.MMO;
 using Game.GameBundle.Controller;
 using Game.GameBundle.Map;
-using Game.GameBundle.Map.Element;
 using Game.GameBundle.Scene;
 
 namespace Game.GameBundle.Scene

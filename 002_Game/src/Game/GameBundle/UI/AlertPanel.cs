@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using BaseGame;
 using BaseUI;
 using Game.GameBundle.DataModel.MMO;
-using Game.GameBundle.Extension;
 using Components;
 using UnityEngine.Events;
 using Game.GameBundle.Controller;
@@ -42,6 +41,12 @@ namespace Game.GameBundle.UI
         public const int BUTTON_CANCEL = 1;
         public const int BUTTON_OK = 2;
         public const int BUTTON_ALL = 3;
+
+        /// <summary>
+        /// Names other callers pass for the type and the buttons.
+        /// </summary>
+        public static class AlertSize { public const int SMALL = TYPE_NOTICE; }
+        public static class AlertButtonType { public const int YES_NO = BUTTON_ALL; }
 
         private Timer mTimer;
 

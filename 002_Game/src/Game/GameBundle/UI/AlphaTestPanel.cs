@@ -6,7 +6,7 @@ using BaseUI;
 using Components;
 using Game.GameBundle.DataModel.MMO;
 using Game.GameBundle.Controller;
-using Game.GameBundle.Service;
+using Service;
 
 namespace Game.GameBundle.UI
 {
@@ -19,7 +19,7 @@ namespace Game.GameBundle.UI
 		
 		private static AlphaTestPanel mInstance = null;
 
-        public const int EVENT_BUTTON = 0;
+        public const int EVENT_BUTTON = 2;
 
         [UIPath ("CloseButton")]
         private Button mCloseButton;
@@ -32,7 +32,7 @@ namespace Game.GameBundle.UI
         
 		public AlphaTestPanel() {
 
-            this.mObject.transform.SetParent(this.Core.UILoading.transform);
+            this.mObject.transform.SetParent(Core.UILoading.transform);
             // Sound config is loaded when this dialog is first created.
             SoundResource.Instance.LoadConfigSound();
             this.mConfirmButton.onClick.AddListener(new UnityAction(AlphaTestPanel.OnConfirm));

@@ -6,9 +6,7 @@ using BaseUI;
 using Game.GameBundle.DataModel.MMO;
 using Game.GameBundle.Controller;
 using Game.GameBundle.Scene;
-using Game.GameBundle.Service;
 using Game.GameBundle.Map;
-using Game.GameBundle.Map.Element;
 using Components;
 
 namespace Game.GameBundle.UI

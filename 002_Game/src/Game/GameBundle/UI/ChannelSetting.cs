@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using Game.GameBundle.Controller;
-using Game.GameBundle.Model.MMO;
 using Game.GameBundle.Network;
 using Game.GameBundle.DataModel.Player;
 

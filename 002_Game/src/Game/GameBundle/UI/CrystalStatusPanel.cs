@@ -26,7 +26,7 @@ namespace Game.GameBundle.UI {
 
 		public int CrystalValue
 		{
-			get { return mStatus.Level; }
+			get { return mAccount.Crystal; }
 			set { mCrystalValue.text = value.ToString(); }
 		}
 

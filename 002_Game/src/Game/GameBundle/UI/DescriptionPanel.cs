@@ -10,7 +10,6 @@ using Game.GameBundle.DataModel;
 using Game.GameBundle.DataModel.Player;
 using Game.GameBundle.DataModel.Item;
 using Game.GameBundle.DataModel.MMO;
-using Game.GameBundle.Component.Static;
 
 namespace Game.GameBundle.UI
 {

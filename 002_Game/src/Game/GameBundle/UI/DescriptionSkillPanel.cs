@@ -238,16 +238,9 @@ namespace Game.GameBundle.UI
 
 			SetIconLevel (detail.Level, detail.MaxLevel);
 
-			// lv indexes the per-level arrays below. Below max level it is Level - 1, so current
-			// uses index Level - 1 and next uses index Level. At max level it is Level itself,
-			// e.g. Level 5 of 5 reads index 5.
-			int lv = 0;
-
-			if (detail.Level != detail.MaxLevel) {
-				lv = detail.Level - 1;
-			} else {
-				lv = detail.Level;
-			}
+			// lv indexes the per-level arrays below: current uses index Level - 1 and next uses
+			// index Level.
+			int lv = detail.Level - 1;
 
 			// Level 0 has no current stats, so the current block is hidden and the arrays are not
 			// read.

@@ -2,16 +2,10 @@ using UnityEngine;
 using UnityEngine.UI;
 using Service;
 using Components;
-using Game.Util;
 using Game.GameBundle.DataModel.Unit;
 using BaseUI;
 using Game.GameBundle.DataModel.Player;
 using Game.GameBundle.Scene;
-using Game.Data;
-using Game.GameBundle.Scene.WorldScene;
-using Game.DataModel;
-using Game.Data.Character;
-using Game.GameBundle.ViewController.Tutorial;
 
 namespace Game.GameBundle.UI {
   /// <summary>

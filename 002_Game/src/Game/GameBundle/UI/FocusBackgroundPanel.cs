@@ -1,31 +1,19 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-using Common.utility;
-using Common.Service;
 
-using Game.Data;
-using Game.Data.Character;
 
 using Service;
 using Components;
-using Google.Protobuf;
-using Game.Util;
-using Game.DataModel;
 using Game.GameBundle.DataModel.Unit;
-using Game.GameBundle.DataModel.Skill.Client;
 using BaseGame;
 using BaseUI;
 
-using Http;
-using SimpleJson;
 using Facebook.Unity;
 using Libraries;
 
 using Game.GameBundle.DataModel.Player;
 using Game.GameBundle.Scene;
-using Game.Coc;
-using Game.GameBundle.ViewController.Tutorial;
 
 
 namespace Game.GameBundle.UI {

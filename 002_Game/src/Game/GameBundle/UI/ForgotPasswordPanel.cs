@@ -4,18 +4,12 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Text.RegularExpressions;
 
-using Common.utility;
-using Common.Service;
 
-using Game.Data;
 using Service;
 using Components;
-using Http;
 using Libraries;
 using BaseUI;
-using Game.GameBundle.ViewController.Tutorial;
 using Game.GameBundle.Scene;
-using Game.GameBundle.DataModel.Maps;
 
 namespace Game.GameBundle.UI {
 	public class ForgotPasswordPanel : BaseUIPanel {
@@ -46,7 +40,7 @@ namespace Game.GameBundle.UI {
 			form.AddField ("email", this.mEmail.text);
 
 			// The callback runs once the response arrives; the form carries only the email field.
-			AddHttpRequest ("http://203.0.113.10/app/web/game/forgotpassword/", (WWW request) => {
+			AddHttpRequest ("http://" + SystemResource.Instance.GetConfigString("server") + "/app/web/game/forgotpassword/", (WWW request) => {
 				if (!String.IsNullOrEmpty (request.error)) {
 					AlertPanel.AlertShow (3, "ผิดพลาด", "ไม่สามารถเชื่อมต่อกับเซฟเวอร์ได้", true);
 				} else {

@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Service;
 using Components;
-using Game.Util;
 using BaseUI;
 using Game.GameBundle.Scene;
 using Game.GameBundle.Controller;

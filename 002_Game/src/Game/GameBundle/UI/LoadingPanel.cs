@@ -33,7 +33,7 @@ namespace Game.GameBundle.UI
             mImage.rectTransform.localPosition = Vector3.zero;
             mImage.rectTransform.sizeDelta = Vector2.zero;
             mImage.rectTransform.anchoredPosition = Vector2.zero;
-            mColor = new Color(40, 50, 120, 255);
+            mColor = new Color32(40, 50, 120, 255);
         }
 
         public static LoadingPanel GetInstance()

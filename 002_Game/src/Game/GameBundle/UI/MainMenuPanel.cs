@@ -5,9 +5,7 @@ using Game.GameBundle.DataModel;
 using Game.GameBundle.DataModel.Item;
 using Game.GameBundle.DataModel.Unit;
 using Game.GameBundle.DataModel.Quest;
-using Game.GameBundle.DataModel.Community;
 using Game.GameBundle.DataModel.MMO;
-using Game.GameBundle.DataModel.Character;
 
 using Game.GameBundle.Network;
 using Game.GameBundle.Controller;

@@ -1,7 +1,6 @@
 using System;
 using Game.GameBundle.Controller;
 using Game.GameBundle.DataModel;
-using Game.OtherBundle.Controller;
 
 namespace Game.GameBundle.UI
 {

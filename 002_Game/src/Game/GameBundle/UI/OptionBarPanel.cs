@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using System;
 using BaseUI;
 using BaseGame;
-using Mask;
 using Libraries;
 using Game.GameBundle.Controller;
 

@@ -10,7 +10,6 @@ using Game.GameBundle.Network;
 using Game.GameBundle.Controller;
 using Game.GameBundle.DataModel.Item;
 using Game.GameBundle.Map;
-using Game.GameBundle.DataModel.Event;
 using System;
 using Game.GameBundle.DataModel.Player;
 

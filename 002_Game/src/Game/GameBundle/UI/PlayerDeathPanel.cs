@@ -7,7 +7,6 @@ using Game.GameBundle.Controller;
 using Service;
 using Game.GameBundle.Network;
 using Game.GameBundle.Scene;
-using Game.GameBundle.DataModel.Event;
 using Game.GameBundle.Map;
 
 namespace Game.GameBundle.UI {

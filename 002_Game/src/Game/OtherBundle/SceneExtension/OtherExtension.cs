@@ -96,6 +96,11 @@ namespace Game.OtherBundle.SceneExtension {
 				mQuestBar = null;
 			}
 
+			if (mShop != null) {
+				mShop.Destroy();
+				mShop = null;
+			}
+
 			if (mNpc != null) {
 				mNpc.Destroy();
 				mNpc = null;

@@ -93,11 +93,10 @@ namespace Game.OtherBundle.SystemExtension {
                 particleSystemEmission.enabled = false;
                 // Emission is switched off first so particles already in the air finish falling;
                 // the object is only destroyed after ten seconds.
+                var prefab = mPrefab;
+                mPrefab = null;
                 AddTimer(10.0f, (t, arguments) => {
-                    // This destroys whatever mPrefab holds when the timer fires, which can be a
-                    // climate started during the ten seconds.
-                    UnityEngine.Object.Destroy(mPrefab);
-                    mPrefab = null;
+                    UnityEngine.Object.Destroy(prefab);
                     t.Destory();
                 }, new object[0]);
             }
@@ -134,9 +133,7 @@ namespace Game.OtherBundle.SystemExtension {
             int frames = climate.GetFrames();
             while (mPrefab != null) {
                 int frame = 1;
-                // The int overload of Random.Range excludes the upper bound, so Range(0, 1) always
-                // returns 0 and this only waits one frame.
-                yield return new UnityEngine.WaitForSeconds(UnityEngine.Random.Range(0, 1));
+                yield return new UnityEngine.WaitForSeconds(UnityEngine.Random.Range(0f, 1f));
                 if (mScene.GetPlayer() == null) continue;
                 Game.GameBundle.Map.Tile firstTile = null;
                 if (mScene.GetPlayer().Tile != null) firstTile = mScene.GetPlayer().Tile;

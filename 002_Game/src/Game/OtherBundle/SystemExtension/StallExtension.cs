@@ -6,7 +6,6 @@ using Game.GameBundle.Map;
 using Game.GameBundle.Network;
 using Game.GameBundle.Scene;
 using Game.GameBundle.UI;
-using Game.GameBundle.UI.Menu;
 using Game.OtherBundle.DataModel.Stall;
 using Game.OtherBundle.UI.Stall;
 using System.Collections.Generic;
@@ -90,40 +89,40 @@ namespace Game.OtherBundle.SystemExtension
 
 
             var MenuOpenStall = GetPanel<StallCreateMenuPanel>();
-            MenuOpenStall.AddListener(StallCreateMenuPanel.EVENT.HIDE, OnHide);
-            MenuOpenStall.AddListener(StallCreateMenuPanel.EVENT.CANCEL, OnCancel);
+            MenuOpenStall.AddListener(StallCreateMenuPanel.EVENT_HIDE, OnHide);
+            MenuOpenStall.AddListener(StallCreateMenuPanel.EVENT_CANCEL_CREATE_STALL, OnCancel);
 
             var TicketListPanel = GetPanel<StallTicketListPanel>();
             // The ticket panel is opened with the index passed by the list panel's selection
             // event.
-            TicketListPanel.AddListener(StallTicketListPanel.EVENT.SELECT, (pevt, args) => GetPanel<StallTicketPanel>().Show((int)args[0]));
+            TicketListPanel.AddListener(StallTicketListPanel.EVENT_SELECT, (pevt, args) => GetPanel<StallTicketPanel>().Show((int)args[0]));
 
             var TicketMenuPanel = GetPanel<StallTicketPanel>();
-            TicketMenuPanel.AddListener(StallTicketPanel.EVENT.REQUEST, OnUseTicket);
+            TicketMenuPanel.AddListener(StallTicketPanel.EVENT_USE, OnUseTicket);
 
             var AssignName = GetPanel<StallAssignNamePanel>();
-            AssignName.AddListener(StallAssignNamePanel.EVENT.OPEN, OnOpenStall);
+            AssignName.AddListener(StallAssignNamePanel.EVENT_SETTING_COMPLETE, OnOpenStall);
 
             var ItemPanel = GetPanel<StallItemPanel>();
-            ItemPanel.AddListener(StallItemPanel.EVENT.BUY, OnBuyItem);
-            ItemPanel.AddListener(StallItemPanel.EVENT.DETAIL, OnShowDetail);
-            ItemPanel.AddListener(StallItemPanel.EVENT.ITEM_DETAIL_HIDE, OnHideDetail);
+            ItemPanel.AddListener(StallItemPanel.EVENT_BUY, OnBuyItem);
+            ItemPanel.AddListener(StallItemPanel.EVENT_SHOW_DETAIL, OnShowDetail);
+            ItemPanel.AddListener(StallItemPanel.EVENT_HIDE_DETAIL, OnHideDetail);
 
             var ChatPanel = GetPanel<StallChatPanel>();
-            ChatPanel.AddListener(StallChatPanel.EVENT.CHAT, OnChat);
-            ChatPanel.AddListener(StallChatPanel.EVENT.REQUEST_HISTORY, OnChatRequest);
+            ChatPanel.AddListener(StallChatPanel.EVENT_STALL_CHAT, OnChat);
+            ChatPanel.AddListener(StallChatPanel.EVENT_CHAT_REQUEST, OnChatRequest);
 
             var OwnerPanel = GetPanel<StallOwnerPanel>();
-            OwnerPanel.AddListener(StallOwnerPanel.EVENT.GET_REVENUE, OnGetRevenue);
+            OwnerPanel.AddListener(StallOwnerPanel.EVENT_GET_REVENUE, OnGetRevenue);
             // A like goes to whichever stall is open; args[0] chooses between like and unlike.
-            OwnerPanel.AddListener(StallOwnerPanel.EVENT.LIKE, (pevt, args) => cPacket.StallLike(mCurrentStall, (bool)args[0]));
+            OwnerPanel.AddListener(StallOwnerPanel.EVENT_STALL_LIKE, (pevt, args) => cPacket.StallLike(mCurrentStall, (bool)args[0]));
 
             var MenuPanel = GetPanel<StallMenuPanel>();
             // Hiding the menu by any route clears the current stall, so late buy or chat events
             // cannot reach a stall that was already left.
-            MenuPanel.AddListener(StallMenuPanel.EVENT.HIDE, (pevt, args) => mCurrentStall = 0);
-            MenuPanel.AddListener(StallMenuPanel.EVENT.LEAVE, OnLeave);
-            MenuPanel.AddListener(StallMenuPanel.EVENT.CLOSE, OnClose);
+            MenuPanel.AddListener(StallMenuPanel.EVENT_HIDE, (pevt, args) => mCurrentStall = 0);
+            MenuPanel.AddListener(StallMenuPanel.EVENT_LEAVE_STALL, OnLeave);
+            MenuPanel.AddListener(StallMenuPanel.EVENT_CLOSE_STALL, OnClose);
         }
 
         private void OnSpawnUnit(int evt, object[] arguments)
@@ -131,7 +130,7 @@ namespace Game.OtherBundle.SystemExtension
             var unit = (BaseUnit)arguments[0];
             if (unit.Type == UnitType.STALL)
             {
-                ((DataModel.Stall.Stall)unit).GetSignBoard.AddListener(StallSignBoardComponent.EVENT.SELECT, OnSelectStall);
+                ((DataModel.Stall.Stall)unit).GetSignBoard.AddListener(StallUnitSignBoard.EVENT_SELECT, OnSelectStall);
             }
         }
 
@@ -227,7 +226,7 @@ namespace Game.OtherBundle.SystemExtension
         {
             var mapWorld = (MapWorld)arguments[0];
             mPointer = mapWorld.GetPointer(mScene.GetPlayer());
-            mPointer.AddListener(CombatPointerComponent.EVENT.SELECT_OBJECT, OnSelectStall);
+            mPointer.AddListener(CombatPointerComponent.EVENT_SELECT_STALL, OnSelectStall);
         }
 
         /// <summary>

@@ -6,13 +6,11 @@ using Game.GameBundle.DataModel.Player;
 using Game.GameBundle.DataModel.Unit;
 using Game.GameBundle.DataModel.Warp;
 using Libraries;
-using Game.Manager;
 using Game.GameBundle.Map;
 using Game.GameBundle.Network;
 using Game.GameBundle.Scene;
 using Game.GameBundle.UI;
 using Game.OtherBundle.DataModel;
-using Game.OtherBundle.DataModel.SkillNormal;
 using Service;
 using Settings;
 using UnityEngine;
@@ -86,7 +84,7 @@ namespace Game.OtherBundle.SystemExtension
                     TurnLight(unit.Object, 40, 30, 0, 0); break;
                 case UnitType.CHECKPOINT:
                     var checkpoint = (Checkpoint)unit;
-                    checkpoint.AddListener(BaseUnitEvent.ACTIVATE, (ativate, baseUnit, args) =>
+                    checkpoint.AddListener(Checkpoint.EVENT_ACTIVATED, (ativate, baseUnit, args) =>
                     {
                         // A checkpoint gets a light when it activates, and also at spawn if it is
                         // already active.
@@ -181,9 +179,9 @@ namespace Game.OtherBundle.SystemExtension
             });
 
             //change music
-            if (environment == MapEnvironment.DAWN || environment == MapEnvironment.NORMAL || environment == MapEnvironment.NOON)
+            if (environment == MapEnvironment.DAWN || environment == MapEnvironment.MORNING || environment == MapEnvironment.NOON)
             {
-                // Dawn, normal and noon use sound 102; every other environment uses 101.
+                // Dawn, morning and noon use sound 102; every other environment uses 101.
                 SoundResource.Instance.LoadSoundAsyncBGM(102, (sound) =>
                 {
                     SoundResource.Instance.PlaySoundEnvironment(sound.Sound);

@@ -3,11 +3,8 @@ using BaseUI;
 using Game.GameBundle;
 using Game.GameBundle.Controller;
 using Game.GameBundle.Map;
-using Game.GameBundle.Map.MapObject;
 using Game.GameBundle.Network;
 using Game.GameBundle.Scene;
-using Game.OtherBundle.Map;
-using Game.OtherBundle.Scene;
 using Game.OtherBundle.UI.Tutorial;
 using System;
 

@@ -5,9 +5,6 @@ using Game.GameBundle;
 using Game.GameBundle.DataModel.Unit;
 using Game.GameBundle.Map;
 
-using Service.Models;
-using Service.Presenters;
-using Service.Boundaries;
 
 using Game.CasualBundle.Helper;
 
@@ -66,15 +63,15 @@ namespace Game.CasualBundle.DataModel.Building
             {
                 if (mDirection != value)
                 {
-                    // The flip depends on the old direction's parity: it flips from even to
-                    // mirrored and from odd to normal, and only when the value changes.
-                    switch (mDirection % 2)
+                    // The flip follows the new direction's parity: odd is mirrored and even is
+                    // normal, and it is applied only when the value changes.
+                    switch (value % 2)
                     {
                         case 0:
-                            mObject.transform.localScale = new Vector3(-1, 1, 1);
+                            mObject.transform.localScale = new Vector3(1, 1, 1);
                             break;
                         case 1:
-                            mObject.transform.localScale = new Vector3(1, 1, 1);
+                            mObject.transform.localScale = new Vector3(-1, 1, 1);
                             break;
                     }
                 }

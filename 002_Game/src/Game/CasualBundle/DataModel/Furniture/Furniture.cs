@@ -1,11 +1,8 @@
 using UnityEngine;
 
-using GameEvent;
 using Service;
 using Game.GameBundle.Map;
-using Game.CasualBundle.Map;
 using Game.GameBundle.DataModel.Unit;
-using Game.GameBundle.Types;
 
 namespace Game.CasualBundle.DataModel.Furniture
 {

@@ -4,7 +4,6 @@ using Spine.Unity;
 using UnityEngine;
 
 using Service;
-using Helper;
 using Game.GameBundle.DataModelHelper;
 
 namespace Game.CasualBundle.DataModel.Furniture
@@ -16,10 +15,10 @@ namespace Game.CasualBundle.DataModel.Furniture
 
         private FurnitureAnimation mFurnitureAnimation;
         
-        public FurnitureSpine(Furniture furniture): base(furniture)
+        public FurnitureSpine(Furniture furniture): base(furniture, null)
         {
             mFurniture = furniture;
-            mFurniture.mStartPoint = global::Game.GameBundle.DataModel.Unit.UnitPoint.Center;
+            mFurniture.mStartPoint = UnitPoint.Center;
 
             mFurnitureAnimation = new FurnitureAnimation(this);
         }

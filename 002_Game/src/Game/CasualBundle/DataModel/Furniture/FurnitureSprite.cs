@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using Service;
-using Helper;
 using Game.CasualBundle.Helper;
 using Libraries.Starling;
 
@@ -26,7 +25,7 @@ namespace Game.CasualBundle.DataModel.Furniture
 		public FurnitureSprite(Furniture furniture)
 		{
 			mFurniture = furniture;
-			mFurniture.mStartPoint = global::Game.GameBundle.DataModel.Unit.UnitPoint.Pivot;
+			mFurniture.mStartPoint = UnitPoint.Pivot;
 
 			mMeshFilter = furniture.Object.AddComponent<MeshFilter>();
 			mRender = furniture.Object.AddComponent<MeshRenderer>();

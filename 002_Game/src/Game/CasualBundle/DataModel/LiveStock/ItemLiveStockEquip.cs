@@ -13,9 +13,6 @@ namespace Game.CasualBundle.DataModel.LiveStock
 
         }			
 
-		/// <summary>
-		/// Both properties bind under the name "mId".
-		/// </summary>
 		[DataBinding("mId")]
 		public int Id 
 		{
@@ -30,7 +27,7 @@ namespace Game.CasualBundle.DataModel.LiveStock
 		}
 
 
-		[DataBinding("mId")]
+		[DataBinding("mEquip")]
 		public bool Equip 
 		{
 			get

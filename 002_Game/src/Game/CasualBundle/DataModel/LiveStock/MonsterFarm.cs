@@ -1,8 +1,6 @@
 using System;
-using BaseLib;
 using UnityEngine;
 
-using GameEvent;
 using Game.GameBundle.DataModel.Unit;
 using Game.GameBundle.Helper;
 using Game.GameBundle.Map;
@@ -53,7 +51,7 @@ namespace Game.CasualBundle.DataModel.LiveStock
 	
 
 			mObjectRenderer = mObject.GetComponent<UnityEngine.Renderer>();
-			mObject.layer = LayerMask.NameToLayer("unit");
+			mObject.layer = LayerMask.NameToLayer("Unit");
 
 			
 

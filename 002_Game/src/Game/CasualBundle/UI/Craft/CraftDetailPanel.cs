@@ -5,7 +5,6 @@
   using BaseGame;
   using BaseUI;
   using Service;
-  using Service.Lang;
   using Game.GameBundle.Controller;
   using Game.GameBundle.Network;
   using Game.GameBundle.UI;
@@ -105,6 +104,9 @@
                       if(slot.Amount < slot.MaxAmount){
                           isEnough = false;
                       }
+                      // Rows load one by one, so the buttons follow each loaded row.
+                      mCantCraftButton.gameObject.SetActive(!isEnough);
+                      mCraftButton.gameObject.SetActive(isEnough);
                   });
               }
 

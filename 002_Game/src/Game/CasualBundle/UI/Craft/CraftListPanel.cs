@@ -6,7 +6,6 @@
   using BaseUI;
   using Components;
   using Service;
-  using Service.Lang;
   using Game.GameBundle.Controller;
   using Game.GameBundle.Network;
   using Game.GameBundle.UI;

@@ -5,7 +5,6 @@
   using BaseUI;
   using Components;
   using Service;
-  using Service.Lang;
   using Game.GameBundle.UI;
   using Game.GameBundle.DataModel;
   using Game.GameBundle.Scene;

@@ -4,7 +4,6 @@
   using BaseGame;
   using BaseUI;
   using Service;
-  using Service.Lang;
   using Game.GameBundle.Controller;
   using Game.GameBundle.Network;
   using Game.GameBundle.UI;

@@ -3,10 +3,8 @@
   using BaseGame;
   using BaseUI;
   using Service;
-  using Service.Lang;
   using Game.GameBundle.Controller;
   using Game.GameBundle.Network;
-  using Game.CasualBundle.Controller;
   using Game.GameBundle.DataModel.Fish;
 
   namespace Game.CasualBundle.UI.Fishing {

@@ -4,11 +4,9 @@
   using BaseGame;
   using BaseUI;
   using Service;
-  using Service.Lang;
   using Game.GameBundle.Scene;
   using Game.GameBundle.Controller;
   using Game.GameBundle.Network;
-  using Game.CasualBundle.Controller;
   using Game.GameBundle.DataModel.Player;
   using Game.GameBundle.DataModel.Unit;
   using Components;

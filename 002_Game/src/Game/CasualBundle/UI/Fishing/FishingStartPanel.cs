@@ -2,7 +2,6 @@
   using BaseGame;
   using BaseUI;
   using Service;
-  using Service.Lang;
   using Game.GameBundle.DataModel.Player;
   using Game.GameBundle.DataModel.Unit;
   using Game.GameBundle.Map;
@@ -43,8 +42,8 @@
           /// </summary>
           private void OnPlayerSpawn(int evt, object[] arguments) {
               mPlayer = arguments[0] as Player;
-              mPlayer.AddListener(Player.Events.EVENT_MOVE_COMPLETE, OnUpdatePlayer);
-              mPlayer.AddListener(Player.Events.EVENT_ROTATE, OnUpdatePlayer);
+              mPlayer.AddListener(Player.EVENT_MOVE_END, OnUpdatePlayer);
+              mPlayer.AddListener(Player.EVENT_UPDATE_DIRECTION, OnUpdatePlayer);
           }
 
           private void OnUpdatePlayer(int evt, BaseUnit unit, object[] args) {

@@ -5,10 +5,8 @@ using Game.CasualBundle.DataModel.Building.House;
 using Game.CasualBundle.DataModel.Furniture;
 using Game.CasualBundle.SystemExtension;
 using Game.GameBundle.DataModel;
-using Game.GameBundle.DataModel.Furniture;
 using Game.GameBundle.DataModel.Item;
 using Game.GameBundle.Helper;
-using Game.GameBundle.Roles;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -2,7 +2,6 @@
   using UnityEngine.UI;
   using BaseGame;
   using BaseUI;
-  using Service.Lang;
   using Game.GameBundle.Network;
   using Game.GameBundle.UI;
   using Game.GameBundle.Controller;
@@ -16,6 +15,11 @@
       public class DecoratePanel : BaseUIPanel {
           #region Events
           public const int EVENT_CLOSE = 11;
+
+          public enum EventType
+          {
+              CLICK_TO_REDO = EVENT_CLOSE,
+          }
           #endregion
 
           #region UI Parameters

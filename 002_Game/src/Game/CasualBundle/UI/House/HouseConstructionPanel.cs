@@ -19,6 +19,12 @@ namespace Game.CasualBundle.UI.House
     public class HouseConstructionPanel : BaseUIPanel
     {
         public const int EVENT_BUILD = 11;
+
+        public enum EventType
+        {
+            CLICK_TO_BUILD = EVENT_BUILD,
+        }
+
         private PacketController cPacket;
         private PacketBinder mPacketBinder;
 

@@ -6,6 +6,7 @@ using Game.GameBundle.Controller;
 using Game.GameBundle.DataModel;
 using Game.GameBundle.DataModel.Item;
 using Game.GameBundle.Network;
+using Game.GameBundle.Scene;
 using Game.GameBundle.UI.Inventory;
 using UnityEngine;
 
@@ -24,6 +25,13 @@ namespace Game.CasualBundle.UI.House
         public const int EVENT_CLICK_OK_BUTTON = 14;
         public const int EVENT_CLICK_CANCEL_BUTTON = 15;
         public const int EVENT_SAVE = 16;
+
+        public enum EventType
+        {
+            CLICK_TO_EQUIP_ITEM = EVENT_EQUIP_ITEM,
+            CLICK_TO_UNEQUIP_ITEM = EVENT_UNEQUIP_ITEM,
+            CLICK_TO_CLOSE_PANEL = EVENT_SAVE,
+        }
 
         private const int TAB_FLOOR = 0;
         private const int TAB_INSIDE_HOUSE = 1;

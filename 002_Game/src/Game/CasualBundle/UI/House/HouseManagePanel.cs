@@ -12,6 +12,13 @@ namespace Game.CasualBundle.UI.House
         public const int EVENT_PLACE_ITEM = 11;
         public const int EVENT_RETURN_TO_INVENTORY = 12;
 
+        public enum EventType
+        {
+            CLICK_TO_ROTATE = EVENT_ROTATE,
+            CLICK_TO_PLACE = EVENT_PLACE_ITEM,
+            CLICK_TO_RETURN = EVENT_RETURN_TO_INVENTORY,
+        }
+
         [UIPath("Container/RotateButton")]
         private Button mRotateButton;
         [UIPath("Container/KeepButton")]

@@ -18,6 +18,13 @@ namespace Game.CasualBundle.UI.House
         public const int EVENT_SHOW_STATE_CLICK = 13;
         public const int EVENT_DELETE_PANEL = 14;
 
+        public enum EventType
+        {
+            CLICK_TO_LOCK_HOUSE = EVENT_LOCK_HOUSE,
+            CLICK_TO_CHANGE_SHOW_STATE = EVENT_SHOW_STATE_CLICK,
+            CLICK_TO_REMOVE_HOUSE = EVENT_DELETE_PANEL,
+        }
+
         [UIPath("HouseConfig/ViewGroup/Full")]
         private Toggle mFullToggle;
         [UIPath("HouseConfig/ViewGroup/Inside")]

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Game.CasualBundle.UI.Inventory;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -15,6 +14,13 @@ namespace Game.CasualBundle.UI.House
         public const int EVENT_SELECT = 11;
         public const int EVENT_CLOSE = 12;
         public const int EVENT_DELETE_PANEL = 13;
+
+        public enum EventType
+        {
+            CLICK_TO_SELECT_STAGE = EVENT_SELECT,
+            CLICK_TO_CLOSE_PANEL = EVENT_CLOSE,
+            CLICK_TO_REMOVE_BUILDING = EVENT_DELETE_PANEL,
+        }
 
         [BaseUI.UIPath("StageList/Container")]
         Transform mContainer;

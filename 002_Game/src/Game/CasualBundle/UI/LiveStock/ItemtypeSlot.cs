@@ -7,7 +7,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Game.CasualBundle.DataModel;
-using Game.CasualBundle.DataModel.LiveStock.DataModel;
 
 namespace Game.CasualBundle.UI.LiveStock
 {
@@ -19,6 +18,11 @@ namespace Game.CasualBundle.UI.LiveStock
     {
         public const int EVENT_CHANGE_ITEM = 10;
         public const int EVENT_DROP_ITEM = 11;
+
+        public enum Event
+        {
+            ON_DROP_ITEM = EVENT_DROP_ITEM,
+        }
 
 
         Toggle mButton;

@@ -1,5 +1,4 @@
 using Components;
-using Game.CasualBundle.Controller;
 using Game.CasualBundle.DataModel.LiveStock;
 using Game.GameBundle.Controller;
 using Game.GameBundle.UI.Inventory;
@@ -13,6 +12,13 @@ namespace Game.CasualBundle.UI.LiveStock
     {
         public const int EVENT_SEND = 10;
         public const int EVENT_FINNISH = 11;
+
+        public enum Event
+        {
+            ON_CLICK_CHECK = EVENT_SEND,
+            ON_CANCLE = EVENT_FINNISH,
+            ON_CLICK_COLLECT_PRODUCT = EVENT_SEND,
+        }
 
         [BaseUI.UIPath("ConfirmButton")]
         Button mConfirm;

@@ -9,7 +9,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
-using Game.CasualBundle.DataModel.LiveStock.DataModel;
 using Game.GameBundle.Scene;
 
 namespace Game.CasualBundle.UI.LiveStock

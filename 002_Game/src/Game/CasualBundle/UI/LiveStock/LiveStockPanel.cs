@@ -4,20 +4,16 @@ using System.Collections.Generic;
 using System.Linq.Expressions;
 using UnityEngine;
 using UnityEngine.UI;
-using BaseModel;
 using BaseUI;
-using BaseCore;
 using BaseGame;
 using Libraries;
-using Base.Model;
 using Game.GameBundle.DataModel.Item;
-using Game.CasualBundle.UI.Inventory;
 using Game.GameBundle.UI.Inventory;
+using Game.GameBundle.Network;
 using Game.CasualBundle.DataModel.LiveStock;
 using Game.CasualBundle.DataModel.LiveStock.Monster;
 using Game.CasualBundle.SystemExtension;
 using Service;
-using Game.CasualBundle.UI.Farm;
 
 
 
@@ -240,7 +236,7 @@ namespace Game.CasualBundle.UI.LiveStock
 			if(!bing.Booking)
 				bing.Booking = true;
 			bing.InventorySlotID = slot.Index;
-			bing.ItemId = index;
+			bing.ItemId = slot.ItemId;
 			bing.SetAlpha(true);
 		}
 

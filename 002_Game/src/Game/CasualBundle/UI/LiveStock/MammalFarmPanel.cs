@@ -1,14 +1,10 @@
 using System.Linq.Expressions;
 using UnityEngine;
 using UnityEngine.UI;
-using BaseModel;
 using BaseUI;
-using BaseCore;
 using BaseGame;
 using Libraries;
-using Base.Model;
 using Game.GameBundle.DataModel.Item;
-using Game.CasualBundle.UI.Inventory;
 using Game.GameBundle.UI.Inventory;
 using Game.CasualBundle.DataModel.LiveStock;
 using Game.CasualBundle.DataModel.LiveStock.Monster;
@@ -24,6 +20,11 @@ namespace Game.CasualBundle.UI.LiveStock
 	{
 		public const int EVENT_OPEN_INVENTORY_AND_MONFARM = 10;
 		public const int EVENT_OPEN_MAMMAL_FARM = 11;
+
+		public enum Events
+		{
+			EVENT_OPEN_INVENTORY = EVENT_OPEN_INVENTORY_AND_MONFARM,
+		}
 
 		[UIPath("Panel/AButton")]
 		Button mGetItemInvenoty;

@@ -1,12 +1,9 @@
 using System.Linq.Expressions;
 using UnityEngine;
 using UnityEngine.UI;
-using BaseModel;
 using BaseUI;
-using BaseCore;
 using BaseGame;
 using Libraries;
-using Base.Model;
 using Service;
 using Game.CasualBundle.DataModel.LiveStock.Monster;
 

@@ -1,12 +1,9 @@
 using System.Linq.Expressions;
 using UnityEngine;
 using UnityEngine.UI;
-using BaseModel;
 using BaseUI;
-using BaseCore;
 using BaseGame;
 using Libraries;
-using Base.Model;
 using Game.CasualBundle.DataModel.LiveStock.Monster;
 using Game.CasualBundle.SystemExtension;
 

@@ -7,7 +7,7 @@ using Spine;
 namespace Game.GameBundle.DataModel.Monster
 {
     using UnityEngine;
-    public class MonsterSpine : SpineUnitHelper
+    public class MonsterSpine : SpineFrontDirectionHelper
     {
         public MonsterSpine( Monster monster ) : base( monster, null )
         {

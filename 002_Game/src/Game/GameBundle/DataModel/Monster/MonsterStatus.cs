@@ -1,5 +1,4 @@
 using BaseGame;
-using Game.GameBundle.DataModel.Commander;
 using UnityEngine;
 
 namespace Game.GameBundle.DataModel.Monster

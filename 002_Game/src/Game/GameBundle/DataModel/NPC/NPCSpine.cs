@@ -5,7 +5,7 @@ using System;
 namespace Game.GameBundle.DataModel.NPC
 {
     using UnityEngine;
-    public class NPCSpine : SpineUnitHelper
+    public class NPCSpine : SpineFrontDirectionHelper
     {
         public NPCSpine( NPC npc ) : base( npc, null )
         {

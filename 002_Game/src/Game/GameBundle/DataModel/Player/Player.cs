@@ -2,10 +2,7 @@ using UnityEngine;
 using System;
 using System.Linq.Expressions;
 using Game.GameBundle.DataModel.MMO;
-using Game.GameBundle.DataModel.Dialog;
 using Game.GameBundle.DataModel.Unit;
-using Game.GameBundle.DataModel.QuadTree;
-using Game.GameBundle.UI.Windows;
 using Game.GameBundle.UI.Statusbar;
 using UnityEngine.UI;
 using Game.GameBundle.UI.Unit;
@@ -266,7 +263,7 @@ namespace Game.GameBundle.DataModel.Player
 			set {
 				// Values outside these four cases leave the current effect range unchanged.
 				switch (value) {
-				case RangeType.DEFAULT:
+				case RangeType.NONE:
 					mSpineEffect.SetRange ("default");
 					break;
 				case RangeType.SHORT:

@@ -2,11 +2,9 @@ using Game.GameBundle.DataModel.Unit;
 using UnityEngine;
 using System;
 using BaseGame;
-using Game.GameBundle.Builder;
 using Game.GameBundle.DataModel.MMO;
 using Game.GameBundle.UI;
 using Game.GameBundle.UI.Statusbar;
-using Game.GameBundle.UI.Windows;
 
 namespace Game.GameBundle.DataModel.Player
 {

@@ -282,10 +282,9 @@ namespace Game.GameBundle.DataModel.Player {
         public void SetBodySkin(string name, Color color) {
             var skins = AppearanceResource.Instance.GetBodySkin(name, (int)this.mPlayer.Gender);
 
-            // The count includes null skins, which never queue a load; with one null entry loaded
-            // never reaches max and no skin is ever shown.
+            // Only non-null skins queue a load, so only they are counted.
             int loaded = 0;
-            int max = skins.Count;
+            int max = skins.Count(skin => skin.Value != null);
             foreach (var skin in skins) {
                 if (skin.Value != null) {
                     PlayerUpdateAttachment update = new PlayerUpdateAttachment();

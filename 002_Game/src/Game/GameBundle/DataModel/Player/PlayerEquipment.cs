@@ -3,7 +3,6 @@ using Game.GameBundle.Network;
 using Libraries;
 using Service;
 using Spine.Unity;
-using SpineModel;
 using UnityEngine;
 
 namespace Game.GameBundle.DataModel.Player {

@@ -120,13 +120,13 @@ namespace Game.GameBundle.DataModel.Player
 		private void FreeTexture()
 		{
 			this.mMaterial.SetTexture("_MainTex", null);
+			UnityEngine.Object.DestroyImmediate(mMaterial);
 			this.mMaterial = null;
 			this.mTexture = null;
-			UnityEngine.Object.DestroyImmediate(mMaterial);
 		}
 
 		/// <summary>イメージ化.</summary>
-		public PlayerImage ToImage(bool ShowWeapon, bool giveTexture = false)
+		public PlayerImage ToImage(bool ShowWeapon = true, bool giveTexture = false)
 		{
 			// The image is built from the texture before FreeTexture clears the reference, so
 			// ownership passes to the image when giveTexture is true.

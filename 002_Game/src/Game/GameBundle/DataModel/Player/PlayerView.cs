@@ -1,5 +1,6 @@
 using BaseGame;
 using Game.GameBundle.DataModel.MMO;
+using Game.GameBundle.DataModelHelper;
 using Service;
 using Spine.Unity;
 using System;
@@ -337,7 +338,7 @@ namespace Game.GameBundle.DataModel.Player
 		/// </summary>
 		public void ApplyCreteCharacter(Gender Gender, Action finishCallback = null)
 		{
-			if(Gender == Gender.Male)
+			if(Gender == Gender.MALE)
             {
 				mEquipment.SetView(PlayerEquipmentType.UPPER,6003,Color.clear);
 				mEquipment.SetView(PlayerEquipmentType.LOWER,6005,Color.clear);

@@ -1,5 +1,3 @@
-using Game.Common;
-using framework.localization;
 
 namespace Game.GameBundle.DataModel.Quest
 {

@@ -1,4 +1,3 @@
-using framework.localization;
 
 namespace Game.GameBundle.DataModel.Quest
 {

@@ -3,8 +3,6 @@ using System;
 using UnityEngine;
 
 using BaseGame;
-using BaseGame.DataModel;
-using BaseGame.UI.DataConverter;
 
 using Game.GameBundle.DataModel.MMO;
 using Game.GameBundle.Helper;

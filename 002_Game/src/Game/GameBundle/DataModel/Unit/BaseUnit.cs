@@ -5,7 +5,6 @@ using System.Linq;
 using UnityEngine;
 using BaseGame;
 using Game.GameBundle.Map;
-using BaseGame.DataModel;
 
 namespace Game.GameBundle.DataModel.Unit
 {
@@ -293,7 +292,8 @@ namespace Game.GameBundle.DataModel.Unit
             Tile = tile;
             Position = tile.Point;
 
-            // OnTiles is appended to, not cleared, so repeated warps add more tiles to the list.
+            // OnTiles is rebuilt for the new tile, so tiles of an earlier warp do not stay in it.
+            OnTiles.Clear();
             UpdateOnTiles();
 
             // EVENT_UPDATE_TILE already fired in the Tile setter for a non-null tile, so listeners
@@ -321,8 +321,8 @@ namespace Game.GameBundle.DataModel.Unit
             {
                 for (int downup = Tile.y; downup >= 0 && downup >= Tile.y - left + 1; downup--)
                 {
-                    // Row-major index: x times map width plus y.
-                    int tileIndex = updown * mMap.MapTile.Width + downup;
+                    // Row-major index: x times map height plus y, as MapTile lays out its tiles.
+                    int tileIndex = updown * mMap.MapTile.Height + downup;
                     float pointX = (Tile.x - updown - (Tile.y - downup)) * 32f;
                     float pointY = ((Tile.y - downup) + (Tile.x - updown)) * 16f;
                     Tile tile = mMap.MapTile.Tiles[tileIndex];

@@ -4,7 +4,7 @@ using BaseGame;
 
 using Game.GameBundle.Map;
 
-using Game.GameBundle.DataModel.Unit.Components;
+using Components;
 
 namespace Game.GameBundle.DataModel.Unit
 {

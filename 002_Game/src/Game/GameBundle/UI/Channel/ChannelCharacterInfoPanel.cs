@@ -4,7 +4,6 @@ using Game.GameBundle.DataModel;
 using Game.GameBundle.DataModel.MMO;
 using Game.GameBundle.DataModel.Player;
 using Game.GameBundle.Network;
-using Game.GameBundle.UI.Table;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -310,13 +309,13 @@ namespace Game.GameBundle.UI.Channel
 			ChannelChoice ch = GetPanel<ChannelPanel>().Channel;
 			if(ch == null)
 			{
-				AlertPanel.AlertShow(AlertPanel.AlertType.OK, "ผิดพลาด", "กรุณาเลือกชาแนล", true, false);
+				AlertPanel.AlertShow(AlertType.OK, "ผิดพลาด", "กรุณาเลือกชาแนล", true, false);
 				return;
 			}
 
 			if(mSlot == -1)
 			{
-				AlertPanel.AlertShow(AlertPanel.AlertType.OK, "ผิดพลาด", "กรุณาเลือกตัวละคร", true, false);
+				AlertPanel.AlertShow(AlertType.OK, "ผิดพลาด", "กรุณาเลือกตัวละคร", true, false);
 				return;
 			}
 
@@ -331,7 +330,7 @@ namespace Game.GameBundle.UI.Channel
 		{
 			if(!success) 
 			{
-				AlertPanel.AlertShow(AlertPanel.AlertType.OK, "ผิดพลาด", errorMessage, true, false);
+				AlertPanel.AlertShow(AlertType.OK, "ผิดพลาด", errorMessage, true, false);
 				Core.UnLockUI();
 				return;
 			}

@@ -8,7 +8,6 @@ using Service;
 using Settings;
 using Game.GameBundle.Controller;
 using Game.GameBundle.Network;
-using Game.OtherBundle.Network;
 using Game.GameBundle.Scene;
 
 namespace Game.GameBundle.UI.Channel
@@ -144,7 +143,7 @@ namespace Game.GameBundle.UI.Channel
 				{
 					int ChanelNumberJoin = i+1;
 					//the last 
-					if(ChanelNumberJoin <= mChoiceList.Count)
+					if(ChanelNumberJoin < channelMax)
 					{
 						mChanelNumberJoin = ChanelNumberJoin;
 						

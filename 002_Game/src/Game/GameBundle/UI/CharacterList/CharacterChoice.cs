@@ -4,7 +4,6 @@ using UnityEngine.EventSystems;
 using BaseUI;
 using Game.GameBundle.Network;
 using Game.GameBundle.DataModel.Player;
-using Game.GameBundle.Model.MMO;
 using Game.GameBundle.DataModel.MMO;
 
 namespace Game.GameBundle.UI.CharacterList

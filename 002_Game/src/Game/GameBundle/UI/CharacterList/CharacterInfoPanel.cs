@@ -4,7 +4,6 @@ using BaseUI;
 using BaseGame;
 using Game.GameBundle.DataModel.MMO;
 using Game.GameBundle.Controller;
-using Game.GameBundle.Model.MMO;
 using Game.GameBundle.Network;
 using Game.GameBundle.DataModel;
 using Game.GameBundle.DataModel.Player;
@@ -133,7 +132,7 @@ namespace Game.GameBundle.UI.CharacterList
             // A negative slot means nothing has been chosen yet.
             if (mSlot < 0)
             {
-                AlertPanel.AlertShow(AlertPanel.TYPE_CLOSE, "ผิดพลาด", "กรุณาเลือกตัวละคร", true);
+                AlertPanel.AlertShow(AlertPanel.TYPE_ERROR, "ผิดพลาด", "กรุณาเลือกตัวละคร", true);
                 return;
             }
 

@@ -7,7 +7,7 @@ using BaseUI;
 using BaseGame;
 using Libraries;
 using Game.GameBundle.DataModel.Player;
-using Game.GameBundle.Model.MMO;
+using Game.GameBundle.DataModel.MMO;
 using Game.GameBundle.Controller;
 using Game.GameBundle.Network;
 using Game.GameBundle.DataModel;
@@ -176,7 +176,7 @@ namespace Game.GameBundle.UI.CharacterList
 
             if (data.ErrorCode != 0)
             {
-                AlertPanel.AlertShow(AlertPanel.TYPE_CLOSE, "ผิดพลาด", "ไม่สามารถปลดล๊อคได้", true);
+                AlertPanel.AlertShow(AlertPanel.TYPE_ERROR, "ผิดพลาด", "ไม่สามารถปลดล๊อคได้", true);
                 return;
             }
 
@@ -252,7 +252,7 @@ namespace Game.GameBundle.UI.CharacterList
 
             if (!success)
             {
-                AlertPanel.AlertShow(AlertPanel.TYPE_CLOSE, "ผิดพลาด", message, true);
+                AlertPanel.AlertShow(AlertPanel.TYPE_ERROR, "ผิดพลาด", message, true);
                 return;
             }
 
@@ -323,7 +323,7 @@ namespace Game.GameBundle.UI.CharacterList
 
             Service.SoundResource.Instance.OnSoundActive(WORLD_CONST.SC1004);
 
-            AlertPanel.AlertShow(AlertPanel.TYPE_CONFIRM, "ยืนยันรายการ", "คุณต้องการปลดล๊อคใช่หรือไม่", (pevt, pargs) =>
+            AlertPanel.AlertShow(AlertPanel.TYPE_NOTICE, "ยืนยันรายการ", "คุณต้องการปลดล๊อคใช่หรือไม่", (pevt, pargs) =>
             {
                 AlertPanel.AlertHide();
 
@@ -340,7 +340,7 @@ namespace Game.GameBundle.UI.CharacterList
                 // sets the real balance.
                 if (crystal < mCrystalUnlock)
                 {
-                    AlertPanel.AlertShow(AlertPanel.TYPE_CLOSE, "ผิดพลาด", "คุณมีคริสตัลไม่พอ", true);
+                    AlertPanel.AlertShow(AlertPanel.TYPE_ERROR, "ผิดพลาด", "คุณมีคริสตัลไม่พอ", true);
                     Service.SoundResource.Instance.OnSoundActive(WORLD_CONST.SC1010);
                     return;
                 }
@@ -351,7 +351,7 @@ namespace Game.GameBundle.UI.CharacterList
                 Core.LockUI();
                 cServer.UnlockPlayerSlot(choice.Id);
 
-            }, true, AlertPanel.CONFIRM_NO);
+            }, true, AlertPanel.BUTTON_ALL);
 
         }
 
@@ -362,7 +362,7 @@ namespace Game.GameBundle.UI.CharacterList
 
             CharacterChoice choice = arguments[0] as CharacterChoice;
 
-            AlertPanel.AlertShow(AlertPanel.TYPE_CONFIRM, "ยืนยันรายการ", "คุณต้องการสร้างตัวละครใหม่ใช่หรือไม่", (pevt, pargs) =>
+            AlertPanel.AlertShow(AlertPanel.TYPE_NOTICE, "ยืนยันรายการ", "คุณต้องการสร้างตัวละครใหม่ใช่หรือไม่", (pevt, pargs) =>
             {
                 AlertPanel.AlertHide();
 
@@ -384,7 +384,7 @@ namespace Game.GameBundle.UI.CharacterList
                     // The slot id is passed so the new character goes into this slot.
                     cScene.Create<CreateCharacterScene>(choice.Id);
                 });
-            }, true, AlertPanel.CONFIRM_NO);
+            }, true, AlertPanel.BUTTON_ALL);
 
         }
 
@@ -394,7 +394,7 @@ namespace Game.GameBundle.UI.CharacterList
 
             CharacterChoice choice = arguments[0] as CharacterChoice;
 
-            AlertPanel.AlertShow(AlertPanel.TYPE_CONFIRM, "ยืนยันรายการ", "คุณต้องการลบตัวละครนี้ใช่หรือไม่", (pevt, pargs) =>
+            AlertPanel.AlertShow(AlertPanel.TYPE_NOTICE, "ยืนยันรายการ", "คุณต้องการลบตัวละครนี้ใช่หรือไม่", (pevt, pargs) =>
             {
                 AlertPanel.AlertHide();
 
@@ -409,7 +409,7 @@ namespace Game.GameBundle.UI.CharacterList
                 // The UI stays locked until OnDeletePlayer answers.
                 Core.LockUI();
                 cServer.DeletePlayer(choice.Id);
-            }, true, AlertPanel.CONFIRM_NO);
+            }, true, AlertPanel.BUTTON_ALL);
         }
 
         public override void Destroy()

@@ -1057,10 +1057,12 @@ namespace Game.GameBundle.UI.Community
 
         /// <summary>
         /// The ids 20 to 25 must match the events the unit menu panel dispatches.
-        /// RemoveMenuListener must list the same pairs so the handlers come off again.
+        /// RemoveMenuListener must list the same pairs so the handlers come off again; it runs
+        /// first so a menu shown again does not add the handlers twice.
         /// </summary>
         public void AddMenuListener()
         {
+            RemoveMenuListener();
             mUnitMenuPanel.AddListener(20, OnViewDetail);
             mUnitMenuPanel.AddListener(21, OnGroupInvite);
             mUnitMenuPanel.AddListener(22, OnGroupRemove);

@@ -170,7 +170,7 @@ namespace Game.GameBundle.UI.CreateCharacter
                 {
                     case PlayerAppearanceColorType.HAIR:
                         for (int j = 0; j < colors.Length; j++)
-                            AddEyeAppearancColoreSlot(new AppearanceColorSlot(j, colors[j]));
+                            AddHairAppearancColoreSlot(new AppearanceColorSlot(j, colors[j]));
                         break;
                     case PlayerAppearanceColorType.HEAD:
                         for (int j = 0; j < colors.Length; j++)
@@ -178,7 +178,7 @@ namespace Game.GameBundle.UI.CreateCharacter
                         break;
                     case PlayerAppearanceColorType.EYES:
                         for (int j = 0; j < colors.Length; j++)
-                            AddHairAppearancColoreSlot(new AppearanceColorSlot(j, colors[j]));
+                            AddEyeAppearancColoreSlot(new AppearanceColorSlot(j, colors[j]));
                         break;
                 }
             }

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Tacticsoft;
 using UnityEngine.EventSystems;
 using Components;
 using Settings;

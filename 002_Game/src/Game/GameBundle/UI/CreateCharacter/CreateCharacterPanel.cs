@@ -2,14 +2,10 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using BaseGame;                                  
-using BaseGame.DBG;
-using Game.GameBundle.Audio;
 using Game.GameBundle.Scene;
-using Game.GameBundle.Libraries;
 using Game.GameBundle.Network;
 using Game.GameBundle.DataModel.Player;
 using Game.GameBundle.DataModel.Item;
-using Game.GameBundle.DataModel.MMO.Drug;
 using Service;
 using Libraries;
 namespace Game.GameBundle.UI.CreateCharacter

@@ -1,9 +1,7 @@
 using UnityEngine;                                       
 using UnityEngine.UI;   
 using BaseGame;                                       
-using BaseGame.DBG;
 using Game.GameBundle;
-using Game.GameBundle.Libraries;
 using Service;
 namespace Game.GameBundle.UI.CutScene
 {

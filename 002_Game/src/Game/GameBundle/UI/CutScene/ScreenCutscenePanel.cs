@@ -1,16 +1,14 @@
 using UnityEngine;
 using UnityEngine.UI;
 using BaseGame;                                    
-using BaseGame.DBG;
 using Game.GameBundle;
-using Game.GameBundle.Libraries;
 using Service;
 
 namespace Game.GameBundle.UI.CutScene
 {
 	public class ScreenCutscenePanel : BaseUI.BaseUIPanel
 	{
-		public const int EVENT_SKIP = 1;
+		public const int EVENT_SKIP = 2;
 		
 		[BaseUI.UIPath("Button")] private Button mButton;
 

@@ -2,9 +2,7 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using BaseGame;                                  
-using BaseGame.DBG;
 using Game.GameBundle;
-using Game.GameBundle.Libraries;
 using Game.GameBundle.DataModel.MMO;
 using Service;
 

@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using BaseGame;
 using BaseUI;
-using BaseCore;
 using Settings;
 using UnityEngine.UI;
 using Libraries;
@@ -14,7 +13,6 @@ using Game.GameBundle.DataModel.MMO;
 using Game.GameBundle.DataModel.Player;
 using Game.GameBundle.Scene;
 using Game.GameBundle.Controller;
-using Game.GameBundle.DataManager;
 
 using Game.GameBundle.UI.Notification;
 using Game.GameBundle.UI.Inventory;
@@ -449,6 +447,12 @@ namespace Game.GameBundle.UI.Equipment
 				return;
 
 			int index = mMiniInvPanel.GetIndex(slot);
+			// A slot of InventoryBoard (its event 21) is looked up in that board's own iterator.
+			if (evt == 21)
+			{
+				var iterator = GetPanel<InventoryBoard>().GetInventoryIterator(slot.Index);
+				index = iterator != null ? iterator.Index : -1;
+			}
 
 			if (index == -1)
 				return;

@@ -19,6 +19,17 @@ namespace Game.GameBundle.UI.Equipment
         public const int EVENT_OPEN_FASHION_BOARD = 11;
         public const int EVENT_OPEN_STATUS_BOARD = 12;
 
+        /// <summary>
+        /// The panel's events under the names StatusBoard listens to: the status tab opens the
+        /// status board, the equipment tab or hiding the panel closes it.
+        /// </summary>
+        public enum Event
+        {
+            OpenEvet = EVENT_OPEN_STATUS_BOARD,
+            Close = EVENT_HIDE,
+            Exit = EVENT_OPEN_EQUIPMENT_BOARD,
+        }
+
         [UIPath("MenuList/Container")]
         Transform mMenuContainer = null;
         [UIPath("MenuList/Scrollbar")]
@@ -338,7 +349,7 @@ namespace Game.GameBundle.UI.Equipment
 
         public int Def
         {
-            get { return mStatus.MaxMP; }
+            get { return mStatus.Def; }
             set
             {
                 mDef = value;
@@ -348,7 +359,7 @@ namespace Game.GameBundle.UI.Equipment
 
         public int Mdef
         {
-            get { return mStatus.MaxMP; }
+            get { return mStatus.Mdef; }
             set
             {
                 mMDef = value;

@@ -207,11 +207,12 @@ namespace Game.GameBundle.UI.Equipment
 			// Maps job IDs to their unlock toggles. OnJobInfo looks up every job it receives here,
 			// so a received job must have an entry in this map.
 			mJobImages = new Dictionary<int, Toggle>();
-			mJobImages.Add((int)JobID.Traveler, mTraveler);
-			mJobImages.Add((int)JobID.Vanguard, mVanguard);
-			mJobImages.Add((int)JobID.Cleric, mCleric);
-			mJobImages.Add((int)JobID.Rogue, mRogue);
-			mJobImages.Add((int)JobID.Fighter, mFighter);
+			mJobImages.Add((int)JobID.TRAVELER, mTraveler);
+			mJobImages.Add((int)JobID.VANGUARD, mVanguard);
+			mJobImages.Add((int)JobID.CLERIC, mCleric);
+			mJobImages.Add((int)JobID.THEMOMANCER, mThemomancer);
+			mJobImages.Add((int)JobID.ROGUE, mRogue);
+			mJobImages.Add((int)JobID.FIGHTER, mFighter);
 		}
 
 		public override void Init(object[] arguments)

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Libraries;
-using Game.GameBundle.BaseGame;
 using Game.GameBundle.Controller;
 using Game.GameBundle.DataModel;
 using Game.GameBundle.DataModel.Item;

@@ -1,4 +1,3 @@
-using Game.GameBundle.BaseGame;
 using Game.GameBundle.Controller;
 using Game.GameBundle.DataModel;
 using Game.GameBundle.DataModel.MMO;

@@ -80,7 +80,7 @@ namespace Game.GameBundle.UI.Inventory
 			mDataBindingBinder.Clear();
 			if(mDragImage != null)
 			{
-				Object.DestroyImmediate(mDragImage.gameObject);
+				UnityEngine.Object.DestroyImmediate(mDragImage.gameObject);
 				mDragImage = null;
 			}
 			
@@ -124,7 +124,7 @@ namespace Game.GameBundle.UI.Inventory
 		{
 			if(mDragImage != null)
 			{
-				Object.DestroyImmediate(mDragImage.gameObject);
+				UnityEngine.Object.DestroyImmediate(mDragImage.gameObject);
 				mDragImage = null;
 			}
 		}
@@ -240,7 +240,7 @@ namespace Game.GameBundle.UI.Inventory
 		private void OnBeginDrag(TouchEventComponent touch, PointerEventData evt)
 		{
 			if(mDragImage == null && mItemId > 0) {
-				mDragImage = Object.Instantiate(mItemIcon);
+				mDragImage = UnityEngine.Object.Instantiate(mItemIcon);
 				mDragImage.transform.SetParent(Core.UI.transform);
 				mDragImage.rectTransform.sizeDelta = new Vector2(80, 80);
 				mDragImage.transform.position = touch.GetPositionFromScreen(evt);
@@ -255,7 +255,7 @@ namespace Game.GameBundle.UI.Inventory
 		private void OnEndDrag(TouchEventComponent touch, PointerEventData evt)
 		{
 			if(mDragImage != null) {
-				Object.DestroyImmediate(mDragImage.gameObject);
+				UnityEngine.Object.DestroyImmediate(mDragImage.gameObject);
 				mDragImage = null;
 				// The end position is dispatched only if a drag image was created, i.e. the slot
 				// held an item.

@@ -15,6 +15,7 @@ using Game.GameBundle.DataModel.MMO;
 using Game.GameBundle.Controller;
 using Libraries;
 using UnityEngine.EventSystems;
+using BaseUI;
 
 namespace Game.GameBundle.UI.Inventory
 {
@@ -37,6 +38,16 @@ namespace Game.GameBundle.UI.Inventory
 		public const int EVENT_INVENTORY_DROP = 16;
 		public const int EVENT_DOUBLE_TAP = 17;
 		public const int EVENT_END_DRAG = 18;
+
+		/// <summary>
+		/// The house editor's names for the slot events: a double tap (InventorySlot) and the end
+		/// of a drag (InventorySlot, screen position).
+		/// </summary>
+		public enum EventType
+		{
+			SELECT_ITEM_STORE = EVENT_DOUBLE_TAP,
+			DRAG_ITEM_STORE = EVENT_END_DRAG,
+		}
 
 		/// <summary>
 		/// This is one counter per tab, twelve in all.
@@ -436,7 +447,7 @@ namespace Game.GameBundle.UI.Inventory
 			base.Show();
 		}
 
-		public void ShowFixTap(TAB[] tabs)
+		public void ShowFixTap(params TAB[] tabs)
 		{
 			bool isOn = false;
 			mTabManager.Foreach((int id, Toggle toggle) => {

@@ -102,21 +102,21 @@ namespace Game.GameBundle.UI.Map
         public void SetIconShowEvent(int icon)
         {
             string uiName = string.Empty;
-            if (icon == (int)MapIconType.ICON_PLAYER_SAVED)
+            if (icon == (int)WorldmapPanel.EventIcon.PLAYER)
                 uiName = "map_icon_player";
 
             switch (icon)
             {
-                case (int)MapIconType.ICON_PLAYER_SAVED:
+                case (int)WorldmapPanel.EventIcon.PLAYER:
                     uiName = "map_icon_player";
                     break;
-                case (int)MapIconType.ICON_QUEST_BLUE:
-                    if (mEvenIcon == (int)MapIconType.ICON_PLAYER_SAVED)
+                case (int)WorldmapPanel.EventIcon.QUEST_SUCCEED:
+                    if (mEvenIcon == (int)WorldmapPanel.EventIcon.PLAYER)
                         return;
                     uiName = "map_icon_quest_blue";
                     break;
-                case (int)MapIconType.ICON_QUEST_YEALLOW:
-                    if (mEvenIcon == (int)MapIconType.ICON_PLAYER_SAVED || mEvenIcon == (int)MapIconType.ICON_QUEST_BLUE)
+                case (int)WorldmapPanel.EventIcon.QUEST_UNFINISHED:
+                    if (mEvenIcon == (int)WorldmapPanel.EventIcon.PLAYER || mEvenIcon == (int)WorldmapPanel.EventIcon.QUEST_SUCCEED)
                         return;
                     uiName = "map_icon_quest_orange";
                     break;

@@ -2,7 +2,6 @@
 
 using System;
 using System.Collections.Generic;
-using BaseCommon;
 using BaseGame;
 using Components;
 using Game.GameBundle.Controller;
@@ -10,7 +9,6 @@ using Game.GameBundle.DataModel.Quest;
 using Game.GameBundle.Map;
 using Game.GameBundle.Network;
 using Game.GameBundle.Scene;
-using Game.OtherBundle.UI.Minimap;
 using Game.OtherBundle.UI.Npc;
 using Libraries;
 using Service;
@@ -45,6 +43,16 @@ namespace Game.GameBundle.UI.Map
         public const int EVENT_SEND_CHECKPOINT_NAME = 12;
 
         public const int EVENT_DESELECT = 13;
+
+        /// <summary>
+        /// The same events under the names DescriptionMapPanel listens to.
+        /// </summary>
+        public enum Event
+        {
+            CheckMapName = EVENT_SEND_MAP_NAME,
+            CheckpointMapName = EVENT_SEND_CHECKPOINT_NAME,
+            Mouseout = EVENT_DESELECT,
+        }
 
         #endregion
 
@@ -477,8 +485,9 @@ namespace Game.GameBundle.UI.Map
         private void OnCheckpoints(int[] checkpoints)
         {
             int size = MapResource.Instance.GetNumberofCheckPoint();
-            // Checkpoint 0 is skipped, and entries with no file name get no spot.
-            for (int i = 1; i < size; i++)
+            // Checkpoint ids run from 1 to size (GetCheckpointData is 1-based), and entries with no
+            // file name get no spot.
+            for (int i = 1; i <= size; i++)
             {
                 CheckpointData checkpointData = MapResource.Instance.GetCheckpointData(i);
                 if (checkpointData.FileName == string.Empty)

@@ -40,10 +40,10 @@ namespace Game.GameBundle.UI.Patcher {
         }
 
         /// <summary>
-        /// Fills the IP label with a fixed default address.
+        /// Fills the IP label with the server address setting.
         /// </summary>
         public override void Create() {
-            mIPText.text = "203.0.113.10";
+            mIPText.text = Service.SystemResource.Instance.GetConfigString("server");
         }
 
         /// <summary>

@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using Service;
-using Service.Config;
 using System.Collections.Generic;
 using System.Linq;
 using Game.GameBundle.DataModel.Quest;
@@ -107,6 +106,7 @@ namespace Game.GameBundle.UI.Quest {
               }
               mObjectiveList.Clear();
             }
+            mDataBinder.Clear();
 
             // Each bar is bound one way to its behavior's Detail and Success through the shared
             // binder.

@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using Service;
-using Service.Config;
 using Game.GameBundle.DataModel.Quest;
 using Game.GameBundle.DataModel.Player;
 using Game.GameBundle.DataModel.Unit;

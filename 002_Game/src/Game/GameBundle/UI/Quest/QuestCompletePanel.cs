@@ -34,6 +34,8 @@ namespace Game.GameBundle.UI.Quest {
     int mIndexCurrent;
 
     Controller.PacketController cPacket;
+    // The source of UIEvent.QUEST_COMPLETE: the map scene, which dispatches the quest events.
+    IListener mChar;
 
     public QuestCompletePanel() {
     }
@@ -58,6 +60,7 @@ namespace Game.GameBundle.UI.Quest {
     }
 
     public override void Init(object[] arguments) {
+      mChar = GetScene<MapScene>();
 
       mButton.onClick.AddListener(OnAccept);
       mCancle.onClick.AddListener(OnCancle);

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Game.GameBundle.Controller;
 using Game.GameBundle.DataModel.Quest;
+using Game.OtherBundle.UI.QuestBar;
 using Service;
 using UnityEngine;
 using UnityEngine.UI;
@@ -207,6 +208,7 @@ namespace Game.GameBundle.UI.Quest
             }
 
             mSlotItemList.Clear();
+            mDataBinder.Clear();
 
             var q = quest;
             if (!mTFinfo.gameObject.activeSelf)

@@ -1,17 +1,14 @@
 using UnityEngine;
 using Components;
 using Game.GameBundle.Controller;
-using Game.GameBundle.UI.Trade;
 using Game.GameBundle.Scene;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;
 using Service;
 using UnityEngine.EventSystems;
 using BaseGame;
-using Packets;
 using System;
 using Game.GameBundle.Network;
-using Game.GameBundle.UI.Mouse;
 using BaseUI;
 
 namespace Game.GameBundle.UI.Setting

@@ -6,18 +6,15 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using BaseGame;
-using Game.Service;
+using Service;
 using Game.GameBundle.DataModel;
-using Game.GameBundle.Model;
 using Game.GameBundle.DataModel.Skill;
 using System.Linq.Expressions;
-using Game.GameBundle.Factory;
 using Game.GameBundle.DataModel.MMO;
 using Game.GameBundle.Controller;
 using Game.GameBundle.DataModel.Item;
 using Game.GameBundle.DataModel.Unit;
 using BaseUI;
-using Game.GameBundle.Manager;
 
 namespace Game.GameBundle.UI.Shortcut
 {
@@ -136,15 +133,15 @@ namespace Game.GameBundle.UI.Shortcut
 			mInteractiveButton.onClick.AddListener(OnInteractive);
 			mCasualInteractiveButton.onClick.AddListener(OnCasualInteractive);
 
-			mMainActionButton.gameObject.AddComponent<Game.GameBundle.Components.ButtonComponent>();
-			mDashButton.gameObject.AddComponent<Game.GameBundle.Components.ButtonComponent>();
-			mJumpButton.gameObject.AddComponent<Game.GameBundle.Components.ButtonComponent>();
-			mRotateButton.gameObject.AddComponent<Game.GameBundle.Components.ButtonComponent>();
+			mMainActionButton.gameObject.AddComponent<Components.ButtonComponent>();
+			mDashButton.gameObject.AddComponent<Components.ButtonComponent>();
+			mJumpButton.gameObject.AddComponent<Components.ButtonComponent>();
+			mRotateButton.gameObject.AddComponent<Components.ButtonComponent>();
 
 			// While held, the first tick dispatches auto-attack at once; after that it repeats
 			// every mHoldTime (0.5 s) of accumulated frame time, resetting the counter and flag so
 			// the next tick fires again immediately.
-			mMainActionButton.gameObject.AddComponent<Game.GameBundle.Components.HoldComponent>().OnHoldLisenter += (hold, evt) =>
+			mMainActionButton.gameObject.AddComponent<Components.HoldComponent>().OnHoldLisenter += (hold, evt) =>
             {
 				if (!IsPressAttack) {
 					Dispatch(EVENT_AUTO_ATTACK);
@@ -159,7 +156,7 @@ namespace Game.GameBundle.UI.Shortcut
                 }
             };
 
-			mMainActionButton.gameObject.AddComponent<Game.GameBundle.Components.HoldComponent>().OnReleaseLisenter += (release, evt) => {
+			mMainActionButton.gameObject.AddComponent<Components.HoldComponent>().OnReleaseLisenter += (release, evt) => {
 				Dispatch(EVENT_ATTACK_BUTTON_RELEASE);
 				IsPressAttack = false;
 				IsHold = false;

@@ -233,9 +233,9 @@ namespace Game.GameBundle.UI.Skill
                 else
                 {
                     SetShortcut(mPresetNumber, index - 1, smove.GetSlot());
-                    // A move into an empty slot clears the source view; the source's saved config
-                    // entry is left untouched here.
-                    smove.ResetSlot();
+                    // A move into an empty slot clears the source: its view, its HUD slot and its
+                    // saved config entry.
+                    SetShortcut(mPresetNumber, smove.Index - 1, null);
                 }
             }
         }

@@ -19,6 +19,11 @@ namespace Game.GameBundle.UI.Skill
         public const int EVENT_SKILL_SELECT = 11;
         public const int EVENT_ALERT_COUNT = 12;
         public const int EVENT_ALERT_NOTIFICATION = 13;
+
+        public enum Event
+        {
+            AlertNotification = EVENT_ALERT_NOTIFICATION,   // bool: an unseen skill is on the board
+        }
         [UIPath("SkillStanceHeaderList")]
         private RectTransform mStanceHeaderContainer;
         [UIPath("JobSkillList/Container")]
@@ -131,13 +136,13 @@ namespace Game.GameBundle.UI.Skill
         {
             mTapBattleClass = new ToggleManager(false);
             mTapBattleClass.OnSelect += OnSelectTab;
-            mTapBattleClass.Add((int)JobID.TRABASIC, mTravelerToggle);
-            mTapBattleClass.Add((int)JobID.VANBASIC, mVanguardToggle);
-            mTapBattleClass.Add((int)JobID.CLEBASIC, mClericToggle);
-            mTapBattleClass.Add((int)JobID.THEBASIC, mThemomancerToggle);
-            mTapBattleClass.Add((int)JobID.HUNBASIC, mHunterToggle);
-            mTapBattleClass.Add((int)JobID.ROGBASIC, mRogueToggle);
-            mTapBattleClass.Add((int)JobID.FIGBASIC, mFigtherToggle);
+            mTapBattleClass.Add((int)JobID.TRAVELER, mTravelerToggle);
+            mTapBattleClass.Add((int)JobID.VANGUARD, mVanguardToggle);
+            mTapBattleClass.Add((int)JobID.CLERIC, mClericToggle);
+            mTapBattleClass.Add((int)JobID.THEMOMANCER, mThemomancerToggle);
+            mTapBattleClass.Add((int)JobID.HUNTHER, mHunterToggle);
+            mTapBattleClass.Add((int)JobID.ROGUE, mRogueToggle);
+            mTapBattleClass.Add((int)JobID.FIGHTER, mFigtherToggle);
             mUpSkillPointButton.onClick.AddListener(OnSkillUpgrade);
         }
         public override void Init(object[] arguments)

@@ -152,11 +152,11 @@ namespace Game.GameBundle.UI.Skill
 
         public bool IsLockSkill
         {
-            // The getter reads the lock icon, but the setter never toggles that icon, so the two
-            // can disagree.
+            // The lock icon holds the state: the setter shows or hides it and the getter reads it.
             get { return mLockIcon.activeSelf; }
             set
             {
+                mLockIcon.SetActive(value);
                 if (value == true)
                 {
                     // Clearing the text to empty arms the first-time "new" alert in TextLevel for

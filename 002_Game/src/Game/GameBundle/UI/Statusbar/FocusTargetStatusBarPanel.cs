@@ -90,8 +90,9 @@ namespace Game.GameBundle.UI.Statusbar
         private void OnLoadMapBegin(int evt, object[] arguments)
         {
             mIcon.gameObject.SetActive(false);
-            // Dropping the binder stops status changes of the old target from writing into this
+            // Clearing the binder stops status changes of the old target from writing into this
             // panel.
+            if (mBinder != null) mBinder.Clear();
             mBinder = null;
             Hide();
         }
@@ -100,17 +101,18 @@ namespace Game.GameBundle.UI.Statusbar
         {
             mFocusTargetBuffInfo.Hide();
             mIcon.gameObject.SetActive(false);
-            mBinder = null;
             ClearListerner();
             Hide();
         }
 
         /// <summary>
-        /// Unhooks cast events from whichever unit was locked, so a retargeted unit cannot drive
-        /// this panel's cast bar.
+        /// Unhooks cast events and bindings from whichever unit was locked, so a retargeted unit
+        /// cannot drive this panel's bars.
         /// </summary>
         private void ClearListerner()
         {
+            if (mBinder != null) mBinder.Clear();
+            mBinder = null;
             if (mPlayerLock != null)
             {
                 mPlayerLock.RemoveListener(20, CastBegin);

@@ -56,8 +56,6 @@ namespace Game.GameBundle.UI.Statusbar
                 if (IsShow())
                 {
                     Hide();
-                    // Listeners added to the previous monster in BindData are not removed here or
-                    // when the target switches.
                     UnbindData();
                 }
             }
@@ -65,6 +63,7 @@ namespace Game.GameBundle.UI.Statusbar
             {
                 if (mUnit != mob)
                 {
+                    UnbindData();
                     mUnit = mob;
                     BindData(mob);
                 }
@@ -118,9 +117,20 @@ namespace Game.GameBundle.UI.Statusbar
             CastEnd();
         }
 
+        /// <summary>
+        /// Releases the bindings and cast listeners of the current monster, so a former target no
+        /// longer drives the bar.
+        /// </summary>
         private void UnbindData()
         {
+            if (mBinder != null) mBinder.Clear();
             mBinder = null;
+            if (mUnit != null)
+            {
+                mUnit.RemoveListener(20, CastBegin);
+                mUnit.RemoveListener(21, CastEnd);
+            }
+            mUnit = null;
         }
 
         public override void Destroy()

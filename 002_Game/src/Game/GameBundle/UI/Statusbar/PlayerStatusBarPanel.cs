@@ -4,7 +4,7 @@ namespace Game.GameBundle.UI.Statusbar
 	using BaseUI;
 	using Game.GameBundle.DataModel.MMO;
 	using Game.GameBundle.Scene;
-	using Game.GameBundle.Service;
+	using Service;
 	using UnityEngine;
 	using UnityEngine.UI;
 

@@ -5,7 +5,7 @@ using Game.GameBundle.Scene;
 using Game.GameBundle.DataModel.MMO;
 using Game.GameBundle.Network;
 using Game.GameBundle.DataModel.Player;
-using Game.GameBundle.Service;
+using Service;
 using UnityEngine;
 using UnityEngine.UI;
 using BaseGame;

@@ -1,12 +1,11 @@
 using Game.GameBundle.DataModelHelper;
-using Game.OtherBundle.DataModel.Spine;
 using Service;
 using System;
 using UnityEngine;
 
 namespace Game.OtherBundle.DataModel.Stall
 {
-    public class StallSpine : SpineUnitHelper
+    public class StallSpine : SpineFrontDirectionHelper
     {
         UnityEngine.Sprite mSignBoard;
 

@@ -1,5 +1,4 @@
 using System;
-using Game.OtherBundle.Controller;
 using Game.GameBundle.DataModel.NPC;
 
 namespace Game.OtherBundle.UI.Npc

@@ -344,8 +344,6 @@ namespace Game.OtherBundle.UI.Npc
 
         public void OnNPCImage(int viewId, int action, int eye)
         {
-            // viewId is overwritten, so every call uses portrait 31 whatever the caller passes.
-            viewId = 31;
             if (mNPCImageList[viewId] == null)
             {
                 LoadImageAsset(viewId, action, eye);

@@ -13,7 +13,6 @@ using Game.GameBundle.DataModel.MMO;
 using Game.GameBundle.Scene;
 using Game.GameBundle.Network;
 using Game.GameBundle.Controller;
-using Game.GameBundle.Event.UI;
 using Game.GameBundle.DataModel.Quest;
 using Game.GameBundle.UI;
 

@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using Game.GameBundle.DataModel;
-using Game.GameBundle.DataModel.Interface;
 using Game.GameBundle.DataModel.Item;
 using Game.GameBundle.Controller;
 

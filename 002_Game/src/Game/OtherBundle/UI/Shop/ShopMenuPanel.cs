@@ -93,6 +93,7 @@ namespace Game.OtherBundle.UI.Shop
             {
                 HidePanel();
             });
+            AddListener(EVENT_SHOP_CLOSE, OnHidePanel);
         }
 
         #region Show or Hide
@@ -119,6 +120,11 @@ namespace Game.OtherBundle.UI.Shop
 
         public override void Show()
         {
+            if (mBinder == null)
+            {
+                mBinder = new DataBindingBinder();
+                mBinder.Add(() => mStatus.Gold, () => Gold, DataBindingFlag.ONE);
+            }
             OnOpenPanel();
 
             base.Show();
@@ -245,8 +251,7 @@ namespace Game.OtherBundle.UI.Shop
             {
                 return mStatus.Gold;
             }
-            // The setter ignores writes. Gold always reflects the player status.
-            set { }
+            set { mCurrentMoneyText.text = value.ToString("N0"); }
         }
 
         public List<ShopItem> ShopItemList

@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using Game.OtherBundle.DataModel;
-using Game.OtherBundle.Scene;
 
 using Service;
 

@@ -91,6 +91,7 @@ namespace Game.OtherBundle.UI.Stall
             }
             // The remembered menu goes back to TICKET, with every slot toggled off.
             mCurrentMenu = StallCreateMenu.TICKET;
+            Hide();
         }
 
         public override void Destroy()

@@ -56,7 +56,7 @@ namespace Game.OtherBundle.UI.Stall
 			mStallMenuPanel.AddListener(EVENT_BUY, (int evt, object[] args) => {
 				Hide();
 			});
-			mStallMenuPanel.AddListener(StallMenuPanel.EVENT_HIDE_PANEL, OnClose);
+			mStallMenuPanel.AddListener(StallMenuPanel.EVENT_HIDE, OnClose);
 
 			mSlotManager = new ToggleManager(true);
 			mSlotManager.OnSelect += OnSelectSlot;
@@ -75,7 +75,7 @@ namespace Game.OtherBundle.UI.Stall
 			mStallMenuPanel.RemoveListener(EVENT_BUY, (int evt, object[] args) => {
 				Hide();
 			});
-			mStallMenuPanel.RemoveListener(StallMenuPanel.EVENT_HIDE_PANEL, OnClose);
+			mStallMenuPanel.RemoveListener(StallMenuPanel.EVENT_HIDE, OnClose);
 
 			ClearSlot();
 			base.Destroy ();

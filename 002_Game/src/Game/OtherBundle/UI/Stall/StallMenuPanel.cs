@@ -73,7 +73,7 @@ namespace Game.OtherBundle.UI.Stall
 				Hide();
 			});
 
-			AddListener(EVENT_HIDE_PANEL, OnHidePanel);
+			AddListener(EVENT_HIDE, OnHidePanel);
 		}
 
 		public override void Show ()

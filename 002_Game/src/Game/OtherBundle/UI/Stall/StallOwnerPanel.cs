@@ -88,7 +88,7 @@ namespace Game.OtherBundle.UI.Stall
 			// and chat events, so either menu opens this panel.
 			mStallMenuPanel.AddListener(EVENT_GET_REVENUE, OnOpenPanel);
 			mStallMenuPanel.AddListener(EVENT_STALL_LIKE, OnOpenPanel);
-			mStallMenuPanel.AddListener(StallMenuPanel.EVENT_HIDE_PANEL, (int evt, object[] args) => {
+			mStallMenuPanel.AddListener(StallMenuPanel.EVENT_HIDE, (int evt, object[] args) => {
 				Hide();
 			});
 
@@ -103,7 +103,7 @@ namespace Game.OtherBundle.UI.Stall
 			mStallMenuPanel.RemoveListener(EVENT_GET_REVENUE, OnOpenPanel);
 			mStallMenuPanel.RemoveListener(EVENT_STALL_LIKE, OnOpenPanel);
 			// A new lambda does not match the delegate added in Init.
-			mStallMenuPanel.RemoveListener(StallMenuPanel.EVENT_HIDE_PANEL, (int evt, object[] args) => {
+			mStallMenuPanel.RemoveListener(StallMenuPanel.EVENT_HIDE, (int evt, object[] args) => {
 				Hide();
 			});
 			mStallItemPanel.RemoveListener(StallItemPanel.EVENT_STALL_ITEM_COUNT, (int evt, object[] args) => {

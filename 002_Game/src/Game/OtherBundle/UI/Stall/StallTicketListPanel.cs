@@ -40,17 +40,17 @@ namespace Game.OtherBundle.UI.Stall
 
 			StallCreateMenuPanel panel = GetPanel<StallCreateMenuPanel>();
 
-			panel.AddListener(StallCreateMenuPanel.EVENT_HIDE_PANEL, (int evt, object[] args) => {
+			panel.AddListener(StallCreateMenuPanel.EVENT_HIDE, (int evt, object[] args) => {
 				Hide();
 			});
-			panel.AddListener(StallCreateMenuPanel.EVENT_SELECT_TICKET, (int evt, object[] args) => {
+			panel.AddListener(StallCreateMenuPanel.EVENT_OPEN_TICKET_PANEL, (int evt, object[] args) => {
 				Show();
 			});
 			// Listens on the create-menu panel for this panel's event number 11.
 			panel.AddListener(EVENT_SELECT, (int evt, object[] args) => {
 				Hide();
 			});
-			panel.AddListener(StallCreateMenuPanel.EVENT_CHECK_TICKET, (int evt, object[] args) => {
+			panel.AddListener(StallCreateMenuPanel.EVENT_OPEN_ASSIGN_NAME_PANEL, (int evt, object[] args) => {
 				Hide();
 			});
 		}

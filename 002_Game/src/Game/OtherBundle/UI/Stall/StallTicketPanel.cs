@@ -40,13 +40,13 @@ namespace Game.OtherBundle.UI.Stall
 			});
 
 			StallCreateMenuPanel panel = GetPanel<StallCreateMenuPanel>();
-			panel.AddListener(StallCreateMenuPanel.EVENT_HIDE_PANEL, (int evt, object[] args) => {
+			panel.AddListener(StallCreateMenuPanel.EVENT_HIDE, (int evt, object[] args) => {
 				Hide();
 			});
 			panel.AddListener(EVENT_USE, (int evt, object[] args) => {
 				Hide();
 			});
-			panel.AddListener(StallCreateMenuPanel.EVENT_CHECK_TICKET, (int evt, object[] args) => {
+			panel.AddListener(StallCreateMenuPanel.EVENT_OPEN_ASSIGN_NAME_PANEL, (int evt, object[] args) => {
 				Hide();
 			});
 		}

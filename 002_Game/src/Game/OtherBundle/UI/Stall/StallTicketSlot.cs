@@ -74,7 +74,7 @@ namespace Game.OtherBundle.UI.Stall
     {
       if ( mIcon != null )
       {
-        Object.DestroyImmediate(mIcon.gameObject);
+        UnityEngine.Object.DestroyImmediate(mIcon.gameObject);
         mIcon = null;
       }
       base.Destroy();

@@ -2,7 +2,6 @@ using UnityEngine;
 using BaseGame;
 using Game.GameBundle.Controller;
 using Game.GameBundle.Network;
-using Game.OtherBundle.Network;
 using BaseUI;
 using Game.GameBundle.DataModel.Item;
 using UnityEngine.UI;

@@ -7,12 +7,16 @@ using Game.GameBundle.DataModel.Unit;
 using Game.GameBundle.Map;
 
 using Service;
-using Service.Models;
-using Service.Presenters;
-using Service.Boundaries;
 
 namespace Game.CasualBundle.DataModel.Building.House
 {
+    public enum ShowState { FLOOR, INSIDE, FULL }
+
+    /// <summary>
+    /// NONE is -1, so default(HouseEquipmentType) is FLOOR; MAX is 3, the slot count.
+    /// </summary>
+    public enum HouseEquipmentType { NONE = -1, FLOOR = 0, WALL, ROOF, MAX }
+
     /// <summary>
     /// Building with three equippable parts whose walls, wallpaper and roof can be hidden.
     /// </summary>
@@ -21,6 +25,11 @@ namespace Game.CasualBundle.DataModel.Building.House
     public class House : BuildingUnit
     {
         public const int EVENT_OPEN_CLOSE_HOUSE = 100;
+
+        public enum EventType
+        {
+            OPEN_OR_CLOSE = EVENT_OPEN_CLOSE_HOUSE,
+        }
 
         private int[] mParts;
         private bool mHide = false;
@@ -41,7 +50,7 @@ namespace Game.CasualBundle.DataModel.Building.House
 
             // A finished house is one level tall; any other plan state is four, which raises the
             // click shape.
-            if (planState == BuildingState.Build)
+            if (planState == BuildingState.Finished)
             {
                 mBuildingFinished = true;
                 this.Height = 1;
@@ -89,7 +98,7 @@ namespace Game.CasualBundle.DataModel.Building.House
                 {
                     // Part mesh indices exist only for finished houses; index 0 of allParts is not
                     // stored here.
-                    if (ConstructionState == BuildingState.Build)
+                    if (ConstructionState == BuildingState.Finished)
                     {
                         mWallpaper = allParts[1];
                         mWall = allParts[2];
@@ -114,7 +123,7 @@ namespace Game.CasualBundle.DataModel.Building.House
 
         public void UpdateEquipedPart(HouseEquipmentType type, int itemId, Action loadSuccess = null)
         {
-            if (ConstructionState != BuildingState.Build)
+            if (ConstructionState != BuildingState.Finished)
             {
                 return;
             }

@@ -6,9 +6,6 @@ using Game.GameBundle.DataModel.Unit;
 using Game.GameBundle.Map;
 
 using Service;
-using Service.Models;
-using Service.Presenters;
-using Service.Boundaries;
 
 namespace Game.CasualBundle.DataModel.Building.Plant
 {
@@ -79,7 +76,7 @@ namespace Game.CasualBundle.DataModel.Building.Plant
         /// </summary>
         public void UpdateEquipedPart(int itemId, Action loadSuccess = null)
         {
-            if (ConstructionState != BuildingState.Build)
+            if (ConstructionState != BuildingState.Finished)
             {
                 return;
             }

@@ -7,9 +7,6 @@ using Game.GameBundle.Map;
 using Game.GameBundle.DataModel.Unit;
 
 using Service;
-using Service.Models;
-using Service.Presenters;
-using Service.Boundaries;
 
 using Game.CasualBundle.Helper;
 

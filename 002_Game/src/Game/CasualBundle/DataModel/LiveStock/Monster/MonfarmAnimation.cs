@@ -1,6 +1,6 @@
 using UnityEngine;
 
-using GameEvent;
+using Game.GameBundle.DataModel.Unit;
 
 namespace Game.CasualBundle.DataModel.LiveStock.Monster
 {
@@ -19,13 +19,13 @@ namespace Game.CasualBundle.DataModel.LiveStock.Monster
                 mAnimator = spine.Animation.GetAnimator();
             };            
 
-            monster.AddListener((int)EventId.UNIT_MOVE_START, delegate(int evt, global::Game.GameBundle.DataModel.Unit.BaseUnit unit, object[] args) 
+            monster.AddListener((int)BaseUnitMove.EVENT_MOVE_BEGIN, delegate(int evt, global::Game.GameBundle.DataModel.Unit.BaseUnit unit, object[] args) 
             {
                 // Move is 1 while walking and 0 when stopped.
                 mAnimator.SetInteger("Move", 1);
             });
 
-			monster.AddListener((int)EventId.UNIT_MOVE_END, delegate (int evt, global::Game.GameBundle.DataModel.Unit.BaseUnit unit, object[] args) 
+			monster.AddListener((int)BaseUnitMove.EVENT_MOVE_END, delegate (int evt, global::Game.GameBundle.DataModel.Unit.BaseUnit unit, object[] args) 
 			{
 				mAnimator.SetInteger("Move", 0);
 			});

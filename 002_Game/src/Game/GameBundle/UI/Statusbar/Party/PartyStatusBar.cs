@@ -1,9 +1,7 @@
 using System.Linq;
-using App.LOM.Common.Message.MessageResponse;
 using BaseGame;
 using Game.GameBundle.DataModel;
 using Game.GameBundle.DataModel.MMO;
-using App.LOM.Common.Message.AdditionalDataPerson;
 using Game.GameBundle.DataModel.Party;
 using UnityEngine;
 using UnityEngine.UI;

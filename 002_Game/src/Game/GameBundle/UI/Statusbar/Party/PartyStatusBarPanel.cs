@@ -1,17 +1,13 @@
-using App.LOM.Common.Message.MessageResponse;
-using App.LOM.Common.Message.AdditionalDataPerson;
 using Game.GameBundle.DataModel;
 using Game.GameBundle.DataModel.Warp;
 using Game.GameBundle.Scene;
 using Game.GameBundle.DataModel.MMO;
 using UnityEngine.UI;
 using UnityEngine;
-using Game.GameBundle.Service;
 using System;
 using System.Collections.Generic;
 using Game.GameBundle.Controller;
 using Game.GameBundle.Network;
-using Game.GameBundle.SharedObject;
 using Game.GameBundle.UI.Community;
 
 namespace Game.GameBundle.UI.Statusbar.Party

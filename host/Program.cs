@@ -1,0 +1,78 @@
+// The engine's part, and no more: the start scene, Core, frames, and a person's input from standard input.
+using System;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+public static class Host
+{
+    public const float STEP = 0.05f;
+
+    /// <summary>The start scene's objects, as the engine would load them, then Core on its own object.</summary>
+    public static void StartScene(string server, string home)
+    {
+        Application.persistentDataPath = home;
+        Service.SystemResource config = new Service.SystemResource();
+        config.SetConfig("server", server);
+        config.SaveConfig();
+        GameObject camera = new GameObject("Main Camera");
+        camera.tag = "MainCamera";
+        camera.AddComponent<Camera>();
+        foreach (string name in new[] { "UI", "UIBalloonText", "UILoading" })
+        {
+            GameObject root = new GameObject(name, typeof(RectTransform));
+            root.AddComponent<Canvas>();
+        }
+        new GameObject("UIDamage", typeof(RectTransform));
+        new GameObject("UIEventSystem").AddComponent<EventSystem>();
+        new GameObject("Core").AddComponent<Core>();
+        Frames(STEP);
+    }
+
+    /// <summary>Runs frames for the given game seconds, letting real time pass for the network.</summary>
+    public static void Frames(float seconds)
+    {
+        for (float t = 0f; t < seconds - 0.0001f; t += STEP)
+        {
+            EngineHost.Frame(STEP);
+            Thread.Sleep(5);
+        }
+    }
+
+    public static int Main(string[] args)
+    {
+        string server = "127.0.0.1";
+        string home = System.IO.Path.Combine(Environment.CurrentDirectory, "home");
+        for (int i = 0; i + 1 < args.Length; i += 2)
+        {
+            if (args[i] == "--server") server = args[i + 1];
+            else if (args[i] == "--home") home = args[i + 1];
+        }
+        StartScene(server, home);
+        string line;
+        while ((line = Console.ReadLine()) != null)
+        {
+            string[] words = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0) continue;
+            try
+            {
+                switch (words[0])
+                {
+                    case "click": EngineHost.Click(words[1]); break;
+                    case "type": EngineHost.Type(words[1], words.Length > 2 ? words[2] : ""); break;
+                    case "wait": Frames(float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture)); break;
+                    case "screen": Console.Write(EngineHost.Screen()); break;
+                    case "quit": EngineHost.Quit(); return 0;
+                    default: Console.WriteLine("unknown command: " + words[0]); break;
+                }
+                if (words[0] == "click" || words[0] == "type") Frames(STEP);
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine("! " + e.Message);
+            }
+        }
+        EngineHost.Quit();
+        return 0;
+    }
+}

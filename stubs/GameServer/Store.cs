@@ -1,0 +1,188 @@
+// Stand-in backend: the state kept in memory (accounts, characters, inventories) and the world read from the data set.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Text.Json;
+
+namespace GameServer
+{
+    public class Item
+    {
+        public int Index;
+        public int ItemId;
+        public int Type;        // ItemType: 0 USABLE, 1 MATERIAL, 2 WEAPON, 3 ARMOR ...
+        public int SubType;
+        public int Amount;
+        public int EquipMask;   // PlayerEquipmentTypeMask
+    }
+
+    public class Character
+    {
+        public int Id;
+        public int Slot;
+        public string Name;
+        public int Gender;
+        public int Level = 1;
+        public int Job;         // JobID 0 TRAVELER
+        public int JobPoint;
+        public int MaxHp = 100, Hp = 100, MaxMp = 50, Mp = 50, MaxExp = 100, Exp, Gold = 500;
+        public int MoveSpeed = 160;
+        public int WeaponType;
+        public int RangeType = 1;
+        /// <summary>PacketPlayerAppearance as the client sent it: 16 Int32, 64 bytes.</summary>
+        public byte[] Appearance = new byte[64];
+        /// <summary>PacketPlayerEquipment: 12 pairs (item id, colour), PlayerEquipmentType order.</summary>
+        public int[] Equipment = new int[24];
+        public List<Item> Inventory = new List<Item>();
+        public bool Played;
+        public int X, Y, Direction;
+    }
+
+    public class Account
+    {
+        public int Id;
+        public string Login;
+        public string AuthPassword;
+        public int Crystal = 100;
+        /// <summary>Per slot: 0 locked (unlock with crystal), 1 empty, 2 has a character.</summary>
+        public byte[] SlotState = { 1, 0, 0 };
+        public Character[] Slots = new Character[3];
+    }
+
+    public class WorldUnit
+    {
+        public int Id;
+        public int NpcId;
+        public string Name;
+        public string NextMap;
+        public int X, Y;
+    }
+
+    /// <summary>The start map of the data set: its name, the start tile and the units the server places on it.</summary>
+    public class World
+    {
+        public string Map;
+        public int StartX, StartY;
+        public List<WorldUnit> Npcs = new List<WorldUnit>();
+        public List<WorldUnit> Warps = new List<WorldUnit>();
+
+        /// <summary>
+        /// The first map under map/data whose JSON has a "start" tile; beside the keys the client reads
+        /// it has "start":[x,y], "npcs":[{id,npcId,name,x,y}] and "warps":[{id,nextMap,x,y}], which only
+        /// the server reads.
+        /// </summary>
+        public static World Load(string dataFolder)
+        {
+            string root = Path.Combine(dataFolder, "map", "data");
+            if (Directory.Exists(root))
+            {
+                foreach (string dir in Directory.GetDirectories(root).OrderBy(d => d, StringComparer.Ordinal))
+                {
+                    string name = Path.GetFileName(dir);
+                    string file = Path.Combine(dir, name + ".json");
+                    if (!File.Exists(file)) continue;
+                    using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(file)))
+                    {
+                        JsonElement map = doc.RootElement, start;
+                        if (!map.TryGetProperty("start", out start)) continue;
+                        World world = new World { Map = name, StartX = start[0].GetInt32(), StartY = start[1].GetInt32() };
+                        JsonElement list;
+                        if (map.TryGetProperty("npcs", out list))
+                            foreach (JsonElement n in list.EnumerateArray())
+                                world.Npcs.Add(new WorldUnit { Id = n.GetProperty("id").GetInt32(), NpcId = n.GetProperty("npcId").GetInt32(), Name = n.GetProperty("name").GetString(), X = n.GetProperty("x").GetInt32(), Y = n.GetProperty("y").GetInt32() });
+                        if (map.TryGetProperty("warps", out list))
+                            foreach (JsonElement n in list.EnumerateArray())
+                                world.Warps.Add(new WorldUnit { Id = n.GetProperty("id").GetInt32(), NextMap = n.GetProperty("nextMap").GetString(), X = n.GetProperty("x").GetInt32(), Y = n.GetProperty("y").GetInt32() });
+                        return world;
+                    }
+                }
+            }
+            throw new InvalidDataException("no map with a \"start\" tile under " + root);
+        }
+    }
+
+    /// <summary>
+    /// The create screen's choices, read from db/player_appearance_db.json beside the keys the client
+    /// reads: "defaults" {"male": 8 id lists, "female": 8 id lists} in PlayerAppearanceType order (the
+    /// first id of a list is the default, 0 is "none") and "colors" (3 lists: hair, head, eyes) of
+    /// "RRGGBBAA" strings.
+    /// </summary>
+    public class Appearances
+    {
+        public int[][][] Defaults = new int[2][][];   // [gender][type] ids
+        public uint[][] Colors;                       // [colour type] 0xRRGGBBAA
+
+        public static Appearances Load(string dataFolder)
+        {
+            Appearances result = new Appearances();
+            using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(Path.Combine(dataFolder, "db", "player_appearance_db.json"))))
+            {
+                JsonElement defaults = doc.RootElement.GetProperty("defaults");
+                string[] genders = { "male", "female" };
+                for (int g = 0; g < 2; g++)
+                    result.Defaults[g] = defaults.GetProperty(genders[g]).EnumerateArray()
+                        .Select(list => list.EnumerateArray().Select(id => id.GetInt32()).ToArray()).ToArray();
+                result.Colors = doc.RootElement.GetProperty("colors").EnumerateArray()
+                    .Select(list => list.EnumerateArray().Select(c => Convert.ToUInt32(c.GetString(), 16)).ToArray()).ToArray();
+            }
+            return result;
+        }
+    }
+
+    /// <summary>Accounts and their characters, in memory, shared by the web and the game side (lock on the store).</summary>
+    public class Store
+    {
+        public const int UnlockCost = 50;
+
+        readonly Dictionary<string, Account> mByLogin = new Dictionary<string, Account>();
+        readonly Dictionary<int, Account> mById = new Dictionary<int, Account>();
+        readonly HashSet<string> mFacebookIds = new HashSet<string>();
+        int mNextAccount = 1;
+        int mNextCharacter = 1;
+
+        /// <summary>Signs in a login name (the email, or "fb:" and the Facebook id) and hands out a new auth password.</summary>
+        public Account SignIn(string login)
+        {
+            lock (this)
+            {
+                Account account;
+                if (!mByLogin.TryGetValue(login, out account))
+                {
+                    account = new Account { Id = mNextAccount++, Login = login };
+                    mByLogin.Add(login, account);
+                    mById.Add(account.Id, account);
+                }
+                account.AuthPassword = Convert.ToHexString(RandomNumberGenerator.GetBytes(12)).ToLowerInvariant();
+                return account;
+            }
+        }
+
+        public bool IsFacebookRegistered(string fbId) { lock (this) return mFacebookIds.Contains(fbId); }
+
+        public void RegisterFacebook(string fbId) { lock (this) mFacebookIds.Add(fbId); }
+
+        /// <summary>The account whose id and current auth password these are, or null.</summary>
+        public Account Authenticate(string accountId, string authPassword)
+        {
+            int id;
+            lock (this)
+            {
+                Account account;
+                if (int.TryParse(accountId, out id) && mById.TryGetValue(id, out account)
+                    && account.AuthPassword != null && account.AuthPassword == authPassword)
+                    return account;
+                return null;
+            }
+        }
+
+        public bool NameTaken(string name)
+        {
+            lock (this)
+                return mById.Values.Any(a => a.Slots.Any(c => c != null && string.Equals(c.Name, name, StringComparison.OrdinalIgnoreCase)));
+        }
+
+        public int NextCharacterId() { lock (this) return mNextCharacter++; }
+    }
+}

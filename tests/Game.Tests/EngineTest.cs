@@ -1,0 +1,16 @@
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game.Tests
+{
+    /// <summary>Every test starts on an empty scene at time zero, as the engine would load it.</summary>
+    public abstract class EngineTest
+    {
+        protected EngineTest()
+        {
+            EngineHost.Clear();
+        }
+    }
+}
