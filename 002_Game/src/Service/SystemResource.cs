@@ -97,11 +97,12 @@ namespace Service
         public AssetBundle LoadAssetBundle(string path)
         {
             AssetBundle bundle;
-            if (!mBundles.TryGetValue(path, out bundle))
+            // A bundle its user unloaded itself is opened again.
+            if (!mBundles.TryGetValue(path, out bundle) || bundle == null)
             {
                 bundle = AssetBundle.LoadFromFile(GetResourcePath() + "/" + path);
-                mBundles.Add(path, bundle);
-                mBundleCount.Add(path, 0);
+                mBundles[path] = bundle;
+                mBundleCount[path] = 0;
             }
             mBundleCount[path]++;
             return bundle;

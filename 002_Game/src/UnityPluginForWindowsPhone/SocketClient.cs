@@ -47,7 +47,11 @@ namespace UnityPluginForWindowsPhone
 			SocketAsyncEventArgs e = new SocketAsyncEventArgs();
 			e.RemoteEndPoint = new IPEndPoint(IPAddress.Parse(ip), port);
 			e.Completed += OnConnectAsync;
-			mSocket.ConnectAsync(e);
+			// As with receive and send, a synchronous completion raises no Completed event.
+			if (!mSocket.ConnectAsync(e))
+			{
+				OnConnectAsync(null, e);
+			}
 		}
 		
 		/// <summary>
