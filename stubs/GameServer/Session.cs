@@ -463,7 +463,6 @@ namespace GameServer
             {
                 mCharacter.X = mServer.World.StartX;
                 mCharacter.Y = mServer.World.StartY;
-                mCharacter.Played = true;
             }
             Send(new PacketWriter()
                 .Command(ServerPacket.ACTIVE_PLAYER).Byte(1).Fixed("", 90)

@@ -36,7 +36,6 @@ namespace GameServer
         /// <summary>PacketPlayerEquipment: 12 pairs (item id, colour), PlayerEquipmentType order.</summary>
         public int[] Equipment = new int[24];
         public List<Item> Inventory = new List<Item>();
-        public bool Played;
         public int X, Y, Direction;
     }
 

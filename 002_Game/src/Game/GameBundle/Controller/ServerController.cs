@@ -375,7 +375,7 @@ public class ServerController : BaseGame.BaseController
         form.AddField("password", password);
         form.AddField("id_type", con);
 
-        this.AddHttpRequest("http://203.0.113.10/skyroute/web/game/login/", new System.Action<WWW>((request) =>
+        this.AddHttpRequest("http://" + Service.SystemResource.Instance.GetConfigString("server") + "/skyroute/web/game/login/", new System.Action<WWW>((request) =>
         {
             if (!String.IsNullOrEmpty(request.error))
             {
@@ -394,7 +394,7 @@ public class ServerController : BaseGame.BaseController
                 this.mAccountId = (int)(double)response["account_id"];
                 this.mPassword = (string)response["auth_password"];
 
-                this.Connect("203.0.113.10", 13000);
+                this.Connect(Service.SystemResource.Instance.GetConfigString("server"), 13000);
             }
         }), form, false);
     }
@@ -458,7 +458,7 @@ public class ServerController : BaseGame.BaseController
 		form.AddField("id_type", 1);
 		form.AddField("fb_id", fbId);
 		
-		this.AddHttpRequest("http://203.0.113.10/skyroute/web/game/login/", new System.Action<WWW>((request)=>
+		this.AddHttpRequest("http://" + Service.SystemResource.Instance.GetConfigString("server") + "/skyroute/web/game/login/", new System.Action<WWW>((request)=>
           {
 			if (!String.IsNullOrEmpty(request.error))
 			{
@@ -481,7 +481,7 @@ public class ServerController : BaseGame.BaseController
 				mAccountId = (int)(double)response["account_id"];
 	            mPassword = (string)response["auth_password"];
 
-				this.Connect("203.0.113.10", 13000);
+				this.Connect(Service.SystemResource.Instance.GetConfigString("server"), 13000);
 				Debug.Log("FB Connecting...");
 			}
 		}), form, false);
@@ -492,7 +492,7 @@ public class ServerController : BaseGame.BaseController
         form.AddField("fb_id", fbId);
 		form.AddField("alpha_code", alphaCode);
         AlphaTestPanel.Clear();
-		this.AddHttpRequest("http://203.0.113.10/skyroute/web/game/registerfb/", new System.Action<WWW>((request)=>
+		this.AddHttpRequest("http://" + Service.SystemResource.Instance.GetConfigString("server") + "/skyroute/web/game/registerfb/", new System.Action<WWW>((request)=>
           {
 			if (!String.IsNullOrEmpty(request.error))
 			{
