@@ -18,6 +18,9 @@ public static class Host
         GameObject camera = new GameObject("Main Camera");
         camera.tag = "MainCamera";
         camera.AddComponent<Camera>();
+        GameObject lightKit = new GameObject("SpriteLightKit");
+        lightKit.transform.SetParent(camera.transform, false);
+        lightKit.AddComponent<Camera>();
         foreach (string name in new[] { "UI", "UIBalloonText", "UILoading" })
         {
             GameObject root = new GameObject(name, typeof(RectTransform));
@@ -47,6 +50,7 @@ public static class Host
         {
             if (args[i] == "--server") server = args[i + 1];
             else if (args[i] == "--home") home = args[i + 1];
+            else if (args[i] == "--fb-user") Facebook.Unity.FacebookStandIn.StandInUserId = args[i + 1];
         }
         StartScene(server, home);
         string line;
@@ -60,6 +64,13 @@ public static class Host
                 {
                     case "click": EngineHost.Click(words[1]); break;
                     case "type": EngineHost.Type(words[1], words.Length > 2 ? words[2] : ""); break;
+                    case "press": EngineHost.Press(words[1]); break;
+                    case "release": EngineHost.Release(words[1]); break;
+                    case "hold":    // hold <path> <dx> <dy>: a drag held from the object, moved by (dx, dy), until letgo
+                        string[] by = words[2].Split(' ');
+                        EngineHost.BeginDrag(words[1], float.Parse(by[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(by[1], System.Globalization.CultureInfo.InvariantCulture));
+                        break;
+                    case "letgo": EngineHost.EndDrag(); break;
                     case "wait": Frames(float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture)); break;
                     case "screen": Console.Write(EngineHost.Screen()); break;
                     case "quit": EngineHost.Quit(); return 0;

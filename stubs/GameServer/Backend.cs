@@ -1,6 +1,7 @@
 // Stand-in backend: the whole of it in one object that a test or Program starts and stops.
 using System;
 using System.IO;
+using System.Linq;
 
 namespace GameServer
 {
@@ -25,6 +26,7 @@ namespace GameServer
             if (!Directory.Exists(dataFolder)) throw new DirectoryNotFoundException(dataFolder);
             Store = new Store();
             GameListener game = new GameListener(Store, World.Load(dataFolder), Appearances.Load(dataFolder), Address, GamePort);
+            game.Casual = CasualData.Load(dataFolder);
             WebServer web = new WebServer(Store, dataFolder, Address, WebPort);
             web.Start();
             try { game.Start(); }
@@ -32,6 +34,24 @@ namespace GameServer
             mWeb = web;
             mGame = game;
         }
+
+        /// <summary>Sends the named character's player to a land map of the data set (a map with a "landType").</summary>
+        public bool WarpToLand(string character, string map)
+        {
+            Session session = mGame.Sessions().FirstOrDefault(s => s.InWorld && s.Character.Name == character);
+            return session != null && session.WarpToLand(map);
+        }
+
+        /// <summary>Closes the game connection of the named character's player, as a server going away does.</summary>
+        public bool Disconnect(string character)
+        {
+            Session session = mGame.Sessions().FirstOrDefault(s => s.Character != null && s.Character.Name == character);
+            if (session != null) session.Close();
+            return session != null;
+        }
+
+        /// <summary>The players on the channel, as the channel list counts them.</summary>
+        public int Online(int channel) { return mGame.Online(channel); }
 
         public void Stop()
         {

@@ -30,6 +30,7 @@ namespace GameServer
         public Store Store { get; private set; }
         public World World { get; private set; }
         public Appearances Appearances { get; private set; }
+        public CasualData Casual { get; set; }
 
         public void Start()
         {
@@ -79,6 +80,11 @@ namespace GameServer
         internal List<Session> InWorld(int channel, Session except)
         {
             lock (mSessions) return mSessions.Where(s => s != except && s.InWorld && s.Channel == channel).ToList();
+        }
+
+        internal List<Session> Sessions()
+        {
+            lock (mSessions) return mSessions.ToList();
         }
 
         internal int Online(int channel)

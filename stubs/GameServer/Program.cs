@@ -15,10 +15,11 @@ namespace GameServer
                 switch (args[i])
                 {
                     case "--data": data = args[i + 1]; break;
+                    case "--address": backend.Address = args[i + 1]; break;
                     case "--web-port": backend.WebPort = int.Parse(args[i + 1]); break;
                     case "--game-port": backend.GamePort = int.Parse(args[i + 1]); break;
                     default:
-                        Console.Error.WriteLine("usage: GameServer [--data FOLDER] [--web-port N] [--game-port N]");
+                        Console.Error.WriteLine("usage: GameServer [--data FOLDER] [--address IP] [--web-port N] [--game-port N]");
                         return 2;
                 }
             }

@@ -18,7 +18,7 @@ namespace GameServer
     /// Reads the client's stream ([Int16 command][body], little-endian, no length header: each body
     /// size is known per command) and answers with the packets the client's handlers parse.
     /// </summary>
-    public class Session
+    public partial class Session
     {
         enum Phase { Handshake, Channel, Game }
 
@@ -125,6 +125,8 @@ namespace GameServer
         Phase mPhase = Phase.Handshake;
         Account mAccount;
         Character mCharacter;
+        Timer mClock;
+        DateTime mClockSent;
 
         public Session(GameListener server, Socket socket)
         {
@@ -394,6 +396,9 @@ namespace GameServer
             c.Inventory.Add(new Item { Index = 0, ItemId = ItemPotion, Type = (int)ItemType.USABLE, Amount = 5 });
             c.Inventory.Add(new Item { Index = 1, ItemId = ItemHerb, Type = (int)ItemType.MATERIAL, Amount = 3 });
             c.Inventory.Add(new Item { Index = 2, ItemId = ItemLeatherHat, Type = (int)ItemType.ARMOR, Amount = 1, EquipMask = (int)PlayerEquipmentTypeMask.HAT });
+            // The small potions the client puts on a new character's first two quick slots.
+            c.Inventory.Add(new Item { Index = 3, ItemId = 31, Type = (int)ItemType.USABLE, Amount = 3 });
+            c.Inventory.Add(new Item { Index = 4, ItemId = 32, Type = (int)ItemType.USABLE, Amount = 3 });
             return c;
         }
 
@@ -414,8 +419,8 @@ namespace GameServer
         }
 
         /// <summary>
-        /// byte channel, byte slot, Int16 result (0 ok), Int16 state, fix60 message. State 1: the client
-        /// goes straight to ACTIVE_PLAYER (0 would play the intro movie first). On success the client reads
+        /// byte channel, byte slot, Int16 result (0 ok), Int16 state, fix60 message. State 0 (a character
+        /// that never entered the world): the client plays the intro movie first; 1: straight to ACTIVE_PLAYER. On success the client reads
         /// the game phase from here on.
         /// </summary>
         void OnJoinChannel(int channel, int slot)
@@ -430,7 +435,7 @@ namespace GameServer
             mCharacter = character;
             Channel = channel;
             mPhase = Phase.Game;
-            Send(p.Int16(0).Int16(1).Fixed("", 60));
+            Send(p.Int16(0).Int16(character.Entered ? 1 : 0).Fixed("", 60));
         }
 
         /// <summary>PacketPlayerSlot, 288 bytes.</summary>
@@ -446,6 +451,10 @@ namespace GameServer
 
         void OnGameCommand(int command, byte[] body)
         {
+            if (OnCasualCommand(command, body)) return;
+            if (OnBattleCommand(command, body)) return;
+            if (OnSocialCommand(command, body)) return;
+            if (OnPlayerCommand(command, body)) return;
             if (command == Commands.Game("ACTIVE_PLAYER")) OnActivePlayer();
             else if (command == Commands.Game("WARP")) OnWarpDone();
             else if (command == Commands.Game("SPAWN_PLAYER_END")) OnSpawnPlayerEnd();
@@ -463,6 +472,7 @@ namespace GameServer
             {
                 mCharacter.X = mServer.World.StartX;
                 mCharacter.Y = mServer.World.StartY;
+                mMap = null;
             }
             Send(new PacketWriter()
                 .Command(ServerPacket.ACTIVE_PLAYER).Byte(1).Fixed("", 90)
@@ -473,7 +483,7 @@ namespace GameServer
         void OnWarpDone()
         {
             Character c = mCharacter;
-            PacketWriter p = new PacketWriter().Command(ServerPacket.LAND_TYPE).Byte(0);
+            PacketWriter p = new PacketWriter().Command(ServerPacket.LAND_TYPE).Byte(LandType());
             int[][] values =
             {
                 new[] { (int)StatusID.ACCOUNT_ID, mAccount.Id }, new[] { (int)StatusID.CHAR_ID, c.Id },
@@ -487,6 +497,7 @@ namespace GameServer
             };
             p.Command(ServerPacket.PLAYER_STATUS_STRING).Int16((int)StatusID.NAME).String16(c.Name);
             foreach (int[] v in values) p.Command(ServerPacket.PLAYER_STATUS_INT).Int16(v[0]).Int32(v[1]);
+            WriteSkillTree(p);
             // PacketSpawnPlayer, 267 bytes.
             p.Command(ServerPacket.SPAWN_PLAYER).Int32(c.Id).Int16(c.X).Int16(c.Y).Byte(c.Direction).Fixed(c.Name, 90)
                 .Byte(0).Byte(c.Gender).Int32(c.Job).Byte(c.WeaponType).Byte(c.RangeType).Bytes(c.Appearance);
@@ -508,14 +519,18 @@ namespace GameServer
             for (int type = 0; type < 12; type++)
                 if (c.Equipment[2 * type] != 0)
                     p.Command(ServerPacket.EQUIPMENT).Byte(type).Int32(c.Equipment[2 * type]);
-            foreach (WorldUnit npc in mServer.World.Npcs)
+            foreach (WorldUnit npc in Here.Npcs)
                 BeginSpawnUnit(p, UnitType.NPC, npc.Id, npc.X, npc.Y, 0).Int32(npc.NpcId).String16(npc.Name).Byte(0).EndLength();
-            foreach (WorldUnit warp in mServer.World.Warps)
+            foreach (WorldUnit warp in Here.Warps)
                 BeginSpawnUnit(p, UnitType.WARP, warp.Id, warp.X, warp.Y, 0).String16(warp.NextMap).EndLength();
+            if (LandType() != 0) SpawnLand(p);
+            WriteMonsters(p);
             List<Session> others = mServer.InWorld(Channel, this);
             foreach (Session other in others) WriteSpawnPlayerUnit(p, other.Character);
             Send(p);
             InWorld = true;
+            c.Entered = true;
+            StartClock();
             byte[] me = WriteSpawnPlayerUnit(new PacketWriter(), c).ToArray();
             foreach (Session other in others) other.Send(me);
         }
@@ -537,6 +552,31 @@ namespace GameServer
             return p.EndLength();
         }
 
+        /// <summary>
+        /// The calendar, on the server's clock: the map's climate tables and the date and time (DATETIME_UPDATE:
+        /// day, month, hour, minute), then each new minute a TIME_UPDATE (hour, minute), a DATETIME_UPDATE on a new day.
+        /// </summary>
+        void StartClock()
+        {
+            DateTime now = DateTime.Now;
+            PacketWriter p = new PacketWriter().Command(ServerPacket.CLIMATE_DATA).BeginLength();
+            foreach (byte[] table in mServer.World.Climate) p.Bytes(table);
+            Send(p.EndLength().Command(ServerPacket.DATETIME_UPDATE).Byte(now.Day).Byte(now.Month).Byte(now.Hour).Byte(now.Minute));
+            mClockSent = now;
+            mClock = new Timer(state => OnClock(), null, 1000, 1000);
+        }
+
+        void OnClock()
+        {
+            DateTime now = DateTime.Now;
+            if (now.Date == mClockSent.Date && now.Hour == mClockSent.Hour && now.Minute == mClockSent.Minute) return;
+            PacketWriter p = new PacketWriter();
+            if (now.Date != mClockSent.Date) p.Command(ServerPacket.DATETIME_UPDATE).Byte(now.Day).Byte(now.Month);
+            else p.Command(ServerPacket.TIME_UPDATE);
+            mClockSent = now;
+            Send(p.Byte(now.Hour).Byte(now.Minute));
+        }
+
         /// <summary>Back to the channel phase (the client has switched already): channel CHANNEL_LEAVE.</summary>
         void OnLeaveChannel()
         {
@@ -551,6 +591,7 @@ namespace GameServer
         {
             if (!InWorld) return;
             InWorld = false;
+            mClock.Dispose();
             byte[] gone = new PacketWriter().Command(ServerPacket.UNSPAWN_UNIT).Int32((int)UnitType.PLAYER).Int32(mCharacter.Id).ToArray();
             foreach (Session other in mServer.InWorld(Channel, this)) other.Send(gone);
         }
@@ -566,15 +607,22 @@ namespace GameServer
 
         /// <summary>
         /// Int16 size, byte chat type, Int32 id, Int16 length, text. Chat to all (type 0) goes to every player
-        /// on the channel, the sender included; other types come back to the sender alone.
+        /// on the channel, the sender included, with the speaker's id (its balloon); a whisper (type 3, id: the
+        /// character whispered to) goes to that player in the sender's room (id and name) and back to the sender
+        /// in the other's room; other types come back to the sender alone.
         /// </summary>
         void OnChatMessage(byte[] body)
         {
             int type = body[2];
             int id = BitConverter.ToInt32(body, 3);
             string text = Encoding.UTF8.GetString(body, 9, BitConverter.ToInt16(body, 7));
-            byte[] message = new PacketWriter().Command(ServerPacket.CHAT_MESSAGE).BeginLength().Byte(type).Int32(id)
-                .String16("").String16(mCharacter.Name).String16(text).EndLength().ToArray();
+            Session to = type == ChatWhisper ? mServer.InWorld(Channel, this).FirstOrDefault(s => s.Character.Id == id) : null;
+            if (type == ChatWhisper && to == null) return;
+            if (to != null)
+                to.Send(new PacketWriter().Command(ServerPacket.CHAT_MESSAGE).BeginLength().Byte(type).Int32(mCharacter.Id)
+                    .String16(mCharacter.Name).String16(mCharacter.Name).String16(text).EndLength());
+            byte[] message = new PacketWriter().Command(ServerPacket.CHAT_MESSAGE).BeginLength().Byte(type).Int32(type == 0 ? mCharacter.Id : id)
+                .String16(to == null ? "" : to.Character.Name).String16(mCharacter.Name).String16(text).EndLength().ToArray();
             Send(message);
             if (type == 0)
                 foreach (Session other in mServer.InWorld(Channel, this)) other.Send(message);

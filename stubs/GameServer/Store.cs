@@ -26,7 +26,7 @@ namespace GameServer
         public int Gender;
         public int Level = 1;
         public int Job;         // JobID 0 TRAVELER
-        public int JobPoint;
+        public int JobPoint = 3;    // skill points
         public int MaxHp = 100, Hp = 100, MaxMp = 50, Mp = 50, MaxExp = 100, Exp, Gold = 500;
         public int MoveSpeed = 160;
         public int WeaponType;
@@ -37,6 +37,11 @@ namespace GameServer
         public int[] Equipment = new int[24];
         public List<Item> Inventory = new List<Item>();
         public int X, Y, Direction;
+        public List<LandObject> Land = new List<LandObject>();
+        /// <summary>True once the character has entered the world.</summary>
+        public bool Entered;
+        /// <summary>Skill levels of the main job's tree by stance * 100 + slot (see SessionBattle).</summary>
+        public Dictionary<int, int> SkillLevels = new Dictionary<int, int>();
     }
 
     public class Account
@@ -66,15 +71,23 @@ namespace GameServer
         public int StartX, StartY;
         public List<WorldUnit> Npcs = new List<WorldUnit>();
         public List<WorldUnit> Warps = new List<WorldUnit>();
+        public List<WorldMonster> Monsters = new List<WorldMonster>();
+        /// <summary>The skill ids of each job's stances from db/skill_tree_db.json ("slots", which only the server reads).</summary>
+        public Dictionary<int, int[][]> SkillTree = new Dictionary<int, int[][]>();
+        /// <summary>The calendar's climate tables: 6 of 15 bytes (one byte per two days), as CLIMATE_DATA carries them.</summary>
+        public byte[][] Climate = new byte[6][];
+        /// <summary>Every map with a "start" tile, by name (the start map's own table; warps lead to them).</summary>
+        public Dictionary<string, World> Maps = new Dictionary<string, World>();
 
         /// <summary>
-        /// The first map under map/data whose JSON has a "start" tile; beside the keys the client reads
-        /// it has "start":[x,y], "npcs":[{id,npcId,name,x,y}] and "warps":[{id,nextMap,x,y}], which only
-        /// the server reads.
+        /// The first map under map/data whose JSON has a "start" tile (the others in its Maps); beside the keys the client reads
+        /// it has "start":[x,y], "npcs":[{id,npcId,name,x,y}], "warps":[{id,nextMap,x,y}] and "climate"
+        /// (6 lists of 15: the weights of NONE..FIREFLY, then the climate of the day), which only the server reads.
         /// </summary>
         public static World Load(string dataFolder)
         {
             string root = Path.Combine(dataFolder, "map", "data");
+            World first = null;
             if (Directory.Exists(root))
             {
                 foreach (string dir in Directory.GetDirectories(root).OrderBy(d => d, StringComparer.Ordinal))
@@ -91,12 +104,17 @@ namespace GameServer
                         if (map.TryGetProperty("npcs", out list))
                             foreach (JsonElement n in list.EnumerateArray())
                                 world.Npcs.Add(new WorldUnit { Id = n.GetProperty("id").GetInt32(), NpcId = n.GetProperty("npcId").GetInt32(), Name = n.GetProperty("name").GetString(), X = n.GetProperty("x").GetInt32(), Y = n.GetProperty("y").GetInt32() });
+                        for (int i = 0; i < 6; i++)
+                            world.Climate[i] = map.TryGetProperty("climate", out list) ? list[i].EnumerateArray().Select(b => (byte)b.GetInt32()).ToArray() : new byte[15];
                         if (map.TryGetProperty("warps", out list))
                             foreach (JsonElement n in list.EnumerateArray())
                                 world.Warps.Add(new WorldUnit { Id = n.GetProperty("id").GetInt32(), NextMap = n.GetProperty("nextMap").GetString(), X = n.GetProperty("x").GetInt32(), Y = n.GetProperty("y").GetInt32() });
-                        return world;
+                        WorldMonster.Load(world, map, dataFolder);
+                        if (first == null) first = world;
+                        first.Maps[name] = world;
                     }
                 }
+                if (first != null) return first;
             }
             throw new InvalidDataException("no map with a \"start\" tile under " + root);
         }
@@ -138,6 +156,7 @@ namespace GameServer
         readonly Dictionary<string, Account> mByLogin = new Dictionary<string, Account>();
         readonly Dictionary<int, Account> mById = new Dictionary<int, Account>();
         readonly HashSet<string> mFacebookIds = new HashSet<string>();
+        readonly HashSet<string> mRegistered = new HashSet<string>();
         int mNextAccount = 1;
         int mNextCharacter = 1;
 
@@ -162,6 +181,11 @@ namespace GameServer
 
         public void RegisterFacebook(string fbId) { lock (this) mFacebookIds.Add(fbId); }
 
+        /// <summary>Signs up an email; false when it is already signed up or has an account.</summary>
+        public bool Register(string email) { lock (this) return !mByLogin.ContainsKey(email) && mRegistered.Add(email); }
+
+        public bool IsRegistered(string email) { lock (this) return mRegistered.Contains(email) || mByLogin.ContainsKey(email); }
+
         /// <summary>The account whose id and current auth password these are, or null.</summary>
         public Account Authenticate(string accountId, string authPassword)
         {
@@ -174,6 +198,13 @@ namespace GameServer
                     return account;
                 return null;
             }
+        }
+
+        /// <summary>The character of that name, or null.</summary>
+        public Character Find(string name)
+        {
+            lock (this)
+                return mById.Values.SelectMany(a => a.Slots).FirstOrDefault(c => c != null && string.Equals(c.Name, name, StringComparison.OrdinalIgnoreCase));
         }
 
         public bool NameTaken(string name)

@@ -14,6 +14,9 @@ namespace GameServer
     {
         public const string LoginPath = "/skyroute/web/game/login/";
         public const string RegisterFacebookPath = "/skyroute/web/game/registerfb/";
+        public const string RegisterPath = "/skyroute/web/game/register/";
+        public const string ForgotPasswordPath = "/app/web/game/forgotpassword/";
+        public const string ResendEmailPath = "/app/web/game/resendemail/";
         public const string PatchPath = "/patch/";
 
         readonly Store mStore;
@@ -63,6 +66,8 @@ namespace GameServer
                     Json(response, Login(ReadForm(context.Request)));
                 else if (context.Request.HttpMethod == "POST" && path == RegisterFacebookPath)
                     Json(response, RegisterFacebook(ReadForm(context.Request)));
+                else if (context.Request.HttpMethod == "POST" && (path == RegisterPath || path == ForgotPasswordPath || path == ResendEmailPath))
+                    Json(response, Mail(path, ReadForm(context.Request)));
                 else if (context.Request.HttpMethod == "GET" && path.StartsWith(PatchPath, StringComparison.Ordinal))
                     ServeFile(response, Uri.UnescapeDataString(path.Substring(PatchPath.Length)));
                 else
@@ -108,13 +113,34 @@ namespace GameServer
             return new { error = 0, account_id = account.Id, auth_password = account.AuthPassword };
         }
 
-        /// <summary>fb_id and alpha_code: registers the Facebook id when both are given.</summary>
+        /// <summary>fb_id and alpha_code: the alpha-test gate stays closed, every code is refused.</summary>
         object RegisterFacebook(NameValueCollection form)
         {
-            if (string.IsNullOrEmpty(form["fb_id"]) || string.IsNullOrEmpty(form["alpha_code"]))
-                return new { error = 1, message = "Invalid alpha code" };
-            mStore.RegisterFacebook(form["fb_id"]);
-            return new { error = 0 };
+            return new { error = 1, message = "Invalid alpha code" };
+        }
+
+        /// <summary>
+        /// The e-mail forms (email, and a password for sign-up): sign-up takes an email nobody uses; the reset and
+        /// the resent confirmation go to an email the store knows. The mail itself is not sent.
+        /// </summary>
+        object Mail(string path, NameValueCollection form)
+        {
+            string email = form["email"];
+            if (string.IsNullOrEmpty(email))
+                return new { error = 1, message = "Please enter your email" };
+            if (path == RegisterPath)
+            {
+                if (string.IsNullOrEmpty(form["password"]))
+                    return new { error = 1, message = "Please enter your password" };
+                if (!mStore.Register(email))
+                    return new { error = 2, message = "The email " + email + " is already registered" };
+                return new { error = 0, message = "A confirmation e-mail was sent to " + email };
+            }
+            if (!mStore.IsRegistered(email))
+                return new { error = 3, message = "No account uses the email " + email };
+            if (path == ForgotPasswordPath)
+                return new { error = 0, message = "A password reset e-mail was sent to " + email };
+            return new { error = 0, message = "The confirmation e-mail was sent again to " + email };
         }
 
         static void Json(HttpListenerResponse response, object value)

@@ -43,6 +43,23 @@ namespace Game.Tests
             return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(file), "..", ".."));
         }
 
+        static readonly System.Collections.Generic.Dictionary<FieldInfo, object> sInitial = new System.Collections.Generic.Dictionary<FieldInfo, object>();
+
+        /// <summary>
+        /// A static field's value as a new process has it: the value first seen (a table its initializer filled; an
+        /// array copied, an empty collection made anew), null for engine objects and delegates.
+        /// </summary>
+        static object Initial(FieldInfo field)
+        {
+            object value;
+            lock (sInitial)
+                if (!sInitial.TryGetValue(field, out value)) sInitial[field] = value = field.GetValue(null);
+            if (value == null || value is UnityEngine.Object || value is Delegate) return null;
+            if (value is Array) return ((Array)value).Clone();
+            if (value is System.Collections.ICollection && ((System.Collections.ICollection)value).Count == 0) return Activator.CreateInstance(value.GetType());
+            return value;
+        }
+
         protected GameTest()
         {
             Resources.Root = Path.Combine(Root(), "002_Game", "Resources");
@@ -51,7 +68,7 @@ namespace Game.Tests
                 if (type.ContainsGenericParameters || type.Name.Contains("<")) continue;
                 foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
                     if (!field.IsLiteral && !field.IsInitOnly && (field.FieldType.Assembly == type.Assembly || typeof(UnityEngine.Object).IsAssignableFrom(field.FieldType) || typeof(Delegate).IsAssignableFrom(field.FieldType)) && field.FieldType.IsClass)
-                        field.SetValue(null, null);
+                        field.SetValue(null, Initial(field));
             }
             Directory.CreateDirectory(Home);
             if (Environment.GetEnvironmentVariable("GAME_TEST_LOG") != null) Console.SetOut(new StreamWriter(Environment.GetEnvironmentVariable("GAME_TEST_LOG"), true) { AutoFlush = true });
@@ -106,6 +123,98 @@ namespace Game.Tests
             Type(LOGIN + "PreLogin/PasswordInputField", password);
             Click(LOGIN + "PreLoginButton/LoginButton");
             WaitForScreen("ChannelPanel(Clone)");
+        }
+
+        protected const string CHARACTERS = "UI/CharacterListPanel(Clone)/Container/List";
+        protected const string ALERT_OK = "UILoading/AlertPanel(Clone)/ButtonGroup/Ok/Button";
+        protected const string CREATE = "UI/CreateCharacterPanel(Clone)/";
+
+        /// <summary>The character list's slot cards (CharacterChoice), in slot order.</summary>
+        protected static GameObject[] CharacterSlots()
+        {
+            GameObject list = EngineHost.Find(CHARACTERS);
+            GameObject[] slots = new GameObject[list == null ? 0 : list.transform.childCount];
+            for (int i = 0; i < slots.Length; i++) slots[i] = list.transform.GetChild(i).gameObject;
+            return slots;
+        }
+
+        /// <summary>A child of the object by its name, or null (unlike Transform.Find, it never makes one).</summary>
+        protected static GameObject Child(GameObject parent, string name)
+        {
+            foreach (Transform t in parent.transform) if (t.name == name) return t.gameObject;
+            return null;
+        }
+
+        /// <summary>Waits until nothing covers the screen: no loading screen, no input lock.</summary>
+        protected static void WaitForIdle(string what)
+        {
+            WaitFor(() => EngineHost.Find("UILoading/LoadingPanel(Clone)")?.activeInHierarchy != true && !Screen.Contains("UIModal"), 15f, what);
+        }
+
+        /// <summary>From the channel screen (after LogIn): Create Character, the first slot without a character, confirm.</summary>
+        protected void OpenCreateScreen()
+        {
+            WaitFor(() => Screen.Contains("Number \""), 15f, "the channel screen");
+            WaitForIdle("the channel screen");
+            Click("UI/ChannelCharacterInfoPanel(Clone)/CreateCharaterButton");
+            WaitFor(() => CharacterSlots().Length == 3, 15f, "the character list");
+            WaitForIdle("the character list");
+            GameObject slot = System.Array.Find(CharacterSlots(), s => !Child(s, "InfoDisplay").activeSelf);
+            EngineHost.Click(Child(Child(slot, "CreateDisplay"), "CreateDisplayBotton"));
+            WaitForScreen("AlertPanel(Clone)");
+            Click(ALERT_OK);
+            WaitFor(() => Screen.Contains("AppearanceColorSlot(Clone)"), 15f, "the create screen");
+            WaitForIdle("the create screen");
+        }
+
+        /// <summary>On the create screen: the name, Save, confirm.</summary>
+        protected void SaveCharacter(string name)
+        {
+            Type(CREATE + "NameInput", name);
+            Click(CREATE + "SaveButton");
+            WaitForScreen("AlertPanel(Clone)");
+            Click(ALERT_OK);
+        }
+
+        /// <summary>
+        /// From the channel screen (after LogIn) through the character list and the create screen; ends on the
+        /// character list with the new character shown and selected. Play follows with
+        /// UI/CharacterInfoPanel(Clone)/PlayButton (back to the channel screen, the character chosen).
+        /// </summary>
+        protected void CreateCharacter(string name)
+        {
+            OpenCreateScreen();
+            SaveCharacter(name);
+            WaitFor(() => Screen.Contains("InfoDisplay (on)") && Screen.Contains("NameText \"" + name + "\""), 15f, "the character " + name + " in the list");
+            WaitForIdle("the character list");
+        }
+
+        /// <summary>
+        /// After Play on the channel screen with a character that never entered the world: the intro movie, then
+        /// the in-game cut scene, whose guide's message waits for its Next button; ends when the world's HUD shows.
+        /// </summary>
+        protected static void PassIntro()
+        {
+            WaitForScreen("NextButtonBarCutScene", 40f);
+            Click("UI/NPCPopupPanel(Clone)/NextButtonBarCutScene");
+            WaitForScreen("PlayerStatusBarPanel(Clone)", 30f);
+        }
+
+        /// <summary>
+        /// From the start to the world: LogIn, CreateCharacter, Play on the character list and on the channel
+        /// screen, the intro; ends in MapScene with the player spawned under the name and the HUD shown.
+        /// </summary>
+        protected void EnterWorld(string email, string name)
+        {
+            LogIn(email);
+            CreateCharacter(name);
+            Click("UI/CharacterInfoPanel(Clone)/PlayButton");
+            WaitFor(() => Screen.Contains("NameText \"" + name + "\""), 15f, "the channel screen with " + name);
+            WaitForIdle("the channel screen");
+            Click("UI/ChannelCharacterInfoPanel(Clone)/PlayButton");
+            PassIntro();
+            WaitFor(() => Screen.Contains("PlayerName \"" + name + "\"") && EngineHost.Find("UILoading/LoadingPanel(Clone)")?.activeInHierarchy != true
+                && Core.GameManager.GetBundle<Game.GameBundle.GameBundle>().GetController<Game.GameBundle.Controller.SceneController>().GetScene<Game.GameBundle.Scene.MapScene>()?.GetPlayer() != null, 30f, "the player " + name + " in the world");
         }
     }
 }

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class UIPathTests : EngineTest
+    public class UIPathTests : GameTest
     {
         [Fact]
         public void WindowFieldsBindToThePrefabsChildrenAndWork()

@@ -98,7 +98,10 @@ namespace BaseGame
         {
             if (OnUpdateHandler != null)
             {
-                OnUpdateHandler();
+                // A handler that an earlier one removed in this frame (a scene switch destroying
+                // its panels) is not called any more.
+                foreach (Delegate handler in OnUpdateHandler.GetInvocationList())
+                    if (OnUpdateHandler != null && Array.IndexOf(OnUpdateHandler.GetInvocationList(), handler) >= 0) ((UpdateCallback)handler)();
             }
             // A callback may add or reset timers, so the list is walked over a copy.
             foreach (Timer timer in mTimers.ToArray())

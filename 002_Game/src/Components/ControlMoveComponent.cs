@@ -348,9 +348,9 @@ namespace Components
                 {
                     int delta = t.Height - mPlayer.Tile.Height;
 
-                    // Blocks tile types above THROUGH and any height step over 2. For example,
-                    // going from height 3 to 6 is refused, while 3 to 5 is allowed.
-                    if (t.Type > TileType.THROUGH || Mathf.Abs(delta) > 2)
+                    // Blocks tile types from BLOCK on (as the path finder does) and any height step
+                    // over 2. For example, going from height 3 to 6 is refused, while 3 to 5 is allowed.
+                    if (t.Type >= TileType.BLOCK || Mathf.Abs(delta) > 2)
                     {
                         isGoPoint = false;
                         break;

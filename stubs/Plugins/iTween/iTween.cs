@@ -1,16 +1,50 @@
-// Stand-in for the iTween tweening plug-in: every tween jumps straight to its end value when it is called.
+// Stand-in for the iTween tweening plug-in: a tween moves the object over the frames of its time, linearly.
 using System;
 using System.Collections;
 using UnityEngine;
 
 /// <summary>
-/// Tweens without the in-between frames: MoveTo, ScaleTo, RotateTo, MoveBy, RotateBy and FadeTo put
-/// the object at the end value at once (delay, ease and loop settings are read past), and MoveFrom
-/// and ShakePosition, which end where the object already is, change nothing. Nothing runs later,
-/// so there is nothing to stop.
+/// Each tween is an iTween component on the object: after its delay it goes from the value at that
+/// moment to the end value over its time (1 second when none is given) as frames pass, linearly (ease
+/// and loop settings are read past), then removes itself. MoveFrom starts at the given point and ends
+/// where the object was; ShakePosition, which ends where the object already is, changes nothing.
+/// Stop removes the object's tweens.
 /// </summary>
 public class iTween : MonoBehaviour
 {
+	float mTime, mDelay, mElapsed, mDone = -1f;
+	Action mBegin;
+	Action<float, float> mStep;   // (fraction before, fraction now) of the whole tween
+
+	void Update()
+	{
+		mElapsed += Time.deltaTime;
+		if (mElapsed < mDelay) return;
+		if (mDone < 0f)
+		{
+			mDone = 0f;
+			if (mBegin != null) mBegin();
+		}
+		float now = mTime <= 0f ? 1f : Mathf.Clamp01((mElapsed - mDelay) / mTime);
+		mStep(mDone, now);
+		mDone = now;
+		if (now >= 1f) Destroy(this);
+	}
+
+	/// <summary>Adds the tween to the object; begin reads the start values when the delay is over.</summary>
+	static void Run(GameObject target, float time, float delay, Action begin, Action<float, float> step)
+	{
+		iTween tween = target.AddComponent<iTween>();
+		tween.mTime = time;
+		tween.mDelay = delay;
+		tween.mBegin = begin;
+		tween.mStep = step;
+	}
+
+	static float TimeOf(Hashtable a) { return a.ContainsKey("time") ? Convert.ToSingle(a["time"]) : 1f; }
+
+	static float DelayOf(Hashtable a) { return a.ContainsKey("delay") ? Convert.ToSingle(a["delay"]) : 0f; }
+
 	public enum EaseType
 	{
 		easeInQuad, easeOutQuad, easeInOutQuad,
@@ -45,13 +79,15 @@ public class iTween : MonoBehaviour
 
 	public static void MoveTo(GameObject target, Vector3 position, float time)
 	{
-		if (target == null) return;
-		target.transform.position = position;
+		MoveTo(target, position, time, 0f);
 	}
 
 	public static void MoveTo(GameObject target, Vector3 position, float time, float delay)
 	{
-		MoveTo(target, position, time);
+		if (target == null) return;
+		Transform t = target.transform;
+		Vector3 start = Vector3.zero;
+		Run(target, time, delay, () => start = t.position, (before, now) => t.position = Vector3.Lerp(start, position, now));
 	}
 
 	/// <summary>Reads "position" (a Vector3 or a Transform) or "x"/"y"/"z", and "islocal".</summary>
@@ -67,18 +103,26 @@ public class iTween : MonoBehaviour
 		else if (position is Vector3) end = (Vector3)position;
 		else if (position is Vector2) end = (Vector2)position;
 		end = ReadXYZ(a, end);
-		if (local) t.localPosition = end;
-		else t.position = end;
+		Vector3 start = Vector3.zero;
+		Run(target, TimeOf(a), DelayOf(a), () => start = local ? t.localPosition : t.position, (before, now) =>
+		{
+			if (local) t.localPosition = Vector3.Lerp(start, end, now);
+			else t.position = Vector3.Lerp(start, end, now);
+		});
 	}
 
 	public static void MoveFrom(GameObject target, Vector3 position, float time)
 	{
-		// The object tweens from the given point back to where it is: it ends where it started.
+		MoveFrom(target, position, time, 0f);
 	}
 
+	/// <summary>The object tweens from the given point back to where it is: it ends where it started.</summary>
 	public static void MoveFrom(GameObject target, Vector3 position, float time, float delay)
 	{
-		MoveFrom(target, position, time);
+		if (target == null) return;
+		Transform t = target.transform;
+		Vector3 end = Vector3.zero;
+		Run(target, time, delay, () => end = t.position, (before, now) => t.position = Vector3.Lerp(position, end, now));
 	}
 
 	/// <summary>Moves by "amount" or "x"/"y"/"z" along the object's own axes.</summary>
@@ -88,13 +132,16 @@ public class iTween : MonoBehaviour
 		Hashtable a = Clean(args);
 		Vector3 amount = a["amount"] is Vector3 ? (Vector3)a["amount"] : Vector3.zero;
 		amount = ReadXYZ(a, amount);
-		target.transform.Translate(amount);
+		Transform t = target.transform;
+		Run(target, TimeOf(a), DelayOf(a), null, (before, now) => t.Translate(amount * (now - before)));
 	}
 
 	public static void ScaleTo(GameObject target, Vector3 scale, float time)
 	{
 		if (target == null) return;
-		target.transform.localScale = scale;
+		Transform t = target.transform;
+		Vector3 start = Vector3.zero;
+		Run(target, time, 0f, () => start = t.localScale, (before, now) => t.localScale = Vector3.Lerp(start, scale, now));
 	}
 
 	/// <summary>Reads "scale" (a Vector3 or a Transform) or "x"/"y"/"z".</summary>
@@ -108,13 +155,16 @@ public class iTween : MonoBehaviour
 		if (scale is Transform) end = ((Transform)scale).localScale;
 		else if (scale is Vector3) end = (Vector3)scale;
 		end = ReadXYZ(a, end);
-		t.localScale = end;
+		Vector3 start = Vector3.zero;
+		Run(target, TimeOf(a), DelayOf(a), () => start = t.localScale, (before, now) => t.localScale = Vector3.Lerp(start, end, now));
 	}
 
 	public static void RotateTo(GameObject target, Vector3 rotation, float time)
 	{
 		if (target == null) return;
-		target.transform.eulerAngles = rotation;
+		Transform t = target.transform;
+		Vector3 start = Vector3.zero;
+		Run(target, time, 0f, () => start = t.eulerAngles, (before, now) => t.eulerAngles = Vector3.Lerp(start, rotation, now));
 	}
 
 	/// <summary>Turns by "amount" or "x"/"y"/"z", counted in whole turns (1 = 360 degrees), about the object's own axes.</summary>
@@ -124,7 +174,8 @@ public class iTween : MonoBehaviour
 		Hashtable a = Clean(args);
 		Vector3 amount = a["amount"] is Vector3 ? (Vector3)a["amount"] : Vector3.zero;
 		amount = ReadXYZ(a, amount);
-		target.transform.Rotate(amount * 360f);
+		Transform t = target.transform;
+		Run(target, TimeOf(a), DelayOf(a), null, (before, now) => t.Rotate(amount * 360f * (now - before)));
 	}
 
 	public static void ShakePosition(GameObject target, Hashtable args)
@@ -132,30 +183,44 @@ public class iTween : MonoBehaviour
 		// A shake ends where it started.
 	}
 
-	/// <summary>Sets the alpha of the sprite renderers and renderer materials on the object and its children.</summary>
+	/// <summary>Fades the alpha of the sprite renderers and renderer materials on the object and its children.</summary>
 	public static void FadeTo(GameObject target, float alpha, float time)
 	{
 		if (target == null) return;
-		foreach (Renderer renderer in target.GetComponentsInChildren<Renderer>(true))
+		Renderer[] renderers = null;
+		float[] start = null;
+		Run(target, time, 0f, () =>
 		{
-			SpriteRenderer sprite = renderer as SpriteRenderer;
-			if (sprite != null)
-			{
-				Color c = sprite.color;
-				c.a = alpha;
-				sprite.color = c;
-			}
-			else if (renderer.sharedMaterial != null)
-			{
-				Color c = renderer.material.color;
-				c.a = alpha;
-				renderer.material.color = c;
-			}
+			renderers = target.GetComponentsInChildren<Renderer>(true);
+			start = new float[renderers.Length];
+			for (int i = 0; i < renderers.Length; i++) start[i] = Alpha(renderers[i], -1f);
+		}, (before, now) =>
+		{
+			for (int i = 0; i < renderers.Length; i++)
+				if (renderers[i] != null) Alpha(renderers[i], Mathf.Lerp(start[i], alpha, now));
+		});
+	}
+
+	/// <summary>Sets the renderer's alpha (when not negative) and returns it.</summary>
+	static float Alpha(Renderer renderer, float alpha)
+	{
+		SpriteRenderer sprite = renderer as SpriteRenderer;
+		if (sprite != null)
+		{
+			Color c = sprite.color;
+			if (alpha >= 0f) { c.a = alpha; sprite.color = c; }
+			return c.a;
 		}
+		if (renderer.sharedMaterial == null) return alpha;
+		Color m = renderer.material.color;
+		if (alpha >= 0f) { m.a = alpha; renderer.material.color = m; }
+		return m.a;
 	}
 
 	public static void Stop(GameObject target)
 	{
+		if (target == null) return;
+		foreach (iTween tween in target.GetComponents<iTween>()) Destroy(tween);
 	}
 
 	/// <summary>The same table with lower-case names, as iTween reads them ("easeType" is "easetype").</summary>

@@ -67,6 +67,47 @@ namespace UnityEngine
             ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerClickHandler);
         }
 
+        /// <summary>A press held on the object (pointer down) until Release; frames run in between.</summary>
+        public static void Press(string path)
+        {
+            GameObject go = Shown(path);
+            ExecuteEvents.ExecuteHierarchy(go, Pointer(go), ExecuteEvents.pointerDownHandler);
+        }
+
+        /// <summary>The end of a press: pointer up and click.</summary>
+        public static void Release(string path)
+        {
+            GameObject go = Shown(path);
+            PointerEventData data = Pointer(go);
+            ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerUpHandler);
+            ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerClickHandler);
+        }
+
+        static PointerEventData sHeld;
+
+        /// <summary>A drag held over frames (a joystick): pointer down on the object, the drag begins and moves by (dx, dy); EndDrag lets go.</summary>
+        public static void BeginDrag(string path, float dx, float dy)
+        {
+            GameObject go = Shown(path);
+            PointerEventData data = Pointer(go);
+            ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerDownHandler);
+            ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.initializePotentialDrag);
+            data.pointerDrag = ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.beginDragHandler) ?? go;
+            data.position += new Vector2(dx, dy);
+            ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.dragHandler);
+            sHeld = data;
+        }
+
+        /// <summary>The end of the held drag: end drag and pointer up.</summary>
+        public static void EndDrag()
+        {
+            if (sHeld == null) throw new InvalidOperationException("no drag is held");
+            PointerEventData data = sHeld;
+            sHeld = null;
+            ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.endDragHandler);
+            ExecuteEvents.ExecuteHierarchy(data.pointerPress, data, ExecuteEvents.pointerUpHandler);
+        }
+
         /// <summary>A drag from one object onto another.</summary>
         public static void Drag(string from, string to)
         {
@@ -112,7 +153,7 @@ namespace UnityEngine
             {
                 Behaviour b = c as Behaviour;
                 if (b != null && !b.enabled) continue;
-                if (c is Text) sb.Append(" \"").Append(((Text)c).text).Append('"');
+                if (c is Text) sb.Append(" \"").Append(((Text)c).text.Replace("\0", "")).Append('"');   // a NUL has no glyph
                 else if (c is Image && ((Image)c).sprite != null) sb.Append(" <").Append(((Image)c).sprite.name).Append('>');
                 else if (c is InputField) sb.Append(" [").Append(((InputField)c).text).Append(']');
                 else if (c is Toggle) sb.Append(((Toggle)c).isOn ? " (on)" : " (off)");

@@ -22,6 +22,9 @@ namespace UnityEngine
 
         public Dictionary<string, string> headers { get { return new Dictionary<string, string>(); } }
 
+        /// <summary>The encoded body, as it would be sent.</summary>
+        public byte[] data { get { return ToContent().ReadAsByteArrayAsync().Result; } }
+
         internal HttpContent ToContent()
         {
             if (Files.Count == 0) return new FormUrlEncodedContent(Fields);

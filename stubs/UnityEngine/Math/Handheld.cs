@@ -18,8 +18,12 @@ namespace UnityEngine
             return PlayFullScreenMovie(path, bgColor, controlMode, FullScreenMovieScalingMode.AspectFit);
         }
 
+        /// <summary>The path of the last movie asked for (none plays), for a host or a test to read.</summary>
+        public static string LastMovie { get; set; }
+
         public static bool PlayFullScreenMovie(string path, Color bgColor, FullScreenMovieControlMode controlMode, FullScreenMovieScalingMode scalingMode)
         {
+            LastMovie = path;
             return false;
         }
 

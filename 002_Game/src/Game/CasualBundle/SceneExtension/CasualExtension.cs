@@ -61,6 +61,9 @@ namespace Game.CasualBundle.SceneExtension
 			if(this.mHouse == null) {
 				this.mHouse = new Game.CasualBundle.SystemExtension.HouseExtension(this.mScene);
 			}
+			if(this.mFarm == null) {
+				this.mFarm = new Game.CasualBundle.SystemExtension.LiveStockExtention(this.mScene);
+			}
         }
 
         /// <summary>
@@ -73,6 +76,11 @@ namespace Game.CasualBundle.SceneExtension
             {
                 this.mHouse.Destroy();
                 this.mHouse = null;
+            }
+            if (this.mFarm != null)
+            {
+                this.mFarm.Destroy();
+                this.mFarm = null;
             }
 
             if (mPointerController != null)

@@ -35,6 +35,8 @@ namespace Game.CasualBundle.SystemExtension
 			// progress and success rate into it.
 			mPacketBinder.Add<System.Action<bool>>("CraftAction", sEvent.CraftAction, OnCraftAction);
 			mPacketBinder.Add<System.Action<PacketCraftSync>>("CraftSync", sEvent.CraftSync, OnCraftSync);
+			// The shortcut's casual button opens the recipe list.
+			GetPanel<Game.GameBundle.UI.Shortcut.ShortcutPanel>().AddListener(Game.GameBundle.UI.Shortcut.ShortcutPanel.EVENT_CASUAL_INTERACTIVE, (evt, args) => GetPanel<CraftListPanel>().Show());
 			AddOnUpdate(OnUpdateFrame);
 		}
 		private void OnCraftSync(Game.GameBundle.Network.PacketCraftSync sync)

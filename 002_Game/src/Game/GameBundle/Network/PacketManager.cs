@@ -70,9 +70,8 @@ namespace Game.GameBundle.Network
 				{
 					result = packet.Parse(buffer);
 				}
-				catch (Exception)
-				{
-				}
+				catch (Exception e)
+				{ System.Console.WriteLine("DBGJE " + e); }
 				switch (result)
 				{
 					case Packet.FAIL:

@@ -166,6 +166,8 @@ namespace Game.GameBundle.Scene
 			PacketEvent eventPacket = cServer.GetPacketEvent();
 			mServerBinder = cServer.CreateBinder();
 			mServerBinder.Add<System.Action<Boolean,String,Boolean>>("JoinChannel",eventPacket.JoinChannel,this.OnServerJoinChannel);
+			// The channel left before the cut scene (MoviePanel.OnInGameCutScene) is answered while it plays; it is joined again at the end.
+			mServerBinder.Add<System.Action>("LeaveChannel",eventPacket.LeaveChannel,delegate() {});
 			mPacketBinder.Add<System.Action<Boolean,String>>("ActivePlayer",packet.ActivePlayer,OnActivePlayer);
 
 			mEventRawData = Resources.Load<TextAsset>("bundles/cutscene_bundle/event/"+eventName);

@@ -162,6 +162,7 @@ namespace Game.GameBundle.Scene
 			AddPanel<BuffInfo>();
 			AddPanel<MainStatusPanel>();
 			AddPanel<FocusTargetStatusBarPanel>();
+			AddPanel<FocusTargetBuffInfo>();
 			AddPanel<PartyStatusBarPanel>();
 			AddPanel<CrystalStatusPanel>();
 			AddPanel<JoyPanel>();
@@ -228,6 +229,12 @@ namespace Game.GameBundle.Scene
 			GetPanel<UnitMenuPanel>().AddListener(12, OnSelectUnit);
 			GetPanel<ShortcutPanel>().AddListener(ShortcutPanel.EVENT_INTERACTIVE, OnInterActive);
 			GetPanel<ShortcutPanel>().AddListener(ShortcutPanel.EVENT_CASUAL_INTERACTIVE, OnInterActiveCasual);
+			GetPanel<ShortcutPanel>().AddListener(ShortcutPanel.EVENT_AUTO_ATTACK, OnAttack);
+			GetPanel<ShortcutPanel>().AddListener(ShortcutPanel.EVENT_USE_SKILL, OnUseSkill);
+			GetPanel<ShortcutPanel>().AddListener(ShortcutPanel.EVENT_DASH, OnDash);
+			GetPanel<ShortcutPanel>().AddListener(ShortcutPanel.EVENT_JUMP, OnJump);
+			GetPanel<ShortcutPanel>().DashCooldownTimer = DashCooldown;
+			GetPanel<CommunityChatPanel>().AddListener(CommunityChatPanel.EVENT_CHAT_BALLOON, OnChatBalloon);
 
 			PacketEvent e = cPacket.GetPacketEvent();
 			mPacketBinder = cPacket.CreateBinder();
@@ -313,7 +320,6 @@ namespace Game.GameBundle.Scene
 			GetPanel<SwitchTarget>().Show();
 			GetPanel<ShortcutPanel>().Show();
 			GetPanel<QuickSlotPanel>().Show();
-			GetPanel<MinimapPanel>().Show();
 			GetPanel<MiniQuestPanel>().Show();
 			GetPanel<MiniChatBoxPanel>().Show();
 			GetPanel<MiniMenuPanel>().Show();
@@ -491,7 +497,10 @@ namespace Game.GameBundle.Scene
 		{
 			ItemInventory item = mInventoryManager.GetItem(type, index);
 			if (item == null) return;
+			// Through the manager, so the usable total (the quick slots' amount) follows.
+			mInventoryManager.RemoveItem(type, index);
 			item.Amount = amount;
+			mInventoryManager.AddItem(type, index, item);
 			Dispatch(EVENT_INVENTORY_ADD, type, index, item);
 		}
 
@@ -720,6 +729,7 @@ namespace Game.GameBundle.Scene
 			if (unit is Player) ((Player)unit).Animation.Hit(false);
 			else if (unit is Monster) ((Monster)unit).Animation.Hit();
 			unit.Dispatch(EVENT_UNIT_DAMAGE, data);
+			new DamagePoint(data.DamageType, data.Damage, unit.Position, unit == mPlayer, unit);
 		}
 
 		private void OnUnitInterActive(int id, bool value)
@@ -1088,6 +1098,55 @@ namespace Game.GameBundle.Scene
 		private void OnInterActiveCasual(int evt, object[] arguments)
 		{
 			Dispatch(EVENT_INTERACTIVE_UNIT_CASUAL, arguments);
+		}
+
+		/// <summary>
+		/// The dash button: the player dashes along its facing; the server answers with the dash cooldown.
+		/// </summary>
+		private void OnDash(int evt, object[] arguments)
+		{
+			Components.ControlMoveComponent control = GetPanel<JoyPanel>().GetControl;
+			if (control != null && ControlAvaliable(ControlState.MOVE) && control.Dash()) cPacket.DashCooldown();
+		}
+
+		private void OnJump(int evt, object[] arguments)
+		{
+			Components.ControlMoveComponent control = GetPanel<JoyPanel>().GetControl;
+			if (control != null && ControlAvaliable(ControlState.MOVE)) control.Jump();
+		}
+
+		/// <summary>
+		/// A chat line to all, party or guild (tab id, message, colour): the speaker's balloon shows it.
+		/// </summary>
+		private void OnChatBalloon(int evt, object[] arguments)
+		{
+			Player player = FindPlayer((int)arguments[0]);
+			if (player != null) player.SetBalloonText((string)arguments[1], (Color)arguments[2]);
+		}
+
+		/// <summary>
+		/// The main action held: the player attacks the target (the server answers with the damage).
+		/// </summary>
+		private void OnAttack(int evt, object[] arguments)
+		{
+			if (mPlayer == null || mTarget == null || !NoAttackDelay || !ControlAvaliable(ControlState.ATTACK)) return;
+			cPacket.AttackCombo(mTarget.Id, 0, AngleTo(mTarget));
+		}
+
+		/// <summary>
+		/// A skill slot of the wheel that passed the panel's checks: the skill is used on the target.
+		/// </summary>
+		private void OnUseSkill(int evt, object[] arguments)
+		{
+			SkillSlot slot = (SkillSlot)arguments[0];
+			cPacket.UseSkill((JobType)slot.Type, (JobID)slot.Job, slot.Stance, slot.Slot, AngleTo(mTarget),
+				mTarget == null ? UnitType.PLAYER : mTarget.Type, mTarget == null ? mPlayer.Id : mTarget.Id);
+		}
+
+		private float AngleTo(BaseUnit unit)
+		{
+			if (unit == null || mPlayer == null) return 0f;
+			return Mathf.Atan2(unit.Position.y - mPlayer.Position.y, unit.Position.x - mPlayer.Position.x) * Mathf.Rad2Deg;
 		}
 	}
 }

@@ -183,6 +183,7 @@ namespace Game.GameBundle.UI
             bool success = (bool)arguments[0];
             if (!success)
             {
+                mNotLogin = true;
                 AlertPanel.AlertShow(3, "ผิดพลาด", (string)arguments[1],true,false);
                 Core.UnLockUI();
                 return;

@@ -55,11 +55,11 @@ namespace Game.GameBundle.UI
         private IEnumerator streamVideo(string video)
         {
             Handheld.PlayFullScreenMovie(video, Color.black, FullScreenMovieControlMode.CancelOnInput, FullScreenMovieScalingMode.AspectFill);
-            // The player is activated 1.5 seconds after the movie call returns, so the activation
+            // The in-game cut scene starts 1.5 seconds after the movie call returns, so the
             // request is not sent while the full-screen movie is starting.
             yield return new WaitForEndOfFrame();
 			yield return new WaitForSeconds(1.5f); 
-            OnActivePlayer();
+            OnInGameCutScene();
         }
 
         public void OnActivePlayer()

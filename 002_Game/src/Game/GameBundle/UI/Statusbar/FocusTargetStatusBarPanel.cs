@@ -71,6 +71,7 @@ namespace Game.GameBundle.UI.Statusbar
         public override void Init(object[] arguments)
         {
             MapScene mapScene = GetScene<MapScene>();
+            mFocusTargetBuffInfo = mapScene.AddPanel<FocusTargetBuffInfo>(mBuffInfo);
             mapScene.AddListener(10, OnLoadMapBegin);
             mapScene.AddListener(40, OnFocusMonster);
             mapScene.AddListener(39, OnFocusPlayer);

@@ -1,0 +1,91 @@
+// Stand-in backend: the player's own commands in the world (item detail and delete, status detail, emotions, dash).
+using System;
+using System.Linq;
+using Game.GameBundle.DataModel;
+using Game.GameBundle.DataModel.Item;
+using Game.GameBundle.DataModel.MMO;
+using Game.GameBundle.Network;
+
+namespace GameServer
+{
+    public partial class Session
+    {
+        /// <summary>The dash cooldown handed out after each dash, in milliseconds.</summary>
+        public const int DashCooldownMs = 3000;
+
+        const int ChatWhisper = (int)Game.GameBundle.DataModel.Chat.ChatType.WHISPER;
+
+        /// <summary>The inventory, status detail, emotion and dash commands; false when the command is not one of them.</summary>
+        bool OnPlayerCommand(int command, byte[] body)
+        {
+            if (command == Commands.Game("INVENTORY_DETAIL")) SendInventoryDetail(BitConverter.ToInt32(body, 0), body[4], BitConverter.ToInt16(body, 5));
+            else if (command == Commands.Game("INVENTORY_DELETE_ITEM")) OnDeleteItem(body[0], BitConverter.ToInt16(body, 1), BitConverter.ToInt16(body, 3));
+            else if (command == Commands.Game("STATUS_DETAIL")) SendStatusDetail(BitConverter.ToInt32(body, 0), BitConverter.ToInt32(body, 4));
+            else if (command == Commands.Game("RUN_EMOTION")) OnRunEmotion(BitConverter.ToInt32(body, 0));
+            else if (command == Commands.Game("DASH_COOLDOWN")) Send(new PacketWriter().Command(ServerPacket.DASH_COOLDOWN).Int32(DashCooldownMs));
+            else return false;
+            return true;
+        }
+
+        Item InventoryItem(int type, int index)
+        {
+            return type == (int)InventoryType.MAIN ? mCharacter.Inventory.FirstOrDefault(i => i.Index == index) : null;
+        }
+
+        /// <summary>
+        /// INVENTORY_DETAIL (detail id, inventory, index) → ITEM_DETAIL: the request's id, the item id and type, no colour,
+        /// upgrade, expiry or price, no requirements, bonuses or specials (item id 0 when the slot is empty).
+        /// </summary>
+        void SendInventoryDetail(int detailId, int type, int index)
+        {
+            Item item;
+            lock (mServer.Store) item = InventoryItem(type, index);
+            PacketWriter p = new PacketWriter().Command(ServerPacket.ITEM_DETAIL).BeginLength().Int32(detailId)
+                .Int32(item == null ? 0 : item.ItemId).Byte(item == null ? 0 : item.Type).Int32(0).Int16(0).Int64(0).Int32(0)
+                .Byte((int)Impact.NONE).Int16(0).Bool(false).Byte(0).Byte(0).Byte(0).Byte(0);
+            if (item != null && (item.Type == (int)ItemType.WEAPON || item.Type == (int)ItemType.ARMOR)) p.Byte(0);
+            Send(p.EndLength());
+        }
+
+        /// <summary>The amount leaves the stack: INVENTORY_UPDATE with what is left, or INVENTORY_DELETE when none is.</summary>
+        void OnDeleteItem(int type, int index, int amount)
+        {
+            PacketWriter p = new PacketWriter();
+            lock (mServer.Store)
+            {
+                Item item = InventoryItem(type, index);
+                if (item == null || amount <= 0) return;
+                item.Amount -= Math.Min(amount, item.Amount);
+                if (item.Amount == 0)
+                {
+                    mCharacter.Inventory.Remove(item);
+                    p.Command(ServerPacket.INVENTORY_DELETE).Byte(type).Int16(index);
+                }
+                else p.Command(ServerPacket.INVENTORY_UPDATE).Byte(type).Int16(index).Int16(item.Amount);
+            }
+            Send(p);
+        }
+
+        /// <summary>STATUS_DETAIL (load id, character id) → the character's card: name, gender, job, level, gold, crystal, looks.</summary>
+        void SendStatusDetail(int loadId, int id)
+        {
+            Session session = id == mCharacter.Id ? this : mServer.InWorld(Channel, this).FirstOrDefault(s => s.Character.Id == id);
+            if (session == null) return;
+            Character c = session.Character;
+            PacketWriter p = new PacketWriter().Command(ServerPacket.STATUS_DETAIL).BeginLength().Int32(loadId).Int32(c.Id)
+                .String16(c.Name).Byte(c.Gender).Byte(c.Job).Int16(c.Level).Int32(c.Gold).Int32(session.mAccount.Crystal)
+                .Byte((int)Married.SINGLE).String16("").Bytes(c.Appearance);
+            foreach (int value in c.Equipment) p.Int32(value);
+            Send(p.EndLength());
+        }
+
+        /// <summary>RUN_EMOTION (character id, emotion) to every player on the channel, the sender included.</summary>
+        void OnRunEmotion(int emotion)
+        {
+            if (!InWorld) return;
+            byte[] run = new PacketWriter().Command(ServerPacket.RUN_EMOTION).Int32(mCharacter.Id).Int32(emotion).ToArray();
+            Send(run);
+            foreach (Session other in mServer.InWorld(Channel, this)) other.Send(run);
+        }
+    }
+}
