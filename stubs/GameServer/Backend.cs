@@ -53,6 +53,12 @@ namespace GameServer
         /// <summary>The players on the channel, as the channel list counts them.</summary>
         public int Online(int channel) { return mGame.Online(channel); }
 
+        /// <summary>A screen announcement of the server to every player in the world (tick in ms; -1: the quest banner).</summary>
+        public void Announce(string title, string message, int tick)
+        {
+            foreach (Session session in mGame.Sessions().Where(s => s.InWorld)) session.Announce(title, message, tick);
+        }
+
         public void Stop()
         {
             if (mGame == null) return;

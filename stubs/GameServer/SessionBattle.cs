@@ -50,6 +50,8 @@ namespace GameServer
         readonly Dictionary<int, int> mMonsterHp = new Dictionary<int, int>();
         /// <summary>Buffs on monsters: monster id → (buff id, end tick).</summary>
         readonly Dictionary<int, KeyValuePair<int, long>> mMonsterBuff = new Dictionary<int, KeyValuePair<int, long>>();
+        /// <summary>The cast that ends the skill in use (kept so that it is not collected before it fires).</summary>
+        System.Threading.Timer mCastTimer;
 
         bool OnBattleCommand(int command, byte[] body)
         {
@@ -236,7 +238,7 @@ namespace GameServer
             Send(new PacketWriter().Command(ServerPacket.UNIT_CAST_BEGIN).BeginLength().Int32((int)UnitType.PLAYER).Int32(c.Id)
                 .Int32(SkillCastMs).Int32(0).Float(BitConverter.ToSingle(body, 4)).Byte(0).Int16(0).Int16(0).Int16(0).Int16(0)
                 .Int32(id).String16("Skill " + id).EndLength());
-            new System.Threading.Timer(state =>
+            mCastTimer = new System.Threading.Timer(state =>
             {
                 PacketWriter p = new PacketWriter().Command(ServerPacket.UNIT_CAST_END).Int32((int)UnitType.PLAYER).Int32(c.Id)
                     .Command(ServerPacket.SKILL_COOLDOWN).Byte(jobType).Byte(job).Byte(stance).Byte(slot).Int32(SkillCooldownMs);

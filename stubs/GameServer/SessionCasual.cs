@@ -22,13 +22,14 @@ namespace GameServer
     }
 
     /// <summary>
-    /// The server-only casual table, db/casual_db.json: "fish" (item ids a cast can hook), "recipes"
+    /// The server-only casual table, db/casual_db.json: "fish" [{itemId, pattern:[4 FishMode], stamina}] (what a cast can
+    /// hook), "recipes"
     /// [{id, itemId, materials:[[itemId, amount]...]}], "buildings" [{itemId, materials:[[itemId, amount]...]}]
     /// (what a plan or a plant needs to be finished).
     /// </summary>
     public class CasualData
     {
-        public int[] Fish = new int[0];
+        public List<int[]> Fish = new List<int[]>();                    // item id, 4 modes, stamina
         public List<int[]> Recipes = new List<int[]>();                 // id, itemId
         public Dictionary<int, int[][]> RecipeMaterials = new Dictionary<int, int[][]>();
         public Dictionary<int, int[][]> BuildingMaterials = new Dictionary<int, int[][]>();
@@ -55,7 +56,9 @@ namespace GameServer
             using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(file)))
             {
                 JsonElement root = doc.RootElement;
-                data.Fish = root.GetProperty("fish").EnumerateArray().Select(e => e.GetInt32()).ToArray();
+                foreach (JsonElement f in root.GetProperty("fish").EnumerateArray())
+                    data.Fish.Add(new[] { f.GetProperty("itemId").GetInt32() }.Concat(f.GetProperty("pattern").EnumerateArray().Select(m => m.GetInt32()))
+                        .Concat(new[] { f.GetProperty("stamina").GetInt32() }).ToArray());
                 foreach (JsonElement r in root.GetProperty("recipes").EnumerateArray())
                 {
                     data.Recipes.Add(new[] { r.GetProperty("id").GetInt32(), r.GetProperty("itemId").GetInt32() });
@@ -265,12 +268,12 @@ namespace GameServer
         //////////////// fishing ////////////////
 
         /// <summary>
-        /// A cast (true) hooks one of the data set's fish: Int32 fish id, 4 Int16 modes, Int16 stamina, a 4-character
+        /// A cast (true) hooks one of the data set's fish: Int32 fish id, its 4 Int16 modes and Int16 stamina, a 4-character
         /// key for the catch proof. Reeling in (false) drops the fish and is not answered.
         /// </summary>
         void OnFishingStart(bool start)
         {
-            if (!start || mServer.Casual.Fish.Length == 0)
+            if (!start || mServer.Casual.Fish.Count == 0)
             {
                 mFishId = 0;
                 return;
@@ -278,11 +281,12 @@ namespace GameServer
             PacketWriter p = new PacketWriter().Command(ServerPacket.FISHING_START);
             lock (sRandom)
             {
-                mFishId = mServer.Casual.Fish[sRandom.Next(mServer.Casual.Fish.Length)];
+                int[] fish = mServer.Casual.Fish[sRandom.Next(mServer.Casual.Fish.Count)];
+                mFishId = fish[0];
                 mFishKey = Convert.ToHexString(RandomNumberGenerator.GetBytes(2)).ToLowerInvariant();
                 p.Int32(mFishId);
-                for (int i = 0; i < 4; i++) p.Int16(sRandom.Next(4));
-                p.Int16(100 + sRandom.Next(100)).Bytes(Encoding.UTF8.GetBytes(mFishKey));
+                for (int i = 1; i <= 5; i++) p.Int16(fish[i]);
+                p.Bytes(Encoding.UTF8.GetBytes(mFishKey));
             }
             Send(p);
         }

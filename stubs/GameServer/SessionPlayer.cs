@@ -34,7 +34,8 @@ namespace GameServer
 
         /// <summary>
         /// INVENTORY_DETAIL (detail id, inventory, index) → ITEM_DETAIL: the request's id, the item id and type, no colour,
-        /// upgrade, expiry or price, no requirements, bonuses or specials (item id 0 when the slot is empty).
+        /// upgrade, expiry or price, level 0, both genders and the character's job allowed (the tooltip reads the first
+        /// of each), no bonuses or specials (item id 0 when the slot is empty).
         /// </summary>
         void SendInventoryDetail(int detailId, int type, int index)
         {
@@ -42,7 +43,7 @@ namespace GameServer
             lock (mServer.Store) item = InventoryItem(type, index);
             PacketWriter p = new PacketWriter().Command(ServerPacket.ITEM_DETAIL).BeginLength().Int32(detailId)
                 .Int32(item == null ? 0 : item.ItemId).Byte(item == null ? 0 : item.Type).Int32(0).Int16(0).Int64(0).Int32(0)
-                .Byte((int)Impact.NONE).Int16(0).Bool(false).Byte(0).Byte(0).Byte(0).Byte(0);
+                .Byte((int)Impact.NONE).Int16(0).Bool(false).Byte(2).Byte((int)Gender.MALE).Byte((int)Gender.FEMALE).Byte(1).Int16(mCharacter.Job).Byte(0).Byte(0);
             if (item != null && (item.Type == (int)ItemType.WEAPON || item.Type == (int)ItemType.ARMOR)) p.Byte(0);
             Send(p.EndLength());
         }

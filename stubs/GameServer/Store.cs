@@ -37,6 +37,8 @@ namespace GameServer
         public int[] Equipment = new int[24];
         public List<Item> Inventory = new List<Item>();
         public int X, Y, Direction;
+        /// <summary>The character ids of the friends (both ways).</summary>
+        public HashSet<int> Friends = new HashSet<int>();
         public List<LandObject> Land = new List<LandObject>();
         /// <summary>True once the character has entered the world.</summary>
         public bool Entered;
@@ -214,5 +216,11 @@ namespace GameServer
         }
 
         public int NextCharacterId() { lock (this) return mNextCharacter++; }
+
+        /// <summary>The character with that id, or null.</summary>
+        public Character CharacterById(int id)
+        {
+            lock (this) return mById.Values.SelectMany(a => a.Slots).FirstOrDefault(c => c != null && c.Id == id);
+        }
     }
 }

@@ -12,6 +12,25 @@ namespace Game.Tests
             get { return Core.GameManager.GetBundle<Game.GameBundle.GameBundle>().GetController<Game.GameBundle.Controller.SceneController>().GetScene<MapScene>(); }
         }
 
+        /// <summary>Whether the main bag holds the item.</summary>
+        static bool HasItem(int itemId)
+        {
+            Game.GameBundle.DataModel.InventoryManager inventory = Map.GetInventoryManager();
+            for (int i = 0; i < inventory.GetSize(Game.GameBundle.DataModel.InventoryType.MAIN); i++)
+                if (inventory.GetItem(Game.GameBundle.DataModel.InventoryType.MAIN, i)?.Id == itemId) return true;
+            return false;
+        }
+
+        /// <summary>How many of the item the main bag holds.</summary>
+        static int Amount(int itemId)
+        {
+            Game.GameBundle.DataModel.InventoryManager inventory = Map.GetInventoryManager();
+            int amount = 0;
+            for (int i = 0; i < inventory.GetSize(Game.GameBundle.DataModel.InventoryType.MAIN); i++)
+                if (inventory.GetItem(Game.GameBundle.DataModel.InventoryType.MAIN, i)?.Id == itemId) amount += inventory.GetItem(Game.GameBundle.DataModel.InventoryType.MAIN, i).Amount;
+            return amount;
+        }
+
         /// <summary>Into the world, then the server sends the player to the data set's land map, the yard.</summary>
         void EnterYard(string email, string name)
         {
@@ -22,24 +41,85 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void EnteringTheLandMapStartsTheCasualSystemAndTheFarm()
+        public void EnteringTheLandMapStartsTheCasualSystemAndSpawnsTheLandsUnits()
         {
-            EnterYard("land@example.com", "Lander");
+            EnterWorld("land@example.com", "Lander");
+            Assert.Null(GameObject.Find("PointerManager"));
+            // the character's land: a finished house, a growing plant and a chair
+            lock (Backend.Store)
+                foreach (GameServer.Character c in Backend.Store.SignIn("land@example.com").Slots)
+                    if (c != null)
+                    {
+                        c.Land.Add(new GameServer.LandObject { Id = 901, Type = 256, X = 1, Y = 1, Data = (System.Collections.Hashtable)Libraries.JSON.JsonDecode("{\"itemId\":6,\"buildingState\":0,\"buildingType\":0,\"showState\":2}") });
+                        c.Land.Add(new GameServer.LandObject { Id = 902, Type = 256, X = 5, Y = 1, Data = (System.Collections.Hashtable)Libraries.JSON.JsonDecode("{\"itemId\":7,\"buildingState\":1,\"buildingType\":1}") });
+                        c.Land.Add(new GameServer.LandObject { Id = 903, Type = 128, X = 5, Y = 4, Data = (System.Collections.Hashtable)Libraries.JSON.JsonDecode("{\"itemId\":5}") });
+                    }
+            WaitFor(() => Backend.WarpToLand("Lander", "yard"), 10f, "the player sent to the yard");
             WaitFor(() => GameObject.Find("PointerManager") != null, 15f, "the casual pointer");
             WaitForScreen("OpenFarmPanel(Clone)");
+            Game.GameBundle.Map.MapWorld world = Map.cMap.GetMapWorld();
+            WaitFor(() => world.HasUnit(Game.GameBundle.DataModel.Unit.UnitType.FURNITURE, 903), 10f, "the chair");
+            Assert.IsType<Game.CasualBundle.DataModel.Building.House.House>(world.GetUnit<Game.GameBundle.DataModel.Unit.BaseUnit>(Game.GameBundle.DataModel.Unit.UnitType.BUILDING, 901));
+            Assert.IsType<Game.CasualBundle.DataModel.Building.Plant.Plant>(world.GetUnit<Game.GameBundle.DataModel.Unit.BaseUnit>(Game.GameBundle.DataModel.Unit.UnitType.BUILDING, 902));
+            Assert.Equal(5, world.GetUnit<Game.GameBundle.DataModel.Unit.BaseUnit>(Game.GameBundle.DataModel.Unit.UnitType.FURNITURE, 903).Tile.x);
         }
     
         [Fact]
         public void FishingByTheRiverLandsTheCatchInTheInventory()
         {
             EnterYard("fish@example.com", "Fisher");
-            System.Console.WriteLine("TILE " + Map.GetPlayer().Tile.x + "," + Map.GetPlayer().Tile.y + " dir " + Map.GetPlayer().Direction);
+            // a step along the river bank: the player faces the water and the cast button shows
             EngineHost.BeginDrag("UI/JoyPanel(Clone)", 30, -30);
             Wait(0.5f);
             EngineHost.EndDrag();
-            Wait(1f);
-            System.Console.WriteLine("TILE " + Map.GetPlayer().Tile.x + "," + Map.GetPlayer().Tile.y + " dir " + Map.GetPlayer().Direction);
-            System.Console.WriteLine(Screen);
+            WaitFor(() => EngineHost.Find("UI/FishingStartPanel(Clone)/BaitButton") != null && EngineHost.Find("UI/FishingStartPanel(Clone)/BaitButton").activeInHierarchy, 5f, "the cast button");
+            Click("UI/FishingStartPanel(Clone)/BaitButton");
+            WaitForScreen("FishingReelPanel(Clone)");
+            Animator animator = Map.GetPlayer().Object.GetComponentInChildren<Animator>();
+            WaitFor(() => animator.IsTriggerSet("FishingBait"), 12f, "the bite");
+            EngineHost.Press("UI/FishingReelPanel(Clone)/ReelButton");
+            WaitForScreen("ตกปลาสำเร็จ", 150f);
+            Assert.Contains("Carp", Screen);
+            Assert.True(HasItem(8), "the carp in the bag");
+        }
+    
+        [Fact]
+        public void CraftingAChairTakesTheHerbsAndAddsTheChair()
+        {
+            EnterWorld("craft@example.com", "Crafter");
+            Click("UI/ShortcutPanel(Clone)/CasualInteractiveButton");
+            WaitForScreen("CraftListSlot(Clone)");
+            Assert.Contains("NameText \"Chair\"", Screen);
+            Click("UI/CraftListPanel(Clone)/ItemList/Container/CraftListSlot(Clone)");
+            WaitForScreen("CraftRequiredItemSlot(Clone)");
+            Assert.Contains("Herb", Screen);
+            Assert.Contains("3/2", Screen.Replace(" ", ""));
+            Click("UI/CraftDetailPanel(Clone)/CraftButton");
+            WaitFor(() => HasItem(5), 10f, "the chair in the bag");
+            Assert.Equal(1, Amount(2));
+        }
+    
+        [Fact]
+        public void AnAnimalFromTheLivestockBagGoesIntoAStable()
+        {
+            EnterWorld("farm@example.com", "Farmer");
+            // the character owns a calf (ItemType PET, LiveStockType MAMMAL) and hay (PET_ITEM, FEED)
+            lock (Backend.Store)
+                foreach (GameServer.Character c in Backend.Store.SignIn("farm@example.com").Slots)
+                    if (c != null)
+                    {
+                        c.Inventory.Add(new GameServer.Item { Index = 10, ItemId = 9, Type = 9, SubType = 0, Amount = 1 });
+                        c.Inventory.Add(new GameServer.Item { Index = 11, ItemId = 10, Type = 10, SubType = 4, Amount = 2 });
+                    }
+            WaitFor(() => Backend.WarpToLand("Farmer", "yard"), 10f, "the player sent to the yard");
+            WaitForScreen("OpenFarmPanel(Clone)");
+            Click("UI/OpenFarmPanel(Clone)/Toggle");
+            WaitForScreen("MammalFarmPanel(Clone)");
+            Click("UI/MammalFarmPanel(Clone)/Panel/AButton");
+            WaitForScreen("LiveStockInventoryPanel(Clone)");
+            EngineHost.Drag("UI/LiveStockInventoryPanel(Clone)/SlotList/Container/InventorySlot(Clone)", "UI/LiveStockPanel(Clone)/Stables/Container/ItemtypeSlot(Clone)");
+            Wait(0.5f);
+            Assert.Contains("ItemIcon <calf>", Screen);
         }
     }
 }

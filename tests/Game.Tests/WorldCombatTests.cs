@@ -50,7 +50,7 @@ namespace Game.Tests
             Click(MINI_INV + "SlotList/Container/InventorySlot(Clone)");
             WaitFor(() => Map.GetEquipment()[(int)PlayerEquipmentType.HAT].Id == 4, 10f, "the hat on");
             WaitForScreen("BG <icon_HAT>\n        Icon <leather_hat>");
-            WaitFor(() => Map.GetPlayer().View.Equipment.GetSlot(PlayerEquipmentType.HAT).Id == 4, 10f, "the hat on the player " + Map.GetPlayer().View.Equipment.GetSlot(PlayerEquipmentType.UPPER).Id);
+            WaitFor(() => Map.GetPlayer().View.Equipment.GetSlot(PlayerEquipmentType.HAT).Id == 4, 10f, "the hat on the player");
             Assert.Equal(4, Stored("Hatter").Equipment[0]);
             Assert.DoesNotContain(Stored("Hatter").Inventory, i => i.ItemId == 4);
         }
@@ -75,8 +75,29 @@ namespace Game.Tests
         {
             EnterWorld("je-skill@example.com", "Caster");
             OpenMenu("SkillButton", "SkillBoard(Clone)");
-            WaitForScreen("SkillBoardSlot(Clone)");
-            System.IO.File.WriteAllText("/tmp/je/k1.txt", Screen);
+            WaitForScreen("NameText \"Skill TRA001\"\n          LevelText \"LV.1\"");
+            Click("UI/SkillBoard(Clone)/SkillSlot/Board/SkillBoardSlot(Clone)/Toggle");
+            WaitForScreen("SkillName \"Skill TRA001 2\"");
+            Click("UI/SkillBoard(Clone)/SkillPoint/UpSkillButton");
+            WaitForScreen("AlertPanel(Clone)");
+            Click(ALERT_OK);
+            WaitForScreen("NameText \"Skill TRA001\"\n          LevelText \"LV.2\"");
+            Assert.Contains("ValueText \"2\"", Screen);
+            Assert.Equal(2, Stored("Caster").JobPoint);
+
+            // The shortcut tab: the skill goes onto the wheel's first slot and is saved for the character.
+            EngineHost.Click(EngineHost.Find("UI/SkillPanel(Clone)/ClassList/Container").transform.GetChild(1).gameObject);
+            WaitForScreen("AssignSkillSlot(Clone)");
+            EngineHost.Drag("UI/AssignSkillPanel(Clone)/SkillList/Container/AssignSkillSlot(Clone)", "UI/AssignSkillPanel(Clone)/SkillWheel/Preset1/ShortcutSlot(Clone)");
+            Click("UI/SkillPanel(Clone)/CloseButton");
+            Assert.Equal("0,0,0,0", Service.SystemResource.Instance.GetConfigString(Map.GetPlayerStatus().CharId + "_shortcut_2_0_0-0").Replace(" ", ""));
+
+            Click("UI/SwitchTarget(Clone)");
+            Monster slime = (Monster)Map.GetTarget();
+            Click("UI/ShortcutPanel(Clone)/SkillWheel/Preset1/ShortcutSlot(Clone)");
+            WaitFor(() => Map.State == Game.GameBundle.Scene.ActionState.CAST, 5f, "the cast");
+            WaitFor(() => slime.Status.HP == 10 && Map.State == Game.GameBundle.Scene.ActionState.IDLE, 10f, "the skill's hit");
+            WaitFor(() => Map.GetPanel<Game.GameBundle.UI.Shortcut.ShortcutPanel>().GetSlot(0, 0).IsCooldown, 5f, "the skill's cooldown on the wheel");
         }
 
         [Fact]
@@ -100,6 +121,39 @@ namespace Game.Tests
             Assert.Equal(0, Map.GetPlayerStatus().HP);
             Click("UI/PlayerDeathPanel(Clone)/ButtonGroup/WorldCheckPointButton");
             WaitFor(() => Map.GetPlayerStatus().HP == 100 && !Screen.Contains("PlayerDeathPanel(Clone)"), 10f, "the player back");
+        }
+
+        [Fact]
+        public void DoubleTapOnTheBoardTakesTheShirtOffIntoTheBag()
+        {
+            EnterWorld("je-unequip@example.com", "Undress");
+            OpenMenu("EquipmentButton", "EquipmentBoard(Clone)");
+            GameObject upper = EngineHost.Find("UI/EquipmentBoard(Clone)/EquipmentSlotList").transform.GetChild((int)PlayerEquipmentType.UPPER).gameObject;
+            EngineHost.Click(upper);
+            Wait(0.05f);
+            EngineHost.Click(upper);
+            WaitFor(() => Map.GetEquipment()[(int)PlayerEquipmentType.UPPER].Id == 0, 10f, "the shirt off");
+            WaitForScreen("BG <icon_UPPER>\n        Icon\n");
+            Assert.Contains(Stored("Undress").Inventory, i => i.ItemId == 6002 && i.EquipMask == (int)PlayerEquipmentTypeMask.UPPER);
+            WaitFor(() => Map.GetPlayer().View.Equipment.GetSlot(PlayerEquipmentType.UPPER).Id == 0, 10f, "the shirt off the player");
+        }
+
+        [Fact]
+        public void ReviveWithCrystalCostsTheCrystalAndClosesTheDeathPanel()
+        {
+            EnterWorld("je-revive@example.com", "Phoenix");
+            Click("UI/SwitchTarget(Clone)");
+            Click("UI/SwitchTarget(Clone)");
+            WaitForScreen("Name \"Wolf\"");
+            for (int i = 0; i < 3; i++) Attack();
+            WaitForScreen("PlayerDeathPanel(Clone)");
+            Assert.Contains("Value \"10\"", Screen);
+            Click("UI/PlayerDeathPanel(Clone)/ButtonGroup/ReviveButton");
+            WaitForScreen("AlertPanel(Clone)");
+            Click(ALERT_OK);
+            WaitFor(() => Map.GetPlayerStatus().HP == 100 && Map.GetAccount().Crystal == 90, 10f, "revived for 10 crystal");
+            Assert.DoesNotContain("PlayerDeathPanel(Clone)", Screen);
+            Assert.Contains("CrystalValue \"90\"", Screen);
         }
     }
 }

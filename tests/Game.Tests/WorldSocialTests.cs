@@ -1,5 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Net.Sockets;
+using System.Threading;
 using GameServer;
 using UnityEngine;
 using Xunit;
@@ -21,6 +25,18 @@ namespace Game.Tests
             Console.WriteLine(Screen);
         }
 
+        [Fact]
+        public void ScreenAnnouncementOfTheServerShowsAfterTheMapBanner()
+        {
+            EnterWorld("jf-news@example.com", "Reader");
+            WaitForScreen("Title \"Meadow\"", 5f);
+            WaitFor(() => !Screen.Contains("AnnouncementPanel(Clone)"), 10f, "the map banner gone");
+            Backend.Announce("Festival", "Double gold tonight", 1000);
+            WaitForScreen("Title \"Festival\"", 5f);
+            Assert.Contains("SubTitle \"Double gold tonight\"", Screen);
+            WaitFor(() => !Screen.Contains("AnnouncementPanel(Clone)"), 10f, "the announcement gone");
+        }
+
         static Game.GameBundle.Scene.MapScene Map
         {
             get { return Core.GameManager.GetBundle<Game.GameBundle.GameBundle>().GetController<Game.GameBundle.Controller.SceneController>().GetScene<Game.GameBundle.Scene.MapScene>(); }
@@ -37,6 +53,101 @@ namespace Game.Tests
             WaitFor(() => Map.GetPlayer() != null && Map.GetPlayer().Tile != null, 5f, "the player respawned");
             Assert.Equal(6, Map.GetPlayer().Tile.x);
             Assert.Equal(6, Map.GetPlayer().Tile.y);
+        }
+
+        /// <summary>
+        /// A second player in the world on a raw connection as the client speaks it (auth block, channel join, the
+        /// way into the world); it keeps what the server sends it.
+        /// </summary>
+        sealed class OtherPlayer : IDisposable
+        {
+            readonly TcpClient mClient = new TcpClient();
+            readonly List<byte> mReceived = new List<byte>();
+            public readonly int Id;
+
+            public OtherPlayer(string email, string name)
+            {
+                Account account = Backend.Store.SignIn(email);
+                Character c = new Character { Id = Backend.Store.NextCharacterId(), Name = name, Entered = true };
+                lock (Backend.Store)
+                {
+                    account.Slots[0] = c;
+                    account.SlotState[0] = 2;
+                }
+                Id = c.Id;
+                mClient.Connect(Server, Backend.GamePort);
+                Send(new PacketWriter().Fixed(account.Id.ToString(), 50).Fixed(account.AuthPassword, 50)
+                    .Command(Commands.Channel("CHANNEL_JOIN")).Byte(0).Byte(0)
+                    .Command(Commands.Game("ACTIVE_PLAYER")).Byte(0).Command(Commands.Game("WARP")).Command(Commands.Game("SPAWN_PLAYER_END")));
+                new Thread(() =>
+                {
+                    byte[] buffer = new byte[4096];
+                    int read;
+                    try { while ((read = mClient.GetStream().Read(buffer, 0, buffer.Length)) > 0) lock (mReceived) mReceived.AddRange(buffer.Take(read)); }
+                    catch (Exception) { }
+                }) { IsBackground = true }.Start();
+            }
+
+            public void Send(PacketWriter packet) { mClient.GetStream().Write(packet.ToArray()); }
+
+            /// <summary>Whether the server sent it these bytes in a row.</summary>
+            public bool Received(PacketWriter bytes)
+            {
+                byte[] b = bytes.ToArray();
+                lock (mReceived)
+                    for (int i = 0; i + b.Length <= mReceived.Count; i++)
+                        if (mReceived.Skip(i).Take(b.Length).SequenceEqual(b)) return true;
+                return false;
+            }
+
+            public void Dispose() { mClient.Close(); }
+        }
+
+        const string COMMUNITY = "UI/CommunityPlayerListPanel(Clone)/";
+
+        /// <summary>Buddy's row in the shown community list.</summary>
+        static GameObject BuddySlot()
+        {
+            foreach (Transform slot in EngineHost.Find(COMMUNITY + "PlayerList/Container").transform)
+                if (slot.gameObject.activeSelf && Child(slot.gameObject, "NameText").GetComponent<UnityEngine.UI.Text>().text == "Buddy") return slot.gameObject;
+            return null;
+        }
+
+        static void Click(GameObject go)
+        {
+            EngineHost.Click(go);
+            Wait(Host.STEP);
+        }
+
+        [Fact]
+        public void AddAFriendFromTheCommunityListThenSeeItOfflineAndRemoveIt()
+        {
+            EnterWorld("jf-friend@example.com", "Friendly");
+            int me = Map.GetPlayerStatus().CharId;
+            OtherPlayer buddy = new OtherPlayer("jf-buddy@example.com", "Buddy");
+            Wait(1f);
+            Click("UI/MainMenuPanel(Clone)/ContentMain/CommunityButton");
+            WaitForScreen("NameText \"Buddy\"", 5f);
+            Click(BuddySlot());
+            Click(COMMUNITY + "UnitMenuList/FriendAddButton");
+            WaitForScreen("AlertPanel(Clone)");
+            Click(ALERT_OK);
+            WaitFor(() => buddy.Received(new PacketWriter().Byte(1).Int32(me).String16("Friendly")), 5f, "the invite on Buddy's side");
+            buddy.Send(new PacketWriter().Command(Commands.Game("GROUP_ACCEPT")).Byte(1).Int32(me).Bool(true));
+            WaitFor(() => Backend.Store.CharacterById(me).Friends.Contains(buddy.Id), 5f, "the friendship");
+            buddy.Dispose();
+            Wait(1f);
+
+            Click(COMMUNITY + "MenuList/FriendButton");
+            WaitForScreen("NameText \"Buddy\"", 5f);
+            Assert.Equal(Settings.ColorSettings.MENU_INACTIVE_COLOR, Child(BuddySlot(), "NameText").GetComponent<UnityEngine.UI.Text>().color);
+
+            Click(BuddySlot());
+            Click(COMMUNITY + "UnitMenuList/FriendRemoveButton");
+            WaitForScreen("AlertPanel(Clone)");
+            Click(ALERT_OK);
+            WaitFor(() => !Screen.Contains("NameText \"Buddy\""), 5f, "Buddy gone from the friends");
+            Assert.Empty(Backend.Store.CharacterById(me).Friends);
         }
     }
 }

@@ -2667,8 +2667,8 @@ namespace Game.GameBundle.Controller
 		}
 		public int ParseAnnounmentPickItem(DataBuffer data)
 		{
-			// The item id is read to consume the 4 bytes. No event is raised for it.
 			int itemId = data.ReadInt32();
+			mPacketEvent.AnnounmentPickItem(itemId);
 			return 4;
 		}
 		public int ParseLootItem(DataBuffer data)

@@ -70,8 +70,9 @@ namespace Game.GameBundle.Network
 				{
 					result = packet.Parse(buffer);
 				}
-				catch (Exception e)
-				{ System.Console.WriteLine("DBGJE " + e); }
+				catch (Exception)
+				{
+				}
 				switch (result)
 				{
 					case Packet.FAIL:

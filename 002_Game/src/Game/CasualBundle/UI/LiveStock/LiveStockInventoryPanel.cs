@@ -205,7 +205,7 @@ namespace Game.CasualBundle.UI.LiveStock
             
             InventoryIterator[] iterators = mInventoryManager.FindAll((ItemInventory item) =>
             {
-                return item.SubType == (int)type;
+                return (item.Type == ItemType.PET || item.Type == ItemType.PET_ITEM) && item.SubType == (int)type;
             });
 
             mAmountMax.text = mSlotSize[0].ToString();
