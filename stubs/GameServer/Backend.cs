@@ -42,6 +42,13 @@ namespace GameServer
             return session != null && session.WarpToLand(map);
         }
 
+        /// <summary>The server opens the named character's land for decorating (LAND_ACTION EDIT); false when the player is not on a land map.</summary>
+        public bool EditLand(string character)
+        {
+            Session session = mGame.Sessions().FirstOrDefault(s => s.InWorld && s.Character.Name == character);
+            return session != null && session.EditLand();
+        }
+
         /// <summary>Closes the game connection of the named character's player, as a server going away does.</summary>
         public bool Disconnect(string character)
         {

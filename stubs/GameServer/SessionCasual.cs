@@ -113,6 +113,14 @@ namespace GameServer
             return InWorld && mServer.Casual.LandMaps.ContainsKey(map) && WarpTo(map);
         }
 
+        /// <summary>LAND_ACTION EDIT (1): the land's decorate mode; false off a land map.</summary>
+        public bool EditLand()
+        {
+            if (LandType() == 0) return false;
+            Send(new PacketWriter().Command(ServerPacket.LAND_ACTION).Int16(1));
+            return true;
+        }
+
         //////////////// inventory ////////////////
 
         int Held(int itemId)

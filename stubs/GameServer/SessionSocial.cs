@@ -33,6 +33,10 @@ namespace GameServer
             else if (command == Commands.Game("GROUP_INVITE")) OnGroupInvite(body[2], Encoding.UTF8.GetString(body, 5, BitConverter.ToInt16(body, 3)));
             else if (command == Commands.Game("GROUP_ACCEPT")) OnGroupAccept(body[0], BitConverter.ToInt32(body, 1), body[5] != 0);
             else if (command == Commands.Game("GROUP_DELETE")) OnGroupDelete(body[0], BitConverter.ToInt32(body, 1));
+            else if (command == Commands.Game("PARTY_UPDATE_LEADER")) OnPartyUpdateLeader(BitConverter.ToInt32(body, 0));
+            else if (command == Commands.Game("TRADE_REQUEST")) OnTradeRequest(BitConverter.ToInt32(body, 0));
+            else if (command == Commands.Game("TRADE_ACCEPT")) OnTradeAccept(BitConverter.ToInt32(body, 0));
+            else if (command == Commands.Game("TRADE_END")) OnTradeEnd();
             else return false;
             return true;
         }
@@ -106,9 +110,9 @@ namespace GameServer
             if (p.Length > 0) Send(p);
         }
 
-        //////////////// groups: 0 all (the players in the world), 1 friends ////////////////
+        //////////////// groups: 0 all (the players in the world), 1 friends, 2 the party ////////////////
 
-        const int GroupAll = 0, GroupFriend = 1;
+        const int GroupAll = 0, GroupFriend = 1, GroupParty = 2;
 
         /// <summary>The group invites this player has had and not answered: group type → the inviter's character id.</summary>
         readonly Dictionary<int, int> mInvites = new Dictionary<int, int>();
@@ -144,6 +148,8 @@ namespace GameServer
                     count++;
                 }
             }
+            else if (type == GroupParty && mParty != null)
+                foreach (Character member in PartyCharacters()) { WritePartyMember(p, loadId, member); count++; }
             Send(p.Command(ServerPacket.GROUP_MEMBER_COUNT).Int32(loadId).Byte(type).Int16(count));
         }
 
@@ -151,8 +157,9 @@ namespace GameServer
         void OnGroupInvite(int type, string name)
         {
             Session target = mServer.InWorld(Channel, this).FirstOrDefault(s => string.Equals(s.Character.Name, name, StringComparison.OrdinalIgnoreCase));
-            if (target == null || type != GroupFriend) return;
-            lock (mServer.Store) if (mCharacter.Friends.Contains(target.Character.Id)) return;
+            if (target == null || (type != GroupFriend && type != GroupParty)) return;
+            lock (mServer.Store) if (type == GroupFriend && mCharacter.Friends.Contains(target.Character.Id)) return;
+            if (type == GroupParty && (target.mParty != null || (mParty != null && (mParty.Leader != mCharacter.Id || mParty.Members.Count >= PartyMax)))) return;
             lock (target.mInvites) target.mInvites[type] = mCharacter.Id;
             target.Send(new PacketWriter().Command(ServerPacket.GROUP_INVITE).BeginLength().Byte(type).Int32(mCharacter.Id)
                 .String16(mCharacter.Name).Byte(mCharacter.Job).Int16(mCharacter.Level).EndLength());
@@ -169,6 +176,7 @@ namespace GameServer
             }
             Session inviter = InWorldSession(id);
             if (!accept || inviter == null) return;
+            if (type == GroupParty) { JoinParty(inviter); return; }
             lock (mServer.Store)
             {
                 mCharacter.Friends.Add(id);
@@ -181,6 +189,7 @@ namespace GameServer
         /// <summary>A friend removed on both sides: GROUP_DELETE (byte type, Int32 id) to each.</summary>
         void OnGroupDelete(int type, int id)
         {
+            if (type == GroupParty) { OnPartyDelete(id); return; }
             if (type != GroupFriend) return;
             Character friend = mServer.Store.CharacterById(id);
             lock (mServer.Store)
@@ -191,6 +200,157 @@ namespace GameServer
             Send(new PacketWriter().Command(ServerPacket.GROUP_DELETE).Byte(type).Int32(id));
             Session other = InWorldSession(id);
             if (other != null) other.Send(new PacketWriter().Command(ServerPacket.GROUP_DELETE).Byte(type).Int32(mCharacter.Id));
+        }
+
+        //////////////// the party ////////////////
+
+        const int PartyMax = 4;
+
+        /// <summary>A party: its leader's character id and the members' ids (the leader among them), shared by the members' sessions.</summary>
+        sealed class Party
+        {
+            public int Leader;
+            public readonly List<int> Members = new List<int>();
+        }
+
+        /// <summary>The party this player is in, or null.</summary>
+        Party mParty;
+
+        /// <summary>The party's characters, the leader last.</summary>
+        List<Character> PartyCharacters()
+        {
+            Party party = mParty;
+            if (party == null) return new List<Character>();
+            lock (party) return party.Members.OrderBy(id => id == party.Leader).Select(id => mServer.Store.CharacterById(id)).Where(c => c != null).ToList();
+        }
+
+        /// <summary>GROUP_MEMBER of a party member: the common part, then gender, leader, HP and MP, APP, EQP.</summary>
+        PacketWriter WritePartyMember(PacketWriter p, int loadId, Character c)
+        {
+            p.Command(ServerPacket.GROUP_MEMBER).BeginLength().Int32(loadId).Byte(GroupParty).Int32(c.Id).String16(c.Name)
+                .Int16(c.Level).Byte(c.Job).Bool(InWorldSession(c.Id) != null || c == mCharacter).Byte(c.Gender).Bool(mParty.Leader == c.Id)
+                .Int32(c.MaxHp).Int32(c.Hp).Int32(c.MaxMp).Int32(c.Mp).Bytes(c.Appearance);
+            foreach (int value in c.Equipment) p.Int32(value);
+            return p.EndLength();
+        }
+
+        /// <summary>
+        /// An accepted party invite: the inviter's party (a new one, led by the inviter) takes this player in; this
+        /// player gets every member (itself too), each other member gets this player (GROUP_MEMBER, load id 0).
+        /// </summary>
+        void JoinParty(Session inviter)
+        {
+            if (mParty != null) return;
+            Party party = inviter.mParty ?? new Party { Leader = inviter.Character.Id };
+            lock (party)
+            {
+                if (party.Members.Count >= PartyMax) return;
+                if (party.Members.Count == 0) party.Members.Add(inviter.Character.Id);
+                party.Members.Add(mCharacter.Id);
+            }
+            inviter.mParty = mParty = party;
+            PacketWriter all = new PacketWriter();
+            foreach (Character member in PartyCharacters()) WritePartyMember(all, 0, member);
+            Send(all);
+            foreach (Session other in PartySessions())
+            {
+                PacketWriter p = other.WritePartyMember(new PacketWriter(), 0, mCharacter);
+                // A new party's leader gets its own record too (the leader mark, its own slot).
+                if (other == inviter && party.Members.Count == 2) other.WritePartyMember(p, 0, other.Character);
+                other.Send(p);
+            }
+        }
+
+        /// <summary>The sessions in the world of the party's other members.</summary>
+        List<Session> PartySessions()
+        {
+            Party party = mParty;
+            if (party == null) return new List<Session>();
+            int[] ids;
+            lock (party) ids = party.Members.ToArray();
+            return ids.Where(id => id != mCharacter.Id).Select(InWorldSession).Where(s => s != null).ToList();
+        }
+
+        /// <summary>
+        /// GROUP_DELETE of the party: this player's own id leaves, another's is a kick by the leader. The one who
+        /// goes gets GROUP_DELETE -1 (the whole party), the rest its id; a party of one is over (-1 to the last);
+        /// a leader who left hands the lead to the first member left (PARTY_UPDATE_LEADER).
+        /// </summary>
+        void OnPartyDelete(int id)
+        {
+            Party party = mParty;
+            if (party == null || (id != mCharacter.Id && party.Leader != mCharacter.Id)) return;
+            Session gone = id == mCharacter.Id ? this : InWorldSession(id);
+            bool over, newLeader = false;
+            lock (party)
+            {
+                if (!party.Members.Remove(id)) return;
+                over = party.Members.Count < 2;
+                if (party.Leader == id && party.Members.Count > 0) { party.Leader = party.Members[0]; newLeader = true; }
+            }
+            if (gone != null)
+            {
+                gone.mParty = null;
+                gone.Send(new PacketWriter().Command(ServerPacket.GROUP_DELETE).Byte(GroupParty).Int32(-1));
+            }
+            List<Session> rest;
+            lock (party) rest = party.Members.Select(InWorldSession).Where(s => s != null).ToList();
+            foreach (Session other in rest)
+            {
+                PacketWriter p = new PacketWriter().Command(ServerPacket.GROUP_DELETE).Byte(GroupParty).Int32(over ? -1 : id);
+                if (newLeader && !over) p.Command(ServerPacket.PARTY_UPDATE_LEADER).Int32(party.Leader);
+                if (over) other.mParty = null;
+                other.Send(p);
+            }
+        }
+
+        /// <summary>The leader hands the lead to a member: PARTY_UPDATE_LEADER (Int32 id) to every member.</summary>
+        void OnPartyUpdateLeader(int id)
+        {
+            Party party = mParty;
+            if (party == null) return;
+            lock (party)
+            {
+                if (party.Leader != mCharacter.Id || !party.Members.Contains(id)) return;
+                party.Leader = id;
+            }
+            byte[] leader = new PacketWriter().Command(ServerPacket.PARTY_UPDATE_LEADER).Int32(id).ToArray();
+            Send(leader);
+            foreach (Session other in PartySessions()) other.Send(leader);
+        }
+
+        //////////////// trade: the request and its answer ////////////////
+
+        /// <summary>The character id of the player this one asked to trade or trades with, or 0.</summary>
+        int mTradeWith;
+
+        /// <summary>TRADE_REQUEST (len, s16 name, Int32 id) to the player asked, in the world.</summary>
+        void OnTradeRequest(int playerId)
+        {
+            Session target = InWorldSession(playerId);
+            if (target == null || target.mTradeWith != 0) return;
+            mTradeWith = playerId;
+            target.Send(new PacketWriter().Command(ServerPacket.TRADE_REQUEST).BeginLength().String16(mCharacter.Name).Int32(mCharacter.Id).EndLength());
+        }
+
+        /// <summary>The request of that player accepted: TRADE_ACCEPT (len, s16 the other's name) to both.</summary>
+        void OnTradeAccept(int id)
+        {
+            Session requester = InWorldSession(id);
+            if (requester == null || requester.mTradeWith != mCharacter.Id || mTradeWith != 0) return;
+            mTradeWith = id;
+            requester.Send(new PacketWriter().Command(ServerPacket.TRADE_ACCEPT).BeginLength().String16(mCharacter.Name).EndLength());
+            Send(new PacketWriter().Command(ServerPacket.TRADE_ACCEPT).BeginLength().String16(requester.Character.Name).EndLength());
+        }
+
+        /// <summary>The trade called off: the other side gets TRADE_END (bool show the alert).</summary>
+        void OnTradeEnd()
+        {
+            Session other = mTradeWith == 0 ? null : InWorldSession(mTradeWith);
+            mTradeWith = 0;
+            if (other == null || other.mTradeWith != mCharacter.Id) return;
+            other.mTradeWith = 0;
+            other.Send(new PacketWriter().Command(ServerPacket.TRADE_END).Bool(true));
         }
 
         //////////////// announcements ////////////////

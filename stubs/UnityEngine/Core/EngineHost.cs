@@ -125,6 +125,13 @@ namespace UnityEngine
             ExecuteEvents.ExecuteHierarchy(source, data, ExecuteEvents.pointerUpHandler);
         }
 
+        /// <summary>A finger on the screen where the main camera shows the world point, in the phase (Began, Moved, Ended); Canceled lifts it.</summary>
+        public static void Touch(Vector3 world, TouchPhase phase)
+        {
+            Vector3 p = Camera.main.WorldToScreenPoint(world);
+            Input.SetTouches(phase == TouchPhase.Canceled ? null : new[] { new Touch { position = new Vector2(p.x, p.y), phase = phase } });
+        }
+
         /// <summary>Typing a line into an input field: its text is set, then Return ends the editing.</summary>
         public static void Type(string path, string text)
         {

@@ -1050,6 +1050,8 @@ namespace Game.GameBundle.Scene
 		private void OnSelectUnit(int evt, object[] arguments)
 		{
 			SetTarget(arguments.Length > 0 ? arguments[0] as BaseUnit : null);
+			// A tapped player (UnitMenuPanel 11) gets the unit menu; DisplayMenu skips the local player.
+			if (evt == UnitMenuPanel.EVENT_TARGET_PLAYER && mTarget is Player) GetPanel<UnitMenuPanel>().DisplayMenu(mTarget.Id, mTarget.Position);
 		}
 
 		private void OnSelectSelf(int evt, object[] arguments)

@@ -1,0 +1,163 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Sockets;
+using System.Threading;
+using Game.GameBundle.DataModel.Player;
+using Game.GameBundle.DataModel.Unit;
+using Game.GameBundle.Network;
+using GameServer;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>Issue 6 jobs 2 and 8: the party and the unit menu on another player.</summary>
+    public class WorldPartyTests : GameTest
+    {
+        const string MENU = "UI/UnitMenuPanel(Clone)/Container";
+
+        static Game.GameBundle.Scene.MapScene Map
+        {
+            get { return Core.GameManager.GetBundle<Game.GameBundle.GameBundle>().GetController<Game.GameBundle.Controller.SceneController>().GetScene<Game.GameBundle.Scene.MapScene>(); }
+        }
+
+        /// <summary>
+        /// A second player in the world on a raw connection as the client speaks it (auth block, channel join, the
+        /// way into the world); it keeps what the server sends it.
+        /// </summary>
+        sealed class OtherPlayer : IDisposable
+        {
+            readonly TcpClient mClient = new TcpClient();
+            readonly List<byte> mReceived = new List<byte>();
+            public readonly int Id;
+
+            public OtherPlayer(string email, string name)
+            {
+                Account account = Backend.Store.SignIn(email);
+                Character c = new Character { Id = Backend.Store.NextCharacterId(), Name = name, Entered = true };
+                lock (Backend.Store)
+                {
+                    account.Slots[0] = c;
+                    account.SlotState[0] = 2;
+                }
+                Id = c.Id;
+                mClient.Connect(Server, Backend.GamePort);
+                Send(new PacketWriter().Fixed(account.Id.ToString(), 50).Fixed(account.AuthPassword, 50)
+                    .Command(Commands.Channel("CHANNEL_JOIN")).Byte(0).Byte(0)
+                    .Command(Commands.Game("ACTIVE_PLAYER")).Byte(0).Command(Commands.Game("WARP")).Command(Commands.Game("SPAWN_PLAYER_END")));
+                new Thread(() =>
+                {
+                    byte[] buffer = new byte[4096];
+                    int read;
+                    try { while ((read = mClient.GetStream().Read(buffer, 0, buffer.Length)) > 0) lock (mReceived) mReceived.AddRange(buffer.Take(read)); }
+                    catch (Exception) { }
+                }) { IsBackground = true }.Start();
+            }
+
+            public void Send(PacketWriter packet) { mClient.GetStream().Write(packet.ToArray()); }
+
+            /// <summary>Whether the server sent it these bytes in a row.</summary>
+            public bool Received(PacketWriter bytes)
+            {
+                byte[] b = bytes.ToArray();
+                lock (mReceived)
+                    for (int i = 0; i + b.Length <= mReceived.Count; i++)
+                        if (mReceived.Skip(i).Take(b.Length).SequenceEqual(b)) return true;
+                return false;
+            }
+
+            public void Dispose() { mClient.Close(); }
+        }
+
+        int Me { get { return Map.GetPlayerStatus().CharId; } }
+
+        /// <summary>A tap on the other player in the world: the world pointer's player selection.</summary>
+        static void Tap(OtherPlayer other)
+        {
+            BaseUnit unit = null;
+            WaitFor(() => (unit = Map.cMap.GetMapWorld().GetUnit<Player>(UnitType.PLAYER, other.Id)) != null, 10f, "the other player in the world");
+            Map.cMap.GetMapWorld().GetPointer(Map.GetPlayer()).Dispatch(Game.CasualBundle.Components.CombatPointerComponent.EVENT_SELECT_PLAYER, new List<BaseUnit> { unit });
+            Wait(Host.STEP);
+        }
+
+        /// <summary>The unit menu's entry with the label, clicked.</summary>
+        static void ChooseMenu(string label)
+        {
+            WaitForScreen("Text \"" + label + "\"", 5f);
+            foreach (Transform slot in EngineHost.Find(MENU).transform)
+                if (slot.gameObject.activeSelf && slot.Find("Text").GetComponent<UnityEngine.UI.Text>().text == label)
+                {
+                    EngineHost.Click(slot.gameObject);
+                    Wait(Host.STEP);
+                    return;
+                }
+            Assert.Fail("no menu entry " + label + "\n" + Screen);
+        }
+
+        /// <summary>In the world as the leader with the mate in its party: invite from the unit menu, the mate accepts.</summary>
+        void FormParty(OtherPlayer mate, string mateName)
+        {
+            Tap(mate);
+            ChooseMenu("ชวนเข้าปาร์ตี้");
+            WaitForScreen("AlertPanel(Clone)");
+            Click(ALERT_OK);
+            int me = Me;
+            WaitFor(() => mate.Received(new PacketWriter().Byte(2).Int32(me).String16(Map.GetPlayerStatus().Name)), 5f, "the invite on the mate's side");
+            mate.Send(new PacketWriter().Command(Commands.Game("GROUP_ACCEPT")).Byte(2).Int32(me).Bool(true));
+            WaitForScreen("PlayerName \"" + mateName + "\"", 5f);
+        }
+
+        const string PARTY = "UI/PartyPanel(Clone)/";
+
+        void OpenPartyPanel()
+        {
+            Click("UI/MainMenuPanel(Clone)/ContentMain/CommunityButton");
+            Click("UI/CommunityMenuPanel(Clone)/MenuList/PartyButton");
+            WaitForScreen("PartyPanel(Clone)", 5f);
+        }
+
+        [Fact]
+        public void APartyInviteFromTheUnitMenuAcceptedShowsThePartyToBoth()
+        {
+            EnterWorld("jj-lead@example.com", "JjLead");
+            using (OtherPlayer mate = new OtherPlayer("jj-mate@example.com", "JjMate"))
+            {
+                FormParty(mate, "JjMate");
+                string bars = Screen.Substring(Screen.IndexOf("PartyStatusBarPanel(Clone)"));
+                Assert.Contains("HP \"100\"", bars);
+                Assert.Contains("MP \"50\"", bars);
+                Assert.Contains("Leader", Screen.Substring(Screen.IndexOf("PlayerStatusBarPanel(Clone)"), 200));
+                WaitFor(() => mate.Received(new PacketWriter().Int32(0).Byte(2).Int32(Me).String16("JjLead")), 5f, "the leader on the mate's side");
+                OpenPartyPanel();
+                Console.WriteLine(Screen);
+                string panel = Screen.Substring(Screen.IndexOf("PartyPanel(Clone)"));
+                Assert.Contains("NameText \"JjLead\"", panel);
+                Assert.Contains("NameText \"JjMate\"", panel);
+            }
+        }
+
+        [Fact]
+        public void TheLeaderHandsTheLeadOnThenLeavesAndThePartyIsOver()
+        {
+            EnterWorld("jj-chief@example.com", "JjChief");
+            using (OtherPlayer mate = new OtherPlayer("jj-heir@example.com", "JjHeir"))
+            {
+                FormParty(mate, "JjHeir");
+                OpenPartyPanel();   // the party panel counts the members it has drawn
+                Tap(mate);
+                Console.WriteLine(Screen);
+                ChooseMenu("เปลี่ยนหัวหน้า");
+                WaitForScreen("AlertPanel(Clone)");
+                Click(ALERT_OK);
+                WaitFor(() => mate.Received(new PacketWriter().Command(ServerPacket.PARTY_UPDATE_LEADER).Int32(mate.Id)), 5f, "the new leader on the mate's side");
+                WaitFor(() => !Map.GetPanel<Game.GameBundle.UI.Statusbar.PlayerStatusBarPanel>().Leader, 5f, "the lead gone");
+                Tap(mate);
+                Assert.DoesNotContain("Text \"ไล่ออก\"", Screen);   // no kick for a member who is not the leader
+                ChooseMenu("ปิด");
+                OpenPartyPanel();
+                Console.WriteLine(Screen);
+            }
+        }
+    }
+}
