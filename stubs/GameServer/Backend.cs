@@ -49,6 +49,23 @@ namespace GameServer
             return session != null && session.EditLand();
         }
 
+        /// <summary>Puts the named character in the named guild, as the server's own state; a player in the world gets its members pushed.</summary>
+        public void JoinGuild(string character, string guild)
+        {
+            Character c = Store.Find(character);
+            lock (Store) c.Guild = guild;
+            Session session = mGame.Sessions().FirstOrDefault(s => s.InWorld && s.Character == c);
+            if (session != null) session.JoinedGuild();
+        }
+
+        /// <summary>The named character's player switches to the job (JobID): the server announces it to that player.</summary>
+        public bool SwitchJob(string character, int job)
+        {
+            Session session = mGame.Sessions().FirstOrDefault(s => s.InWorld && s.Character.Name == character);
+            if (session != null) session.SwitchJob(job);
+            return session != null;
+        }
+
         /// <summary>Closes the game connection of the named character's player, as a server going away does.</summary>
         public bool Disconnect(string character)
         {

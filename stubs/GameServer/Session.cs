@@ -454,6 +454,8 @@ namespace GameServer
             if (OnCasualCommand(command, body)) return;
             if (OnBattleCommand(command, body)) return;
             if (OnSocialCommand(command, body)) return;
+            if (OnMapCommand(command, body)) return;
+            if (OnQuestCommand(command, body)) return;
             if (OnPlayerCommand(command, body)) return;
             if (command == Commands.Game("ACTIVE_PLAYER")) OnActivePlayer();
             else if (command == Commands.Game("WARP")) OnWarpDone();
@@ -473,6 +475,7 @@ namespace GameServer
                 mCharacter.X = mServer.World.StartX;
                 mCharacter.Y = mServer.World.StartY;
                 mMap = null;
+                mCheckpointsSent = false;
             }
             Send(new PacketWriter()
                 .Command(ServerPacket.ACTIVE_PLAYER).Byte(1).Fixed("", 90)
@@ -523,10 +526,13 @@ namespace GameServer
                 BeginSpawnUnit(p, UnitType.NPC, npc.Id, npc.X, npc.Y, 0).Int32(npc.NpcId).String16(npc.Name).Byte(0).EndLength();
             foreach (WorldUnit warp in Here.Warps)
                 BeginSpawnUnit(p, UnitType.WARP, warp.Id, warp.X, warp.Y, 0).String16(warp.NextMap).EndLength();
+            WriteCheckpoints(p);
+            WriteGuild(p, 0, GroupGuild);
             if (LandType() != 0) SpawnLand(p);
             WriteMonsters(p);
             List<Session> others = mServer.InWorld(Channel, this);
             foreach (Session other in others) WriteSpawnPlayerUnit(p, other.Character);
+            WriteQuests(p);
             Send(p);
             InWorld = true;
             c.Entered = true;

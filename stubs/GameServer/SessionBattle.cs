@@ -17,6 +17,8 @@ namespace GameServer
     public class WorldMonster
     {
         public int Id, MobId, Level, Hp, Attack, X, Y;
+        /// <summary>The item the monster leaves when killed (the map JSON's "drop", only the server reads it), 0 for none.</summary>
+        public int Drop;
         public string Name;
 
         /// <summary>The map's monsters and the skill tree ("slots": per job, the skill ids of each stance) of db/skill_tree_db.json.</summary>
@@ -30,6 +32,7 @@ namespace GameServer
                         Id = m.GetProperty("id").GetInt32(), MobId = m.GetProperty("mobId").GetInt32(), Name = m.GetProperty("name").GetString(),
                         Level = m.GetProperty("level").GetInt32(), Hp = m.GetProperty("hp").GetInt32(), Attack = m.GetProperty("attack").GetInt32(),
                         X = m.GetProperty("x").GetInt32(), Y = m.GetProperty("y").GetInt32(),
+                        Drop = m.TryGetProperty("drop", out list) ? list.GetInt32() : 0,
                     });
             string tree = Path.Combine(dataFolder, "db", "skill_tree_db.json");
             if (!File.Exists(tree)) return;
@@ -280,6 +283,8 @@ namespace GameServer
             if (hp == 0)
             {
                 p.Command(ServerPacket.UNSPAWN_UNIT).Int32((int)UnitType.MONSTER).Int32(monsterId);
+                WriteDrop(p, monster);
+                QuestKill(p, monster.MobId);
                 return true;
             }
             if (!strikeBack) return true;

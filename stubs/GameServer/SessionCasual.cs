@@ -194,8 +194,8 @@ namespace GameServer
 
         /// <summary>
         /// Int32 type, Int32 id (0: new), Int16 x, y, byte direction, Int16-length JSON. A new object takes its item
-        /// from the inventory and is spawned; a known one is moved and updated. A building asked to be finished
-        /// takes the materials its plan needs. Answers LAND_OBJECT_SAVE(ok).
+        /// from the inventory and is spawned; a known one is moved and updated. A building under construction
+        /// asked for another stage (or to be finished) takes the materials its plan needs. Answers LAND_OBJECT_SAVE(ok).
         /// </summary>
         void OnLandObjectSave(byte[] body)
         {
@@ -220,7 +220,7 @@ namespace GameServer
                 else
                 {
                     ok = o != null && data != null;
-                    if (ok && o.Type == (int)UnitType.BUILDING && Convert.ToInt32(data["buildingState"]) == 0 && Convert.ToInt32(o.Data["buildingState"]) != 0)
+                    if (ok && o.Type == (int)UnitType.BUILDING && Convert.ToInt32(data["buildingState"]) != Convert.ToInt32(o.Data["buildingState"]) && Convert.ToInt32(o.Data["buildingState"]) != 0)
                     {
                         int[][] needs;
                         if (mServer.Casual.BuildingMaterials.TryGetValue(ItemIdOf(o), out needs))

@@ -60,6 +60,7 @@ namespace GameServer
                 {
                     WorldUnit warp = WarpAt(fromX + (toX - fromX) * k / steps, fromY + (toY - fromY) * k / steps);
                     if (warp != null && WarpTo(warp.NextMap)) return;
+                    StepAt(fromX + (toX - fromX) * k / steps, fromY + (toY - fromY) * k / steps);
                 }
                 fromX = mWalkX = toX;
                 fromY = mWalkY = toY;
@@ -148,6 +149,7 @@ namespace GameServer
                     count++;
                 }
             }
+            else if (type == GroupGuild) count = WriteGuild(p, loadId, type);
             else if (type == GroupParty && mParty != null)
                 foreach (Character member in PartyCharacters()) { WritePartyMember(p, loadId, member); count++; }
             Send(p.Command(ServerPacket.GROUP_MEMBER_COUNT).Int32(loadId).Byte(type).Int16(count));

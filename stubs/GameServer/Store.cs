@@ -39,6 +39,10 @@ namespace GameServer
         public int X, Y, Direction;
         /// <summary>The character ids of the friends (both ways).</summary>
         public HashSet<int> Friends = new HashSet<int>();
+        /// <summary>The name of the character's guild, or null.</summary>
+        public string Guild;
+        /// <summary>The ids of the checkpoints the character has activated.</summary>
+        public HashSet<int> Checkpoints = new HashSet<int>();
         public List<LandObject> Land = new List<LandObject>();
         /// <summary>True once the character has entered the world.</summary>
         public bool Entered;
@@ -64,6 +68,8 @@ namespace GameServer
         public string Name;
         public string NextMap;
         public int X, Y;
+        /// <summary>A checkpoint's price in gold of a warp to it.</summary>
+        public int Cost;
     }
 
     /// <summary>The start map of the data set: its name, the start tile and the units the server places on it.</summary>
@@ -73,7 +79,10 @@ namespace GameServer
         public int StartX, StartY;
         public List<WorldUnit> Npcs = new List<WorldUnit>();
         public List<WorldUnit> Warps = new List<WorldUnit>();
+        public List<WorldUnit> Checkpoints = new List<WorldUnit>();
         public List<WorldMonster> Monsters = new List<WorldMonster>();
+        /// <summary>The quests the map's NPCs offer.</summary>
+        public List<WorldQuest> Quests = new List<WorldQuest>();
         /// <summary>The skill ids of each job's stances from db/skill_tree_db.json ("slots", which only the server reads).</summary>
         public Dictionary<int, int[][]> SkillTree = new Dictionary<int, int[][]>();
         /// <summary>The calendar's climate tables: 6 of 15 bytes (one byte per two days), as CLIMATE_DATA carries them.</summary>
@@ -111,7 +120,11 @@ namespace GameServer
                         if (map.TryGetProperty("warps", out list))
                             foreach (JsonElement n in list.EnumerateArray())
                                 world.Warps.Add(new WorldUnit { Id = n.GetProperty("id").GetInt32(), NextMap = n.GetProperty("nextMap").GetString(), X = n.GetProperty("x").GetInt32(), Y = n.GetProperty("y").GetInt32() });
+                        if (map.TryGetProperty("checkpoints", out list))
+                            foreach (JsonElement n in list.EnumerateArray())
+                                world.Checkpoints.Add(new WorldUnit { Id = n.GetProperty("id").GetInt32(), Cost = n.GetProperty("cost").GetInt32(), X = n.GetProperty("x").GetInt32(), Y = n.GetProperty("y").GetInt32() });
                         WorldMonster.Load(world, map, dataFolder);
+                        WorldQuest.Load(world, map);
                         if (first == null) first = world;
                         first.Maps[name] = world;
                     }
@@ -216,6 +229,12 @@ namespace GameServer
         }
 
         public int NextCharacterId() { lock (this) return mNextCharacter++; }
+
+        /// <summary>The characters of the named guild (none for null).</summary>
+        public Character[] Guild(string guild)
+        {
+            lock (this) return mById.Values.SelectMany(a => a.Slots).Where(c => c != null && guild != null && c.Guild == guild).ToArray();
+        }
 
         /// <summary>The character with that id, or null.</summary>
         public Character CharacterById(int id)

@@ -37,7 +37,7 @@ namespace Game.Tests
             WaitFor(() => Backend.WarpToLand(name, "yard"), 10f, "the player sent to the yard");
             WaitFor(() => GameObject.Find("PointerManager") != null && Map.GetPlayer() != null, 15f, "the casual pointer");
             WaitForIdle("the yard");
-            Assert.True(Backend.EditLand(name));
+            WaitFor(() => Backend.EditLand(name), 10f, "decorating opened");
             WaitForScreen("DecoratePanel(Clone)");
         }
 
@@ -73,15 +73,117 @@ namespace Game.Tests
             WaitForScreen("HouseManagePanel(Clone)");
         }
 
+        static int State(GameServer.LandObject o) { return System.Convert.ToInt32(o.Data["buildingState"]); }
+
         [Fact]
         public void AHousePlanPlacedOnTheGridIsBuiltThroughItsStages()
         {
             DecorateYard("house@example.com", "Builder", new GameServer.Item { Index = 10, ItemId = 6, Type = 6, SubType = 0, Amount = 1 },
-                new GameServer.Item { Index = 11, ItemId = 2, Type = 1, SubType = 0, Amount = 1 });
+                new GameServer.Item { Index = 11, ItemId = 2, Type = 1, SubType = 0, Amount = 4 });
             Pick("Plan", "house_plan");
+            Wait(1f);
             Click("UI/HouseManagePanel(Clone)/Container/OkButton");
             WaitFor(() => World.GetUnitStore(UnitType.BUILDING).Count == 1 && Land("house@example.com").Count == 1, 10f, "the house on the land");
-            System.Console.WriteLine(Screen);
+            Assert.Equal((int)BuildingState.UnderConstruction, State(Land("house@example.com")[0]));
+            Click("UI/DecoratePanel(Clone)/CloseButton");
+            BuildingUnit house = null;
+            foreach (BaseUnit u in World.GetUnitStore(UnitType.BUILDING).Values) house = (BuildingUnit)u;
+            // a tap on the house: its stages, the first one current, and what it needs
+            for (int stage = 1; stage <= 4; stage++)
+            {
+                Tap(house.Object.transform.position);
+                WaitForScreen("ItemNameText \"Herb\"");
+                Assert.Contains("\"ขั้นตอนที่ 4\"", Screen);
+                Assert.Contains("StageHeader\n      Text \"ขั้นตอนที่ " + stage + "\"", Screen);
+                int current = stage;
+                Click("UI/HouseConstructionPanel(Clone)/BuildButton");
+                WaitFor(() => State(Land("house@example.com")[0]) == (current == 4 ? 0 : current + 1), 10f, "stage " + current + " built");
+                if (current < 4) Click("UI/HouseStagePanel(Clone)/CloseButton");
+            }
+            WaitFor(() => house.ConstructionState == BuildingState.Finished, 10f, "the finished house");
+            // the finished house opens its own panel; demolishing it gives the plan back
+            Tap(house.Object.transform.position);
+            WaitForScreen("HousePanel(Clone)");
+            Click("UI/HousePanel(Clone)/DeleteButton");
+            WaitForScreen("AlertPanel(Clone)");
+            Click(ALERT_OK);
+            WaitFor(() => Land("house@example.com").Count == 0 && World.GetUnitStore(UnitType.BUILDING).Count == 0, 10f, "the house demolished");
+        }
+
+        [Fact]
+        public void FurniturePlacedMovedAndTurnedIsKeptOnTheLandAndPutBack()
+        {
+            DecorateYard("decor@example.com", "Decorator", new GameServer.Item { Index = 10, ItemId = 5, Type = 5, SubType = 0, Amount = 1 });
+            Pick("Furniture", "chair");
+            Wait(1f);
+            Click("UI/HouseManagePanel(Clone)/Container/OkButton");
+            WaitFor(() => World.GetUnitStore(UnitType.FURNITURE).Count == 1 && Land("decor@example.com").Count == 1, 10f, "the chair on the land");
+            GameServer.LandObject saved = Land("decor@example.com")[0];
+            BaseUnit chair = null;
+            foreach (BaseUnit u in World.GetUnitStore(UnitType.FURNITURE).Values) chair = u;
+            // a tap on the chair picks it; turned once and moved two tiles along x by a tap on the grid
+            Wait(1f);
+            Tap(chair.Object.transform.position);
+            WaitForScreen("HouseManagePanel(Clone)");
+            int x = saved.X + 2, y = saved.Y, direction = (chair.Direction + 1) % 4;
+            Click("UI/HouseManagePanel(Clone)/Container/RotateButton");
+            Tap(World.MapTile.GetTileByCoordinate(x, y).Point);
+            Assert.Equal(x, chair.Tile.x);
+            Click("UI/HouseManagePanel(Clone)/Container/OkButton");
+            WaitFor(() => saved.X == x && saved.Direction == direction, 10f, "the chair saved at its new place");
+            Click("UI/DecoratePanel(Clone)/CloseButton");
+            // back on the yard: the chair stands where it was put
+            WaitFor(() => Backend.WarpToLand("Decorator", "yard"), 10f, "the player sent to the yard again");
+            WaitFor(() => Map.GetPlayer() != null && World.GetUnitStore(UnitType.FURNITURE).Count == 1, 15f, "the chair after re-entering");
+            WaitForIdle("the yard");
+            foreach (BaseUnit u in World.GetUnitStore(UnitType.FURNITURE).Values) chair = u;
+            Assert.Equal(x, chair.Tile.x);
+            Assert.Equal(direction, chair.Direction);
+            // picked again and kept: it goes back into the bag
+            WaitFor(() => Backend.EditLand("Decorator"), 10f, "decorating opened again");
+            WaitForScreen("DecoratePanel(Clone)");
+            Wait(1f);
+            Tap(chair.Object.transform.position);
+            WaitForScreen("HouseManagePanel(Clone)");
+            Click("UI/HouseManagePanel(Clone)/Container/KeepButton");
+            WaitFor(() => Land("decor@example.com").Count == 0 && World.GetUnitStore(UnitType.FURNITURE).Count == 0, 10f, "the chair put back");
+            Click(MINI + "TapList/Container/Furniture");
+            WaitFor(() => Slot("chair") != null, 5f, "the chair in the mini inventory");
+        }
+
+        [Fact]
+        public void APlantedSeedGrowsThroughItsStage()
+        {
+            DecorateYard("plant@example.com", "Planter", new GameServer.Item { Index = 10, ItemId = 7, Type = 6, SubType = 1, Amount = 1 });
+            Pick("Plan", "flower_seed");
+            Wait(1f);
+            Click("UI/HouseManagePanel(Clone)/Container/OkButton");
+            WaitFor(() => World.GetUnitStore(UnitType.BUILDING).Count == 1 && Land("plant@example.com").Count == 1, 10f, "the plot on the land");
+            Click("UI/DecoratePanel(Clone)/CloseButton");
+            BuildingUnit plant = null;
+            foreach (BaseUnit u in World.GetUnitStore(UnitType.BUILDING).Values) plant = (BuildingUnit)u;
+            Assert.IsType<Game.CasualBundle.DataModel.Building.Plant.Plant>(plant);
+            Assert.Equal(BuildingState.UnderConstruction, plant.ConstructionState);
+            // its one stage, then grown: the panels close
+            Tap(plant.Object.transform.position);
+            WaitForScreen("HouseConstructionPanel(Clone)");
+            Assert.Contains("\"ขั้นตอนที่ 1\"", Screen);
+            Assert.DoesNotContain("\"ขั้นตอนที่ 2\"", Screen);
+            Click("UI/HouseConstructionPanel(Clone)/BuildButton");
+            WaitFor(() => plant.ConstructionState == BuildingState.Finished && State(Land("plant@example.com")[0]) == 0, 10f, "the grown plant");
+            WaitFor(() => !Screen.Contains("HouseStagePanel(Clone)"), 5f, "the stage panel closed");
+        }
+
+        [Fact]
+        public void TheCasualButtonOnALandWithNothingTargetedOpensTheCraftList()
+        {
+            EnterWorld("button@example.com", "Buttoner");
+            WaitFor(() => Backend.WarpToLand("Buttoner", "yard"), 10f, "the player sent to the yard");
+            WaitFor(() => GameObject.Find("PointerManager") != null && Map.GetPlayer() != null, 15f, "the casual pointer");
+            WaitForIdle("the yard");
+            Click("UI/ShortcutPanel(Clone)/CasualInteractiveButton");
+            WaitForScreen("CraftListSlot(Clone)");
+            Assert.DoesNotContain("HousePanel(Clone)", Screen);
         }
     }
 }

@@ -10,6 +10,8 @@ namespace Game.Tests
     {
         protected EngineTest()
         {
+            // The previous test's program quits as a process would (its connection closes), then the scene goes.
+            EngineHost.Quit();
             EngineHost.Clear();
         }
     }

@@ -6,22 +6,88 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Issue 6 part 2: the world map, checkpoints, item pick-up and job-switch notices.</summary>
+    /// <summary>Issue 6 part 2: the world map and its checkpoints, the item pick-up notice and the job-switch banner.</summary>
     public class WorldMapTests : GameTest
     {
         const string WORLDMAP = "UI/WorldmapPanel(Clone)/";
 
-        [Fact]
-        public void Scratch()
+        static Game.GameBundle.Scene.MapScene Map
         {
-            EnterWorld("jk-scratch@example.com", "Scratch");
+            get { return Core.GameManager.GetBundle<Game.GameBundle.GameBundle>().GetController<Game.GameBundle.Controller.SceneController>().GetScene<Game.GameBundle.Scene.MapScene>(); }
+        }
+
+        [Fact]
+        public void TheWorldMapShowsEveryCheckpointAndAreaAndDescribesTheTappedOne()
+        {
+            EnterWorld("jk-worldmap@example.com", "Atlas");
             WaitForScreen("Title \"Meadow\"", 5f);
             Click("UI/MainMenuPanel(Clone)/ContentMain/MapButton");
-            Wait(1f);
-            System.IO.File.WriteAllText("/tmp/jk/screen1.txt", Screen);
             Click("UI/MapPanel(Clone)/WolrdMap");
-            Wait(2f);
-            System.IO.File.WriteAllText("/tmp/jk/screen2.txt", Screen);
+            WaitForScreen("CheckPointSpot(Clone)");
+            Assert.Contains("Number \"5\"", Screen);     // checkpoint 1, meadow
+            Assert.Contains("Number \"25\"", Screen);    // checkpoint 2, orchard: the last one
+            Assert.Contains("MapSpot(Clone)", Screen);
+            GameObject map = EngineHost.Find(WORLDMAP + "Frame/Map");
+            GameObject orchard = map.GetComponentsInChildren<Transform>().Select(t => t.gameObject).First(g => g.name == "Number" && g.GetComponent<UnityEngine.UI.Text>().text == "25").transform.parent.gameObject;
+            EngineHost.Click(orchard);
+            WaitForScreen("DescriptionMapPanel(Clone)");
+            WaitForScreen("<minimap_save>", 5f);
+            Assert.Contains("Name \"Orchard\"", Screen);
+            Assert.Contains("<minimap_warp>", Screen);
+        }
+
+        [Fact]
+        public void SteppingOnACheckpointActivatesItAndWarpsToAnotherForGold()
+        {
+            EnterWorld("jk-checkpoint@example.com", "Pilgrim");
+            Character me = Backend.Store.Find("Pilgrim");
+            lock (Backend.Store) me.Checkpoints.Add(2);
+            EngineHost.BeginDrag("UI/JoyPanel(Clone)", 40, 0);   // right: (1,3), the checkpoint
+            WaitFor(() => Screen.Contains("CheckPointInfo(Clone)"), 10f, "the world map on the checkpoint");
+            EngineHost.EndDrag();
+            Assert.Contains(1, me.Checkpoints);
+            Assert.Contains("MapName \"Orchard\"\n          Gold\n            Cost \"30 G.\"", Screen);
+            Click(WORLDMAP + "CheckPointInfo/Container/CheckPointInfo(Clone)");
+            Click(WORLDMAP + "WarpButton");
+            WaitForScreen("AlertPanel(Clone)");
+            Click(ALERT_OK);
+            WaitForScreen("Title \"Orchard\"", 10f);
+            Assert.Equal("orchard", Map.cMap.GetMapWorld().Name);
+            Assert.Equal(470, me.Gold);
+            WaitFor(() => Map.GetPlayerStatus().Gold == 470, 5f, "the gold paid");
+        }
+
+        [Fact]
+        public void AKilledSlimeDropsAHerbThatThePlayerPicksUp()
+        {
+            EnterWorld("jk-picker@example.com", "Picker");
+            Click("UI/SwitchTarget(Clone)");
+            WaitForScreen("Name \"Slime\"");
+            for (int i = 0; i < 2; i++)
+            {
+                EngineHost.Press("UI/ShortcutPanel(Clone)/MainActionButton");
+                Wait(0.2f);
+                EngineHost.Release("UI/ShortcutPanel(Clone)/MainActionButton");
+                Wait(0.5f);
+            }
+            WaitForScreen("PickItemPanel(Clone)", 5f);
+            int herbs = Backend.Store.Find("Picker").Inventory.Where(i => i.ItemId == 2).Sum(i => i.Amount);
+            Click("UI/PickItemPanel(Clone)/PickButton");
+            WaitForScreen("ItemName \"Herb\"", 5f);
+            Assert.Contains("NotificationSlot(Clone)", Screen);
+            WaitFor(() => !Screen.Contains("PickItemPanel(Clone)"), 5f, "the herb gone from the ground");
+            Assert.Equal(herbs + 1, Backend.Store.Find("Picker").Inventory.Where(i => i.ItemId == 2).Sum(i => i.Amount));
+        }
+
+        [Fact]
+        public void AJobSwitchOfTheServerShowsTheBanner()
+        {
+            EnterWorld("jk-switch@example.com", "Switcher");
+            WaitForScreen("Title \"Meadow\"", 5f);
+            WaitFor(() => !Screen.Contains("AnnouncementPanel(Clone)"), 10f, "the map banner gone");
+            Assert.True(Backend.SwitchJob("Switcher", (int)Game.GameBundle.DataModel.MMO.JobID.VANGUARD));
+            WaitForScreen("Title \"สลับอาชีพเป็น VANGUARD สำเร็จ\"", 5f);
+            Assert.Contains("SubTitle \"สลับอาชีพ\"", Screen);
         }
     }
 }

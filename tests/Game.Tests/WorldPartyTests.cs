@@ -104,6 +104,7 @@ namespace Game.Tests
             Click(ALERT_OK);
             int me = Me;
             WaitFor(() => mate.Received(new PacketWriter().Byte(2).Int32(me).String16(Map.GetPlayerStatus().Name)), 5f, "the invite on the mate's side");
+            Backend.Store.CharacterById(mate.Id).Appearance = Backend.Store.CharacterById(me).Appearance;   // a look as a created character has
             mate.Send(new PacketWriter().Command(Commands.Game("GROUP_ACCEPT")).Byte(2).Int32(me).Bool(true));
             WaitForScreen("PlayerName \"" + mateName + "\"", 5f);
         }
@@ -130,7 +131,6 @@ namespace Game.Tests
                 Assert.Contains("Leader", Screen.Substring(Screen.IndexOf("PlayerStatusBarPanel(Clone)"), 200));
                 WaitFor(() => mate.Received(new PacketWriter().Int32(0).Byte(2).Int32(Me).String16("JjLead")), 5f, "the leader on the mate's side");
                 OpenPartyPanel();
-                Console.WriteLine(Screen);
                 string panel = Screen.Substring(Screen.IndexOf("PartyPanel(Clone)"));
                 Assert.Contains("NameText \"JjLead\"", panel);
                 Assert.Contains("NameText \"JjMate\"", panel);
@@ -146,7 +146,6 @@ namespace Game.Tests
                 FormParty(mate, "JjHeir");
                 OpenPartyPanel();   // the party panel counts the members it has drawn
                 Tap(mate);
-                Console.WriteLine(Screen);
                 ChooseMenu("เปลี่ยนหัวหน้า");
                 WaitForScreen("AlertPanel(Clone)");
                 Click(ALERT_OK);
@@ -156,7 +155,35 @@ namespace Game.Tests
                 Assert.DoesNotContain("Text \"ไล่ออก\"", Screen);   // no kick for a member who is not the leader
                 ChooseMenu("ปิด");
                 OpenPartyPanel();
-                Console.WriteLine(Screen);
+                foreach (Transform slot in EngineHost.Find(PARTY + "PlayerList/Container").transform)
+                    if (slot.Find("Player/NameText").GetComponent<UnityEngine.UI.Text>().text == "JjChief") EngineHost.Click(slot.Find("LeaveButton").gameObject);
+                WaitForScreen("AlertPanel(Clone)");
+                Click(ALERT_OK);
+                WaitFor(() => mate.Received(new PacketWriter().Command(ServerPacket.GROUP_DELETE).Byte(2).Int32(-1)), 5f, "the party over on the mate's side");
+                WaitFor(() => !Screen.Contains("PlayerName \"JjHeir\""), 5f, "the mate's bar gone");
+                Assert.Contains("Text \"ระบบปาร์ตี้\"", Screen);
+            }
+        }
+
+        [Fact]
+        public void TheUnitMenuOfATappedPlayerOffersItsActionsAndAsksForATrade()
+        {
+            EnterWorld("jj-trader@example.com", "JjTrader");
+            using (OtherPlayer other = new OtherPlayer("jj-dealer@example.com", "JjDealer"))
+            {
+                Tap(other);
+                string menu = Screen.Substring(Screen.IndexOf("UnitMenuPanel(Clone)"));
+                string[] labels = { "ดูข้อมูล", "เพิ่มเพื่อน", "แลกเปลี่ยน", "ชวนเข้าปาร์ตี้", "กระซิบ", "ปิด" };
+                for (int i = 1; i < labels.Length; i++)
+                    Assert.True(menu.IndexOf("Text \"" + labels[i - 1] + "\"") < menu.IndexOf("Text \"" + labels[i] + "\""), labels[i] + " after " + labels[i - 1] + "\n" + menu);
+                Assert.Same(Map.GetTarget(), Map.cMap.GetMapWorld().GetUnit<Player>(UnitType.PLAYER, other.Id));
+                ChooseMenu("แลกเปลี่ยน");
+                Assert.DoesNotContain("UnitMenuPanel(Clone)", Screen);
+                int me = Me;
+                WaitFor(() => other.Received(new PacketWriter().Command(ServerPacket.TRADE_REQUEST).Int16(4 + 2 + 8).String16("JjTrader").Int32(me)), 5f, "the trade request on the other side");
+                other.Send(new PacketWriter().Command(Commands.Game("TRADE_ACCEPT")).Int32(me));
+                WaitForScreen("TradePanel(Clone)", 5f);
+                Assert.Contains("\"JjDealer\"", Screen.Substring(Screen.IndexOf("TradePanel(Clone)")));
             }
         }
     }

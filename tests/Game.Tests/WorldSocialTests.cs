@@ -149,5 +149,44 @@ namespace Game.Tests
             WaitFor(() => !Screen.Contains("NameText \"Buddy\""), 5f, "Buddy gone from the friends");
             Assert.Empty(Backend.Store.CharacterById(me).Friends);
         }
+
+        [Fact]
+        public void TheGuildTabListsTheGuildsMembersOnlineAndOffline()
+        {
+            EnterWorld("jk-guild@example.com", "Guilder");
+            using (OtherPlayer mate = new OtherPlayer("jk-mate@example.com", "Mate"))
+            {
+                lock (Backend.Store) Backend.Store.SignIn("jk-away@example.com").Slots[0] = new Character { Id = Backend.Store.NextCharacterId(), Name = "Away" };
+                Backend.JoinGuild("Away", "Oaks");
+                Backend.JoinGuild("Mate", "Oaks");
+                Backend.JoinGuild("Guilder", "Oaks");
+                Wait(1f);
+                Click("UI/MainMenuPanel(Clone)/ContentMain/CommunityButton");
+                Click(COMMUNITY + "MenuList/GuildButton");
+                WaitForScreen("NameText \"Away\"", 5f);
+                Assert.Contains("NameText \"Mate\"", Screen);
+                Assert.DoesNotContain("NameText \"Guilder\"", Screen);
+                UnityEngine.UI.Text[] names = EngineHost.Find(COMMUNITY + "PlayerList/Container").GetComponentsInChildren<UnityEngine.UI.Text>().Where(t => t.name == "NameText").ToArray();
+                Assert.Equal(Settings.ColorSettings.MENU_INACTIVE_COLOR, names.Single(t => t.text == "Away").color);
+                Assert.NotEqual(Settings.ColorSettings.MENU_INACTIVE_COLOR, names.Single(t => t.text == "Mate").color);
+            }
+        }
+
+        [Fact]
+        public void WhisperFromTheListOpensTheRoomAndReachesThePlayer()
+        {
+            EnterWorld("jk-whisper@example.com", "Teller");
+            using (OtherPlayer buddy = new OtherPlayer("jk-hearer@example.com", "Buddy"))
+            {
+                Wait(1f);
+                Click("UI/MainMenuPanel(Clone)/ContentMain/CommunityButton");
+                WaitForScreen("NameText \"Buddy\"", 5f);
+                Click(BuddySlot());
+                Click(COMMUNITY + "UnitMenuList/WhisperButton");
+                WaitForScreen("BGWhisperName\n        Text \"Buddy\"", 5f);
+                Type("UI/CommunityChatPanel(Clone)/ChatZone/InputField", "psst");
+                WaitFor(() => buddy.Received(new PacketWriter().Byte(3).Int32(Map.GetPlayerStatus().CharId).String16("Teller").String16("Teller").String16("psst")), 5f, "the whisper at Buddy");
+            }
+        }
     }
 }

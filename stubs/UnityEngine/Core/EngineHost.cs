@@ -129,6 +129,8 @@ namespace UnityEngine
         public static void Touch(Vector3 world, TouchPhase phase)
         {
             Vector3 p = Camera.main.WorldToScreenPoint(world);
+            // as the engine simulates the mouse with touches, the mouse stays where the finger last was
+            if (phase != TouchPhase.Canceled) Input.SetMousePosition(new Vector3(p.x, p.y, 0f));
             Input.SetTouches(phase == TouchPhase.Canceled ? null : new[] { new Touch { position = new Vector2(p.x, p.y), phase = phase } });
         }
 

@@ -333,21 +333,21 @@ namespace Game.CasualBundle.SystemExtension
         {
             // Find returns null if no local unit has this Id. The following lines assume it
             // exists.
-            mSelectedUnit = (BaseCasualUnit)cMap.GetMapWorld().GetUnitStores(new UnitType[] { UnitType.BUILDING, UnitType.FURNITURE })
+            BaseCasualUnit _unit = (BaseCasualUnit)cMap.GetMapWorld().GetUnitStores(new UnitType[] { UnitType.BUILDING, UnitType.FURNITURE })
                 .Find(delegate (BaseUnit obj)
                 {
                     return obj.Id == unit.Id;
                 });
             // The old footprint is cleared before the unit's state or position changes, and line
             // 312 writes the new one.
-            CasualGrid.Instance.RemoveTileType(mSelectedUnit);
+            CasualGrid.Instance.RemoveTileType(_unit);
 
-            switch (mSelectedUnit.Type)
+            switch (_unit.Type)
             {
                 case UnitType.BUILDING:
                     if (unit is House)
                     {
-                        House _house = mSelectedUnit as House;
+                        House _house = _unit as House;
                         if (_house != null)
                         {
                             // The numbers in data arrive as double, so they are unboxed as double
@@ -363,7 +363,7 @@ namespace Game.CasualBundle.SystemExtension
                     }
                     if (unit is Plant)
                     {
-                        Plant _plant = mSelectedUnit as Plant;
+                        Plant _plant = _unit as Plant;
                         if (_plant != null)
                         {
                             _plant.SetAppearance((BuildingState)(int)(double)data["buildingState"]);
@@ -373,7 +373,7 @@ namespace Game.CasualBundle.SystemExtension
                     }
                     break;
                 case UnitType.FURNITURE:
-                    Furniture _furniture = (Furniture)mSelectedUnit;
+                    Furniture _furniture = (Furniture)_unit;
 
                     // Looks up the local tile by the coordinates in the update, so the furniture
                     // lands on this map's own Tile object.
@@ -390,7 +390,7 @@ namespace Game.CasualBundle.SystemExtension
                     CasualGrid.Instance.UpdatePivot(_furniture);
                     break;
             }
-            CasualGrid.Instance.UpdateTile(cMap.GetMapWorld(), mSelectedUnit);
+            CasualGrid.Instance.UpdateTile(cMap.GetMapWorld(), _unit);
         }
         void OnLandObjectSave(bool success)
         {
@@ -535,7 +535,7 @@ namespace Game.CasualBundle.SystemExtension
             if (placed)
             {
                 CasualGrid.Instance.DestroyCasualPreviewGrid();
-                // New placements are sent as UnderConstruction. OnBuild later sends Finished for
+                // New placements are sent as UnderConstruction. OnBuild later sends the next stages for
                 // the same unit. A placed building that is moved keeps its state.
                 BuildingUnit _placed = mSelectedUnit as BuildingUnit;
                 cPacket.LandObjectSave(GetObjectPacket(mSelectedUnit, (_placed != null && _placed.Id != 0) ? _placed.ConstructionState : BuildingState.UnderConstruction));
@@ -550,11 +550,13 @@ namespace Game.CasualBundle.SystemExtension
                 {
                     // A unit that already exists stays where it is. It drops after its appearance
                     // reloads, and its footprint is written back to the grid.
+                    BaseCasualUnit _unit = mSelectedUnit;
                     mSelectedUnit.SetAppearance(() =>
                     {
-                        mSelectedUnit.SetState(UnitState.Drop);
+                        _unit.SetState(UnitState.Drop);
                     });
                     CasualGrid.Instance.UpdateTile(cMap.GetMapWorld(), mSelectedUnit);
+                    mSelectedUnit = null;
                 }
                 ActivePanel(Mode.Stored);
             }
@@ -885,7 +887,9 @@ namespace Game.CasualBundle.SystemExtension
         }
         private void OnBuild(int evt, object[] arguments)
         {
-            cPacket.LandObjectSave(GetObjectPacket(mSelectedUnit, BuildingState.Finished));
+            // The next of the stages the stage panel shows; the last one finishes the building.
+            BuildingState _state = ((BuildingUnit)mSelectedUnit).ConstructionState;
+            cPacket.LandObjectSave(GetObjectPacket(mSelectedUnit, (int)_state < maxBuildStages ? _state + 1 : BuildingState.Finished));
         }
 
         /// <summary>

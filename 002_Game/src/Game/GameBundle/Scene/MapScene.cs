@@ -1099,7 +1099,8 @@ namespace Game.GameBundle.Scene
 
 		private void OnInterActiveCasual(int evt, object[] arguments)
 		{
-			Dispatch(EVENT_INTERACTIVE_UNIT_CASUAL, arguments);
+			BaseUnit unit = arguments.Length > 0 ? arguments[0] as BaseUnit : mTarget;
+			if (unit != null) Dispatch(EVENT_INTERACTIVE_UNIT_CASUAL, unit);
 		}
 
 		/// <summary>

@@ -716,6 +716,8 @@ namespace Game.GameBundle.UI.Map
 
         private void OnWarp()
         {
+            CheckPointInfo cpInfo = mCPInfoList.Find(x => x.FileName == mNameMapSelect);
+            if (cpInfo != null) OnWarpCheckpoint(cpInfo.ID, cpInfo.Cost);
         }
 
 

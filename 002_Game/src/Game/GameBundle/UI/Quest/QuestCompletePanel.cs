@@ -61,6 +61,7 @@ namespace Game.GameBundle.UI.Quest {
 
     public override void Init(object[] arguments) {
       mChar = GetScene<MapScene>();
+      mChar.AddListener((int)UIEvent.QUEST_COMPLETE, OnQuestComplete);
 
       mButton.onClick.AddListener(OnAccept);
       mCancle.onClick.AddListener(OnCancle);
