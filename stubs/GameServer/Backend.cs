@@ -27,6 +27,7 @@ namespace GameServer
             Store = new Store();
             GameListener game = new GameListener(Store, World.Load(dataFolder), Appearances.Load(dataFolder), Address, GamePort);
             game.Casual = CasualData.Load(dataFolder);
+            game.ItemBonus = ItemBonuses.Load(dataFolder);
             WebServer web = new WebServer(Store, dataFolder, Address, WebPort);
             web.Start();
             try { game.Start(); }
@@ -63,6 +64,14 @@ namespace GameServer
         {
             Session session = mGame.Sessions().FirstOrDefault(s => s.InWorld && s.Character.Name == character);
             if (session != null) session.SwitchJob(job);
+            return session != null;
+        }
+
+        /// <summary>The named character's main inventory gets the size; its player in the world is told.</summary>
+        public bool GrowBag(string character, int size)
+        {
+            Session session = mGame.Sessions().FirstOrDefault(s => s.InWorld && s.Character.Name == character);
+            if (session != null) session.GrowBag(size);
             return session != null;
         }
 

@@ -31,6 +31,7 @@ namespace GameServer
         public World World { get; private set; }
         public Appearances Appearances { get; private set; }
         public CasualData Casual { get; set; }
+        public Dictionary<int, Dictionary<int, int>> ItemBonus { get; set; }
 
         public void Start()
         {

@@ -513,7 +513,7 @@ namespace GameServer
         {
             Character c = mCharacter;
             PacketWriter p = new PacketWriter()
-                .Command(ServerPacket.INVENTORY_UPDATE_SIZE).Byte((int)InventoryType.MAIN).Int16(24)
+                .Command(ServerPacket.INVENTORY_UPDATE_SIZE).Byte((int)InventoryType.MAIN).Int16(c.BagSize)
                 .Command(ServerPacket.INVENTORY_UPDATE_SIZE).Byte((int)InventoryType.KEY).Int16(8);
             // 15 bytes each: the client also reads a job after a weapon but consumes 15.
             foreach (Item item in c.Inventory)

@@ -229,6 +229,16 @@ namespace GameServer
                             if (ok) foreach (int[] n in needs) TakeItem(items, n[0], n[1]);
                         }
                     }
+                    // a house's equipped parts (FLOOR/WALL/ROOF item ids): a new part comes from the inventory, the one it replaces goes back
+                    Func<Hashtable, string, int> part = (h, k) => h.ContainsKey(k) ? Convert.ToInt32(h[k]) : 0;
+                    List<string> changed = ok ? new[] { "FLOOR", "WALL", "ROOF" }.Where(k => data.ContainsKey(k) && part(data, k) != part(o.Data, k)).ToList() : new List<string>();
+                    ok = ok && changed.All(k => part(data, k) == 0 || Held(part(data, k)) >= 1);
+                    if (ok)
+                        foreach (string k in changed)
+                        {
+                            if (part(data, k) != 0) TakeItem(items, part(data, k), 1);
+                            if (part(o.Data, k) != 0) GiveItem(items, part(o.Data, k), 1);
+                        }
                     if (ok)
                     {
                         foreach (DictionaryEntry e in data) o.Data[e.Key] = e.Value;

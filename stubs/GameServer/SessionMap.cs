@@ -123,7 +123,7 @@ namespace GameServer
         /// <summary>A killed monster with a "drop" leaves that item on its tile (SPAWN_UNIT ITEM: Int32 item id).</summary>
         void WriteDrop(PacketWriter p, WorldMonster monster)
         {
-            if (monster.Drop == 0) return;
+            if (monster.Drop == 0 || Loot(monster.Drop)) return;
             int id;
             lock (mDrops) mDrops[id = ++mNextDrop] = monster.Drop;
             BeginSpawnUnit(p, UnitType.ITEM, id, monster.X, monster.Y, 0).Int32(monster.Drop).EndLength();
@@ -176,6 +176,13 @@ namespace GameServer
         {
             lock (mServer.Store) mCharacter.Job = job;
             Send(new PacketWriter().Command(ServerPacket.ANNOUNMENT_SWITCH_JOB).Byte(job));
+        }
+
+        /// <summary>The main inventory gets the size: INVENTORY_UPDATE_SIZE.</summary>
+        public void GrowBag(int size)
+        {
+            lock (mServer.Store) mCharacter.BagSize = size;
+            Send(new PacketWriter().Command(ServerPacket.INVENTORY_UPDATE_SIZE).Byte((int)Game.GameBundle.DataModel.InventoryType.MAIN).Int16(size));
         }
     }
 }

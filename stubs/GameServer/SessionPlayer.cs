@@ -1,5 +1,6 @@
 // Stand-in backend: the player's own commands in the world (item detail and delete, status detail, emotions, dash).
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Game.GameBundle.DataModel;
 using Game.GameBundle.DataModel.Item;
@@ -35,17 +36,34 @@ namespace GameServer
         /// <summary>
         /// INVENTORY_DETAIL (detail id, inventory, index) → ITEM_DETAIL: the request's id, the item id and type, no colour,
         /// upgrade, expiry or price, level 0, both genders and the character's job allowed (the tooltip reads the first
-        /// of each), no bonuses or specials (item id 0 when the slot is empty).
+        /// of each), the item's bonuses of the data set, no specials (item id 0 when the slot is empty); for a weapon or
+        /// armour, each bonus's stat once it is worn: what the worn items give, less the item it takes the place of.
         /// </summary>
         void SendInventoryDetail(int detailId, int type, int index)
         {
             Item item;
             lock (mServer.Store) item = InventoryItem(type, index);
+            Dictionary<int, int> bonus = BonusOf(item == null ? 0 : item.ItemId);
             PacketWriter p = new PacketWriter().Command(ServerPacket.ITEM_DETAIL).BeginLength().Int32(detailId)
                 .Int32(item == null ? 0 : item.ItemId).Byte(item == null ? 0 : item.Type).Int32(0).Int16(0).Int64(0).Int32(0)
-                .Byte((int)Impact.NONE).Int16(0).Bool(false).Byte(2).Byte((int)Gender.MALE).Byte((int)Gender.FEMALE).Byte(1).Int16(mCharacter.Job).Byte(0).Byte(0);
-            if (item != null && (item.Type == (int)ItemType.WEAPON || item.Type == (int)ItemType.ARMOR)) p.Byte(0);
+                .Byte((int)Impact.NONE).Int16(0).Bool(false).Byte(2).Byte((int)Gender.MALE).Byte((int)Gender.FEMALE).Byte(1).Int16(mCharacter.Job).Byte(bonus.Count);
+            foreach (KeyValuePair<int, int> b in bonus) p.Byte(b.Key).Int32(b.Value);
+            p.Byte(0);
+            if (item != null && (item.Type == (int)ItemType.WEAPON || item.Type == (int)ItemType.ARMOR))
+            {
+                p.Byte(bonus.Count);
+                int slot = 0;
+                while (item.EquipMask >> slot > 1) slot++;
+                lock (mServer.Store)
+                    foreach (KeyValuePair<int, int> b in bonus)
+                        p.Byte(b.Key).Int32(Enumerable.Range(0, 12).Sum(t => t == slot ? 0 : BonusOf(mCharacter.Equipment[2 * t]).GetValueOrDefault(b.Key)) + b.Value);
+            }
             Send(p.EndLength());
+        }
+
+        Dictionary<int, int> BonusOf(int itemId)
+        {
+            return mServer.ItemBonus.TryGetValue(itemId, out Dictionary<int, int> bonus) ? bonus : new Dictionary<int, int>();
         }
 
         /// <summary>The amount leaves the stack: INVENTORY_UPDATE with what is left, or INVENTORY_DELETE when none is.</summary>

@@ -34,6 +34,7 @@ namespace GameServer
             else if (command == Commands.Game("GROUP_ACCEPT")) OnGroupAccept(body[0], BitConverter.ToInt32(body, 1), body[5] != 0);
             else if (command == Commands.Game("GROUP_DELETE")) OnGroupDelete(body[0], BitConverter.ToInt32(body, 1));
             else if (command == Commands.Game("PARTY_UPDATE_LEADER")) OnPartyUpdateLeader(BitConverter.ToInt32(body, 0));
+            else if (command == Commands.Game("LOOT_ITEM")) OnLootItem(body[0], BitConverter.ToInt32(body, 1));
             else if (command == Commands.Game("TRADE_REQUEST")) OnTradeRequest(BitConverter.ToInt32(body, 0));
             else if (command == Commands.Game("TRADE_ACCEPT")) OnTradeAccept(BitConverter.ToInt32(body, 0));
             else if (command == Commands.Game("TRADE_END")) OnTradeEnd();
@@ -213,6 +214,8 @@ namespace GameServer
         {
             public int Leader;
             public readonly List<int> Members = new List<int>();
+            /// <summary>The drops put to the vote: item id and the votes in order of arrival (character id, 0 need, 1 greed, 2 pass).</summary>
+            public readonly List<KeyValuePair<int, List<KeyValuePair<int, int>>>> Loots = new List<KeyValuePair<int, List<KeyValuePair<int, int>>>>();
         }
 
         /// <summary>The party this player is in, or null.</summary>
@@ -319,6 +322,46 @@ namespace GameServer
             byte[] leader = new PacketWriter().Command(ServerPacket.PARTY_UPDATE_LEADER).Int32(id).ToArray();
             Send(leader);
             foreach (Session other in PartySessions()) other.Send(leader);
+        }
+
+        const int LootTickMs = 15000;
+
+        /// <summary>A drop of a party member goes to the party's vote: LOOT_ITEM (len, UInt16 n, Int32 tick ms, n×{Int32 item, bool need}) to each; false without a party.</summary>
+        bool Loot(int itemId)
+        {
+            Party party = mParty;
+            if (party == null) return false;
+            lock (party) party.Loots.Add(new KeyValuePair<int, List<KeyValuePair<int, int>>>(itemId, new List<KeyValuePair<int, int>>()));
+            byte[] loot = new PacketWriter().Command(ServerPacket.LOOT_ITEM).BeginLength().UInt16(1).Int32(LootTickMs).Int32(itemId).Bool(true).EndLength().ToArray();
+            Send(loot);
+            foreach (Session other in PartySessions()) other.Send(loot);
+            return true;
+        }
+
+        /// <summary>
+        /// A vote on the party's first open drop of the item; once every member has voted, need beats greed beats pass
+        /// (ties to the first vote) and the winner's bag gets it; all passed, no one does.
+        /// </summary>
+        void OnLootItem(int choice, int itemId)
+        {
+            Party party = mParty;
+            if (party == null || choice > 2) return;
+            KeyValuePair<int, int> best;
+            lock (party)
+            {
+                var loot = party.Loots.FirstOrDefault(l => l.Key == itemId && !l.Value.Any(v => v.Key == mCharacter.Id));
+                if (loot.Value == null) return;
+                loot.Value.Add(new KeyValuePair<int, int>(mCharacter.Id, choice));
+                if (party.Members.Any(id => !loot.Value.Any(v => v.Key == id))) return;
+                party.Loots.Remove(loot);
+                best = loot.Value.OrderBy(v => v.Value).First();
+            }
+            Session winner = best.Key == mCharacter.Id ? this : InWorldSession(best.Key);
+            if (best.Value == 2 || winner == null) return;
+            PacketWriter p = new PacketWriter();
+            winner.GiveItem(p, itemId, 1);
+            winner.QuestCollect(p, itemId);
+            winner.Send(p.Command(ServerPacket.ANNOUNMENT_PICK_ITEM).Int32(itemId));
         }
 
         //////////////// trade: the request and its answer ////////////////

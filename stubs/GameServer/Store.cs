@@ -36,6 +36,7 @@ namespace GameServer
         /// <summary>PacketPlayerEquipment: 12 pairs (item id, colour), PlayerEquipmentType order.</summary>
         public int[] Equipment = new int[24];
         public List<Item> Inventory = new List<Item>();
+        public int BagSize = 24;    // the main inventory's slots
         public int X, Y, Direction;
         /// <summary>The character ids of the friends (both ways).</summary>
         public HashSet<int> Friends = new HashSet<int>();
@@ -159,6 +160,20 @@ namespace GameServer
                 result.Colors = doc.RootElement.GetProperty("colors").EnumerateArray()
                     .Select(list => list.EnumerateArray().Select(c => Convert.ToUInt32(c.GetString(), 16)).ToArray()).ToArray();
             }
+            return result;
+        }
+    }
+
+    /// <summary>The items' stat bonuses, read from db/item_db.json's server-only "bonus" {"STATUS_ID": value} of an item.</summary>
+    public static class ItemBonuses
+    {
+        public static Dictionary<int, Dictionary<int, int>> Load(string dataFolder)
+        {
+            Dictionary<int, Dictionary<int, int>> result = new Dictionary<int, Dictionary<int, int>>();
+            using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(Path.Combine(dataFolder, "db", "item_db.json"))))
+                foreach (JsonElement item in doc.RootElement.GetProperty("items").EnumerateArray())
+                    if (item.TryGetProperty("bonus", out JsonElement bonus))
+                        result[item.GetProperty("id").GetInt32()] = bonus.EnumerateObject().ToDictionary(b => (int)Enum.Parse<Game.GameBundle.DataModel.MMO.StatusID>(b.Name), b => b.Value.GetInt32());
             return result;
         }
     }

@@ -1,4 +1,5 @@
 using Game.CasualBundle.DataModel.Building;
+using Game.CasualBundle.DataModel.Building.House;
 using Game.GameBundle.DataModel.Unit;
 using Game.GameBundle.Scene;
 using UnityEngine;
@@ -172,6 +173,40 @@ namespace Game.Tests
             Click("UI/HouseConstructionPanel(Clone)/BuildButton");
             WaitFor(() => plant.ConstructionState == BuildingState.Finished && State(Land("plant@example.com")[0]) == 0, 10f, "the grown plant");
             WaitFor(() => !Screen.Contains("HouseStagePanel(Clone)"), 5f, "the stage panel closed");
+        }
+
+        [Fact]
+        public void ARoofPutOnAFinishedHouseIsSavedAndShownAfterReEntering()
+        {
+            EnterWorld("roof@example.com", "Roofer");
+            lock (Backend.Store)
+                foreach (GameServer.Character c in Backend.Store.SignIn("roof@example.com").Slots)
+                    if (c != null)
+                    {
+                        c.Inventory.Add(new GameServer.Item { Index = 10, ItemId = 11, Type = 7, SubType = 2, Amount = 1 });
+                        c.Land.Add(new GameServer.LandObject { Id = 951, Type = 256, X = 1, Y = 1, Data = (System.Collections.Hashtable)Libraries.JSON.JsonDecode("{\"itemId\":6,\"buildingState\":0,\"buildingType\":0,\"showState\":2}") });
+                    }
+            WaitFor(() => Backend.WarpToLand("Roofer", "yard"), 10f, "the player sent to the yard");
+            WaitFor(() => Map.GetPlayer() != null && World.HasUnit(UnitType.BUILDING, 951), 15f, "the house on the yard");
+            WaitForIdle("the yard");
+            House house = World.GetUnit<House>(UnitType.BUILDING, 951);
+            // a tap on the finished house: its panels; the roof dragged from the bag onto the house's slots, then closed
+            Tap(house.Object.transform.position);
+            WaitForScreen("HouseEquipmentPanel(Clone)");
+            WaitFor(() => Slot("house_roof_red") != null, 5f, "the roof in the mini inventory");
+            EngineHost.Drag(MINI + "SlotList/Container/" + Slot("house_roof_red").name, "UI/HouseEquipmentPanel(Clone)/EquipList/Container/HouseEquipmentSlot(Clone)");
+            Assert.Equal(11, house.GetPartId(HouseEquipmentType.ROOF));
+            Click("UI/HousePanel(Clone)/CloseButton");
+            WaitFor(() => System.Convert.ToInt32(Land("roof@example.com")[0].Data["ROOF"]) == 11, 10f, "the roof saved");
+            lock (Backend.Store) Assert.DoesNotContain(Backend.Store.SignIn("roof@example.com").Slots, c => c != null && c.Inventory.Exists(i => i.ItemId == 11));
+            // back on the yard: the roof texture stands where the plan's roof was, the wall is the plan's
+            WaitFor(() => Backend.WarpToLand("Roofer", "yard"), 10f, "the player sent to the yard again");
+            WaitFor(() => World.HasUnit(UnitType.BUILDING, 951) && World.GetUnit<House>(UnitType.BUILDING, 951) != house, 15f, "the house after re-entering");
+            house = World.GetUnit<House>(UnitType.BUILDING, 951);
+            WaitFor(() => house.Object.GetComponent<MeshRenderer>().materials.Length == 4, 10f, "the house drawn");
+            Material[] parts = house.Object.GetComponent<MeshRenderer>().materials;
+            Assert.Equal("house_roof_red", parts[3].mainTexture.name);
+            Assert.Equal("house_outer_wall", parts[2].mainTexture.name);
         }
 
         [Fact]

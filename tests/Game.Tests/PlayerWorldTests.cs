@@ -307,6 +307,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheBagGrowsWhenTheServerUpdatesItsSize()
+        {
+            InWorld("JmGrower");
+            OpenBag();
+            int items = Backend.Store.Find("JmGrower").Inventory.Count;
+            Assert.Contains("AmountText \" " + items + "/24\"", Screen);
+            Assert.True(Backend.GrowBag("JmGrower", 32));
+            WaitForScreen("AmountText \" " + items + "/32\"");
+            Assert.Equal(32, Map.GetInventoryManager().GetSize(Game.GameBundle.DataModel.InventoryType.MAIN));
+        }
+
+        [Fact]
         public void UsingAnItemTakesOneAndStartsItsCooldown()
         {
             InWorld("JdUser");

@@ -155,5 +155,35 @@ namespace Game.Tests
             Assert.DoesNotContain("PlayerDeathPanel(Clone)", Screen);
             Assert.Contains("CrystalValue \"90\"", Screen);
         }
+
+        [Fact]
+        public void TheHatInTheBagShowsTheDefenceBeforeAndAfterWearingIt()
+        {
+            EnterWorld("jm-compare@example.com", "JmComparer");
+            OpenMenu("EquipmentButton", "EquipmentBoard(Clone)");
+            Click(MINI_INV + "TapList/Container/Armor");
+            Click(MINI_INV + "SlotList/Container/InventorySlot(Clone)");
+            WaitForScreen("DEF \"<color=#00FF00FF>3</color>\"");
+            string stats = Screen.Substring(Screen.IndexOf("MiniStatBoard"));
+            Assert.Contains("\n        DEF\n          Value \"0\"", stats);
+            Assert.Contains("ATK \"<color=#FFFFFFFF>0</color>\"", stats);
+            Assert.Contains("Status1 <Icon_DEF>\n        Title \"ป้องกัน\"\n        Point \"3\"", Screen);
+            Assert.Equal(0, Map.GetEquipment()[(int)PlayerEquipmentType.HAT].Id);
+        }
+
+        [Fact]
+        public void TheSkillDetailShowsTheSkillsNameLevelAndInfoOfTheDataSet()
+        {
+            EnterWorld("jm-skillinfo@example.com", "JmSage");
+            OpenMenu("SkillButton", "SkillBoard(Clone)");
+            WaitForScreen("NameText \"Skill TRA001\"");
+            Click("UI/SkillBoard(Clone)/SkillSlot/Board/SkillBoardSlot(Clone)/Toggle");
+            WaitForScreen("DescriptionSkillPanel(Clone)\n    Icon");
+            string detail = Screen.Substring(Screen.IndexOf("DescriptionSkillPanel(Clone)"));
+            foreach (string shown in new[] { "Name \"Skill TRA001\"", "ShortDescription \"Skill TRA001 1 hit\"", "Type <Skill_Type_Active>",
+                "1 <Icon_Star_Active>\n      2 <Icon_Star_Inactive>", "SkillName \"Skill TRA001 1\"", "Description \"Strikes the target for 10 damage.\"",
+                "SkillName \"Skill TRA001 2\"", "Description \"Strikes the target for 20 damage.\"" })
+                Assert.Contains(shown, detail);
+        }
     }
 }

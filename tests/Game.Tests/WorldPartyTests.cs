@@ -166,6 +166,38 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheSlimesDropGoesToThePartysVoteAndNeedBeatsGreed()
+        {
+            EnterWorld("jn-needer@example.com", "JnNeeder");
+            using (OtherPlayer mate = new OtherPlayer("jn-greeder@example.com", "JnGreeder"))
+            {
+                FormParty(mate, "JnGreeder");
+                Click("UI/SwitchTarget(Clone)");
+                WaitForScreen("Name \"Slime\"", 5f);
+                for (int i = 0; i < 2; i++)
+                {
+                    EngineHost.Press("UI/ShortcutPanel(Clone)/MainActionButton");
+                    Wait(0.2f);
+                    EngineHost.Release("UI/ShortcutPanel(Clone)/MainActionButton");
+                    Wait(0.5f);
+                }
+                WaitForScreen("ItemNameText \"Herb\"", 10f);
+                Assert.Contains("IndexText \"1/1\"", Screen);
+                WaitFor(() => mate.Received(new PacketWriter().Command(ServerPacket.LOOT_ITEM).Int16(2 + 4 + 5).UInt16(1).Int32(15000).Int32(2).Bool(true)), 5f, "the vote on the mate's side");
+                mate.Send(new PacketWriter().Command(Commands.Game("LOOT_ITEM")).Byte((int)Game.GameBundle.DataModel.MMO.Loot.GREED).Int32(2));
+                Click("UI/PartyLootPanel(Clone)/NeedButton");
+                Assert.DoesNotContain("PartyLootPanel(Clone)", Screen);
+                Game.GameBundle.DataModel.InventoryManager bag = Map.GetInventoryManager();
+                WaitFor(() => Enumerable.Range(0, bag.GetSize(Game.GameBundle.DataModel.InventoryType.MAIN)).Any(i => bag.GetItem(Game.GameBundle.DataModel.InventoryType.MAIN, i)?.Id == 2), 5f, "the herb in the bag");
+                lock (Backend.Store)
+                {
+                    Assert.Contains(Backend.Store.Find("JnNeeder").Inventory, i => i.ItemId == 2);
+                    Assert.DoesNotContain(Backend.Store.Find("JnGreeder").Inventory, i => i.ItemId == 2);
+                }
+            }
+        }
+
+        [Fact]
         public void TheUnitMenuOfATappedPlayerOffersItsActionsAndAsksForATrade()
         {
             EnterWorld("jj-trader@example.com", "JjTrader");

@@ -666,6 +666,7 @@ namespace Game.GameBundle.Scene
 						House house = new House(state, packet.id, itemId);
 						if (building.Contains("isLock")) house.IsLock = Convert.ToBoolean(building["isLock"]);
 						if (building.Contains("showState")) house.FirstShowState = (ShowState)Convert.ToInt32(building["showState"]);
+						foreach (HouseEquipmentType part in HouseEquipment.EquipMask) if (building.Contains(part.ToString())) house.SetPartId(part, Convert.ToInt32(building[part.ToString()]));
 						house.SetAppearance(state);
 						unit = house;
 					}

@@ -12,7 +12,7 @@ namespace Game.CasualBundle.DataModel.Building.House
     {
         /// <summary>
         /// Array position here sets the slot index passed to GetHouseItemTexture and the textures
-        /// entry it replaces.
+        /// entry it replaces, except ROOF, which replaces the plan's last (roof) texture.
         /// </summary>
         static public HouseEquipmentType[] EquipMask =
         {

@@ -72,7 +72,9 @@ namespace Game.CasualBundle.DataModel.Building.House
             for (int i = 0; i < HouseEquipment.EquipMask.Length; i++)
             {
                 // The three requests may finish in any order; index says which entry to replace.
-                Service.BuildingResource.Instance.GetHouseItemTexture(mHouse.GetPartId(HouseEquipment.EquipMask[i]), i, (data, index) =>
+                // The roof is the plan's last texture (House hides allParts[3] as the roof).
+                int target = HouseEquipment.EquipMask[i] == HouseEquipmentType.ROOF ? textures.Length - 1 : i;
+                Service.BuildingResource.Instance.GetHouseItemTexture(mHouse.GetPartId(HouseEquipment.EquipMask[i]), target, (data, index) =>
                     {
                         
                         if (data != null)
