@@ -10,11 +10,6 @@ namespace Game.Tests
     /// <summary>The land's house, decorating and planting: pointer touches on the map, the house panels and the land objects the backend keeps.</summary>
     public class CasualHouseTests : GameTest
     {
-        static MapScene Map
-        {
-            get { return Core.GameManager.GetBundle<Game.GameBundle.GameBundle>().GetController<Game.GameBundle.Controller.SceneController>().GetScene<MapScene>(); }
-        }
-
         static Game.GameBundle.Map.MapWorld World { get { return Map.cMap.GetMapWorld(); } }
 
         const string MINI = "UI/MiniInventoryPanel(Clone)/";

@@ -7,11 +7,6 @@ namespace Game.Tests
     /// <summary>The casual side: the land map, house, fishing, crafting and the livestock farm.</summary>
     public class CasualTests : GameTest
     {
-        static MapScene Map
-        {
-            get { return Core.GameManager.GetBundle<Game.GameBundle.GameBundle>().GetController<Game.GameBundle.Controller.SceneController>().GetScene<MapScene>(); }
-        }
-
         /// <summary>Whether the main bag holds the item.</summary>
         static bool HasItem(int itemId)
         {

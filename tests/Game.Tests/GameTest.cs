@@ -12,7 +12,7 @@ namespace Game.Tests
     /// run), each test gets a fresh home folder, an empty scene and the game's singletons as a new process has them.
     /// GAME_TEST_SERVER picks another loopback address for the backend (default 127.0.0.1).
     /// </summary>
-    public abstract class GameTest : EngineTest
+    public abstract partial class GameTest : EngineTest
     {
         static readonly object sLock = new object();
         static Backend sBackend;
@@ -79,6 +79,12 @@ namespace Game.Tests
         {
             Backend.ToString();
             Host.StartScene(Server, Home);
+        }
+
+        /// <summary>The in-world scene, once the program has entered the world.</summary>
+        protected static Game.GameBundle.Scene.MapScene Map
+        {
+            get { return Core.GameManager.GetBundle<Game.GameBundle.GameBundle>().GetController<Game.GameBundle.Controller.SceneController>().GetScene<Game.GameBundle.Scene.MapScene>(); }
         }
 
         protected static void Wait(float seconds) { Host.Frames(seconds); }
@@ -214,7 +220,7 @@ namespace Game.Tests
             Click("UI/ChannelCharacterInfoPanel(Clone)/PlayButton");
             PassIntro();
             WaitFor(() => Screen.Contains("PlayerName \"" + name + "\"") && EngineHost.Find("UILoading/LoadingPanel(Clone)")?.activeInHierarchy != true
-                && Core.GameManager.GetBundle<Game.GameBundle.GameBundle>().GetController<Game.GameBundle.Controller.SceneController>().GetScene<Game.GameBundle.Scene.MapScene>()?.GetPlayer() != null, 30f, "the player " + name + " in the world");
+                && Map?.GetPlayer() != null, 30f, "the player " + name + " in the world");
         }
     }
 }

@@ -14,11 +14,6 @@ namespace Game.Tests
         const string MINI_INV = "UI/MiniInventoryPanel(Clone)/";
         const string ATTACK = "UI/ShortcutPanel(Clone)/MainActionButton";
 
-        static Game.GameBundle.Scene.MapScene Map
-        {
-            get { return Core.GameManager.GetBundle<Game.GameBundle.GameBundle>().GetController<Game.GameBundle.Controller.SceneController>().GetScene<Game.GameBundle.Scene.MapScene>(); }
-        }
-
         static Character Stored(string name)
         {
             lock (Backend.Store) return Backend.Store.Find(name);

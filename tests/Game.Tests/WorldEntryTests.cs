@@ -23,7 +23,6 @@ namespace Game.Tests
             return Core.GameManager.GetBundle<Game.GameBundle.GameBundle>().GetController<T>();
         }
 
-        static MapScene Map { get { return Controller<SceneController>().GetScene<MapScene>(); } }
 
         static PacketManager GamePackets
         {

@@ -11,11 +11,6 @@ namespace Game.Tests
     {
         const string WORLDMAP = "UI/WorldmapPanel(Clone)/";
 
-        static Game.GameBundle.Scene.MapScene Map
-        {
-            get { return Core.GameManager.GetBundle<Game.GameBundle.GameBundle>().GetController<Game.GameBundle.Controller.SceneController>().GetScene<Game.GameBundle.Scene.MapScene>(); }
-        }
-
         [Fact]
         public void TheWorldMapShowsEveryCheckpointAndAreaAndDescribesTheTappedOne()
         {

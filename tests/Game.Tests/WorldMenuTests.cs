@@ -11,11 +11,6 @@ namespace Game.Tests
         const string MENU = "UI/MainMenuPanel(Clone)/";
         const string CALENDAR = "UI/CalendarPanel(Clone)/Board/Calendar/";
 
-        static MapScene Map
-        {
-            get { return Core.GameManager.GetBundle<Game.GameBundle.GameBundle>().GetController<Game.GameBundle.Controller.SceneController>().GetScene<MapScene>(); }
-        }
-
         /// <summary>From the start: log in, create the character, Play, the intro of a first play; ends in the world.</summary>
         void Enter(string email, string name)
         {

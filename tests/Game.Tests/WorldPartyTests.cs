@@ -17,59 +17,6 @@ namespace Game.Tests
     {
         const string MENU = "UI/UnitMenuPanel(Clone)/Container";
 
-        static Game.GameBundle.Scene.MapScene Map
-        {
-            get { return Core.GameManager.GetBundle<Game.GameBundle.GameBundle>().GetController<Game.GameBundle.Controller.SceneController>().GetScene<Game.GameBundle.Scene.MapScene>(); }
-        }
-
-        /// <summary>
-        /// A second player in the world on a raw connection as the client speaks it (auth block, channel join, the
-        /// way into the world); it keeps what the server sends it.
-        /// </summary>
-        sealed class OtherPlayer : IDisposable
-        {
-            readonly TcpClient mClient = new TcpClient();
-            readonly List<byte> mReceived = new List<byte>();
-            public readonly int Id;
-
-            public OtherPlayer(string email, string name)
-            {
-                Account account = Backend.Store.SignIn(email);
-                Character c = new Character { Id = Backend.Store.NextCharacterId(), Name = name, Entered = true };
-                lock (Backend.Store)
-                {
-                    account.Slots[0] = c;
-                    account.SlotState[0] = 2;
-                }
-                Id = c.Id;
-                mClient.Connect(Server, Backend.GamePort);
-                Send(new PacketWriter().Fixed(account.Id.ToString(), 50).Fixed(account.AuthPassword, 50)
-                    .Command(Commands.Channel("CHANNEL_JOIN")).Byte(0).Byte(0)
-                    .Command(Commands.Game("ACTIVE_PLAYER")).Byte(0).Command(Commands.Game("WARP")).Command(Commands.Game("SPAWN_PLAYER_END")));
-                new Thread(() =>
-                {
-                    byte[] buffer = new byte[4096];
-                    int read;
-                    try { while ((read = mClient.GetStream().Read(buffer, 0, buffer.Length)) > 0) lock (mReceived) mReceived.AddRange(buffer.Take(read)); }
-                    catch (Exception) { }
-                }) { IsBackground = true }.Start();
-            }
-
-            public void Send(PacketWriter packet) { mClient.GetStream().Write(packet.ToArray()); }
-
-            /// <summary>Whether the server sent it these bytes in a row.</summary>
-            public bool Received(PacketWriter bytes)
-            {
-                byte[] b = bytes.ToArray();
-                lock (mReceived)
-                    for (int i = 0; i + b.Length <= mReceived.Count; i++)
-                        if (mReceived.Skip(i).Take(b.Length).SequenceEqual(b)) return true;
-                return false;
-            }
-
-            public void Dispose() { mClient.Close(); }
-        }
-
         int Me { get { return Map.GetPlayerStatus().CharId; } }
 
         /// <summary>A tap on the other player in the world: the world pointer's player selection.</summary>

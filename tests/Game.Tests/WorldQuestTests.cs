@@ -9,11 +9,6 @@ namespace Game.Tests
     /// <summary>In the world: the NPC's quest (talk, accept, progress, follow, delete, complete and its reward).</summary>
     public class WorldQuestTests : GameTest
     {
-        static Game.GameBundle.Scene.MapScene Map
-        {
-            get { return Core.GameManager.GetBundle<Game.GameBundle.GameBundle>().GetController<Game.GameBundle.Controller.SceneController>().GetScene<Game.GameBundle.Scene.MapScene>(); }
-        }
-
         /// <summary>A tap on the unit where the screen shows it (finger down, up, lifted).</summary>
         static void Tap(BaseUnit unit)
         {
