@@ -110,8 +110,7 @@ namespace Game.Tests
                 Wait(1f);
                 Click("UI/MainMenuPanel(Clone)/ContentMain/CommunityButton");
                 Click(COMMUNITY + "MenuList/GuildButton");
-                WaitForScreen("NameText \"Away\"", 5f);
-                Assert.Contains("NameText \"Mate\"", Screen);
+                WaitFor(() => Screen.Contains("NameText \"Away\"") && Screen.Contains("NameText \"Mate\""), 5f, "both guild members");
                 Assert.DoesNotContain("NameText \"Guilder\"", Screen);
                 UnityEngine.UI.Text[] names = EngineHost.Find(COMMUNITY + "PlayerList/Container").GetComponentsInChildren<UnityEngine.UI.Text>().Where(t => t.name == "NameText").ToArray();
                 Assert.Equal(Settings.ColorSettings.MENU_INACTIVE_COLOR, names.Single(t => t.text == "Away").color);
