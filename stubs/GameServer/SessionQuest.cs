@@ -139,7 +139,8 @@ namespace GameServer
             List<WorldQuest> offers = Offers(npc);
             WriteNpcMessage(p, offers.Count > 0 ? "Hello, " + mCharacter.Name + ". Could you help me?" : "Hello, " + mCharacter.Name + ".");
             List<string> menu = offers.Select(q => "{" + QuestMark(q.Type) + "}" + q.Name).ToList();
-            menu.Add("Goodbye");
+            menu.AddRange(npc.Services.Select(service => "[" + service + "]"));
+            menu.Add(offers.Count > 0 || npc.Services.Count == 0 ? "Goodbye" : "[exit]");
             WriteNpcMenu(p, menu);
             Send(p);
             return true;
@@ -168,14 +169,20 @@ namespace GameServer
             p.EndLength();
         }
 
-        /// <summary>A menu choice (byte index): a quest is offered (QUEST_ADD with the offer flag), the last choice ends the talk.</summary>
+        /// <summary>
+        /// A menu choice (byte index): a quest is offered (QUEST_ADD with the offer flag), a service of the NPC ("services" of
+        /// the map's npcs: "shop", "questbar") opens, the last choice ends the talk.
+        /// </summary>
         void OnNpcMenu(int index)
         {
             WorldUnit npc = Here.Npcs.FirstOrDefault(n => n.Id == mTalkingTo);
             List<WorldQuest> offers = npc == null ? new List<WorldQuest>() : Offers(npc);
             if (index >= offers.Count)
             {
-                EndTalk();
+                string service = npc != null && index - offers.Count < npc.Services.Count ? npc.Services[index - offers.Count] : null;
+                if (service == "shop") OpenShop(npc);
+                else if (service == "questbar") OpenQuestBar(npc);
+                else EndTalk();
                 return;
             }
             QuestLog log = Quests;
@@ -184,6 +191,12 @@ namespace GameServer
             WriteQuest(p, offers[index], new int[offers[index].Goals.Count], true);
             Send(p);
         }
+
+        /// <summary>The NPC's shop (SessionShop).</summary>
+        partial void OpenShop(WorldUnit npc);
+
+        /// <summary>The NPC's quest board (SessionQuestBar).</summary>
+        partial void OpenQuestBar(WorldUnit npc);
 
         void EndTalk()
         {

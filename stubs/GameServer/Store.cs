@@ -71,6 +71,8 @@ namespace GameServer
         public int X, Y;
         /// <summary>A checkpoint's price in gold of a warp to it.</summary>
         public int Cost;
+        /// <summary>An NPC's services beside its quests ("services" of the map's npcs: "shop", "questbar").</summary>
+        public List<string> Services = new List<string>();
     }
 
     /// <summary>The start map of the data set: its name, the start tile and the units the server places on it.</summary>
@@ -115,7 +117,11 @@ namespace GameServer
                         JsonElement list;
                         if (map.TryGetProperty("npcs", out list))
                             foreach (JsonElement n in list.EnumerateArray())
-                                world.Npcs.Add(new WorldUnit { Id = n.GetProperty("id").GetInt32(), NpcId = n.GetProperty("npcId").GetInt32(), Name = n.GetProperty("name").GetString(), X = n.GetProperty("x").GetInt32(), Y = n.GetProperty("y").GetInt32() });
+                                world.Npcs.Add(new WorldUnit
+                                {
+                                    Id = n.GetProperty("id").GetInt32(), NpcId = n.GetProperty("npcId").GetInt32(), Name = n.GetProperty("name").GetString(), X = n.GetProperty("x").GetInt32(), Y = n.GetProperty("y").GetInt32(),
+                                    Services = n.TryGetProperty("services", out JsonElement services) ? services.EnumerateArray().Select(v => v.GetString()).ToList() : new List<string>(),
+                                });
                         for (int i = 0; i < 6; i++)
                             world.Climate[i] = map.TryGetProperty("climate", out list) ? list[i].EnumerateArray().Select(b => (byte)b.GetInt32()).ToArray() : new byte[15];
                         if (map.TryGetProperty("warps", out list))

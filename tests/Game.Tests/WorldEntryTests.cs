@@ -41,7 +41,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void PlayEntersTheMapTheServerWarpsToWithThePlayerTheHudAndTheNpc()
+        public void PlayEntersTheMapTheServerWarpsToWithThePlayerTheHudAndTheNpcs()
         {
             EnterWorld("enter-jc@example.com", "Entrant");
             Assert.Equal("meadow", Map.cMap.GetMapWorld().Name);
@@ -50,7 +50,7 @@ namespace Game.Tests
             Assert.Contains("HP \"100\"", Screen);
             Assert.Contains("MiniMenuPanel(Clone)", Screen);
             Assert.DoesNotContain("ChannelPanel(Clone)", Screen);
-            WaitFor(() => Map.cMap.GetMapWorld().GetUnitStore(UnitType.NPC).Count == 1, 5f, "the NPC");
+            WaitFor(() => Map.cMap.GetMapWorld().GetUnitStore(UnitType.NPC).Count == 2, 5f, "the NPCs");
         }
 
         [Fact]

@@ -23,7 +23,7 @@ namespace Game.Tests
         /// <summary>Taps the guide and the interact button: the guide's dialogue opens.</summary>
         static void TalkToGuide()
         {
-            NPC guide = (NPC)Map.cMap.GetMapWorld().GetUnitStore(UnitType.NPC).Values.Single();
+            NPC guide = (NPC)Map.cMap.GetMapWorld().GetUnitStore(UnitType.NPC).Values.Cast<NPC>().Single(n => n.NPCName == "Guide");
             Tap(guide);
             WaitFor(() => Map.GetTarget() == guide, 5f, "the guide targeted");
             Click("UI/ShortcutPanel(Clone)/InteractiveButton");
