@@ -91,12 +91,16 @@ namespace Game.Tests
 
         protected static string Screen { get { return EngineHost.Screen(); } }
 
-        /// <summary>Runs frames until the condition holds; fails after the given game seconds.</summary>
+        /// <summary>
+        /// Runs frames until the condition holds; fails once the given seconds have passed both in the game and on the wall
+        /// clock (game time runs ahead of real time, and the backend's replies take real time on a loaded machine).
+        /// </summary>
         protected static void WaitFor(Func<bool> condition, float seconds = 15f, string what = null)
         {
+            System.Diagnostics.Stopwatch wall = System.Diagnostics.Stopwatch.StartNew();
             for (float t = 0; !condition(); t += Host.STEP)
             {
-                if (t > seconds) Assert.Fail("timed out waiting for " + (what ?? "the condition") + "\n" + EngineHost.Screen());
+                if (t > seconds && wall.Elapsed.TotalSeconds > seconds) Assert.Fail("timed out waiting for " + (what ?? "the condition") + "\n" + EngineHost.Screen());
                 Host.Frames(Host.STEP);
             }
         }
