@@ -73,6 +73,8 @@ namespace GameServer
         public int Cost;
         /// <summary>An NPC's services beside its quests ("services" of the map's npcs: "shop", "questbar").</summary>
         public List<string> Services = new List<string>();
+        /// <summary>An NPC's shop: the goods of its "shop" (SessionShop), none without one.</summary>
+        public List<ShopGood> Shop = new List<ShopGood>();
     }
 
     /// <summary>The start map of the data set: its name, the start tile and the units the server places on it.</summary>
@@ -121,6 +123,7 @@ namespace GameServer
                                 {
                                     Id = n.GetProperty("id").GetInt32(), NpcId = n.GetProperty("npcId").GetInt32(), Name = n.GetProperty("name").GetString(), X = n.GetProperty("x").GetInt32(), Y = n.GetProperty("y").GetInt32(),
                                     Services = n.TryGetProperty("services", out JsonElement services) ? services.EnumerateArray().Select(v => v.GetString()).ToList() : new List<string>(),
+                                    Shop = n.TryGetProperty("shop", out JsonElement shop) ? ShopGood.Load(shop) : new List<ShopGood>(),
                                 });
                         for (int i = 0; i < 6; i++)
                             world.Climate[i] = map.TryGetProperty("climate", out list) ? list[i].EnumerateArray().Select(b => (byte)b.GetInt32()).ToArray() : new byte[15];

@@ -10,7 +10,7 @@ namespace Game.Tests
     public class WorldQuestTests : GameTest
     {
         /// <summary>A tap on the unit where the screen shows it (finger down, up, lifted).</summary>
-        static void Tap(BaseUnit unit)
+        internal static void Tap(BaseUnit unit)
         {
             EngineHost.Touch(unit.Position, TouchPhase.Began);
             Wait(0.1f);
