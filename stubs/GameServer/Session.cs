@@ -454,6 +454,7 @@ namespace GameServer
             if (OnCasualCommand(command, body)) return;
             if (OnBattleCommand(command, body)) return;
             if (OnSocialCommand(command, body)) return;
+            if (OnTradeCommand(command, body)) return;
             if (OnMapCommand(command, body)) return;
             if (OnQuestCommand(command, body)) return;
             if (OnPlayerCommand(command, body)) return;

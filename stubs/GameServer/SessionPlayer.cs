@@ -43,6 +43,11 @@ namespace GameServer
         {
             Item item;
             lock (mServer.Store) item = InventoryItem(type, index);
+            SendItemDetail(detailId, item);
+        }
+
+        void SendItemDetail(int detailId, Item item)
+        {
             Dictionary<int, int> bonus = BonusOf(item == null ? 0 : item.ItemId);
             PacketWriter p = new PacketWriter().Command(ServerPacket.ITEM_DETAIL).BeginLength().Int32(detailId)
                 .Int32(item == null ? 0 : item.ItemId).Byte(item == null ? 0 : item.Type).Int32(0).Int16(0).Int64(0).Int32(0)

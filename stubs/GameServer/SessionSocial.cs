@@ -35,9 +35,6 @@ namespace GameServer
             else if (command == Commands.Game("GROUP_DELETE")) OnGroupDelete(body[0], BitConverter.ToInt32(body, 1));
             else if (command == Commands.Game("PARTY_UPDATE_LEADER")) OnPartyUpdateLeader(BitConverter.ToInt32(body, 0));
             else if (command == Commands.Game("LOOT_ITEM")) OnLootItem(body[0], BitConverter.ToInt32(body, 1));
-            else if (command == Commands.Game("TRADE_REQUEST")) OnTradeRequest(BitConverter.ToInt32(body, 0));
-            else if (command == Commands.Game("TRADE_ACCEPT")) OnTradeAccept(BitConverter.ToInt32(body, 0));
-            else if (command == Commands.Game("TRADE_END")) OnTradeEnd();
             else return false;
             return true;
         }
@@ -362,40 +359,6 @@ namespace GameServer
             winner.GiveItem(p, itemId, 1);
             winner.QuestCollect(p, itemId);
             winner.Send(p.Command(ServerPacket.ANNOUNMENT_PICK_ITEM).Int32(itemId));
-        }
-
-        //////////////// trade: the request and its answer ////////////////
-
-        /// <summary>The character id of the player this one asked to trade or trades with, or 0.</summary>
-        int mTradeWith;
-
-        /// <summary>TRADE_REQUEST (len, s16 name, Int32 id) to the player asked, in the world.</summary>
-        void OnTradeRequest(int playerId)
-        {
-            Session target = InWorldSession(playerId);
-            if (target == null || target.mTradeWith != 0) return;
-            mTradeWith = playerId;
-            target.Send(new PacketWriter().Command(ServerPacket.TRADE_REQUEST).BeginLength().String16(mCharacter.Name).Int32(mCharacter.Id).EndLength());
-        }
-
-        /// <summary>The request of that player accepted: TRADE_ACCEPT (len, s16 the other's name) to both.</summary>
-        void OnTradeAccept(int id)
-        {
-            Session requester = InWorldSession(id);
-            if (requester == null || requester.mTradeWith != mCharacter.Id || mTradeWith != 0) return;
-            mTradeWith = id;
-            requester.Send(new PacketWriter().Command(ServerPacket.TRADE_ACCEPT).BeginLength().String16(mCharacter.Name).EndLength());
-            Send(new PacketWriter().Command(ServerPacket.TRADE_ACCEPT).BeginLength().String16(requester.Character.Name).EndLength());
-        }
-
-        /// <summary>The trade called off: the other side gets TRADE_END (bool show the alert).</summary>
-        void OnTradeEnd()
-        {
-            Session other = mTradeWith == 0 ? null : InWorldSession(mTradeWith);
-            mTradeWith = 0;
-            if (other == null || other.mTradeWith != mCharacter.Id) return;
-            other.mTradeWith = 0;
-            other.Send(new PacketWriter().Command(ServerPacket.TRADE_END).Bool(true));
         }
 
         //////////////// announcements ////////////////

@@ -13,7 +13,7 @@ namespace Game.Tests
         /// Another player in the world, on a raw connection as the client speaks it: the auth block, the channel
         /// join and the way into the world; it keeps what the server sends it.
         /// </summary>
-        protected sealed class OtherPlayer : IDisposable
+        protected internal sealed class OtherPlayer : IDisposable
         {
             readonly TcpClient mClient = new TcpClient();
             readonly List<byte> mReceived = new List<byte>();

@@ -20,7 +20,7 @@ namespace Game.Tests
         int Me { get { return Map.GetPlayerStatus().CharId; } }
 
         /// <summary>A tap on the other player in the world: the world pointer's player selection.</summary>
-        static void Tap(OtherPlayer other)
+        internal static void Tap(OtherPlayer other)
         {
             BaseUnit unit = null;
             WaitFor(() => (unit = Map.cMap.GetMapWorld().GetUnit<Player>(UnitType.PLAYER, other.Id)) != null, 10f, "the other player in the world");
@@ -29,7 +29,7 @@ namespace Game.Tests
         }
 
         /// <summary>The unit menu's entry with the label, clicked.</summary>
-        static void ChooseMenu(string label)
+        internal static void ChooseMenu(string label)
         {
             WaitForScreen("Text \"" + label + "\"", 5f);
             foreach (Transform slot in EngineHost.Find(MENU).transform)

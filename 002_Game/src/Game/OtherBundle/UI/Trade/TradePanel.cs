@@ -262,9 +262,9 @@ namespace Game.OtherBundle.UI.Trade
             ClearDummySlot();
             MiniInventoryPanel invPanel = GetPanel<MiniInventoryPanel>();
             invPanel.Refresh();
-            // Only the first mSize slots are adjusted, mSize being the main inventory size
-            // reported by the map scene.
-            for (int i = 0; i < mSize; i++)
+            // Only the first mSize slots that hold a listed item are adjusted, mSize being the main
+            // inventory size reported by the map scene; the tab has fewer slots than that.
+            for (int i = 0; i < mSize && invPanel.GetInventoryIterator(i) != null; i++)
             {
                 //get ram inventory
                 InventorySlot slot = invPanel.GetInventorySlot(i);
