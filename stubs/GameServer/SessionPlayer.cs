@@ -46,7 +46,7 @@ namespace GameServer
             SendItemDetail(detailId, item);
         }
 
-        /// <summary>ITEM_DETAIL of an item (of the bag or of a shop's goods), or of none.</summary>
+        /// <summary>ITEM_DETAIL of an item (of the bag, a shop's goods or a trade's offer), or of none.</summary>
         void SendItemDetail(int detailId, Item item)
         {
             Dictionary<int, int> bonus = BonusOf(item == null ? 0 : item.ItemId);
