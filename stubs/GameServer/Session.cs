@@ -456,6 +456,7 @@ namespace GameServer
             if (OnSocialCommand(command, body)) return;
             if (OnMapCommand(command, body)) return;
             if (OnQuestCommand(command, body)) return;
+            if (OnQuestBarCommand(command, body)) return;
             if (OnPlayerCommand(command, body)) return;
             if (command == Commands.Game("ACTIVE_PLAYER")) OnActivePlayer();
             else if (command == Commands.Game("WARP")) OnWarpDone();

@@ -11,18 +11,23 @@ using Game.GameBundle.Network;
 
 namespace GameServer
 {
-    /// <summary>A quest an NPC offers: the map JSON's "quests" [{id,npc,type,level,name,description,goals,gold,crystal,exp}], which only the server reads.</summary>
+    /// <summary>
+    /// A quest an NPC offers: the map JSON's "quests" [{id,npc,type,level,name,description,goals,gold,crystal,exp}], which only
+    /// the server reads; its "questbar" (same form) are the quests on the NPC's quest board (SessionQuestBar).
+    /// </summary>
     public class WorldQuest
     {
         public string Id, Name, Description;
         public int Npc, Type, Level, Gold, Crystal, Exp;
+        /// <summary>On the NPC's quest board rather than offered in its dialogue.</summary>
+        public bool Board;
         /// <summary>The goals: {type (QuestBehaviorType: 0 NPC, 2 ITEM, 4 MONSTER), id (item or monster kind), max, text}.</summary>
         public List<QuestGoal> Goals = new List<QuestGoal>();
 
-        public static void Load(World world, JsonElement map)
+        public static void Load(World world, JsonElement map, string key)
         {
             JsonElement list;
-            if (!map.TryGetProperty("quests", out list)) return;
+            if (!map.TryGetProperty(key, out list)) return;
             foreach (JsonElement q in list.EnumerateArray())
             {
                 WorldQuest quest = new WorldQuest
@@ -30,6 +35,7 @@ namespace GameServer
                     Id = q.GetProperty("id").GetString(), Npc = q.GetProperty("npc").GetInt32(), Type = q.GetProperty("type").GetInt32(),
                     Level = q.GetProperty("level").GetInt32(), Name = q.GetProperty("name").GetString(), Description = q.GetProperty("description").GetString(),
                     Gold = q.GetProperty("gold").GetInt32(), Crystal = q.GetProperty("crystal").GetInt32(), Exp = q.GetProperty("exp").GetInt32(),
+                    Board = key == "questbar",
                 };
                 foreach (JsonElement g in q.GetProperty("goals").EnumerateArray())
                 {
@@ -85,7 +91,8 @@ namespace GameServer
         {
             if (command == Commands.Game("UNIT_INTERACTIVE")) return OnTalk(BitConverter.ToInt32(body, 0));
             if (command == Commands.Game("NPC_MENU")) OnNpcMenu(body[0]);
-            else if (command == Commands.Game("NPC_BUTTON_NEXT") || command == Commands.Game("NPC_BUTTON_CLOSE") || command == Commands.Game("NPC_BUTTON_EXIT")) EndTalk();
+            else if (command == Commands.Game("NPC_BUTTON_NEXT")) Send(WriteNpcMessage(new PacketWriter(), "Come back when you are ready, " + mCharacter.Name + ".").Command(ServerPacket.NPC_BUTTON_CLOSE));
+            else if (command == Commands.Game("NPC_BUTTON_CLOSE") || command == Commands.Game("NPC_BUTTON_EXIT")) EndTalk();
             else if (command == Commands.Game("QUEST_ADD")) OnQuestAnswer(body[0] != 0);
             else if (command == Commands.Game("QUEST_DELETE")) OnQuestDelete(Encoding.UTF8.GetString(body, 2, BitConverter.ToInt16(body, 0)));
             else if (command == Commands.Game("QUEST_FOLLOW")) OnQuestFollow(Encoding.UTF8.GetString(body, 2, BitConverter.ToInt16(body, 0)));
@@ -98,13 +105,14 @@ namespace GameServer
         List<WorldQuest> Offers(WorldUnit npc)
         {
             QuestLog log = Quests;
-            lock (log) return Here.Quests.Where(q => q.Npc == npc.Id && !log.Taken.ContainsKey(q.Id) && !log.Done.Contains(q.Id)).ToList();
+            lock (log) return Here.Quests.Where(q => q.Npc == npc.Id && !q.Board && !log.Taken.ContainsKey(q.Id) && !log.Done.Contains(q.Id)).ToList();
         }
 
         /// <summary>
-        /// The interact button on an NPC of the map (UNIT_INTERACTIVE: Int32 id): its dialogue (NPC_MESSAGE "[name]", a line,
-        /// NPC_MENU). A taken quest of that NPC whose other goals are met has its talk goal done and waits to be completed
-        /// (QUEST_COMPLETE: the quest shows its reward); otherwise the NPC offers its quests as menu choices.
+        /// The interact button on an NPC of the map (UNIT_INTERACTIVE: Int32 id): its dialogue (NPC_MESSAGE "[name]", NPC_IMAGE
+        /// its view id with the first pose and eyes, a line, NPC_MENU). A taken quest of that NPC whose other goals are met has
+        /// its talk goal done and waits to be completed (QUEST_COMPLETE: the quest shows its reward); otherwise the NPC offers its
+        /// quests as menu choices.
         /// </summary>
         bool OnTalk(int id)
         {
@@ -113,9 +121,9 @@ namespace GameServer
             mTalkingTo = id;
             QuestLog log = Quests;
             PacketWriter p = new PacketWriter();
-            WriteNpcMessage(p, "[" + npc.Name + "]");
+            WriteNpcMessage(p, "[" + npc.Name + "]").Command(ServerPacket.NPC_IMAGE).Int32(npc.NpcId).Int16(1).Int16(1);
             WorldQuest ready;
-            lock (log) ready = Here.Quests.FirstOrDefault(q => q.Npc == id && log.Taken.ContainsKey(q.Id) && OtherGoalsMet(q, log.Taken[q.Id]));
+            lock (log) ready = Here.Quests.FirstOrDefault(q => q.Npc == id && !q.Board && log.Taken.ContainsKey(q.Id) && OtherGoalsMet(q, log.Taken[q.Id]));
             if (ready != null)
             {
                 int[] progress;
@@ -139,6 +147,7 @@ namespace GameServer
             List<WorldQuest> offers = Offers(npc);
             WriteNpcMessage(p, offers.Count > 0 ? "Hello, " + mCharacter.Name + ". Could you help me?" : "Hello, " + mCharacter.Name + ".");
             List<string> menu = offers.Select(q => "{" + QuestMark(q.Type) + "}" + q.Name).ToList();
+            if (offers.Count > 0) menu.Add("Tell me more");
             menu.AddRange(npc.Services.Select(service => "[" + service + "]"));
             menu.Add(offers.Count > 0 || npc.Services.Count == 0 ? "Goodbye" : "[exit]");
             WriteNpcMenu(p, menu);
@@ -151,10 +160,10 @@ namespace GameServer
             return type == (int)QuestType.SCENARIO ? 'm' : type == (int)QuestType.DAILY ? 'd' : type == (int)QuestType.EVENT ? 'e' : 's';
         }
 
-        static void WriteNpcMessage(PacketWriter p, string text)
+        static PacketWriter WriteNpcMessage(PacketWriter p, string text)
         {
             byte[] bytes = Encoding.UTF8.GetBytes(text);
-            p.Command(ServerPacket.NPC_MESSAGE).Int16(bytes.Length).Bytes(bytes);
+            return p.Command(ServerPacket.NPC_MESSAGE).Int16(bytes.Length).Bytes(bytes);
         }
 
         /// <summary>NPC_MENU: len, byte n, n × (byte length, UTF-8).</summary>
@@ -170,8 +179,9 @@ namespace GameServer
         }
 
         /// <summary>
-        /// A menu choice (byte index): a quest is offered (QUEST_ADD with the offer flag), a service of the NPC ("services" of
-        /// the map's npcs: "shop", "questbar") opens, the last choice ends the talk.
+        /// A menu choice (byte index): a quest is offered (QUEST_ADD with the offer flag); "Tell me more" (after the offers)
+        /// tells the first offer's story and waits for Next (NPC_BUTTON_NEXT), whose answer is a last line and the close button;
+        /// a service of the NPC ("services" of the map's npcs: "shop", "questbar") opens; the last choice ends the talk.
         /// </summary>
         void OnNpcMenu(int index)
         {
@@ -179,8 +189,10 @@ namespace GameServer
             List<WorldQuest> offers = npc == null ? new List<WorldQuest>() : Offers(npc);
             if (index >= offers.Count)
             {
-                string service = npc != null && index - offers.Count < npc.Services.Count ? npc.Services[index - offers.Count] : null;
-                if (service == "shop") OpenShop(npc);
+                int at = index - offers.Count - (offers.Count > 0 ? 1 : 0);
+                string service = npc != null && at >= 0 && at < npc.Services.Count ? npc.Services[at] : null;
+                if (at < 0) Send(WriteNpcMessage(new PacketWriter(), offers[0].Description).Command(ServerPacket.NPC_BUTTON_NEXT));
+                else if (service == "shop") OpenShop(npc);
                 else if (service == "questbar") OpenQuestBar(npc);
                 else EndTalk();
                 return;
@@ -207,20 +219,24 @@ namespace GameServer
         /// <summary>
         /// QUEST_ADD: len, bool success, byte type, bool party, Int16 level, Int32 time, s16 id, name, description, byte n,
         /// n goals (byte type, bool done, s16 text, ITEM/MONSTER: Int32 id, max, amount), Int32 gold, crystal, exp, byte 0
-        /// items, bool offer.
+        /// items, bool offer. With a QuestState, a row of the quest board (QUESTBAR_INFO_PRE_LOAD): the state as a byte after
+        /// the time, and no offer flag.
         /// </summary>
-        void WriteQuest(PacketWriter p, WorldQuest q, int[] progress, bool offer)
+        void WriteQuest(PacketWriter p, WorldQuest q, int[] progress, bool offer, int state = -1)
         {
-            p.Command(ServerPacket.QUEST_ADD).BeginLength().Bool(GoalsMet(q, progress)).Byte(q.Type).Bool(false).Int16(q.Level)
-                .Int32((int)(DateTimeOffset.UtcNow.ToUnixTimeSeconds() & int.MaxValue)).String16(q.Id).String16(q.Name).String16(q.Description)
-                .Byte(q.Goals.Count);
+            p.Command(state < 0 ? ServerPacket.QUEST_ADD : ServerPacket.QUESTBAR_INFO_PRE_LOAD).BeginLength().Bool(GoalsMet(q, progress))
+                .Byte(q.Type).Bool(false).Int16(q.Level).Int32((int)(DateTimeOffset.UtcNow.ToUnixTimeSeconds() & int.MaxValue));
+            if (state >= 0) p.Byte(state);
+            p.String16(q.Id).String16(q.Name).String16(q.Description).Byte(q.Goals.Count);
             for (int goal = 0; goal < q.Goals.Count; goal++)
             {
                 QuestGoal g = q.Goals[goal];
                 p.Byte(g.Type).Bool(progress[goal] >= g.Max).String16(g.Text);
                 if (g.Type != GoalNpc) p.Int32(g.Id).Int32(g.Max).Int32(progress[goal]);
             }
-            p.Int32(q.Gold).Int32(q.Crystal).Int32(q.Exp).Byte(0).Bool(offer).EndLength();
+            p.Int32(q.Gold).Int32(q.Crystal).Int32(q.Exp).Byte(0);
+            if (state < 0) p.Bool(offer);
+            p.EndLength();
         }
 
         static bool GoalsMet(WorldQuest q, int[] progress)
@@ -235,17 +251,27 @@ namespace GameServer
             return true;
         }
 
-        /// <summary>The player's answer to the offer: accepted, the quest is taken (QUEST_ADD, the bag's items already counted).</summary>
+        /// <summary>The player's answer to the offer: accepted, the quest is taken.</summary>
         void OnQuestAnswer(bool accept)
         {
             QuestLog log = Quests;
             WorldQuest q;
-            int[] progress;
             lock (log)
             {
                 q = log.Offered == null ? null : QuestById(log.Offered);
                 log.Offered = null;
-                if (q == null || !accept || log.Taken.ContainsKey(q.Id)) return;
+            }
+            if (q != null && accept) Take(q);
+        }
+
+        /// <summary>The quest taken unless it is already (QUEST_ADD, the bag's items already counted).</summary>
+        void Take(WorldQuest q)
+        {
+            QuestLog log = Quests;
+            int[] progress;
+            lock (log)
+            {
+                if (log.Taken.ContainsKey(q.Id)) return;
                 progress = new int[q.Goals.Count];
                 for (int goal = 0; goal < q.Goals.Count; goal++)
                     if (q.Goals[goal].Type == GoalItem) progress[goal] = Math.Min(q.Goals[goal].Max, ItemCount(q.Goals[goal].Id));
@@ -313,19 +339,28 @@ namespace GameServer
             Send(new PacketWriter().Command(ServerPacket.QUEST_FOLLOW).BeginLength().Bytes(Encoding.UTF8.GetBytes(world.Map)).EndLength());
         }
 
-        /// <summary>
-        /// The answer to the reward: accepted, the quest is done, its gold, crystal and experience are paid (PLAYER_STATUS_INT)
-        /// and it leaves the list (QUEST_DELETE); refused, it stays taken.
-        /// </summary>
+        /// <summary>The answer to the reward: accepted, the quest is completed; refused, it stays taken.</summary>
         void OnQuestCompleteAnswer(bool accept)
         {
             QuestLog log = Quests;
             WorldQuest q;
+            lock (log) q = log.Completing == null ? null : QuestById(log.Completing);
+            PacketWriter p = new PacketWriter();
+            if (q == null || !accept || !Complete(q, p)) return;
+            lock (log) log.Completing = null;
+            Send(p);
+        }
+
+        /// <summary>
+        /// A taken quest whose goals are met is done: its gold, crystal and experience are paid (PLAYER_STATUS_INT) and it leaves
+        /// the list (QUEST_DELETE), written to p; false (nothing written) otherwise.
+        /// </summary>
+        bool Complete(WorldQuest q, PacketWriter p)
+        {
+            QuestLog log = Quests;
             lock (log)
             {
-                q = log.Completing == null ? null : QuestById(log.Completing);
-                if (q == null || !accept || !log.Taken.ContainsKey(q.Id) || !GoalsMet(q, log.Taken[q.Id])) return;
-                log.Completing = null;
+                if (!log.Taken.ContainsKey(q.Id) || !GoalsMet(q, log.Taken[q.Id])) return false;
                 log.Taken.Remove(q.Id);
                 log.Done.Add(q.Id);
             }
@@ -336,11 +371,11 @@ namespace GameServer
                 c.Exp += q.Exp;
                 mAccount.Crystal += q.Crystal;
             }
-            Send(new PacketWriter()
-                .Command(ServerPacket.PLAYER_STATUS_INT).Int16((int)StatusID.GOLD).Int32(c.Gold)
+            p.Command(ServerPacket.PLAYER_STATUS_INT).Int16((int)StatusID.GOLD).Int32(c.Gold)
                 .Command(ServerPacket.PLAYER_STATUS_INT).Int16((int)StatusID.EXP).Int32(c.Exp)
                 .Command(ServerPacket.PLAYER_STATUS_INT).Int16((int)StatusID.CRYSTAL).Int32(mAccount.Crystal)
-                .Command(ServerPacket.QUEST_DELETE).BeginLength().Bytes(Encoding.UTF8.GetBytes(q.Id)).EndLength());
+                .Command(ServerPacket.QUEST_DELETE).BeginLength().Bytes(Encoding.UTF8.GetBytes(q.Id)).EndLength();
+            return true;
         }
 
         /// <summary>The character's taken quests, on entering the world.</summary>

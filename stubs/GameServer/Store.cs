@@ -131,7 +131,8 @@ namespace GameServer
                             foreach (JsonElement n in list.EnumerateArray())
                                 world.Checkpoints.Add(new WorldUnit { Id = n.GetProperty("id").GetInt32(), Cost = n.GetProperty("cost").GetInt32(), X = n.GetProperty("x").GetInt32(), Y = n.GetProperty("y").GetInt32() });
                         WorldMonster.Load(world, map, dataFolder);
-                        WorldQuest.Load(world, map);
+                        WorldQuest.Load(world, map, "quests");
+                        WorldQuest.Load(world, map, "questbar");
                         if (first == null) first = world;
                         first.Maps[name] = world;
                     }

@@ -344,6 +344,8 @@ namespace Game.OtherBundle.UI.Npc
 
         public void OnNPCImage(int viewId, int action, int eye)
         {
+            // The server's portrait goes on the right (Create hid it), the name on the left.
+            SelectSide(1);
             if (mNPCImageList[viewId] == null)
             {
                 LoadImageAsset(viewId, action, eye);

@@ -27,14 +27,13 @@ namespace Game.OtherBundle.UI.QuestBar
         public bool QuestComplete {
             get { return success; }
 
-            // Setting the property never stores the value in success, so the getter always returns
-            // false.
+            // The value is kept and the colour follows it (rows are reused from quest to quest).
             set {
-                if (value)
-                    SetTextColorComplete();
+                success = value;
+                SetTextColorComplete();
             }
         }
 
-        private void SetTextColorComplete() { }
+        private void SetTextColorComplete() { mDetail.color = success ? UnityEngine.Color.green : UnityEngine.Color.white; }
     }
 }

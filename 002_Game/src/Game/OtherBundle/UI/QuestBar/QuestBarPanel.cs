@@ -418,10 +418,10 @@ namespace Game.OtherBundle.UI.QuestBar
 				// Unseen count for the badge: e.g. 7 quests listed and 3 seen gives 7 - 3 = 4.
 				int count  = mQuestBarDic.Count - CurrentNumberQuestType ();
 
-                // When count is above zero the badge text is set but the badge is not switched on
-                // here; it stays in whatever visibility it had.
+                // When count is above zero the badge is shown with it, otherwise hidden.
                 if (count > 0)
                 {
+                    mQuestTranformList[mIndexTab].gameObject.SetActive(true);
                     mQuestCountList[mIndexTab].text = count.ToString();
                 }
                 else {
