@@ -458,6 +458,7 @@ namespace GameServer
             if (OnMapCommand(command, body)) return;
             if (OnQuestCommand(command, body)) return;
             if (OnShopCommand(command, body)) return;
+            if (OnQuestBarCommand(command, body)) return;
             if (OnPlayerCommand(command, body)) return;
             if (command == Commands.Game("ACTIVE_PLAYER")) OnActivePlayer();
             else if (command == Commands.Game("WARP")) OnWarpDone();
