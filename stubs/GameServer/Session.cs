@@ -399,6 +399,8 @@ namespace GameServer
             // The small potions the client puts on a new character's first two quick slots.
             c.Inventory.Add(new Item { Index = 3, ItemId = 31, Type = (int)ItemType.USABLE, Amount = 3 });
             c.Inventory.Add(new Item { Index = 4, ItemId = 32, Type = (int)ItemType.USABLE, Amount = 3 });
+            // A street stall's ticket.
+            c.Inventory.Add(new Item { Index = 5, ItemId = 12, Type = (int)ItemType.MATERIAL, SubType = (int)MaterialType.STALL, Amount = 1 });
             return c;
         }
 
@@ -451,6 +453,7 @@ namespace GameServer
 
         void OnGameCommand(int command, byte[] body)
         {
+            if (OnStallCommand(command, body)) return;
             if (OnCasualCommand(command, body)) return;
             if (OnBattleCommand(command, body)) return;
             if (OnSocialCommand(command, body)) return;

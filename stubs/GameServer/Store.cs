@@ -132,6 +132,7 @@ namespace GameServer
                                 world.Checkpoints.Add(new WorldUnit { Id = n.GetProperty("id").GetInt32(), Cost = n.GetProperty("cost").GetInt32(), X = n.GetProperty("x").GetInt32(), Y = n.GetProperty("y").GetInt32() });
                         WorldMonster.Load(world, map, dataFolder);
                         WorldQuest.Load(world, map);
+                        StallSpot.Load(world, map);
                         if (first == null) first = world;
                         first.Maps[name] = world;
                     }
