@@ -136,6 +136,7 @@ namespace GameServer
                         WorldMonster.Load(world, map, dataFolder);
                         WorldQuest.Load(world, map, "quests");
                         WorldQuest.Load(world, map, "questbar");
+                        StallSpot.Load(world, map);
                         if (first == null) first = world;
                         first.Maps[name] = world;
                     }
