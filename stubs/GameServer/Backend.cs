@@ -20,6 +20,9 @@ namespace GameServer
 
         public Store Store { get; private set; }
 
+        /// <summary>The game server's clock: the calendar, the time of day and the day's climate follow it (tests set it).</summary>
+        public static Func<DateTime> Clock = () => DateTime.Now;
+
         public void Start(string dataFolder)
         {
             if (mGame != null) throw new InvalidOperationException("already started");

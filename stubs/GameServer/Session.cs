@@ -11,6 +11,7 @@ using Game.GameBundle.DataModel.MMO;
 using Game.GameBundle.DataModel.Player;
 using Game.GameBundle.DataModel.Unit;
 using Game.GameBundle.Network;
+using Game.OtherBundle.DataModel;
 
 namespace GameServer
 {
@@ -462,7 +463,7 @@ namespace GameServer
             else if (command == Commands.Game("SPAWN_PLAYER_END")) OnSpawnPlayerEnd();
             else if (command == Commands.Game("CHANNEL_LEAVE")) OnLeaveChannel();
             else if (command == Commands.Game("UPDATE_TILE")) { mCharacter.X = BitConverter.ToInt16(body, 0); mCharacter.Y = BitConverter.ToInt16(body, 2); }
-            else if (command == Commands.Game("MAP_ENVIRONMENT")) Send(new PacketWriter().Command(ServerPacket.MAP_ENVIRONMENT).Byte(1));   // NOON
+            else if (command == Commands.Game("MAP_ENVIRONMENT")) Send(new PacketWriter().Command(ServerPacket.MAP_ENVIRONMENT).Byte((int)EnvironmentAt(Backend.Clock().Hour)));
             else if (command == Commands.Game("SYNC_WAYPOINT")) OnSyncWaypoint(body);
             else if (command == Commands.Game("CHAT_MESSAGE")) OnChatMessage(body);
         }
@@ -533,6 +534,8 @@ namespace GameServer
             List<Session> others = mServer.InWorld(Channel, this);
             foreach (Session other in others) WriteSpawnPlayerUnit(p, other.Character);
             WriteQuests(p);
+            // The tutorial (id 1) on the character's first entry into the world.
+            if (!c.Entered) p.Command(ServerPacket.SHOW_TUTORIAL).Int16(1);
             Send(p);
             InWorld = true;
             c.Entered = true;
@@ -560,27 +563,34 @@ namespace GameServer
 
         /// <summary>
         /// The calendar, on the server's clock: the map's climate tables and the date and time (DATETIME_UPDATE:
-        /// day, month, hour, minute), then each new minute a TIME_UPDATE (hour, minute), a DATETIME_UPDATE on a new day.
+        /// day, month, hour, minute) and the day's climate, then each new minute a TIME_UPDATE (hour, minute), a
+        /// DATETIME_UPDATE on a new day, the lighting (MAP_ENVIRONMENT) when it changes and the new day's climate.
         /// </summary>
         void StartClock()
         {
-            DateTime now = DateTime.Now;
+            DateTime now = Backend.Clock();
             PacketWriter p = new PacketWriter().Command(ServerPacket.CLIMATE_DATA).BeginLength();
             foreach (byte[] table in mServer.World.Climate) p.Bytes(table);
-            Send(p.EndLength().Command(ServerPacket.DATETIME_UPDATE).Byte(now.Day).Byte(now.Month).Byte(now.Hour).Byte(now.Minute));
+            p.EndLength().Command(ServerPacket.DATETIME_UPDATE).Byte(now.Day).Byte(now.Month).Byte(now.Hour).Byte(now.Minute);
+            mClimate = MapClimate.NONE;
+            WriteClimate(p, now);
+            Send(p);
             mClockSent = now;
             mClock = new Timer(state => OnClock(), null, 1000, 1000);
         }
 
         void OnClock()
         {
-            DateTime now = DateTime.Now;
+            DateTime now = Backend.Clock();
             if (now.Date == mClockSent.Date && now.Hour == mClockSent.Hour && now.Minute == mClockSent.Minute) return;
             PacketWriter p = new PacketWriter();
             if (now.Date != mClockSent.Date) p.Command(ServerPacket.DATETIME_UPDATE).Byte(now.Day).Byte(now.Month);
             else p.Command(ServerPacket.TIME_UPDATE);
+            p.Byte(now.Hour).Byte(now.Minute);
+            if (EnvironmentAt(now.Hour) != EnvironmentAt(mClockSent.Hour)) p.Command(ServerPacket.MAP_ENVIRONMENT).Byte((int)EnvironmentAt(now.Hour));
+            WriteClimate(p, now);
             mClockSent = now;
-            Send(p.Byte(now.Hour).Byte(now.Minute));
+            Send(p);
         }
 
         /// <summary>Back to the channel phase (the client has switched already): channel CHANNEL_LEAVE.</summary>

@@ -197,13 +197,15 @@ namespace Game.Tests
 
         /// <summary>
         /// After Play on the channel screen with a character that never entered the world: the intro movie, then
-        /// the in-game cut scene, whose guide's message waits for its Next button; ends when the world's HUD shows.
+        /// the in-game cut scene, whose guide's message waits for its Next button, then the tutorial of a first entry;
+        /// ends when its close brings the world's HUD back.
         /// </summary>
         protected static void PassIntro()
         {
             WaitForScreen("NextButtonBarCutScene", 40f);
             Click("UI/NPCPopupPanel(Clone)/NextButtonBarCutScene");
-            WaitForScreen("PlayerStatusBarPanel(Clone)", 30f);
+            WaitForScreen("TutorialDisplay(Clone)", 30f);
+            Click("UI/TutorialDisplay(Clone)/CloseBtn");
         }
 
         /// <summary>

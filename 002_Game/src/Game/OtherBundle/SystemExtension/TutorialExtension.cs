@@ -57,7 +57,8 @@ namespace Game.OtherBundle.SystemExtension
 
         private void OnShowTutorial(Int32 tutorialId)
         {
-
+            mScene.Hide();
+            GetPanel<TutorialDisplay>().ShowTutorial(tutorialId);
         }
 
         private void OnShowTutorial(int evt, object[] arguments)

@@ -1,0 +1,106 @@
+using System;
+using Game.GameBundle.Map;
+using GameServer;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>Issue 8 jobs 6 and 7: the map's lighting and weather on the server's clock, the tutorial of a first entry.</summary>
+    public class OtherTimeTests : GameTest, IDisposable
+    {
+        const string TUTORIAL = "UI/TutorialDisplay(Clone)/";
+
+        /// <summary>The server's clock, which a test moves (meadow.json "climate"[5]: the climate of days 1-2, 3-4, …).</summary>
+        DateTime mTime;
+
+        public OtherTimeTests() { Backend.Clock = () => mTime; }
+
+        public void Dispose() { Backend.Clock = () => DateTime.Now; }
+
+        /// <summary>The camera filter whose background is the map's colour of the time (TimeExtension).</summary>
+        static Camera Filter { get { return Camera.main.transform.Find("SpriteLightKit").GetComponent<Camera>(); } }
+
+        /// <summary>The climate effect under the camera, by its prefab's name, or null.</summary>
+        static GameObject Weather(string name) { return Child(Camera.main.gameObject, name + "ParticleSystem(Clone)"); }
+
+        static bool Near(Color a, int rgb)
+        {
+            return Mathf.Abs(a.r - (rgb >> 16) / 255f) < 0.01f && Mathf.Abs(a.g - (rgb >> 8 & 0xFF) / 255f) < 0.01f && Mathf.Abs(a.b - (rgb & 0xFF) / 255f) < 0.01f;
+        }
+
+        [Fact]
+        public void TheMapsLightsFollowTheHourOfTheServersClock()
+        {
+            mTime = new DateTime(2024, 5, 1, 12, 0, 0);
+            EnterWorld("ot-light@example.com", "Lamplit");
+            GameObject lamp = Map.cMap.GetMapWorld().GetMapLayer("lightEnvironment").Lights[0].Light;
+            GameObject playerLight = Child(Map.GetPlayer().Info.Object, "light");
+            WaitFor(() => Near(Filter.backgroundColor, 0xFFFFFF), 5f, "noon's colour");      // meadow.json "time"
+            Assert.False(lamp.activeSelf);          // "timeUse" 56: night, midnight, dawn
+            Assert.False(playerLight.activeSelf);   // "playerLight": none at morning and noon
+
+            mTime = new DateTime(2024, 5, 1, 21, 0, 0);
+            WaitFor(() => Near(Filter.backgroundColor, 0x6070A0), 30f, "night's colour");
+            Assert.True(lamp.activeSelf);
+            Assert.True(playerLight.activeSelf);
+        }
+
+        [Fact]
+        public void TheDaysRainStartsAndStopsOnTheServersCalendar()
+        {
+            mTime = new DateTime(2024, 5, 3, 12, 0, 0);
+            EnterWorld("ot-rain@example.com", "Rainy");
+            WaitFor(() => Weather("Rain") != null, 5f, "the rain");
+            GameObject rain = Weather("Rain");
+            Transform splashes = Child(Map.cMap.GetMapWorld().Object, "climates").transform;
+            WaitFor(() => Array.Exists(splashes.GetComponentsInChildren<MeshRenderer>(), r => r.gameObject.activeSelf), 15f, "a splash");
+
+            mTime = new DateTime(2024, 5, 5, 12, 0, 0);
+            WaitFor(() => !rain.GetComponent<ParticleSystem>().emission.enabled, 30f, "the rain stopped");
+            WaitFor(() => rain == null, 15f, "the last drops gone");
+        }
+
+        [Fact]
+        public void AClimateTheMapForbidsClearsTheWeatherAndDoesNotStart()
+        {
+            mTime = new DateTime(2024, 5, 3, 12, 0, 0);
+            EnterWorld("ot-snow@example.com", "Snowless");
+            WaitFor(() => Weather("Rain") != null, 5f, "the rain");
+            GameObject rain = Weather("Rain");
+
+            mTime = new DateTime(2024, 5, 9, 12, 0, 0);     // snow, which meadow.json "climateData" forbids
+            WaitFor(() => rain == null, 30f, "the rain cleared");
+            Assert.Null(Weather("Snow"));
+        }
+
+        [Fact]
+        public void AFirstEntryShowsTheTutorialWhosePagesSwipeAndWhoseCloseBringsTheHudBack()
+        {
+            mTime = DateTime.Now;
+            LogIn("ot-tutorial@example.com");
+            CreateCharacter("Novice");
+            Click("UI/CharacterInfoPanel(Clone)/PlayButton");
+            WaitForScreen("NameText \"Novice\"");
+            WaitForIdle("the channel screen");
+            Click("UI/ChannelCharacterInfoPanel(Clone)/PlayButton");
+            WaitForScreen("NextButtonBarCutScene", 40f);
+            Click("UI/NPCPopupPanel(Clone)/NextButtonBarCutScene");
+            WaitForScreen("TutorialDisplay(Clone)", 30f);
+            Assert.DoesNotContain("PlayerStatusBarPanel(Clone)", Screen);
+            Assert.Equal(5, EngineHost.Find(TUTORIAL + "Container").transform.childCount);
+
+            EngineHost.BeginDrag(TUTORIAL + "Image", -200, 0);
+            EngineHost.EndDrag();
+            Assert.Contains("Image <currency_gold>", Screen);
+            EngineHost.BeginDrag(TUTORIAL + "Image", 200, 0);
+            EngineHost.EndDrag();
+            Assert.Contains("Image <currency_crystal>", Screen);
+
+            Click(TUTORIAL + "CloseBtn");
+            Assert.Contains("PlayerName \"Novice\"", Screen);
+            Assert.DoesNotContain("TutorialDisplay(Clone)", Screen);
+            Assert.True(Backend.Store.Find("Novice").Entered);
+        }
+    }
+}
