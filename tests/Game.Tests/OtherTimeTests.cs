@@ -24,6 +24,13 @@ namespace Game.Tests
         /// <summary>The climate effect under the camera, by its prefab's name, or null.</summary>
         static GameObject Weather(string name) { return Child(Camera.main.gameObject, name + "ParticleSystem(Clone)"); }
 
+        /// <summary>Whether a rain splash shows on the map (ClimateExtension's "climates" container).</summary>
+        static bool Splashing()
+        {
+            GameObject splashes = Child(Map.cMap.GetMapWorld().Object, "climates");
+            return splashes != null && Array.Exists(splashes.GetComponentsInChildren<MeshRenderer>(), r => r.gameObject.activeSelf);
+        }
+
         static bool Near(Color a, int rgb)
         {
             return Mathf.Abs(a.r - (rgb >> 16) / 255f) < 0.01f && Mathf.Abs(a.g - (rgb >> 8 & 0xFF) / 255f) < 0.01f && Mathf.Abs(a.b - (rgb & 0xFF) / 255f) < 0.01f;
@@ -53,12 +60,21 @@ namespace Game.Tests
             EnterWorld("ot-rain@example.com", "Rainy");
             WaitFor(() => Weather("Rain") != null, 5f, "the rain");
             GameObject rain = Weather("Rain");
-            Transform splashes = Child(Map.cMap.GetMapWorld().Object, "climates").transform;
-            WaitFor(() => Array.Exists(splashes.GetComponentsInChildren<MeshRenderer>(), r => r.gameObject.activeSelf), 15f, "a splash");
+            WaitFor(Splashing, 15f, "a splash");
 
             mTime = new DateTime(2024, 5, 5, 12, 0, 0);
             WaitFor(() => !rain.GetComponent<ParticleSystem>().emission.enabled, 30f, "the rain stopped");
             WaitFor(() => rain == null, 15f, "the last drops gone");
+        }
+
+        [Fact]
+        public void RainFallingWhenThePlayerChangesMapsSplashesOnTheNewMap()
+        {
+            mTime = new DateTime(2024, 5, 3, 12, 0, 0);
+            EnterWorld("ot-puddle@example.com", "Puddler");
+            WaitFor(() => Weather("Rain") != null, 5f, "the rain");
+            WaitFor(() => Backend.WarpToLand("Puddler", "yard"), 10f, "the player sent to the yard");
+            WaitFor(() => Map.cMap.GetMapWorld().Name == "yard" && Splashing(), 20f, "a splash on the yard");
         }
 
         [Fact]

@@ -25,11 +25,12 @@ namespace Game.OtherBundle.SystemExtension {
             AddOnUpdate(OnUpdate);
         }
         private void OnLoadMap(int evt, object[] arguments) {
-            // Only one splash container is made per scene, so loading another map keeps the first
-            // one and its parent.
+            // The splash container goes with its map (MapWorld.Destroy), so each map loaded gets a
+            // new one, and rain that is falling gets new splashes there.
             if (mClimates != null) return;
             mClimates = new UnityEngine.GameObject("climates");
             mClimates.transform.SetParent(cMap.GetMapWorld().Object.transform);
+            if (mPrefab != null && "RainParticleSystem(Clone)".Equals(mPrefab.name)) SetRain(10);
         }
         private void OnMapClimateStart(Game.OtherBundle.DataModel.MapClimate climate) {
             Game.GameBundle.Map.MapWorld world = cMap.GetMapWorld();
@@ -134,6 +135,8 @@ namespace Game.OtherBundle.SystemExtension {
             while (mPrefab != null) {
                 int frame = 1;
                 yield return new UnityEngine.WaitForSeconds(UnityEngine.Random.Range(0f, 1f));
+                // A splash whose map was left is gone with it; the new map has its own.
+                if (climate.transform == null) break;
                 if (mScene.GetPlayer() == null) continue;
                 Game.GameBundle.Map.Tile firstTile = null;
                 if (mScene.GetPlayer().Tile != null) firstTile = mScene.GetPlayer().Tile;
