@@ -31,6 +31,15 @@ namespace Game.Tests
             return splashes != null && Array.Exists(splashes.GetComponentsInChildren<MeshRenderer>(), r => r.gameObject.activeSelf);
         }
 
+        /// <summary>EnterWorld on a rainy day (the 3rd: meadow.json "climate"[5][1], RAIN); the rain's effect.</summary>
+        GameObject EnterInTheRain(string email, string name)
+        {
+            mTime = new DateTime(2024, 5, 3, 12, 0, 0);
+            EnterWorld(email, name);
+            WaitFor(() => Weather("Rain") != null, 5f, "the rain");
+            return Weather("Rain");
+        }
+
         static bool Near(Color a, int rgb)
         {
             return Mathf.Abs(a.r - (rgb >> 16) / 255f) < 0.01f && Mathf.Abs(a.g - (rgb >> 8 & 0xFF) / 255f) < 0.01f && Mathf.Abs(a.b - (rgb & 0xFF) / 255f) < 0.01f;
@@ -56,10 +65,7 @@ namespace Game.Tests
         [Fact]
         public void TheDaysRainStartsAndStopsOnTheServersCalendar()
         {
-            mTime = new DateTime(2024, 5, 3, 12, 0, 0);
-            EnterWorld("ot-rain@example.com", "Rainy");
-            WaitFor(() => Weather("Rain") != null, 5f, "the rain");
-            GameObject rain = Weather("Rain");
+            GameObject rain = EnterInTheRain("ot-rain@example.com", "Rainy");
             WaitFor(Splashing, 15f, "a splash");
 
             mTime = new DateTime(2024, 5, 5, 12, 0, 0);
@@ -70,9 +76,7 @@ namespace Game.Tests
         [Fact]
         public void RainFallingWhenThePlayerChangesMapsSplashesOnTheNewMap()
         {
-            mTime = new DateTime(2024, 5, 3, 12, 0, 0);
-            EnterWorld("ot-puddle@example.com", "Puddler");
-            WaitFor(() => Weather("Rain") != null, 5f, "the rain");
+            EnterInTheRain("ot-puddle@example.com", "Puddler");
             WaitFor(() => Backend.WarpToLand("Puddler", "yard"), 10f, "the player sent to the yard");
             WaitFor(() => Map.cMap.GetMapWorld().Name == "yard" && Splashing(), 20f, "a splash on the yard");
         }
@@ -80,10 +84,7 @@ namespace Game.Tests
         [Fact]
         public void AClimateTheMapForbidsClearsTheWeatherAndDoesNotStart()
         {
-            mTime = new DateTime(2024, 5, 3, 12, 0, 0);
-            EnterWorld("ot-snow@example.com", "Snowless");
-            WaitFor(() => Weather("Rain") != null, 5f, "the rain");
-            GameObject rain = Weather("Rain");
+            GameObject rain = EnterInTheRain("ot-snow@example.com", "Snowless");
 
             mTime = new DateTime(2024, 5, 9, 12, 0, 0);     // snow, which meadow.json "climateData" forbids
             WaitFor(() => rain == null, 30f, "the rain cleared");
