@@ -71,6 +71,14 @@ public static class Host
                         EngineHost.BeginDrag(words[1], float.Parse(by[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(by[1], System.Globalization.CultureInfo.InvariantCulture));
                         break;
                     case "letgo": EngineHost.EndDrag(); break;
+                    case "tap":     // tap <path>: a finger on a world object (a unit of the map), lifted
+                        Vector3 at = EngineHost.Find(words[1]).transform.position;
+                        foreach (TouchPhase phase in new[] { TouchPhase.Began, TouchPhase.Ended, TouchPhase.Canceled })
+                        {
+                            EngineHost.Touch(at, phase);
+                            Frames(0.1f);
+                        }
+                        break;
                     case "wait": Frames(float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture)); break;
                     case "screen": Console.Write(EngineHost.Screen()); break;
                     case "quit": EngineHost.Quit(); return 0;
