@@ -22,8 +22,8 @@ namespace GameServer
     /// <summary>A stall spot of a map (the map JSON's "stalls" [{id,x,y}], which only the server reads) and the stall on it.</summary>
     public class StallSpot
     {
-        /// <summary>The item slots of a stall; the sign's look (db/stall_db.json) of an open stall.</summary>
-        public const int Slots = 4, Skin = 1;
+        /// <summary>The item slots of a stall; the sign's look (db/stall_db.json) of an open stall; the chat lines sent at a time.</summary>
+        public const int Slots = 4, Skin = 1, ChatPage = 10;
 
         static readonly Dictionary<World, List<StallSpot>> sSpots = new Dictionary<World, List<StallSpot>>();
 
@@ -36,6 +36,9 @@ namespace GameServer
         public List<StallGoods> Goods = new List<StallGoods>();
         public int Revenue;
         public HashSet<int> Likes = new HashSet<int>();
+        /// <summary>The visits of other players since the stall opened; the lines said at it ("name : text"), oldest first.</summary>
+        public int Views;
+        public List<string> Chat = new List<string>();
         /// <summary>The players whose stall menu shows this stall (they get its changes).</summary>
         public HashSet<Session> Viewers = new HashSet<Session>();
 
@@ -53,6 +56,9 @@ namespace GameServer
 
     public partial class Session
     {
+        /// <summary>The lines of the viewed stall's chat before this one have not been sent to this player.</summary>
+        int mStallChatTop;
+
         /// <summary>
         /// The stall commands; false when the command is not one of them. The world entry (SPAWN_PLAYER_END) gets the
         /// map's stall spots here and the rest from the world entry.
@@ -67,7 +73,17 @@ namespace GameServer
             else if (command == Commands.Game("STALL_LIKE")) OnStallLike(StallOf(body, 0), body[4] != 0);
             else if (command == Commands.Game("STALL_CHAT")) OnStallChat(StallOf(body, 2), Encoding.UTF8.GetString(body, 8, BitConverter.ToInt16(body, 6)));
             else if (command == Commands.Game("STALL_REVENUE")) OnStallRevenue(StallOf(body, 0));
-            else if (command == Commands.Game("STALL_LEAVE")) { StallSpot stall = StallOf(body, 0); lock (mServer.Store) stall?.Viewers.Remove(this); }
+            else if (command == Commands.Game("STALL_LEAVE")) OnStallLeave(StallOf(body, 0));
+            else if (command == Commands.Game("STALL_CHAT_REQUEST"))
+            {
+                StallSpot stall = StallOf(body, 0);
+                lock (mServer.Store) if (stall != null && stall.Viewers.Contains(this)) Send(WriteChatPage(new PacketWriter(), stall));
+            }
+            else if (command == Commands.Game("STALL_ITEM_DETAIL"))
+            {
+                StallSpot stall = StallOf(body, 4);
+                lock (mServer.Store) SendItemDetail(BitConverter.ToInt32(body, 0), stall != null && body[8] < stall.Goods.Count ? stall.Goods[body[8]].Item : null);
+            }
             else if (command == Commands.Game("STALL_CLOSE")) OnStallClose(StallOf(body, 0));
             else return false;
             return true;
@@ -164,8 +180,9 @@ namespace GameServer
 
         /// <summary>
         /// STALL_INFO of an open stall (len, Int32 id, s16 title, s16 description, Int32 owner id, s16 owner name, byte gender, byte
-        /// job, looks, equipment, byte slots), its goods (STALL_ITEM), its likes (STALL_LIKE_COUNT) and to its owner the revenue
-        /// (STALL_REVENUE); the player views the stall from now on.
+        /// job, looks, equipment, byte slots), its goods (STALL_ITEM), its likes (STALL_LIKE_COUNT), its visits (STALL_VIEWER_COUNT),
+        /// the other visitors (STALL_VIEWER), the last lines of its chat and to its owner the revenue (STALL_REVENUE); the player
+        /// views the stall from now on, a visitor shows in the viewers' lists and counts as a visit.
         /// </summary>
         void OnStallInfo(StallSpot stall)
         {
@@ -179,11 +196,43 @@ namespace GameServer
                 foreach (int value in o.Equipment) p.Int32(value);
                 p.Byte(StallSpot.Slots).EndLength();
                 for (int i = 0; i < stall.Goods.Count; i++) WriteStallItem(p, stall, i);
-                p.Command(ServerPacket.STALL_LIKE_COUNT).Int32(stall.Likes.Count);
+                if (o != mCharacter && !stall.Viewers.Contains(this))
+                    ToViewers(stall, WriteViewer(new PacketWriter(), mCharacter).Command(ServerPacket.STALL_VIEWER_COUNT).Int32(++stall.Views));
+                p.Command(ServerPacket.STALL_LIKE_COUNT).Int32(stall.Likes.Count).Command(ServerPacket.STALL_VIEWER_COUNT).Int32(stall.Views);
                 if (o == mCharacter) p.Command(ServerPacket.STALL_REVENUE).Int32(stall.Revenue);
+                foreach (Session v in stall.Viewers) if (v != this && v.mCharacter != o) WriteViewer(p, v.mCharacter);
+                mStallChatTop = stall.Chat.Count;
+                WriteChatPage(p, stall);
                 stall.Viewers.Add(this);
             }
             Send(p);
+        }
+
+        /// <summary>STALL_VIEWER: len, Int32 id, s16 name, byte gender, looks, equipment.</summary>
+        static PacketWriter WriteViewer(PacketWriter p, Character c)
+        {
+            p.Command(ServerPacket.STALL_VIEWER).BeginLength().Int32(c.Id).String16(c.Name).Byte(c.Gender).Bytes(c.Appearance);
+            foreach (int value in c.Equipment) p.Int32(value);
+            return p.EndLength();
+        }
+
+        /// <summary>
+        /// The page of older chat lines not yet sent to the player (STALL_CHAT with the older-line flag, newest first as each goes on
+        /// top) and whether older ones are left (STALL_CHAT_REQUEST: bool).
+        /// </summary>
+        PacketWriter WriteChatPage(PacketWriter p, StallSpot stall)
+        {
+            for (int end = Math.Max(0, mStallChatTop - StallSpot.ChatPage); mStallChatTop > end; )
+                p.Command(ServerPacket.STALL_CHAT).BeginLength().String16(stall.Chat[--mStallChatTop]).Bool(true).EndLength();
+            return p.Command(ServerPacket.STALL_CHAT_REQUEST).Bool(mStallChatTop > 0);
+        }
+
+        /// <summary>The player stops viewing the stall; a visitor leaves the others' lists (STALL_VIEWER_LEAVE: Int32 id).</summary>
+        void OnStallLeave(StallSpot stall)
+        {
+            lock (mServer.Store)
+                if (stall != null && stall.Viewers.Remove(this) && stall.Owner != mCharacter)
+                    ToViewers(stall, new PacketWriter().Command(ServerPacket.STALL_VIEWER_LEAVE).Int32(mCharacter.Id));
         }
 
         /// <summary>The packets to the stall's viewers.</summary>
@@ -234,11 +283,16 @@ namespace GameServer
             ToViewers(stall, new PacketWriter().Command(ServerPacket.STALL_LIKE_COUNT).Int32(count));
         }
 
-        /// <summary>A line said at an open stall goes to its viewers as "name : text" (STALL_CHAT: len, s16, bool older line).</summary>
+        /// <summary>A line said at an open stall is kept and goes to its viewers as "name : text" (STALL_CHAT: len, s16, bool older line).</summary>
         void OnStallChat(StallSpot stall, string text)
         {
-            if (stall == null || !stall.Open) return;
-            ToViewers(stall, new PacketWriter().Command(ServerPacket.STALL_CHAT).BeginLength().String16(mCharacter.Name + " : " + text).Bool(false).EndLength());
+            string line = mCharacter.Name + " : " + text;
+            lock (mServer.Store)
+            {
+                if (stall == null || !stall.Open) return;
+                stall.Chat.Add(line);
+            }
+            ToViewers(stall, new PacketWriter().Command(ServerPacket.STALL_CHAT).BeginLength().String16(line).Bool(false).EndLength());
         }
 
         /// <summary>The owner collects the revenue: the gold (PLAYER_STATUS_INT), the revenue left (STALL_REVENUE 0).</summary>
@@ -273,8 +327,9 @@ namespace GameServer
                 stall.Open = false;
                 stall.Title = stall.Detail = "";
                 stall.Goods.Clear();
-                stall.Revenue = 0;
+                stall.Revenue = stall.Views = 0;
                 stall.Likes.Clear();
+                stall.Chat.Clear();
                 stall.Viewers.Clear();
             }
             if (p.Length > 0) Send(p);

@@ -102,6 +102,9 @@ namespace Game.Tests
                 WaitForScreen("SoldOut\n            Text \"ผู้ซื้อ StBuyer\"", 5f);
                 WaitForScreen("Rating\n        Text \"1\"", 5f);
                 Assert.Contains("GetMoneyButton <button_orange_L>\n        AmountText \"120\"", Screen);
+                WaitForScreen("Name \"StBuyer\"", 5f);   // the buyer in the viewer list, one visit on the owner's count
+                Assert.Contains("TotalText \"(1) ผู้เข้าชมตอนนี้ \"", Screen);
+                Assert.Contains("Viewer\n        Text \"1\"", Screen);
                 lock (Backend.Store)
                 {
                     Character c = Backend.Store.CharacterById(buyer.Id);
@@ -110,6 +113,9 @@ namespace Game.Tests
                 }
                 EngineHost.Click(Nth(SHOP + "MenuList/Container", 1));
                 WaitForScreen("ChatText \"StBuyer : hello\"", 5f);
+                buyer.Send(new PacketWriter().Command(Commands.Game("STALL_LEAVE")).Int32(1));
+                WaitForScreen("TotalText \"(0) ผู้เข้าชมตอนนี้ \"", 5f);
+                Assert.DoesNotContain("Name \"StBuyer\"", Screen);
                 // the revenue collected, the stall closed: the bare spot for everyone, the map back
                 Click(OWNER + "OwnerDetail/GetMoneyButton");
                 WaitFor(() => Map.GetPlayerStatus().Gold == 620, 5f, "the revenue in the purse");
@@ -154,16 +160,20 @@ namespace Game.Tests
                     c.Inventory.Add(new Item { Index = 1, ItemId = 1, Type = 0, Amount = 5 });
                 }
                 WaitFor(() => Map.cMap.GetMapWorld().HasUnit(UnitType.PLAYER, seller.Id), 10f, "the seller in the world");
-                // the seller's stall on spot 2: one red potion for 100, two for 600
-                seller.Send(new PacketWriter().Command(Commands.Game("STALL_REQUEST")).Int32(2).Int16(0)
+                // the seller's stall on spot 2: one red potion for 100, two for 600; the seller says a to k there
+                PacketWriter open = new PacketWriter().Command(Commands.Game("STALL_REQUEST")).Int32(2).Int16(0)
                     .Command(Commands.Game("STALL_OPEN")).Int16(4 + 7 + 10 + 2 + 16).Int32(2).String16("Cheap").String16("Two lots").Int16(2)
                     .Int16(1).Int16(1).Int32(100).Int16(1).Int16(2).Int32(600)
-                    .Command(Commands.Game("STALL_INFO")).Int32(2));
+                    .Command(Commands.Game("STALL_INFO")).Int32(2);
+                for (char line = 'a'; line <= 'k'; line++) open.Command(Commands.Game("STALL_CHAT")).Int16(4 + 2 + 1).Int32(2).String16(line.ToString());
+                seller.Send(open);
                 Stall stall = StallUnit(2);
                 WaitFor(() => stall.State == StallState.OPENED && SignText(stall) == "Cheap", 5f, "the seller's sign");
                 EngineHost.Click(Child(stall.GetSignBoard.Object, "Board"));
                 WaitForScreen("ShopDetail\n      Text \"Two lots\"", 5f);
                 Assert.DoesNotContain("CloseStallButton", Screen);
+                EngineHost.Click(Nth("UI/StallItemPanel(Clone)/ItemList/Container", 0));
+                WaitForScreen("Name \"Red Potion\"", 5f);
                 EngineHost.Click(Child(Nth("UI/StallItemPanel(Clone)/ItemList/Container", 1), "BuyButton"));
                 EngineHost.Click(Child(Nth("UI/StallItemPanel(Clone)/ItemList/Container", 0), "BuyButton"));
                 WaitForScreen("SoldOut\n            Text \"ผู้ซื้อ StVisit\"", 5f);
@@ -172,9 +182,14 @@ namespace Game.Tests
                 WaitFor(() => seller.Received(new PacketWriter().Command(ServerPacket.STALL_REVENUE).Int32(100)), 5f, "the revenue on the seller's side");
                 Click(OWNER + "AvatarImage/RateToggle");
                 WaitFor(() => seller.Received(new PacketWriter().Command(ServerPacket.STALL_LIKE_COUNT).Int32(1)), 5f, "the like on the seller's side");
+                // the chat shows the last ten lines said before the visit, the bar dragged to the top the older one
                 EngineHost.Click(Nth(SHOP + "MenuList/Container", 1));
+                Assert.Contains("ChatText \"StSeller : b\nStSeller : c", Screen);
+                EngineHost.BeginDrag("UI/StallChatPanel(Clone)/ChatArea/Scrollbar", 100, 0);
+                EngineHost.EndDrag();
+                WaitForScreen("ChatText \"StSeller : a\nStSeller : b", 5f);
                 Type("UI/StallChatPanel(Clone)/InputField", "hi");
-                WaitForScreen("ChatText \"StVisit : hi\"", 5f);
+                WaitForScreen("StSeller : k\nStVisit : hi\"", 5f);
                 WaitFor(() => seller.Received(new PacketWriter().Command(ServerPacket.STALL_CHAT).Int16(2 + 12 + 1).String16("StVisit : hi").Bool(false)), 5f, "the line on the seller's side");
                 Click(SHOP + "CloseButton");
                 Assert.Contains("PlayerStatusBarPanel(Clone)", Screen);

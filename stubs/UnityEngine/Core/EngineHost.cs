@@ -93,7 +93,7 @@ namespace UnityEngine
             ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerDownHandler);
             ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.initializePotentialDrag);
             data.pointerDrag = ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.beginDragHandler) ?? go;
-            data.position += new Vector2(dx, dy);
+            data.position += data.delta = new Vector2(dx, dy);
             ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.dragHandler);
             sHeld = data;
         }
