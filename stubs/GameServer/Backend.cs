@@ -86,6 +86,9 @@ namespace GameServer
             return session != null;
         }
 
+        /// <summary>Whether the named character's player is in the world (spawned, seen by the others).</summary>
+        public bool InWorld(string character) { return mGame.Sessions().Any(s => s.InWorld && s.Character.Name == character); }
+
         /// <summary>The players on the channel, as the channel list counts them.</summary>
         public int Online(int channel) { return mGame.Online(channel); }
 

@@ -11,7 +11,7 @@ namespace Game.Tests
     {
         /// <summary>
         /// Another player in the world, on a raw connection as the client speaks it: the auth block, the channel
-        /// join and the way into the world; it keeps what the server sends it.
+        /// join and the way into the world (it is there once made); it keeps what the server sends it.
         /// </summary>
         protected internal sealed class OtherPlayer : IDisposable
         {
@@ -40,6 +40,7 @@ namespace Game.Tests
                     try { while ((read = mClient.GetStream().Read(buffer, 0, buffer.Length)) > 0) lock (mReceived) mReceived.AddRange(buffer.Take(read)); }
                     catch (Exception) { }
                 }) { IsBackground = true }.Start();
+                SpinWait.SpinUntil(() => Backend.InWorld(name), 10000);
             }
 
             public void Send(PacketWriter packet) { mClient.GetStream().Write(packet.ToArray()); }
