@@ -142,13 +142,18 @@ namespace GameServer
                 }
                 int index = 0;
                 while (mCharacter.Inventory.Any(i => i.Index == index)) index++;
-                int[] type;
-                if (!mServer.Casual.ItemTypes.TryGetValue(itemId, out type)) type = new int[2];
+                int[] type = TypeOf(itemId);
                 item = new Item { Index = index, ItemId = itemId, Type = type[0], SubType = type[1], Amount = amount };
                 mCharacter.Inventory.Add(item);
                 p.Command(ServerPacket.INVENTORY_ADD).Byte(0).Int16(item.Index).Byte(item.Type).Byte(item.SubType)
                     .Int32(item.ItemId).Int16(item.Amount).Int32(item.EquipMask);
             }
+        }
+
+        /// <summary>The ItemType and sub type the server gives the item (casual_db "itemTypes"; else USABLE, 0).</summary>
+        int[] TypeOf(int itemId)
+        {
+            return mServer.Casual.ItemTypes.TryGetValue(itemId, out int[] type) ? type : new int[2];
         }
 
         /// <summary>Takes the items from the slots that hold them; false (nothing taken) when too few are held.</summary>

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Game.GameBundle.DataModel.MMO;
 using Game.GameBundle.DataModel.Unit;
 using Game.GameBundle.Network;
 
@@ -96,7 +95,7 @@ namespace GameServer
                 if (checkpoint == null || !mCharacter.Checkpoints.Contains(id) || mCharacter.Gold < checkpoint.Cost) return;
                 mCharacter.Gold -= checkpoint.Cost;
             }
-            Send(new PacketWriter().Command(ServerPacket.PLAYER_STATUS_INT).Int16((int)StatusID.GOLD).Int32(mCharacter.Gold));
+            Send(WriteGold(new PacketWriter(), mCharacter));
             WarpTo(CheckpointMap(id));
         }
 

@@ -46,6 +46,12 @@ namespace GameServer
             SendItemDetail(detailId, item);
         }
 
+        /// <summary>The character's gold now (PLAYER_STATUS_INT GOLD).</summary>
+        static PacketWriter WriteGold(PacketWriter p, Character c)
+        {
+            return p.Command(ServerPacket.PLAYER_STATUS_INT).Int16((int)StatusID.GOLD).Int32(c.Gold);
+        }
+
         /// <summary>ITEM_DETAIL of an item (of the bag, a shop's goods or a trade's offer), or of none.</summary>
         void SendItemDetail(int detailId, Item item)
         {

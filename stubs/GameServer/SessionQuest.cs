@@ -371,8 +371,7 @@ namespace GameServer
                 c.Exp += q.Exp;
                 mAccount.Crystal += q.Crystal;
             }
-            p.Command(ServerPacket.PLAYER_STATUS_INT).Int16((int)StatusID.GOLD).Int32(c.Gold)
-                .Command(ServerPacket.PLAYER_STATUS_INT).Int16((int)StatusID.EXP).Int32(c.Exp)
+            WriteGold(p, c).Command(ServerPacket.PLAYER_STATUS_INT).Int16((int)StatusID.EXP).Int32(c.Exp)
                 .Command(ServerPacket.PLAYER_STATUS_INT).Int16((int)StatusID.CRYSTAL).Int32(mAccount.Crystal)
                 .Command(ServerPacket.QUEST_DELETE).BeginLength().Bytes(Encoding.UTF8.GetBytes(q.Id)).EndLength();
             return true;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json;
 using Game.GameBundle.DataModel;
-using Game.GameBundle.DataModel.Item;
 using Game.GameBundle.DataModel.MMO;
 using Game.GameBundle.Network;
 using Game.OtherBundle.DataModel;
@@ -44,18 +43,13 @@ namespace GameServer
             return true;
         }
 
-        int ItemTypeOf(int itemId)
-        {
-            return mServer.Casual.ItemTypes.TryGetValue(itemId, out int[] type) ? type[0] : (int)ItemType.USABLE;
-        }
-
         /// <summary>The NPC menu's "[shop]": SHOP_PRE_LOAD, one SHOP_ITEM_LOAD a good (item id, byte type, bool stackable, gold, crystal), SHOP_END_LOAD.</summary>
         partial void OpenShop(WorldUnit npc)
         {
             mShop = npc.Shop;
             PacketWriter p = new PacketWriter().Command(ServerPacket.SHOP_PRE_LOAD);
             foreach (ShopGood good in mShop)
-                p.Command(ServerPacket.SHOP_ITEM_LOAD).Int32(good.ItemId).Byte(ItemTypeOf(good.ItemId)).Bool(good.Stackable).Int32(good.Gold).Int32(good.Crystal);
+                p.Command(ServerPacket.SHOP_ITEM_LOAD).Int32(good.ItemId).Byte(TypeOf(good.ItemId)[0]).Bool(good.Stackable).Int32(good.Gold).Int32(good.Crystal);
             Send(p.Command(ServerPacket.SHOP_END_LOAD));
         }
 
@@ -73,8 +67,7 @@ namespace GameServer
         /// <summary>The gold and crystal the character has now (PLAYER_STATUS_INT).</summary>
         PacketWriter WriteMoney(PacketWriter p)
         {
-            return p.Command(ServerPacket.PLAYER_STATUS_INT).Int16((int)StatusID.GOLD).Int32(mCharacter.Gold)
-                .Command(ServerPacket.PLAYER_STATUS_INT).Int16((int)StatusID.CRYSTAL).Int32(mAccount.Crystal);
+            return WriteGold(p, mCharacter).Command(ServerPacket.PLAYER_STATUS_INT).Int16((int)StatusID.CRYSTAL).Int32(mAccount.Crystal);
         }
 
         /// <summary>SHOP_BUY (byte MoneyType, Int16 index of the goods, Int16 amount): paid, the items go into the bag; too little money buys nothing.</summary>
@@ -121,7 +114,7 @@ namespace GameServer
         void OnShopDetail(int detailId, int index)
         {
             ShopGood good = Good(index);
-            SendItemDetail(detailId, good == null ? null : new Item { ItemId = good.ItemId, Type = ItemTypeOf(good.ItemId) });
+            SendItemDetail(detailId, good == null ? null : new Item { ItemId = good.ItemId, Type = TypeOf(good.ItemId)[0] });
         }
     }
 }

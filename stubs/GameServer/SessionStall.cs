@@ -5,7 +5,6 @@ using System.Linq;
 using System.Text;
 using System.Text.Json;
 using Game.GameBundle.DataModel.Item;
-using Game.GameBundle.DataModel.MMO;
 using Game.GameBundle.DataModel.Unit;
 using Game.GameBundle.Network;
 
@@ -110,11 +109,6 @@ namespace GameServer
         List<Session> OnThisMap()
         {
             return mServer.InWorld(Channel, null).Where(s => s.Here == Here).ToList();
-        }
-
-        static PacketWriter WriteGold(PacketWriter p, Character c)
-        {
-            return p.Command(ServerPacket.PLAYER_STATUS_INT).Int16((int)StatusID.GOLD).Int32(c.Gold);
         }
 
         /// <summary>STALL_ITEM: len, Int16 index, Int32 item id, Int16 amount, Int32 price, s16 buyer, bool still on sale.</summary>
@@ -240,7 +234,8 @@ namespace GameServer
         {
             Session[] viewers;
             lock (mServer.Store) viewers = stall.Viewers.ToArray();
-            foreach (Session s in viewers) s.Send(p.ToArray());
+            byte[] bytes = p.ToArray();
+            foreach (Session s in viewers) s.Send(bytes);
         }
 
         /// <summary>

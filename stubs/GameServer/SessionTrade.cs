@@ -2,7 +2,6 @@
 using System;
 using System.Linq;
 using Game.GameBundle.DataModel;
-using Game.GameBundle.DataModel.MMO;
 using Game.GameBundle.Network;
 
 namespace GameServer
@@ -132,8 +131,8 @@ namespace GameServer
                 }
                 mTradeWith = other.mTradeWith = 0;
             }
-            Send(mine.Command(ServerPacket.PLAYER_STATUS_INT).Int16((int)StatusID.GOLD).Int32(mCharacter.Gold).Command(ServerPacket.TRADE_END).Bool(false));
-            other.Send(theirs.Command(ServerPacket.PLAYER_STATUS_INT).Int16((int)StatusID.GOLD).Int32(other.mCharacter.Gold).Command(ServerPacket.TRADE_END).Bool(false));
+            Send(WriteGold(mine, mCharacter).Command(ServerPacket.TRADE_END).Bool(false));
+            other.Send(WriteGold(theirs, other.mCharacter).Command(ServerPacket.TRADE_END).Bool(false));
         }
 
         bool HoldsOffer()
