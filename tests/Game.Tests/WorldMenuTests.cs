@@ -6,8 +6,10 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>In the world, part 2: the first play's intro, the calendar, the settings, the unit menu and the screenshot.</summary>
-    public class WorldMenuTests : GameTest
+    public class WorldMenuTests : GameTest, IDisposable
     {
+        public void Dispose() { GameServer.Backend.Clock = () => DateTime.Now; }
+
         const string MENU = "UI/MainMenuPanel(Clone)/";
         const string CALENDAR = "UI/CalendarPanel(Clone)/Board/Calendar/";
 
@@ -71,10 +73,12 @@ namespace Game.Tests
         [Fact]
         public void CalendarShowsTheServersDateTimeAndTodaysClimate()
         {
+            DateTime now = new DateTime(2024, 12, 9, 10, 30, 0);   // December: winter
+            GameServer.Backend.Clock = () => now;
             Enter("calendar@example.com", "Almanac");
             Click(MENU + "SwitchButton");
             Click(MENU + "ContentMain/CalendarButton");
-            DateTime now = DateTime.Now;
+            Assert.Equal("Winter", EngineHost.Find(CALENDAR + "SeasonButton/Text").GetComponent<UnityEngine.UI.Text>().text);
             string[] climates = { "sunshine", "rain", "snow", "fall", "firefly" };
             int[] dayClimate = { 0, 1, 0, 0, 2, 0, 3, 0, 4, 0, 1, 0, 0, 2, 0 };   // meadow.json "climate"[5]
             Assert.Equal(now.Day + " " + (Game.OtherBundle.DataModel.MonthName)now.Month, EngineHost.Find(CALENDAR + "ClimateButton/Text").GetComponent<UnityEngine.UI.Text>().text);

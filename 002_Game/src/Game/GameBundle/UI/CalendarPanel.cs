@@ -253,12 +253,12 @@ namespace Game.GameBundle.UI
 		}
 
 		/// <summary>
-		/// Integer division groups the months in threes: 0 to 2 give Spring, 3 to 5 Summer, 6 to 8
-		/// Fall, 9 to 11 Winter, and anything else Spring.
+		/// Integer division groups the months (1 to 12) in threes: 1 to 3 give Spring, 4 to 6
+		/// Summer, 7 to 9 Fall, 10 to 12 Winter, and anything else Spring.
 		/// </summary>
 		public string GetSeasonString(int month)
 		{
-			int season = month/3;
+			int season = (month-1)/3;
 			if(season == 1)
 				return "Summer";
 			else if(season ==2)
