@@ -69,6 +69,12 @@ namespace Game.Tests
             Assert.Equal(6, Held("Shopper", 1));
             Assert.Equal(425, Backend.Store.Find("Shopper").Gold);
 
+            Pick("UI/ShopInventoryBoard(Clone)/TapList", 3);   // armour: the Leather Hat, which the Merchant does not buy
+            Pick(SLOTS, 0);
+            WaitForScreen("Name \"Leather Hat\"");
+            Click(CART + "Checkout/CheckoutButton");
+            Assert.DoesNotContain("ShopAlertPanel(Clone)", Screen);
+
             Click("UI/ShopMenuPanel(Clone)/CloseButton");
             WaitFor(() => !Screen.Contains("ShopMenuPanel(Clone)") && Screen.Contains("PlayerStatusBarPanel(Clone)"), 10f, "the HUD back");
             Assert.DoesNotContain("ShopCartPanel(Clone)", Screen);

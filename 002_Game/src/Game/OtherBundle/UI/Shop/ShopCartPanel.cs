@@ -403,7 +403,7 @@ namespace Game.OtherBundle.UI.Shop
 
         private void OnCheckout()
         {
-            if (mCurrentSlot == null)
+            if (mCurrentSlot == null || !mIsReady)
                 return;
 
             if (mCurrentSlot.ItemId <= 0)
