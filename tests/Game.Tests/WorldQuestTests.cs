@@ -115,6 +115,8 @@ namespace Game.Tests
             Click(DETAIL + "FollowButton");
             WaitForScreen("MapPanel(Clone)");
             WaitForScreen("Map <meadow>");
+            Click("UI/MainMenuPanel(Clone)/SwitchButton");
+            Assert.DoesNotContain("MapPanel(Clone)", Screen);
         }
 
         [Fact]

@@ -404,6 +404,9 @@ namespace Game.GameBundle.UI
 
                         var mMiniMapPanel = GetPanel<MinimapPanel>();
                         mMiniMapPanel.OnHidePanel();
+
+                        var mMapPan = GetPanel<MapPanel>();
+                        mMapPan.OnHidePanel();
                         break;
                     }
                 case COMMUNITY:
