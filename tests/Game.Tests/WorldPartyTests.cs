@@ -91,7 +91,6 @@ namespace Game.Tests
             using (OtherPlayer mate = new OtherPlayer("jj-heir@example.com", "JjHeir"))
             {
                 FormParty(mate, "JjHeir");
-                OpenPartyPanel();   // the party panel counts the members it has drawn
                 Tap(mate);
                 ChooseMenu("เปลี่ยนหัวหน้า");
                 WaitForScreen("AlertPanel(Clone)");

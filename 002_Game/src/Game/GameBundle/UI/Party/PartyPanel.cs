@@ -170,12 +170,7 @@ namespace Game.GameBundle.UI.Party
                 }
             }
 
-            // When hidden, drawing waits for OnOpenPanel so slot widgets are only touched while
-            // visible.
-            if (IsShow())
-            {
-                SetMember(mSlot);
-            }
+            SetMember(mSlot);
         }
 
         /// <summary>
