@@ -114,10 +114,12 @@ namespace Game.Tests
             EngineHost.EndDrag();
             Assert.Contains("Image <currency_crystal>", Screen);
 
+            Wait(5f);   // the map banner's time runs out behind the tutorial
             Click(TUTORIAL + "CloseBtn");
             Assert.Contains("PlayerName \"Novice\"", Screen);
             Assert.DoesNotContain("TutorialDisplay(Clone)", Screen);
             Assert.True(Backend.Store.Find("Novice").Entered);
+            WaitFor(() => !Screen.Contains("AnnouncementPanel(Clone)"), 5f, "the map banner gone");
         }
     }
 }

@@ -36,6 +36,7 @@ namespace Game.GameBundle.UI
         private float mTick;
         private bool mRun;
         private bool mIsQuest;
+        private bool mEnded;
 
         public AnnouncementPanel()
         {
@@ -93,7 +94,7 @@ namespace Game.GameBundle.UI
                 this.mSubTitleText.text = subTitle;
                 // Tick is in milliseconds; e.g. 3000 becomes 3 seconds.
                 this.mTick = ((float) tick) / 1000f;
-                this.Show();
+                base.Show();
                 this.ScaleTo();
             }
             
@@ -147,7 +148,7 @@ namespace Game.GameBundle.UI
                 this.mTitleText.text = "สลับอาชีพเป็น " + job + " สำเร็จ";
                 this.mSubTitleText.text = "สลับอาชีพ";
                 this.mTick = 2f;
-                this.Show();
+                base.Show();
                 this.ScaleTo();
             }
                 
@@ -211,8 +212,19 @@ namespace Game.GameBundle.UI
             this.mRun = false;
         }
 
+        /// <summary>
+        /// Only the scene calls this (the banners show with base.Show), to show again what its Hide
+        /// found shown; a banner that ended meanwhile stays hidden.
+        /// </summary>
+        public override void Show()
+        {
+            if (!this.mEnded) base.Show();
+        }
+
         public override void Hide()
         {
+            // A Hide of a banner already hidden is, for the scene's Show, one that ended meanwhile.
+            this.mEnded = !this.IsShow();
             base.Hide();
             // Resetting mRun here lets the next announcement start after any hide.
             this.mRun = false;
