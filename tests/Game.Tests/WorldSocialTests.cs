@@ -42,8 +42,10 @@ namespace Game.Tests
         {
             EnterWorld("jf-warp@example.com", "Warper");
             WaitForScreen("Title \"Meadow\"", 5f);
+            Click("UI/MiniMenuPanel(Clone)/Head/MapButton");
             Map.GetPanel<Game.GameBundle.UI.JoyPanel>().GetControl.MoveAngle = 45f;
             WaitForScreen("Title \"Orchard\"", 10f);
+            WaitForScreen("Map <orchard>\n          MapIcon(Clone) <minimap_player>", 5f);
             Assert.Equal("orchard", Map.cMap.GetMapWorld().Name);
             WaitFor(() => Map.GetPlayer() != null && Map.GetPlayer().Tile != null, 5f, "the player respawned");
             Assert.Equal(6, Map.GetPlayer().Tile.x);

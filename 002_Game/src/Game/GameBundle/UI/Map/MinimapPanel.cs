@@ -95,9 +95,10 @@ namespace Game.GameBundle.UI.Map
 			mPacketBinder.Add<Action<PacketMinimapMonsterArea>>("MinimapMonsterArea", Event.MinimapMonsterArea, OnMinimapMonsterArea);
 
 			// On a map change the update loop stops, and after the load the compact view is
-			// rebuilt if it was active.
+			// rebuilt if it was active, then again with the player's spot once the player spawns.
 			mMapScene.AddListener(10, OnChangeMapBegin);
 			mf.AddListener(12, OnLoadMapEnd);
+			mMapScene.AddListener(MapScene.EVENT_PLAYER_SPAWN, OnLoadMapEnd);
 
 			mMapPanel.AddListener(MapPanel.EVENT_OPEN_MINI_MAP, OnOpenMinimap);
 			mMapPanel.AddListener(MapPanel.EVENT_CLOSE_MAP, OnCloseMapPanel);
@@ -335,6 +336,7 @@ namespace Game.GameBundle.UI.Map
 		{
 		
 			var player = GetScene<MapScene>().GetPlayer();
+			if (player == null) return;
 
 			var packet = new PacketMinimapPlayer();
 			packet.Id = player.Id;
