@@ -126,8 +126,7 @@ namespace Game.GameBundle.UI.Party
         }
 
         /// <summary>
-        /// Members that arrived while the window was hidden are drawn now, before the window is
-        /// shown.
+        /// Members still pending are drawn now, before the window is shown.
         /// </summary>
         private void OnOpenPanel(int evt, object[] arguments)
         {
