@@ -274,6 +274,7 @@ namespace Game.Tests
             Click(BOARD + "UseButton");
             WaitFor(() => Slot(0).transform.Find("Amount/Text").GetComponent<UnityEngine.UI.Text>().text == "4", 5f, "the potion at 4");
             Assert.Equal(4, Backend.Store.Find("JdUser").Inventory.First(i => i.ItemId == 1).Amount);
+            Assert.Contains("AmountText \" " + Backend.Store.Find("JdUser").Inventory.Count + "/24\"", Screen);   // an amount update adds no item
             Assert.True(Map.GetInventoryManager().GetItemUseable(1).CooldownTimer.CooldownTime > 0f, "the potion's cooldown runs");
         }
 

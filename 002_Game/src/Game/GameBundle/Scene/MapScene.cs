@@ -501,7 +501,8 @@ namespace Game.GameBundle.Scene
 			mInventoryManager.RemoveItem(type, index);
 			item.Amount = amount;
 			mInventoryManager.AddItem(type, index, item);
-			Dispatch(EVENT_INVENTORY_ADD, type, index, item);
+			// The views refresh as for an added item; the fourth argument tells InventoryPanel it adds none.
+			Dispatch(EVENT_INVENTORY_ADD, type, index, item, true);
 		}
 
 		private void OnInventoryUpdateSize(InventoryType type, int size)

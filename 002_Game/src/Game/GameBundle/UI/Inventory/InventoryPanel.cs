@@ -125,6 +125,8 @@ namespace Game.GameBundle.UI.Inventory
 		private void OnAddItem(int evt, object[] arguments)
 		{
 			
+			// An amount update of an item already counted (MapScene.OnInventoryUpdateItem).
+			if (arguments.Length > 3) return;
 			mInvType = (InventoryType)arguments[0];
 			mIndex = (int)arguments[1];	
 			Game.GameBundle.DataModel.Item.ItemInventory itemInventory = (Game.GameBundle.DataModel.Item.ItemInventory)arguments[2];
