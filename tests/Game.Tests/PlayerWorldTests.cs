@@ -251,6 +251,8 @@ namespace Game.Tests
             Click(BOARD + "TapList/Main/Material");
             WaitForScreen("Icon <herb>");
             Assert.DoesNotContain("Icon <potion_hp>", Screen.Substring(Screen.IndexOf("InventoryBoard(Clone)")));
+            EngineHost.Click(Slot(0));   // the new tab's first slot, after the old tab's first
+            WaitForScreen("Name \"Herb\"");
         }
 
         [Fact]

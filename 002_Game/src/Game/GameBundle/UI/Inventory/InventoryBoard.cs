@@ -506,6 +506,7 @@ namespace Game.GameBundle.UI.Inventory {
         /// Scrollbar value 1 is the top of the list.
         /// </summary>
         private void OnSelectTab(int id) {
+            mCurrentSlot = null;    // Refresh's Deselect raises no OnDeselectSlot
             mScrollbar.value = 1;
             OnChangeColor(false);
             GetPanel<DescriptionPanel>().HideDescription();
