@@ -253,6 +253,9 @@ namespace Game.Tests
             Assert.DoesNotContain("Icon <potion_hp>", Screen.Substring(Screen.IndexOf("InventoryBoard(Clone)")));
             EngineHost.Click(Slot(0));   // the new tab's first slot, after the old tab's first
             WaitForScreen("Name \"Herb\"");
+            Click("UI/InventoryPanel(Clone)/CloseButton");
+            Assert.DoesNotContain("InventoryBoard(Clone)", Screen);
+            Assert.DoesNotContain("MenuBackgroundPanel(Clone)", Screen);
         }
 
         [Fact]

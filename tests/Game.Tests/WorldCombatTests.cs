@@ -85,6 +85,7 @@ namespace Game.Tests
             WaitForScreen("AssignSkillSlot(Clone)");
             EngineHost.Drag("UI/AssignSkillPanel(Clone)/SkillList/Container/AssignSkillSlot(Clone)", "UI/AssignSkillPanel(Clone)/SkillWheel/Preset1/ShortcutSlot(Clone)");
             Click("UI/SkillPanel(Clone)/CloseButton");
+            foreach (string panel in new[] { "SkillPanel(Clone)", "AssignSkillPanel(Clone)", "MenuBackgroundPanel(Clone)" }) Assert.DoesNotContain(panel, Screen);
             Assert.Equal("0,0,0,0", Service.SystemResource.Instance.GetConfigString(Map.GetPlayerStatus().CharId + "_shortcut_2_0_0-0").Replace(" ", ""));
 
             Click("UI/SwitchTarget(Clone)");

@@ -448,6 +448,7 @@ namespace Game.GameBundle.UI
 
         public void DeselectToggle()
 		{
+            OnDeselectMenu(mCurrentToggle);     // the manager's Deselect raises no OnDeselect
             mToggleManager.Deselect();
 		}
 
