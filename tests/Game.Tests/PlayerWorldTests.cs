@@ -99,6 +99,8 @@ namespace Game.Tests
                 Wait(1f);
                 Assert.True(Vector3.Distance(start, Me.Position) > 20f, "the dash carried the player: " + start + " → " + Me.Position);
                 Assert.True(Map.DashCooldown.CooldownTime > 0f, "the dash cooldown runs");
+                Click("UI/ShortcutPanel(Clone)/SubActionButton");
+                WaitForScreen("Dash คลูดาวน์");
                 Click("UI/ShortcutPanel(Clone)/JumpButton");
                 Vector3 to = Me.Tile.Point;
                 WaitFor(() => other.Received(new PacketWriter().Command(Game.GameBundle.Network.ServerPacket.UNIT_SYNC_WAYPOINT).Int32((int)Game.GameBundle.DataModel.Unit.UnitType.PLAYER)

@@ -58,6 +58,9 @@ namespace Game.Tests
             Click("UI/QuickSlotPanel(Clone)/On/Container1/QuickSlot(Clone)");
             WaitFor(() => Stored("Quicker").Inventory.Single(i => i.ItemId == 31).Amount == 2, 10f, "a potion used");
             WaitForScreen("Amount \"2\"");
+            Wait(0.1f);   // the cooldown shows from the next frame
+            Click("UI/QuickSlotPanel(Clone)/On/Container1/QuickSlot(Clone)");
+            WaitForScreen("ไอเทมคลูดาวน์");
 
             OpenMenu("InventoryButton", "InventoryBoard(Clone)");
             EngineHost.Drag("UI/InventoryBoard(Clone)/SlotList/Container/InventorySlot(Clone)", "UI/InventoryPanel(Clone)/QuickSlotPanel/Container/QuickSlot(Clone)");

@@ -233,6 +233,8 @@ namespace Game.GameBundle.Scene
 			GetPanel<ShortcutPanel>().AddListener(ShortcutPanel.EVENT_USE_SKILL, OnUseSkill);
 			GetPanel<ShortcutPanel>().AddListener(ShortcutPanel.EVENT_DASH, OnDash);
 			GetPanel<ShortcutPanel>().AddListener(ShortcutPanel.EVENT_JUMP, OnJump);
+			GetPanel<ShortcutPanel>().AddListener(ShortcutPanel.EVENT_SHORTCUT_ALERT, OnAlert);
+			GetPanel<QuickSlotPanel>().AddListener(QuickSlotPanel.EVENT_QUICKSLOT_ALERT, OnAlert);
 			GetPanel<ShortcutPanel>().DashCooldownTimer = DashCooldown;
 			GetPanel<CommunityChatPanel>().AddListener(CommunityChatPanel.EVENT_CHAT_BALLOON, OnChatBalloon);
 
@@ -1127,6 +1129,12 @@ namespace Game.GameBundle.Scene
 		{
 			Player player = FindPlayer((int)arguments[0]);
 			if (player != null) player.SetBalloonText((string)arguments[1], (Color)arguments[2]);
+		}
+
+		/// <summary>A refusal of the quick slots or the shortcut panel (its text first).</summary>
+		private void OnAlert(int evt, object[] arguments)
+		{
+			GetPanel<NotificationPanel>().NotificationAlert((string)arguments[0]);
 		}
 
 		/// <summary>
