@@ -142,6 +142,7 @@ namespace Game.Tests
             LogIn("jb-unlock@example.com");
             OpenCreateScreenList();
             GameObject slot = CharacterSlots()[1];
+            Assert.Contains("Crystal\n      Text \"100\"", Screen);
             Assert.Equal("50", Child(Child(Child(slot, "UnlockDisplay"), "UnlockDisplayBotton"), "MoneyText").GetComponent<UnityEngine.UI.Text>().text);
             EngineHost.Click(Child(Child(slot, "UnlockDisplay"), "UnlockDisplayBotton"));
             WaitForScreen("AlertPanel(Clone)");

@@ -105,7 +105,7 @@ namespace Game.GameBundle.UI.CharacterList
             }
 
             // Placeholders are written only when clearing; with true, OnSelect fills the real
-            // values.
+            // values. The crystal is the account's: the binding keeps it, whatever the slot.
             if(!value)
             {
                 mName.text = "-----";
@@ -115,7 +115,6 @@ namespace Game.GameBundle.UI.CharacterList
                 mMp.text = "-----";
                 mExp.text = "-----";
                 mGold.text = "-----";
-                mCrystal.text = "-----";
             }
 
             mJobImage.gameObject.SetActive(value);
