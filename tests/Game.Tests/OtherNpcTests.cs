@@ -116,6 +116,14 @@ namespace Game.Tests
             Assert.Contains("Money\n      value \"560\"", Screen);
 
             Accept(0, "BQ002");
+            Click(BOARD + "ExitButton");
+            Click("UI/MainMenuPanel(Clone)/SwitchButton");
+            Click("UI/MainMenuPanel(Clone)/ContentMain/QuestButton");
+            Click("UI/QuestPanel(Clone)/TapList/Side");
+            WaitForScreen("Title \"Slime culling\"");
+            Assert.Contains("ประเภท : ล่ามอน", Screen);   // its goal's type, as the board shows it
+            Click("UI/MainMenuPanel(Clone)/SwitchButton");
+            OpenBoard();
             Click(BOARD + "DailyQuest");
             WaitForScreen("Title \"Potion stock\"");
             Click(BOARD + "SideQuest");

@@ -1748,10 +1748,11 @@ namespace Game.GameBundle.Controller
 			quest.Description = data.ReadUTF8ShortLength();
 			// The behavior count is a byte. Each entry begins with a type byte that decides its
 			// fields. An unlisted type reads nothing more and leaves a null slot.
+			// The quest keeps the last behavior's type (QuestPanel's row), as the board's parser does.
 			quest.Behaviors = new QuestBehavior[data.ReadByte()];
 			for (int i = 0; i < quest.Behaviors.Length; i++)
 			{
-				QuestBehaviorType type = (QuestBehaviorType)data.ReadByte();
+				QuestBehaviorType type = quest.BehaviorsType = (QuestBehaviorType)data.ReadByte();
 				switch (type)
 				{
 					case QuestBehaviorType.NPC: {
