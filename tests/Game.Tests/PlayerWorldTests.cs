@@ -99,6 +99,8 @@ namespace Game.Tests
                 Wait(1f);
                 Assert.True(Vector3.Distance(start, Me.Position) > 20f, "the dash carried the player: " + start + " → " + Me.Position);
                 Assert.True(Map.DashCooldown.CooldownTime > 0f, "the dash cooldown runs");
+                Click("UI/ShortcutPanel(Clone)/SubActionButton");
+                WaitForScreen("Dash คลูดาวน์");
                 Click("UI/ShortcutPanel(Clone)/JumpButton");
                 Vector3 to = Me.Tile.Point;
                 WaitFor(() => other.Received(new PacketWriter().Command(Game.GameBundle.Network.ServerPacket.UNIT_SYNC_WAYPOINT).Int32((int)Game.GameBundle.DataModel.Unit.UnitType.PLAYER)
@@ -251,6 +253,11 @@ namespace Game.Tests
             Click(BOARD + "TapList/Main/Material");
             WaitForScreen("Icon <herb>");
             Assert.DoesNotContain("Icon <potion_hp>", Screen.Substring(Screen.IndexOf("InventoryBoard(Clone)")));
+            EngineHost.Click(Slot(0));   // the new tab's first slot, after the old tab's first
+            WaitForScreen("Name \"Herb\"");
+            Click("UI/InventoryPanel(Clone)/CloseButton");
+            Assert.DoesNotContain("InventoryBoard(Clone)", Screen);
+            Assert.DoesNotContain("MenuBackgroundPanel(Clone)", Screen);
         }
 
         [Fact]
@@ -274,6 +281,7 @@ namespace Game.Tests
             Click(BOARD + "UseButton");
             WaitFor(() => Slot(0).transform.Find("Amount/Text").GetComponent<UnityEngine.UI.Text>().text == "4", 5f, "the potion at 4");
             Assert.Equal(4, Backend.Store.Find("JdUser").Inventory.First(i => i.ItemId == 1).Amount);
+            Assert.Contains("AmountText \" " + Backend.Store.Find("JdUser").Inventory.Count + "/24\"", Screen);   // an amount update adds no item
             Assert.True(Map.GetInventoryManager().GetItemUseable(1).CooldownTimer.CooldownTime > 0f, "the potion's cooldown runs");
         }
 

@@ -58,6 +58,9 @@ namespace Game.Tests
             Click("UI/QuickSlotPanel(Clone)/On/Container1/QuickSlot(Clone)");
             WaitFor(() => Stored("Quicker").Inventory.Single(i => i.ItemId == 31).Amount == 2, 10f, "a potion used");
             WaitForScreen("Amount \"2\"");
+            Wait(0.1f);   // the cooldown shows from the next frame
+            Click("UI/QuickSlotPanel(Clone)/On/Container1/QuickSlot(Clone)");
+            WaitForScreen("ไอเทมคลูดาวน์");
 
             OpenMenu("InventoryButton", "InventoryBoard(Clone)");
             EngineHost.Drag("UI/InventoryBoard(Clone)/SlotList/Container/InventorySlot(Clone)", "UI/InventoryPanel(Clone)/QuickSlotPanel/Container/QuickSlot(Clone)");
@@ -85,6 +88,7 @@ namespace Game.Tests
             WaitForScreen("AssignSkillSlot(Clone)");
             EngineHost.Drag("UI/AssignSkillPanel(Clone)/SkillList/Container/AssignSkillSlot(Clone)", "UI/AssignSkillPanel(Clone)/SkillWheel/Preset1/ShortcutSlot(Clone)");
             Click("UI/SkillPanel(Clone)/CloseButton");
+            foreach (string panel in new[] { "SkillPanel(Clone)", "AssignSkillPanel(Clone)", "MenuBackgroundPanel(Clone)" }) Assert.DoesNotContain(panel, Screen);
             Assert.Equal("0,0,0,0", Service.SystemResource.Instance.GetConfigString(Map.GetPlayerStatus().CharId + "_shortcut_2_0_0-0").Replace(" ", ""));
 
             Click("UI/SwitchTarget(Clone)");
