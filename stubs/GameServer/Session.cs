@@ -543,6 +543,8 @@ namespace GameServer
             // The tutorial (id 1) on the character's first entry into the world.
             if (!c.Entered) p.Command(ServerPacket.SHOW_TUTORIAL).Int16(1);
             Send(p);
+            // The character's own land opens for decorating on entry.
+            EditLand();
             InWorld = true;
             c.Entered = true;
             StartClock();

@@ -47,7 +47,7 @@ namespace GameServer
         /// </summary>
         void OnWalkTo(byte[] body)
         {
-            if (!InWorld || LandType() != 0) return;
+            if (!InWorld) return;
             float fromX = 32f * (mCharacter.Y - mCharacter.X), fromY = -16f * (mCharacter.X + mCharacter.Y) - 16f;
             if (mWalked) { fromX = mWalkX; fromY = mWalkY; }
             for (int i = 0, at = 3; i < body[2]; i++, at += 18)

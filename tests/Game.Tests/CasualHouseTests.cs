@@ -23,18 +23,15 @@ namespace Game.Tests
             return null;
         }
 
-        /// <summary>Into the world with the items in the bag, onto the yard, and the server opens decorating.</summary>
+        /// <summary>Into the world with the items in the bag, through the meadow's warp onto the yard, where decorating opens.</summary>
         void DecorateYard(string email, string name, params GameServer.Item[] items)
         {
             EnterWorld(email, name);
             lock (Backend.Store)
                 foreach (GameServer.Character c in Backend.Store.SignIn(email).Slots)
                     if (c != null) c.Inventory.AddRange(items);
-            WaitFor(() => Backend.WarpToLand(name, "yard"), 10f, "the player sent to the yard");
-            WaitFor(() => GameObject.Find("PointerManager") != null && Map.GetPlayer() != null, 15f, "the casual pointer");
+            WalkIntoTheYard();
             WaitForIdle("the yard");
-            WaitFor(() => Backend.EditLand(name), 10f, "decorating opened");
-            WaitForScreen("DecoratePanel(Clone)");
         }
 
         /// <summary>A tap on the map: the finger goes down and up on the world point.</summary>
@@ -135,8 +132,7 @@ namespace Game.Tests
             foreach (BaseUnit u in World.GetUnitStore(UnitType.FURNITURE).Values) chair = u;
             Assert.Equal(x, chair.Tile.x);
             Assert.Equal(direction, chair.Direction);
-            // picked again and kept: it goes back into the bag
-            WaitFor(() => Backend.EditLand("Decorator"), 10f, "decorating opened again");
+            // decorating again on entry: picked again and kept, it goes back into the bag
             WaitForScreen("DecoratePanel(Clone)");
             Wait(1f);
             Tap(chair.Object.transform.position);
@@ -181,9 +177,10 @@ namespace Game.Tests
                         c.Inventory.Add(new GameServer.Item { Index = 10, ItemId = 11, Type = 7, SubType = 2, Amount = 1 });
                         c.Land.Add(new GameServer.LandObject { Id = 951, Type = 256, X = 1, Y = 1, Data = (System.Collections.Hashtable)Libraries.JSON.JsonDecode("{\"itemId\":6,\"buildingState\":0,\"buildingType\":0,\"showState\":2}") });
                     }
-            WaitFor(() => Backend.WarpToLand("Roofer", "yard"), 10f, "the player sent to the yard");
-            WaitFor(() => Map.GetPlayer() != null && World.HasUnit(UnitType.BUILDING, 951), 15f, "the house on the yard");
+            WalkIntoTheYard();
+            WaitFor(() => World.HasUnit(UnitType.BUILDING, 951), 15f, "the house on the yard");
             WaitForIdle("the yard");
+            Click("UI/DecoratePanel(Clone)/CloseButton");
             House house = World.GetUnit<House>(UnitType.BUILDING, 951);
             // a tap on the finished house: its panels; the roof dragged from the bag onto the house's slots, then closed
             Tap(house.Object.transform.position);
@@ -208,9 +205,9 @@ namespace Game.Tests
         public void TheCasualButtonOnALandWithNothingTargetedOpensTheCraftList()
         {
             EnterWorld("button@example.com", "Buttoner");
-            WaitFor(() => Backend.WarpToLand("Buttoner", "yard"), 10f, "the player sent to the yard");
-            WaitFor(() => GameObject.Find("PointerManager") != null && Map.GetPlayer() != null, 15f, "the casual pointer");
+            WalkIntoTheYard();
             WaitForIdle("the yard");
+            Click("UI/DecoratePanel(Clone)/CloseButton");
             Click("UI/ShortcutPanel(Clone)/CasualInteractiveButton");
             WaitForScreen("CraftListSlot(Clone)");
             Assert.DoesNotContain("HousePanel(Clone)", Screen);

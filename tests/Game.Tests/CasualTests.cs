@@ -26,13 +26,13 @@ namespace Game.Tests
             return amount;
         }
 
-        /// <summary>Into the world, then the server sends the player to the data set's land map, the yard.</summary>
+        /// <summary>Into the world, then through the meadow's warp onto the data set's land map, the yard, out of decorating.</summary>
         void EnterYard(string email, string name)
         {
             EnterWorld(email, name);
-            Assert.Null(GameObject.Find("PointerManager"));
-            WaitFor(() => Backend.WarpToLand(name, "yard"), 10f, "the player sent to the yard");
-            WaitFor(() => Map.GetPlayer() != null && Map.cMap.GetMapWorld().MapTile.GetTileByCoordinate(3, 7).Type == Game.GameBundle.Map.TileType.RIVER, 15f, "the player on the yard");
+            WalkIntoTheYard();
+            Assert.Equal(Game.GameBundle.Map.TileType.RIVER, Map.cMap.GetMapWorld().MapTile.GetTileByCoordinate(3, 7).Type);
+            Click("UI/DecoratePanel(Clone)/CloseButton");
         }
 
         [Fact]
@@ -49,14 +49,17 @@ namespace Game.Tests
                         c.Land.Add(new GameServer.LandObject { Id = 902, Type = 256, X = 5, Y = 1, Data = (System.Collections.Hashtable)Libraries.JSON.JsonDecode("{\"itemId\":7,\"buildingState\":1,\"buildingType\":1}") });
                         c.Land.Add(new GameServer.LandObject { Id = 903, Type = 128, X = 5, Y = 4, Data = (System.Collections.Hashtable)Libraries.JSON.JsonDecode("{\"itemId\":5}") });
                     }
-            WaitFor(() => Backend.WarpToLand("Lander", "yard"), 10f, "the player sent to the yard");
-            WaitFor(() => GameObject.Find("PointerManager") != null, 15f, "the casual pointer");
-            WaitForScreen("OpenFarmPanel(Clone)");
+            WalkIntoTheYard();
             Game.GameBundle.Map.MapWorld world = Map.cMap.GetMapWorld();
             WaitFor(() => world.HasUnit(Game.GameBundle.DataModel.Unit.UnitType.FURNITURE, 903), 10f, "the chair");
             Assert.IsType<Game.CasualBundle.DataModel.Building.House.House>(world.GetUnit<Game.GameBundle.DataModel.Unit.BaseUnit>(Game.GameBundle.DataModel.Unit.UnitType.BUILDING, 901));
             Assert.IsType<Game.CasualBundle.DataModel.Building.Plant.Plant>(world.GetUnit<Game.GameBundle.DataModel.Unit.BaseUnit>(Game.GameBundle.DataModel.Unit.UnitType.BUILDING, 902));
             Assert.Equal(5, world.GetUnit<Game.GameBundle.DataModel.Unit.BaseUnit>(Game.GameBundle.DataModel.Unit.UnitType.FURNITURE, 903).Tile.x);
+            // decorating closed, the farm's button shows; the yard's warp on (0,6), up the screen to the right, leads back
+            Click("UI/DecoratePanel(Clone)/CloseButton");
+            WaitForScreen("OpenFarmPanel(Clone)");
+            Map.GetPanel<Game.GameBundle.UI.JoyPanel>().GetControl.MoveAngle = 315f;
+            WaitFor(() => Map.cMap.GetMapWorld().Name == "meadow" && Map.GetPlayer() != null && GameObject.Find("PointerManager") == null, 20f, "the player back on the meadow");
         }
     
         [Fact]
@@ -106,7 +109,8 @@ namespace Game.Tests
                         c.Inventory.Add(new GameServer.Item { Index = 10, ItemId = 9, Type = 9, SubType = 0, Amount = 1 });
                         c.Inventory.Add(new GameServer.Item { Index = 11, ItemId = 10, Type = 10, SubType = 4, Amount = 2 });
                     }
-            WaitFor(() => Backend.WarpToLand("Farmer", "yard"), 10f, "the player sent to the yard");
+            WalkIntoTheYard();
+            Click("UI/DecoratePanel(Clone)/CloseButton");
             WaitForScreen("OpenFarmPanel(Clone)");
             Click("UI/OpenFarmPanel(Clone)/Toggle");
             WaitForScreen("MammalFarmPanel(Clone)");

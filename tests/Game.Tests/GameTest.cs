@@ -228,5 +228,16 @@ namespace Game.Tests
             WaitFor(() => Screen.Contains("PlayerName \"" + name + "\"") && EngineHost.Find("UILoading/LoadingPanel(Clone)")?.activeInHierarchy != true
                 && Map?.GetPlayer() != null, 30f, "the player " + name + " in the world");
         }
+
+        /// <summary>
+        /// In the world: up the screen to the right from the start tile (2,2) into the meadow's warp on (0,2), onto the yard,
+        /// the character's land; ends with the casual system started and the server's decorate mode open.
+        /// </summary>
+        protected static void WalkIntoTheYard()
+        {
+            Map.GetPanel<Game.GameBundle.UI.JoyPanel>().GetControl.MoveAngle = 315f;
+            WaitFor(() => Map.cMap.GetMapWorld().Name == "yard" && Map.GetPlayer() != null && GameObject.Find("PointerManager") != null, 20f, "the player on the yard");
+            WaitForScreen("DecoratePanel(Clone)");
+        }
     }
 }
