@@ -31,6 +31,7 @@ namespace GameServer
             GameListener game = new GameListener(Store, World.Load(dataFolder), Appearances.Load(dataFolder), Address, GamePort);
             game.Casual = CasualData.Load(dataFolder);
             game.ItemBonus = ItemBonuses.Load(dataFolder);
+            game.ItemJob = ItemBonuses.Jobs(dataFolder);
             WebServer web = new WebServer(Store, dataFolder, Address, WebPort);
             web.Start();
             try { game.Start(); }

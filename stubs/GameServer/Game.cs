@@ -32,6 +32,8 @@ namespace GameServer
         public Appearances Appearances { get; private set; }
         public CasualData Casual { get; set; }
         public Dictionary<int, Dictionary<int, int>> ItemBonus { get; set; }
+        /// <summary>A class-changing weapon's job (JobID): item id → job.</summary>
+        public Dictionary<int, int> ItemJob { get; set; }
 
         public void Start()
         {

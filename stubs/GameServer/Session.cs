@@ -27,7 +27,7 @@ namespace GameServer
         const int CreatePlayerSize = 156;   // PacketCreatePlayer
 
         // The starting kit of a new character; the ids are items of the data set's db/item_db.json.
-        const int ItemPotion = 1, ItemHerb = 2, ItemWoodSword = 3, ItemLeatherHat = 4;
+        const int ItemPotion = 1, ItemHerb = 2, ItemWoodSword = 3, ItemLeatherHat = 4, ItemVanguardSword = 1001;
         const int ItemShirtMale = 6002, ItemShirtFemale = 6003, ItemPantsMale = 6004, ItemPantsFemale = 6005, ItemGloves = 6006, ItemShoes = 6007;
 
         static readonly Dictionary<int, Func<byte[], int, int, int>> sChannelSizes = new Dictionary<int, Func<byte[], int, int, int>>
@@ -402,6 +402,8 @@ namespace GameServer
             c.Inventory.Add(new Item { Index = 4, ItemId = 32, Type = (int)ItemType.USABLE, Amount = 3 });
             // A street stall's ticket.
             c.Inventory.Add(new Item { Index = 5, ItemId = 12, Type = (int)ItemType.MATERIAL, SubType = (int)MaterialType.STALL, Amount = 1 });
+            // A class-changing weapon: equipped, it makes a vanguard.
+            c.Inventory.Add(new Item { Index = 6, ItemId = ItemVanguardSword, Type = (int)ItemType.WEAPON, Amount = 1, EquipMask = (int)PlayerEquipmentTypeMask.HAND_RIGHT });
             return c;
         }
 

@@ -122,7 +122,7 @@ namespace GameServer
 
         //////////////// equipment and items ////////////////
 
-        /// <summary>The bag item at the index goes on; what was on that slot goes into the bag in its place.</summary>
+        /// <summary>The bag item at the index goes on; what was on that slot goes into the bag in its place; a weapon of another job switches the job.</summary>
         void OnEquip(int index)
         {
             Character c = mCharacter;
@@ -143,6 +143,9 @@ namespace GameServer
             c.Equipment[2 * type] = item.ItemId;
             Send(p.Command(ServerPacket.EQUIPMENT).Byte(type).Int32(item.ItemId));
             SendView(type, item.ItemId);
+            // A class-changing weapon (ids 1000-1999) of another job makes its wearer of that job.
+            int job;
+            if (item.ItemId >= 1000 && item.ItemId < 2000 && mServer.ItemJob.TryGetValue(item.ItemId, out job) && job != c.Job) SwitchJob(job);
         }
 
         /// <summary>The equipped item goes into the first free bag slot.</summary>

@@ -170,11 +170,12 @@ namespace GameServer
             }
         }
 
-        /// <summary>The character's job changes: the job-switch announcement (ANNOUNMENT_SWITCH_JOB: byte job).</summary>
+        /// <summary>The character's job changes: its status (PLAYER_STATUS_INT JOB) and the job-switch announcement (ANNOUNMENT_SWITCH_JOB: byte job).</summary>
         public void SwitchJob(int job)
         {
             lock (mServer.Store) mCharacter.Job = job;
-            Send(new PacketWriter().Command(ServerPacket.ANNOUNMENT_SWITCH_JOB).Byte(job));
+            Send(new PacketWriter().Command(ServerPacket.PLAYER_STATUS_INT).Int16((int)Game.GameBundle.DataModel.MMO.StatusID.JOB).Int32(job)
+                .Command(ServerPacket.ANNOUNMENT_SWITCH_JOB).Byte(job));
         }
 
         /// <summary>The main inventory gets the size: INVENTORY_UPDATE_SIZE.</summary>

@@ -175,17 +175,30 @@ namespace GameServer
         }
     }
 
-    /// <summary>The items' stat bonuses, read from db/item_db.json's server-only "bonus" {"STATUS_ID": value} of an item.</summary>
+    /// <summary>
+    /// The items' stat bonuses, read from db/item_db.json's server-only "bonus" {"STATUS_ID": value} of an item, and the job
+    /// a class-changing weapon (ids 1000-1999) makes of its wearer, its server-only "job" (a JobID name).
+    /// </summary>
     public static class ItemBonuses
     {
         public static Dictionary<int, Dictionary<int, int>> Load(string dataFolder)
         {
             Dictionary<int, Dictionary<int, int>> result = new Dictionary<int, Dictionary<int, int>>();
-            using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(Path.Combine(dataFolder, "db", "item_db.json"))))
-                foreach (JsonElement item in doc.RootElement.GetProperty("items").EnumerateArray())
-                    if (item.TryGetProperty("bonus", out JsonElement bonus))
-                        result[item.GetProperty("id").GetInt32()] = bonus.EnumerateObject().ToDictionary(b => (int)Enum.Parse<Game.GameBundle.DataModel.MMO.StatusID>(b.Name), b => b.Value.GetInt32());
+            foreach (JsonElement item in Items(dataFolder, "bonus"))
+                result[item.GetProperty("id").GetInt32()] = item.GetProperty("bonus").EnumerateObject().ToDictionary(b => (int)Enum.Parse<Game.GameBundle.DataModel.MMO.StatusID>(b.Name), b => b.Value.GetInt32());
             return result;
+        }
+
+        public static Dictionary<int, int> Jobs(string dataFolder)
+        {
+            return Items(dataFolder, "job").ToDictionary(item => item.GetProperty("id").GetInt32(), item => (int)Enum.Parse<Game.GameBundle.DataModel.MMO.JobID>(item.GetProperty("job").GetString()));
+        }
+
+        /// <summary>The items of db/item_db.json that have the key.</summary>
+        static List<JsonElement> Items(string dataFolder, string key)
+        {
+            using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(Path.Combine(dataFolder, "db", "item_db.json"))))
+                return doc.RootElement.GetProperty("items").EnumerateArray().Where(item => item.TryGetProperty(key, out _)).Select(item => item.Clone()).ToList();
         }
     }
 

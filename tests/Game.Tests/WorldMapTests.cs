@@ -75,14 +75,22 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AJobSwitchOfTheServerShowsTheBanner()
+        public void EquippingAnotherJobsWeaponFromTheBagSwitchesTheJobWithTheBanner()
         {
             EnterWorld("jk-switch@example.com", "Switcher");
             WaitForScreen("Title \"Meadow\"", 5f);
             WaitFor(() => !Screen.Contains("AnnouncementPanel(Clone)"), 10f, "the map banner gone");
-            Assert.True(Backend.SwitchJob("Switcher", (int)Game.GameBundle.DataModel.MMO.JobID.VANGUARD));
+            Click("UI/MainMenuPanel(Clone)/SwitchButton");
+            Click("UI/MainMenuPanel(Clone)/ContentMain/EquipmentButton");
+            WaitForScreen("EquipmentBoard(Clone)");
+            Click("UI/MiniInventoryPanel(Clone)/TapList/Container/Weapon");
+            WaitForScreen("Icon <vanguard_sword>");
+            Click("UI/MiniInventoryPanel(Clone)/SlotList/Container/InventorySlot(Clone)");
+            Click("UI/MiniInventoryPanel(Clone)/SlotList/Container/InventorySlot(Clone)");
             WaitForScreen("Title \"สลับอาชีพเป็น VANGUARD สำเร็จ\"", 5f);
             Assert.Contains("SubTitle \"สลับอาชีพ\"", Screen);
+            Assert.Equal(Game.GameBundle.DataModel.MMO.JobID.VANGUARD, Map.GetPlayerStatus().Job);
+            Assert.Equal(1001, Map.GetEquipment()[(int)Game.GameBundle.DataModel.Player.PlayerEquipmentType.HAND_RIGHT].Id);
         }
     }
 }
