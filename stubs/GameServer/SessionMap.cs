@@ -105,8 +105,7 @@ namespace GameServer
             World world;
             if (map == null || !mServer.World.Maps.TryGetValue(map, out world)) return;
             PacketWriter p = new PacketWriter();
-            foreach (WorldUnit npc in world.Npcs)
-                p.Command(ServerPacket.MAPICON_SPAWN).BeginLength().Int32(npc.Id).Int32((int)UnitType.NPC).Int16(npc.X).Int16(npc.Y).Byte(0).Byte(0).EndLength();
+            foreach (WorldUnit npc in world.Npcs) WriteNpcIcon(p, ServerPacket.MAPICON_SPAWN, world, npc);
             foreach (WorldUnit unit in world.Warps.Concat(world.Checkpoints))
                 p.Command(ServerPacket.MAPICON_SPAWN).BeginLength().Int32(unit.Id).Int32((int)(unit.NextMap != null ? UnitType.WARP : UnitType.CHECKPOINT))
                     .Int16(unit.X).Int16(unit.Y).EndLength();

@@ -155,6 +155,25 @@ namespace GameServer
             return true;
         }
 
+        /// <summary>
+        /// An NPC's record on the minimap or the world map (MINIMAP_SPAWN, MAPICON_SPAWN: len, Int32 id, Int32 type, Int16 x, y,
+        /// byte icon, byte quest state): a quest of the NPC whose reward waits (SUCCEED), one it offers (AVAILABLE), one taken
+        /// (UNFINISHED), else NONE.
+        /// </summary>
+        void WriteNpcIcon(PacketWriter p, ServerPacket command, World world, WorldUnit npc)
+        {
+            QuestLog log = Quests;
+            QuestState state;
+            lock (log)
+            {
+                List<WorldQuest> quests = world.Quests.Where(q => q.Npc == npc.Id && !q.Board && !log.Done.Contains(q.Id)).ToList();
+                state = quests.Any(q => log.Taken.ContainsKey(q.Id) && OtherGoalsMet(q, log.Taken[q.Id])) ? QuestState.SUCCEED
+                    : quests.Any(q => !log.Taken.ContainsKey(q.Id)) ? QuestState.AVAILABLE : quests.Count > 0 ? QuestState.UNFINISHED : QuestState.NONE;
+            }
+            p.Command(command).BeginLength().Int32(npc.Id).Int32((int)Game.GameBundle.DataModel.Unit.UnitType.NPC).Int16(npc.X).Int16(npc.Y)
+                .Byte(npc.Icon).Byte((int)state).EndLength();
+        }
+
         static char QuestMark(int type)
         {
             return type == (int)QuestType.SCENARIO ? 'm' : type == (int)QuestType.DAILY ? 'd' : type == (int)QuestType.EVENT ? 'e' : 's';

@@ -94,15 +94,13 @@ namespace GameServer
             return true;
         }
 
-        /// <summary>The icons of the named map: MINIMAP_SPAWN for each NPC (icon, quest state) and warp (next map).</summary>
+        /// <summary>The icons of the named map: MINIMAP_SPAWN for each NPC (its icon, the character's quest state) and warp (next map).</summary>
         void OnMinimapSpawn(string map)
         {
             World world;
             if (!mServer.World.Maps.TryGetValue(map, out world)) return;
             PacketWriter p = new PacketWriter();
-            foreach (WorldUnit npc in world.Npcs)
-                p.Command(ServerPacket.MINIMAP_SPAWN).BeginLength().Int32(npc.Id).Int32((int)UnitType.NPC).Int16(npc.X).Int16(npc.Y)
-                    .Byte(0).Byte(0).EndLength();
+            foreach (WorldUnit npc in world.Npcs) WriteNpcIcon(p, ServerPacket.MINIMAP_SPAWN, world, npc);
             foreach (WorldUnit warp in world.Warps)
                 p.Command(ServerPacket.MINIMAP_SPAWN).BeginLength().Int32(warp.Id).Int32((int)UnitType.WARP).Int16(warp.X).Int16(warp.Y)
                     .String16(warp.NextMap).EndLength();

@@ -75,6 +75,8 @@ namespace GameServer
         public List<string> Services = new List<string>();
         /// <summary>An NPC's shop: the goods of its "shop" (SessionShop), none without one.</summary>
         public List<ShopGood> Shop = new List<ShopGood>();
+        /// <summary>An NPC's minimap icon (NPCIcon, the map's npcs' "icon" by name), 0 for none.</summary>
+        public int Icon;
     }
 
     /// <summary>The start map of the data set: its name, the start tile and the units the server places on it.</summary>
@@ -124,6 +126,7 @@ namespace GameServer
                                     Id = n.GetProperty("id").GetInt32(), NpcId = n.GetProperty("npcId").GetInt32(), Name = n.GetProperty("name").GetString(), X = n.GetProperty("x").GetInt32(), Y = n.GetProperty("y").GetInt32(),
                                     Services = n.TryGetProperty("services", out JsonElement services) ? services.EnumerateArray().Select(v => v.GetString()).ToList() : new List<string>(),
                                     Shop = n.TryGetProperty("shop", out JsonElement shop) ? ShopGood.Load(shop) : new List<ShopGood>(),
+                                    Icon = n.TryGetProperty("icon", out JsonElement icon) ? (int)Enum.Parse<Game.GameBundle.DataModel.NPC.NPCIcon>(icon.GetString()) : 0,
                                 });
                         for (int i = 0; i < 6; i++)
                             world.Climate[i] = map.TryGetProperty("climate", out list) ? list[i].EnumerateArray().Select(b => (byte)b.GetInt32()).ToArray() : new byte[15];

@@ -22,7 +22,11 @@ namespace Game.Tests
             WaitForScreen("Title \"Meadow\"", 5f);
             Click("UI/MiniMenuPanel(Clone)/Head/MapButton");
             WaitForScreen("<minimap_warp>", 5f);
-            Console.WriteLine(Screen);
+            // the Guide's icon with the mark of the quest it offers, the Merchant's shop icon
+            Assert.Contains("<minimap_quest_bar>", Screen);
+            Assert.Contains("<minimap_receive_quest>", Screen);
+            Assert.Contains("<minimap_shop_useitem>", Screen);
+            Assert.DoesNotContain("<minimap-none>", Screen);
         }
 
         [Fact]
