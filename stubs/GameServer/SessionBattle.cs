@@ -202,6 +202,7 @@ namespace GameServer
             c.Hp = Math.Min(c.MaxHp, c.Hp + PotionHeal);
             Send(p.Command(ServerPacket.PLAYER_STATUS_INT).Int16((int)StatusID.HP).Int32(c.Hp)
                 .Command(ServerPacket.ITEM_COOLDOWN).Int32(itemId).Int32(ItemCooldownMs));
+            SendPartyStatus();
         }
 
         //////////////// skills ////////////////
@@ -295,6 +296,7 @@ namespace GameServer
             WriteDamage(p, UnitType.MONSTER, monsterId, UnitType.PLAYER, c.Id, monster.Attack);
             p.Command(ServerPacket.PLAYER_STATUS_INT).Int16((int)StatusID.HP).Int32(c.Hp);
             if (c.Hp == 0) p.Command(ServerPacket.PLAYER_RESURRECT_SELECTION).Bool(true).Int32(ReviveCrystal);
+            SendPartyStatus();
             return true;
         }
 
@@ -334,6 +336,7 @@ namespace GameServer
             c.Hp = c.MaxHp;
             Send(p.Command(ServerPacket.PLAYER_STATUS_INT).Int16((int)StatusID.HP).Int32(c.Hp)
                 .Command(ServerPacket.PLAYER_RESURRECT_SELECTION).Bool(false).Int32(0));
+            SendPartyStatus();
         }
     }
 }

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using Game.GameBundle.DataModel.MMO;
 using Game.GameBundle.DataModel.Unit;
 using Game.GameBundle.Network;
 
@@ -259,6 +260,15 @@ namespace GameServer
                 if (other == inviter && party.Members.Count == 2) other.WritePartyMember(p, 0, other.Character);
                 other.Send(p);
             }
+        }
+
+        /// <summary>This member's HP and MP now, to the party's other members (PARTY_STATUS_INT: Int32 id, Int16 status, Int32 value).</summary>
+        void SendPartyStatus()
+        {
+            Character c = mCharacter;
+            byte[] status = new PacketWriter().Command(ServerPacket.PARTY_STATUS_INT).Int32(c.Id).Int16((int)StatusID.HP).Int32(c.Hp)
+                .Command(ServerPacket.PARTY_STATUS_INT).Int32(c.Id).Int16((int)StatusID.MP).Int32(c.Mp).ToArray();
+            foreach (Session other in PartySessions()) other.Send(status);
         }
 
         /// <summary>The sessions in the world of the party's other members.</summary>

@@ -81,6 +81,9 @@ namespace Game.Tests
                 string panel = Screen.Substring(Screen.IndexOf("PartyPanel(Clone)"));
                 Assert.Contains("NameText \"JjLead\"", panel);
                 Assert.Contains("NameText \"JjMate\"", panel);
+                // the mate hits the Slime, which strikes back: the mate's HP bar follows
+                mate.Send(new PacketWriter().Command(Commands.Game("ATTACK_COMBO")).Byte(0).Float(0f).Int32(1));
+                WaitFor(() => Screen.Substring(Screen.IndexOf("PartyStatusBarPanel(Clone)")).Contains("HP \"95\""), 5f, "the mate's HP on its bar");
             }
         }
 
