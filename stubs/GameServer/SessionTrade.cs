@@ -10,6 +10,8 @@ namespace GameServer
     {
         /// <summary>The character id of the player this one asked to trade or trades with, or 0.</summary>
         int mTradeWith;
+        /// <summary>Whether a trade is accepted and not over (a request that was never answered does not count).</summary>
+        bool mTrading;
 
         /// <summary>This side's offer: per trade slot {inventory index, amount} or null, the gold, confirmed, deal sent.</summary>
         int[][] mTradeSlots = new int[5][];
@@ -36,8 +38,8 @@ namespace GameServer
         {
             get
             {
-                Session other = mTradeWith == 0 ? null : InWorldSession(mTradeWith);
-                return other != null && other.mTradeWith == mCharacter.Id ? other : null;
+                Session other = mTrading ? InWorldSession(mTradeWith) : null;
+                return other != null && other.mTrading && other.mTradeWith == mCharacter.Id ? other : null;
             }
         }
 
@@ -45,7 +47,7 @@ namespace GameServer
         void OnTradeRequest(int playerId)
         {
             Session target = InWorldSession(playerId);
-            if (target == null || target.mTradeWith != 0) return;
+            if (target == null || target.mTrading || mTrading) return;
             mTradeWith = playerId;
             target.Send(new PacketWriter().Command(ServerPacket.TRADE_REQUEST).BeginLength().String16(mCharacter.Name).Int32(mCharacter.Id).EndLength());
         }
@@ -54,13 +56,14 @@ namespace GameServer
         void OnTradeAccept(int id)
         {
             Session requester = InWorldSession(id);
-            if (requester == null || requester.mTradeWith != mCharacter.Id || mTradeWith != 0) return;
+            if (requester == null || requester.mTradeWith != mCharacter.Id || requester.mTrading || mTrading) return;
             lock (mServer.Store)
                 foreach (Session s in new[] { this, requester })
                 {
                     s.mTradeSlots = new int[5][];
                     s.mTradeGold = 0;
                     s.mTradeConfirm = s.mTradeDeal = false;
+                    s.mTrading = true;
                 }
             mTradeWith = id;
             requester.Send(new PacketWriter().Command(ServerPacket.TRADE_ACCEPT).BeginLength().String16(mCharacter.Name).EndLength());
@@ -72,8 +75,10 @@ namespace GameServer
         {
             Session other = Trader;
             mTradeWith = 0;
+            mTrading = false;
             if (other == null) return;
             other.mTradeWith = 0;
+            other.mTrading = false;
             other.Send(new PacketWriter().Command(ServerPacket.TRADE_END).Bool(true));
         }
 
@@ -130,6 +135,7 @@ namespace GameServer
                     other.TradeTo(this, theirs, mine);
                 }
                 mTradeWith = other.mTradeWith = 0;
+                mTrading = other.mTrading = false;
             }
             Send(WriteGold(mine, mCharacter).Command(ServerPacket.TRADE_END).Bool(false));
             other.Send(WriteGold(theirs, other.mCharacter).Command(ServerPacket.TRADE_END).Bool(false));

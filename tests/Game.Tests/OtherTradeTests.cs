@@ -92,6 +92,24 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AfterADeclinedRequestTheOneWhoDeclinedCanAskForATrade()
+        {
+            EnterWorld("kt-decliner@example.com", "KtDecliner");
+            using (OtherPlayer other = new OtherPlayer("kt-pusher@example.com", "KtPusher"))
+            {
+                Wait(1f);
+                other.Send(new PacketWriter().Command(Commands.Game("TRADE_REQUEST")).Int32(Map.GetPlayerStatus().CharId));
+                WaitForScreen("ผู้เล่น KtPusher ต้องการแลกเปลี่ยนกับคุณ", 5f);
+                Click("UILoading/AlertPanel(Clone)/ButtonGroup/Cancel/Button");
+                Assert.DoesNotContain("TradePanel(Clone)", Screen);
+                WorldPartyTests.Tap(other);
+                WorldPartyTests.ChooseMenu("แลกเปลี่ยน");
+                int me = Map.GetPlayerStatus().CharId;
+                WaitFor(() => other.Received(new PacketWriter().Command(ServerPacket.TRADE_REQUEST).BeginLength().String16("KtDecliner").Int32(me).EndLength()), 5f, "the new request on the other side");
+            }
+        }
+
+        [Fact]
         public void ADealSentBeforeConfirmingMovesNothing()
         {
             EnterWorld("kt-waiter@example.com", "KtWaiter");
