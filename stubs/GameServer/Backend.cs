@@ -40,33 +40,41 @@ namespace GameServer
             mGame = game;
         }
 
+        /// <summary>The session of the named character's player in the world, or null.</summary>
+        Session Player(string character)
+        {
+            return mGame.Sessions().FirstOrDefault(s => s.InWorld && s.Character.Name == character);
+        }
+
         /// <summary>Sends the named character's player to a land map of the data set (a map with a "landType").</summary>
         public bool WarpToLand(string character, string map)
         {
-            Session session = mGame.Sessions().FirstOrDefault(s => s.InWorld && s.Character.Name == character);
+            Session session = Player(character);
             return session != null && session.WarpToLand(map);
         }
 
         /// <summary>The server opens the named character's land for decorating (LAND_ACTION EDIT); false when the player is not on a land map.</summary>
         public bool EditLand(string character)
         {
-            Session session = mGame.Sessions().FirstOrDefault(s => s.InWorld && s.Character.Name == character);
+            Session session = Player(character);
             return session != null && session.EditLand();
         }
 
-        /// <summary>Puts the named character in the named guild, as the server's own state; a player in the world gets its members pushed.</summary>
-        public void JoinGuild(string character, string guild)
+        /// <summary>Puts the named character in the named guild, as the server's own state; a player in the world gets its members pushed. False for no such character.</summary>
+        public bool JoinGuild(string character, string guild)
         {
             Character c = Store.Find(character);
+            if (c == null) return false;
             lock (Store) c.Guild = guild;
             Session session = mGame.Sessions().FirstOrDefault(s => s.InWorld && s.Character == c);
             if (session != null) session.JoinedGuild();
+            return true;
         }
 
         /// <summary>The named character's player switches to the job (JobID): the server announces it to that player.</summary>
         public bool SwitchJob(string character, int job)
         {
-            Session session = mGame.Sessions().FirstOrDefault(s => s.InWorld && s.Character.Name == character);
+            Session session = Player(character);
             if (session != null) session.SwitchJob(job);
             return session != null;
         }
@@ -74,8 +82,16 @@ namespace GameServer
         /// <summary>The named character's main inventory gets the size; its player in the world is told.</summary>
         public bool GrowBag(string character, int size)
         {
-            Session session = mGame.Sessions().FirstOrDefault(s => s.InWorld && s.Character.Name == character);
+            Session session = Player(character);
             if (session != null) session.GrowBag(size);
+            return session != null;
+        }
+
+        /// <summary>A system line of the server in the named character's chat, with a notification (CHAT_ALERT).</summary>
+        public bool Alert(string character, string text)
+        {
+            Session session = Player(character);
+            if (session != null) session.Alert(text);
             return session != null;
         }
 
@@ -88,7 +104,7 @@ namespace GameServer
         }
 
         /// <summary>Whether the named character's player is in the world (spawned, seen by the others).</summary>
-        public bool InWorld(string character) { return mGame.Sessions().Any(s => s.InWorld && s.Character.Name == character); }
+        public bool InWorld(string character) { return Player(character) != null; }
 
         /// <summary>The players on the channel, as the channel list counts them.</summary>
         public int Online(int channel) { return mGame.Online(channel); }

@@ -376,5 +376,11 @@ namespace GameServer
         {
             Send(new PacketWriter().Command(ServerPacket.ANNOUNMENT).BeginLength().String16(title).String16(message).Int32(tick).EndLength());
         }
+
+        /// <summary>CHAT_ALERT: len, Int32 -1 (a system alert), s16 "System", s16 text.</summary>
+        public void Alert(string text)
+        {
+            Send(new PacketWriter().Command(ServerPacket.CHAT_ALERT).BeginLength().Int32(-1).String16("System").String16(text).EndLength());
+        }
     }
 }

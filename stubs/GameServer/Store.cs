@@ -99,7 +99,7 @@ namespace GameServer
 
         /// <summary>
         /// The first map under map/data whose JSON has a "start" tile (the others in its Maps); beside the keys the client reads
-        /// it has "start":[x,y], "npcs":[{id,npcId,name,x,y}], "warps":[{id,nextMap,x,y}] and "climate"
+        /// it has "start":[x,y], "npcs":[{id,npcId,name,x,y,icon}], "warps":[{id,nextMap,x,y}] and "climate"
         /// (6 lists of 15: the weights of NONE..FIREFLY, then the climate of the day), which only the server reads.
         /// </summary>
         public static World Load(string dataFolder)
