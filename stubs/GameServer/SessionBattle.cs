@@ -122,7 +122,7 @@ namespace GameServer
 
         //////////////// equipment and items ////////////////
 
-        /// <summary>The bag item at the index goes on; what was on that slot goes into the bag in its place.</summary>
+        /// <summary>The bag item at the index goes on; what was on that slot goes into the bag in its place; a weapon of another job switches the job.</summary>
         void OnEquip(int index)
         {
             Character c = mCharacter;
@@ -143,6 +143,9 @@ namespace GameServer
             c.Equipment[2 * type] = item.ItemId;
             Send(p.Command(ServerPacket.EQUIPMENT).Byte(type).Int32(item.ItemId));
             SendView(type, item.ItemId);
+            // A class-changing weapon (ids 1000-1999) of another job makes its wearer of that job.
+            int job;
+            if (item.ItemId >= 1000 && item.ItemId < 2000 && mServer.ItemJob.TryGetValue(item.ItemId, out job) && job != c.Job) SwitchJob(job);
         }
 
         /// <summary>The equipped item goes into the first free bag slot.</summary>
@@ -199,6 +202,7 @@ namespace GameServer
             c.Hp = Math.Min(c.MaxHp, c.Hp + PotionHeal);
             Send(p.Command(ServerPacket.PLAYER_STATUS_INT).Int16((int)StatusID.HP).Int32(c.Hp)
                 .Command(ServerPacket.ITEM_COOLDOWN).Int32(itemId).Int32(ItemCooldownMs));
+            SendPartyStatus();
         }
 
         //////////////// skills ////////////////
@@ -292,6 +296,7 @@ namespace GameServer
             WriteDamage(p, UnitType.MONSTER, monsterId, UnitType.PLAYER, c.Id, monster.Attack);
             p.Command(ServerPacket.PLAYER_STATUS_INT).Int16((int)StatusID.HP).Int32(c.Hp);
             if (c.Hp == 0) p.Command(ServerPacket.PLAYER_RESURRECT_SELECTION).Bool(true).Int32(ReviveCrystal);
+            SendPartyStatus();
             return true;
         }
 
@@ -331,6 +336,7 @@ namespace GameServer
             c.Hp = c.MaxHp;
             Send(p.Command(ServerPacket.PLAYER_STATUS_INT).Int16((int)StatusID.HP).Int32(c.Hp)
                 .Command(ServerPacket.PLAYER_RESURRECT_SELECTION).Bool(false).Int32(0));
+            SendPartyStatus();
         }
     }
 }

@@ -105,8 +105,7 @@ namespace GameServer
             World world;
             if (map == null || !mServer.World.Maps.TryGetValue(map, out world)) return;
             PacketWriter p = new PacketWriter();
-            foreach (WorldUnit npc in world.Npcs)
-                p.Command(ServerPacket.MAPICON_SPAWN).BeginLength().Int32(npc.Id).Int32((int)UnitType.NPC).Int16(npc.X).Int16(npc.Y).Byte(0).Byte(0).EndLength();
+            foreach (WorldUnit npc in world.Npcs) WriteNpcIcon(p, ServerPacket.MAPICON_SPAWN, world, npc);
             foreach (WorldUnit unit in world.Warps.Concat(world.Checkpoints))
                 p.Command(ServerPacket.MAPICON_SPAWN).BeginLength().Int32(unit.Id).Int32((int)(unit.NextMap != null ? UnitType.WARP : UnitType.CHECKPOINT))
                     .Int16(unit.X).Int16(unit.Y).EndLength();
@@ -170,11 +169,12 @@ namespace GameServer
             }
         }
 
-        /// <summary>The character's job changes: the job-switch announcement (ANNOUNMENT_SWITCH_JOB: byte job).</summary>
+        /// <summary>The character's job changes: its status (PLAYER_STATUS_INT JOB) and the job-switch announcement (ANNOUNMENT_SWITCH_JOB: byte job).</summary>
         public void SwitchJob(int job)
         {
             lock (mServer.Store) mCharacter.Job = job;
-            Send(new PacketWriter().Command(ServerPacket.ANNOUNMENT_SWITCH_JOB).Byte(job));
+            Send(new PacketWriter().Command(ServerPacket.PLAYER_STATUS_INT).Int16((int)Game.GameBundle.DataModel.MMO.StatusID.JOB).Int32(job)
+                .Command(ServerPacket.ANNOUNMENT_SWITCH_JOB).Byte(job));
         }
 
         /// <summary>The main inventory gets the size: INVENTORY_UPDATE_SIZE.</summary>

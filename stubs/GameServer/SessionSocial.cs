@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using Game.GameBundle.DataModel.MMO;
 using Game.GameBundle.DataModel.Unit;
 using Game.GameBundle.Network;
 
@@ -47,7 +48,7 @@ namespace GameServer
         /// </summary>
         void OnWalkTo(byte[] body)
         {
-            if (!InWorld || LandType() != 0) return;
+            if (!InWorld) return;
             float fromX = 32f * (mCharacter.Y - mCharacter.X), fromY = -16f * (mCharacter.X + mCharacter.Y) - 16f;
             if (mWalked) { fromX = mWalkX; fromY = mWalkY; }
             for (int i = 0, at = 3; i < body[2]; i++, at += 18)
@@ -94,15 +95,13 @@ namespace GameServer
             return true;
         }
 
-        /// <summary>The icons of the named map: MINIMAP_SPAWN for each NPC (icon, quest state) and warp (next map).</summary>
+        /// <summary>The icons of the named map: MINIMAP_SPAWN for each NPC (its icon, the character's quest state) and warp (next map).</summary>
         void OnMinimapSpawn(string map)
         {
             World world;
             if (!mServer.World.Maps.TryGetValue(map, out world)) return;
             PacketWriter p = new PacketWriter();
-            foreach (WorldUnit npc in world.Npcs)
-                p.Command(ServerPacket.MINIMAP_SPAWN).BeginLength().Int32(npc.Id).Int32((int)UnitType.NPC).Int16(npc.X).Int16(npc.Y)
-                    .Byte(0).Byte(0).EndLength();
+            foreach (WorldUnit npc in world.Npcs) WriteNpcIcon(p, ServerPacket.MINIMAP_SPAWN, world, npc);
             foreach (WorldUnit warp in world.Warps)
                 p.Command(ServerPacket.MINIMAP_SPAWN).BeginLength().Int32(warp.Id).Int32((int)UnitType.WARP).Int16(warp.X).Int16(warp.Y)
                     .String16(warp.NextMap).EndLength();
@@ -263,6 +262,15 @@ namespace GameServer
             }
         }
 
+        /// <summary>This member's HP and MP now, to the party's other members (PARTY_STATUS_INT: Int32 id, Int16 status, Int32 value).</summary>
+        void SendPartyStatus()
+        {
+            Character c = mCharacter;
+            byte[] status = new PacketWriter().Command(ServerPacket.PARTY_STATUS_INT).Int32(c.Id).Int16((int)StatusID.HP).Int32(c.Hp)
+                .Command(ServerPacket.PARTY_STATUS_INT).Int32(c.Id).Int16((int)StatusID.MP).Int32(c.Mp).ToArray();
+            foreach (Session other in PartySessions()) other.Send(status);
+        }
+
         /// <summary>The sessions in the world of the party's other members.</summary>
         List<Session> PartySessions()
         {
@@ -367,6 +375,12 @@ namespace GameServer
         public void Announce(string title, string message, int tick)
         {
             Send(new PacketWriter().Command(ServerPacket.ANNOUNMENT).BeginLength().String16(title).String16(message).Int32(tick).EndLength());
+        }
+
+        /// <summary>CHAT_ALERT: len, Int32 -1 (a system alert), s16 "System", s16 text.</summary>
+        public void Alert(string text)
+        {
+            Send(new PacketWriter().Command(ServerPacket.CHAT_ALERT).BeginLength().Int32(-1).String16("System").String16(text).EndLength());
         }
     }
 }

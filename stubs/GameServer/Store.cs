@@ -75,6 +75,8 @@ namespace GameServer
         public List<string> Services = new List<string>();
         /// <summary>An NPC's shop: the goods of its "shop" (SessionShop), none without one.</summary>
         public List<ShopGood> Shop = new List<ShopGood>();
+        /// <summary>An NPC's minimap icon (NPCIcon, the map's npcs' "icon" by name), 0 for none.</summary>
+        public int Icon;
     }
 
     /// <summary>The start map of the data set: its name, the start tile and the units the server places on it.</summary>
@@ -97,7 +99,7 @@ namespace GameServer
 
         /// <summary>
         /// The first map under map/data whose JSON has a "start" tile (the others in its Maps); beside the keys the client reads
-        /// it has "start":[x,y], "npcs":[{id,npcId,name,x,y}], "warps":[{id,nextMap,x,y}] and "climate"
+        /// it has "start":[x,y], "npcs":[{id,npcId,name,x,y,icon}], "warps":[{id,nextMap,x,y}] and "climate"
         /// (6 lists of 15: the weights of NONE..FIREFLY, then the climate of the day), which only the server reads.
         /// </summary>
         public static World Load(string dataFolder)
@@ -124,6 +126,7 @@ namespace GameServer
                                     Id = n.GetProperty("id").GetInt32(), NpcId = n.GetProperty("npcId").GetInt32(), Name = n.GetProperty("name").GetString(), X = n.GetProperty("x").GetInt32(), Y = n.GetProperty("y").GetInt32(),
                                     Services = n.TryGetProperty("services", out JsonElement services) ? services.EnumerateArray().Select(v => v.GetString()).ToList() : new List<string>(),
                                     Shop = n.TryGetProperty("shop", out JsonElement shop) ? ShopGood.Load(shop) : new List<ShopGood>(),
+                                    Icon = n.TryGetProperty("icon", out JsonElement icon) ? (int)Enum.Parse<Game.GameBundle.DataModel.NPC.NPCIcon>(icon.GetString()) : 0,
                                 });
                         for (int i = 0; i < 6; i++)
                             world.Climate[i] = map.TryGetProperty("climate", out list) ? list[i].EnumerateArray().Select(b => (byte)b.GetInt32()).ToArray() : new byte[15];
@@ -175,17 +178,30 @@ namespace GameServer
         }
     }
 
-    /// <summary>The items' stat bonuses, read from db/item_db.json's server-only "bonus" {"STATUS_ID": value} of an item.</summary>
+    /// <summary>
+    /// The items' stat bonuses, read from db/item_db.json's server-only "bonus" {"STATUS_ID": value} of an item, and the job
+    /// a class-changing weapon (ids 1000-1999) makes of its wearer, its server-only "job" (a JobID name).
+    /// </summary>
     public static class ItemBonuses
     {
         public static Dictionary<int, Dictionary<int, int>> Load(string dataFolder)
         {
             Dictionary<int, Dictionary<int, int>> result = new Dictionary<int, Dictionary<int, int>>();
-            using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(Path.Combine(dataFolder, "db", "item_db.json"))))
-                foreach (JsonElement item in doc.RootElement.GetProperty("items").EnumerateArray())
-                    if (item.TryGetProperty("bonus", out JsonElement bonus))
-                        result[item.GetProperty("id").GetInt32()] = bonus.EnumerateObject().ToDictionary(b => (int)Enum.Parse<Game.GameBundle.DataModel.MMO.StatusID>(b.Name), b => b.Value.GetInt32());
+            foreach (JsonElement item in Items(dataFolder, "bonus"))
+                result[item.GetProperty("id").GetInt32()] = item.GetProperty("bonus").EnumerateObject().ToDictionary(b => (int)Enum.Parse<Game.GameBundle.DataModel.MMO.StatusID>(b.Name), b => b.Value.GetInt32());
             return result;
+        }
+
+        public static Dictionary<int, int> Jobs(string dataFolder)
+        {
+            return Items(dataFolder, "job").ToDictionary(item => item.GetProperty("id").GetInt32(), item => (int)Enum.Parse<Game.GameBundle.DataModel.MMO.JobID>(item.GetProperty("job").GetString()));
+        }
+
+        /// <summary>The items of db/item_db.json that have the key.</summary>
+        static List<JsonElement> Items(string dataFolder, string key)
+        {
+            using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(Path.Combine(dataFolder, "db", "item_db.json"))))
+                return doc.RootElement.GetProperty("items").EnumerateArray().Where(item => item.TryGetProperty(key, out _)).Select(item => item.Clone()).ToList();
         }
     }
 
