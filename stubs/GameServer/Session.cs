@@ -524,10 +524,8 @@ namespace GameServer
             PacketWriter p = new PacketWriter()
                 .Command(ServerPacket.INVENTORY_UPDATE_SIZE).Byte((int)InventoryType.MAIN).Int16(c.BagSize)
                 .Command(ServerPacket.INVENTORY_UPDATE_SIZE).Byte((int)InventoryType.KEY).Int16(8);
-            // 15 bytes each: the client also reads a job after a weapon but consumes 15.
             foreach (Item item in c.Inventory)
-                p.Command(ServerPacket.INVENTORY_ADD).Byte((int)InventoryType.MAIN).Int16(item.Index).Byte(item.Type).Byte(item.SubType)
-                    .Int32(item.ItemId).Int16(item.Amount).Int32(item.EquipMask);
+                WriteInventoryAdd(p, item);
             for (int type = 0; type < 12; type++)
                 if (c.Equipment[2 * type] != 0)
                     p.Command(ServerPacket.EQUIPMENT).Byte(type).Int32(c.Equipment[2 * type]);

@@ -171,10 +171,13 @@ namespace GameServer
             return new Item { Index = index, ItemId = itemId, Type = (int)(weapon ? ItemType.WEAPON : ItemType.ARMOR), Amount = 1, EquipMask = 1 << type };
         }
 
-        static void WriteInventoryAdd(PacketWriter p, Item item)
+        /// <summary>15 bytes, and a weapon's job (its data's "job", else NONE) after them.</summary>
+        void WriteInventoryAdd(PacketWriter p, Item item)
         {
+            int job;
             p.Command(ServerPacket.INVENTORY_ADD).Byte((int)InventoryType.MAIN).Int16(item.Index).Byte(item.Type).Byte(item.SubType)
                 .Int32(item.ItemId).Int16(item.Amount).Int32(item.EquipMask);
+            if (item.Type == (int)ItemType.WEAPON) p.Int16(mServer.ItemJob.TryGetValue(item.ItemId, out job) ? job : -1);
         }
 
         /// <summary>The player's look changes for this player and the others on the map (PLAYER_UPDATE_VIEW, then APPLY).</summary>

@@ -145,8 +145,7 @@ namespace GameServer
                 int[] type = TypeOf(itemId);
                 item = new Item { Index = index, ItemId = itemId, Type = type[0], SubType = type[1], Amount = amount };
                 mCharacter.Inventory.Add(item);
-                p.Command(ServerPacket.INVENTORY_ADD).Byte(0).Int16(item.Index).Byte(item.Type).Byte(item.SubType)
-                    .Int32(item.ItemId).Int16(item.Amount).Int32(item.EquipMask);
+                WriteInventoryAdd(p, item);
             }
         }
 

@@ -91,6 +91,14 @@ namespace Game.Tests
             Assert.Contains("SubTitle \"สลับอาชีพ\"", Screen);
             Assert.Equal(Game.GameBundle.DataModel.MMO.JobID.VANGUARD, Map.GetPlayerStatus().Job);
             Assert.Equal(1001, Map.GetEquipment()[(int)Game.GameBundle.DataModel.Player.PlayerEquipmentType.HAND_RIGHT].Id);
+            // Back to the wooden sword, then the Vanguard's own weapon again at once: no job switch, so no wait.
+            foreach (int itemId in new[] { 3, 1001 })
+            {
+                Click("UI/MiniInventoryPanel(Clone)/SlotList/Container/InventorySlot(Clone)");
+                Click("UI/MiniInventoryPanel(Clone)/SlotList/Container/InventorySlot(Clone)");
+                WaitFor(() => Map.GetEquipment()[(int)Game.GameBundle.DataModel.Player.PlayerEquipmentType.HAND_RIGHT].Id == itemId, 5f, "item " + itemId + " in hand");
+            }
+            Assert.DoesNotContain("ยังไม่สามารถ", Screen);
         }
     }
 }

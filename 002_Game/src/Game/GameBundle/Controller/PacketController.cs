@@ -1118,7 +1118,8 @@ namespace Game.GameBundle.Controller
 				entity.job = (JobID)data.ReadInt16();
 			}
 			mPacketEvent.InventoryAddItem(type, index, entity);
-			return 0;
+			// A weapon's job is 2 bytes past the registered 15.
+			return entity.Type == ItemType.WEAPON ? 17 : 0;
 		}
 		int ParseInventoryDeleteItem(DataBuffer data)
 		{
