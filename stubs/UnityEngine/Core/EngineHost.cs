@@ -23,19 +23,40 @@ namespace UnityEngine
         /// <summary>Destroys the whole scene and restarts the clock.</summary>
         public static void Clear() { Engine.Clear(); }
 
-        /// <summary>An object by its path from a root object, active or not; null when there is none.</summary>
+        /// <summary>
+        /// An object by its path from a root object, active or not; null when there is none. A part "name#N" is the
+        /// N-th of that name (from 1) among the ones not destroyed; a part without it is the first.
+        /// </summary>
         public static GameObject Find(string path)
         {
-            string p = path.TrimStart('/');
-            int slash = p.IndexOf('/');
-            string rootName = slash < 0 ? p : p.Substring(0, slash);
+            string[] parts = path.TrimStart('/').Split('/');
+            string rootName = parts[0];
+            int n = Nth(ref rootName);
             foreach (GameObject root in Engine.Roots())
             {
-                if (root.name != rootName) continue;
-                if (slash < 0) return root;
-                Transform t = root.transform.FindExisting(p.Substring(slash + 1));
-                if (t != null) return t.gameObject;
+                if (root.name != rootName || --n > 0) continue;
+                Transform t = root.transform;
+                for (int i = 1; t != null && i < parts.Length; i++)
+                    if (parts[i].Length > 0) t = Child(t, parts[i]);
+                if (t != null || n == 0) return t == null ? null : t.gameObject;
             }
+            return null;
+        }
+
+        /// <summary>The N of a part "name#N" (the part becomes the name), or 0 for a part without it.</summary>
+        static int Nth(ref string part)
+        {
+            int hash = part.LastIndexOf('#'), n;
+            if (hash <= 0 || !int.TryParse(part.Substring(hash + 1), out n)) return 0;
+            part = part.Substring(0, hash);
+            return n;
+        }
+
+        static Transform Child(Transform parent, string part)
+        {
+            int n = Math.Max(1, Nth(ref part));
+            foreach (Transform c in parent.Children)
+                if (!c.mDestroyed && c.gameObject.name == part && --n == 0) return c;
             return null;
         }
 
