@@ -42,6 +42,23 @@ public static class Host
         }
     }
 
+    /// <summary>The map the player is on, or null.</summary>
+    static Game.GameBundle.Map.MapWorld MapWorld()
+    {
+        Game.GameBundle.Scene.MapScene scene = Core.GameManager == null ? null : Core.GameManager.GetBundle<Game.GameBundle.GameBundle>().GetController<Game.GameBundle.Controller.SceneController>().GetScene<Game.GameBundle.Scene.MapScene>();
+        return scene == null || scene.cMap == null ? null : scene.cMap.GetMapWorld();
+    }
+
+    /// <summary>A finger on the screen where the world point shows, lifted.</summary>
+    static void Tap(Vector3 at)
+    {
+        foreach (TouchPhase phase in new[] { TouchPhase.Began, TouchPhase.Ended, TouchPhase.Canceled })
+        {
+            EngineHost.Touch(at, phase);
+            Frames(0.1f);
+        }
+    }
+
     public static int Main(string[] args)
     {
         string server = "127.0.0.1";
@@ -71,20 +88,23 @@ public static class Host
                         EngineHost.BeginDrag(words[1], float.Parse(by[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(by[1], System.Globalization.CultureInfo.InvariantCulture));
                         break;
                     case "letgo": EngineHost.EndDrag(); break;
-                    case "tap":     // tap <path>: a finger on a world object (a unit of the map), lifted
-                        Vector3 at = EngineHost.Find(words[1]).transform.position;
-                        foreach (TouchPhase phase in new[] { TouchPhase.Began, TouchPhase.Ended, TouchPhase.Canceled })
+                    case "drag": EngineHost.Drag(words[1], words[2]); break;    // drag <from> <to>: dropped onto the target
+                    case "tap":     // tap <path>: a finger on a world object (a unit of the map); tap <x> <y>: on that tile of the map
+                        int x, y;
+                        if (words.Length == 3 && int.TryParse(words[1], out x) && int.TryParse(words[2], out y))
                         {
-                            EngineHost.Touch(at, phase);
-                            Frames(0.1f);
+                            Game.GameBundle.Map.Tile tile = MapWorld() == null ? null : MapWorld().MapTile.GetTileByCoordinate(x, y);
+                            if (tile == null) throw new ArgumentException("no tile " + x + " " + y + " on the map");
+                            Tap(tile.Point);
                         }
+                        else Tap(EngineHost.Find(words[1]).transform.position);
                         break;
                     case "wait": Frames(float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture)); break;
                     case "screen": Console.Write(EngineHost.Screen()); break;
                     case "quit": EngineHost.Quit(); return 0;
                     default: Console.WriteLine("unknown command: " + words[0]); break;
                 }
-                if (words[0] == "click" || words[0] == "type") Frames(STEP);
+                if (words[0] == "click" || words[0] == "type" || words[0] == "drag") Frames(STEP);
             }
             catch (Exception e)
             {
