@@ -1,5 +1,6 @@
 // The engine's part, and no more: the start scene, Core, frames, and a person's input from standard input.
 using System;
+using System.Collections.Concurrent;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -70,9 +71,22 @@ public static class Host
             else if (args[i] == "--fb-user") Facebook.Unity.FacebookStandIn.StandInUserId = args[i + 1];
         }
         StartScene(server, home);
-        string line;
-        while ((line = Console.ReadLine()) != null)
+        // standard input is read beside the frames, which go on in real time while no line has come
+        BlockingCollection<string> lines = new BlockingCollection<string>();
+        new Thread(() =>
         {
+            string read;
+            while ((read = Console.ReadLine()) != null) lines.Add(read);
+            lines.CompleteAdding();
+        }) { IsBackground = true }.Start();
+        while (!lines.IsCompleted)
+        {
+            string line;
+            if (!lines.TryTake(out line, (int)(STEP * 1000)))
+            {
+                if (!lines.IsCompleted) EngineHost.Frame(STEP);
+                continue;
+            }
             string[] words = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
             if (words.Length == 0) continue;
             try
