@@ -1,6 +1,7 @@
 // The engine's part, and no more: the start scene, Core, frames, and a person's input from standard input.
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -60,6 +61,23 @@ public static class Host
         }
     }
 
+    /// <summary>The shown objects under the path, with what the game knows more of them: a map unit's tile, a skeleton's animation.</summary>
+    static string World(string path)
+    {
+        Dictionary<GameObject, Game.GameBundle.Map.Tile> tiles = new Dictionary<GameObject, Game.GameBundle.Map.Tile>();
+        Game.GameBundle.Map.MapWorld map = MapWorld();
+        if (map != null)
+            foreach (Game.GameBundle.DataModel.Unit.BaseUnit unit in map.GetUnitStores((Game.GameBundle.DataModel.Unit.UnitType[])Enum.GetValues(typeof(Game.GameBundle.DataModel.Unit.UnitType))))
+                if (unit.Object != null && unit.Tile != null) tiles[unit.Object] = unit.Tile;
+        return EngineHost.World(path, go =>
+        {
+            string more = tiles.ContainsKey(go) ? " tile (" + tiles[go].x + ", " + tiles[go].y + ")" : "";
+            foreach (Spine.Unity.SkeletonAnimation skeleton in go.GetComponents<Spine.Unity.SkeletonAnimation>())
+                if (skeleton.AnimationName != null) more += " anim " + skeleton.AnimationName;
+            return more;
+        });
+    }
+
     public static int Main(string[] args)
     {
         string server = "127.0.0.1";
@@ -89,6 +107,7 @@ public static class Host
             }
             string[] words = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
             if (words.Length == 0) continue;
+            string rest = line.Trim().Substring(words[0].Length).Trim();
             try
             {
                 switch (words[0])
@@ -113,6 +132,7 @@ public static class Host
                         }
                         else Tap(EngineHost.Find(words[1]).transform.position);
                         break;
+                    case "world": Console.Write(World(rest)); break;   // world <path>: the rest of the line is the path
                     case "wait": Frames(float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture)); break;
                     case "screen": Console.Write(EngineHost.Screen()); break;
                     case "quit": EngineHost.Quit(); return 0;

@@ -139,7 +139,7 @@ namespace Game.Tests
             EnterWorld("npc-lock@example.com", "Lowly");
             OpenBoard();
             Click(BOARD + "DailyQuest");
-            WaitForScreen("Title \"Potion stock\"\n            Image\n            Lock");
+            WaitForScreen("Title \"Potion stock\" RGBA(0.500, 0.500, 0.500, 1.000)\n            Image\n            Lock");
             ClickChild(ROWS, 0, "Detail");
             WaitFor(() => Shown(DETAIL + "Buttons/NonAcceptButton"), 10f, "the greyed Accept button");
             Assert.False(Shown(DETAIL + "Buttons/AcceptButton"));

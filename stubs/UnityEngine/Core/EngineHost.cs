@@ -167,30 +167,69 @@ namespace UnityEngine
             Input.SetKey(KeyCode.Return, false);
         }
 
-        /// <summary>The active UI objects under the canvases, indented by depth, with their texts and shown sprites.</summary>
+        /// <summary>The active UI objects under the canvases, indented by depth, with their texts (and colours not white) and shown sprites.</summary>
         public static string Screen()
         {
             StringBuilder sb = new StringBuilder();
             foreach (GameObject root in Engine.Roots())
-                if (root.activeInHierarchy && root.GetComponent<Canvas>() != null) List(root, 0, sb);
+                if (root.activeInHierarchy && root.GetComponent<Canvas>() != null) List(root, 0, sb, null);
             return sb.ToString();
         }
 
-        static void List(GameObject go, int depth, StringBuilder sb)
+        /// <summary>
+        /// The shown objects under the object at the path, listed as Screen lists the UI, each with its position and,
+        /// where it has them, its sprite, animation, colour when not white, particles that play and a clip that plays;
+        /// more adds what the caller knows of an object (a map unit's tile).
+        /// </summary>
+        public static string World(string path, Func<GameObject, string> more)
+        {
+            StringBuilder sb = new StringBuilder();
+            List(Shown(path), 0, sb, more ?? (go => ""));
+            return sb.ToString();
+        }
+
+        static void List(GameObject go, int depth, StringBuilder sb, Func<GameObject, string> more)
         {
             sb.Append(' ', depth * 2).Append(go.name);
+            if (more != null) sb.Append(" at ").Append(go.transform.position).Append(more(go));
             foreach (Component c in go.Components)
             {
                 Behaviour b = c as Behaviour;
-                if (b != null && !b.enabled) continue;
-                if (c is Text) sb.Append(" \"").Append(((Text)c).text.Replace("\0", "")).Append('"');   // a NUL has no glyph
+                if (b != null && !b.enabled || c is Renderer && !((Renderer)c).enabled) continue;
+                if (c is Text) Tint(sb.Append(" \"").Append(((Text)c).text.Replace("\0", "")).Append('"'), ((Text)c).color);   // a NUL has no glyph
                 else if (c is Image && ((Image)c).sprite != null) sb.Append(" <").Append(((Image)c).sprite.name).Append('>');
                 else if (c is InputField) sb.Append(" [").Append(((InputField)c).text).Append(']');
                 else if (c is Toggle) sb.Append(((Toggle)c).isOn ? " (on)" : " (off)");
+                else if (more == null) continue;
+                else if (c is SpriteRenderer)
+                {
+                    if (((SpriteRenderer)c).sprite != null) sb.Append(" <").Append(((SpriteRenderer)c).sprite.name).Append('>');
+                    Tint(sb, ((SpriteRenderer)c).color);
+                }
+                else if (c is Renderer && ((Renderer)c).sharedMaterial != null) Tint(sb, ((Renderer)c).sharedMaterial.color);
+                else if (c is Camera) Tint(sb, ((Camera)c).backgroundColor);
+                else if (c is Animator) Animation(sb, (Animator)c);
+                else if (c is ParticleSystem && ((ParticleSystem)c).emission.enabled) sb.Append(" particles");
+                else if (c is AudioSource && ((AudioSource)c).isPlaying) sb.Append(" plays ").Append(((AudioSource)c).clip.name);
             }
             sb.Append('\n');
             foreach (Transform child in go.transform.Children.ToArray())
-                if (child.gameObject.activeSelf) List(child.gameObject, depth + 1, sb);
+                if (child.gameObject.activeSelf) List(child.gameObject, depth + 1, sb, more);
+        }
+
+        /// <summary>An animator's state, and the whole and true parameters that the scripts set (what picks the state).</summary>
+        static void Animation(StringBuilder sb, Animator animator)
+        {
+            if (animator.CurrentStateName != null) sb.Append(" anim ").Append(animator.CurrentStateName);
+            foreach (AnimatorControllerParameter p in animator.parameters)
+                if (p.type == AnimatorControllerParameterType.Int && animator.GetInteger(p.name) != 0) sb.Append(' ').Append(p.name).Append('=').Append(animator.GetInteger(p.name));
+                else if (p.type == AnimatorControllerParameterType.Bool && animator.GetBool(p.name)) sb.Append(' ').Append(p.name);
+        }
+
+        /// <summary>A colour other than white (the default of a text, a sprite, a material).</summary>
+        static StringBuilder Tint(StringBuilder sb, Color color)
+        {
+            return color == Color.white ? sb : sb.Append(' ').Append(color);
         }
     }
 }
