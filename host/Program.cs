@@ -133,12 +133,23 @@ public static class Host
                         else Tap(EngineHost.Find(words[1]).transform.position);
                         break;
                     case "world": Console.Write(World(rest)); break;   // world <path>: the rest of the line is the path
+                    case "add":     // add <path> <type name>: a component of the game (or the engine) as a scene carries it; a missing root is made
+                        string at = rest.Substring(0, rest.LastIndexOf(' ')), name = rest.Substring(rest.LastIndexOf(' ') + 1);
+                        Type type = Array.Find(typeof(Core).Assembly.GetTypes(), t => t.Name == name || t.FullName == name) ?? typeof(GameObject).Assembly.GetType("UnityEngine." + name, true);
+                        GameObject target = EngineHost.Find(at);
+                        if (target == null && at.Contains("/")) throw new ArgumentException("no object at " + at);
+                        (target ?? new GameObject(at)).AddComponent(type);
+                        break;
+                    case "key":     // key <KeyCode> down|up
+                        if (words[2] != "down" && words[2] != "up") throw new ArgumentException("key <KeyCode> down|up");
+                        EngineHost.Key((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true), words[2] == "down");
+                        break;
                     case "wait": Frames(float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture)); break;
                     case "screen": Console.Write(EngineHost.Screen()); break;
                     case "quit": EngineHost.Quit(); return 0;
                     default: Console.WriteLine("unknown command: " + words[0]); break;
                 }
-                if (words[0] == "click" || words[0] == "type" || words[0] == "drag") Frames(STEP);
+                if (Array.IndexOf(new[] { "click", "type", "drag", "add", "key" }, words[0]) >= 0) Frames(STEP);
             }
             catch (Exception e)
             {

@@ -68,8 +68,10 @@ namespace UnityEngine
                     if (Runs(mb)) co.Tick();
             foreach (MonoBehaviour mb in scripts)
                 if (mb.mStarted && Runs(mb)) Send(mb, "LateUpdate", null);
+            GUIDrawn.Begin();
             foreach (MonoBehaviour mb in scripts)
                 if (mb.mStarted && Runs(mb)) Send(mb, "OnGUI", null);
+            GUIDrawn.End();
             foreach (Coroutine co in EndOfFrame.ToArray())
             {
                 EndOfFrame.Remove(co);

@@ -167,6 +167,9 @@ namespace UnityEngine
             Input.SetKey(KeyCode.Return, false);
         }
 
+        /// <summary>A key held down (down) or let go, for Input.GetKey, GetKeyDown and GetKeyUp.</summary>
+        public static void Key(KeyCode key, bool down) { Input.SetKey(key, down); }
+
         /// <summary>The active UI objects under the canvases, indented by depth, with their texts (and colours not white) and shown sprites.</summary>
         public static string Screen()
         {
@@ -178,8 +181,8 @@ namespace UnityEngine
 
         /// <summary>
         /// The shown objects under the object at the path, listed as Screen lists the UI, each with its position and,
-        /// where it has them, its sprite, animation, colour when not white, particles that play and a clip that plays;
-        /// more adds what the caller knows of an object (a map unit's tile).
+        /// where it has them, its sprite, animation, colour when not white, particles that play, a clip that plays and a
+        /// body's velocity; more adds what the caller knows of an object (a map unit's tile).
         /// </summary>
         public static string World(string path, Func<GameObject, string> more)
         {
@@ -209,6 +212,7 @@ namespace UnityEngine
                 else if (c is Renderer && ((Renderer)c).sharedMaterial != null) Tint(sb, ((Renderer)c).sharedMaterial.color);
                 else if (c is Camera) Tint(sb, ((Camera)c).backgroundColor);
                 else if (c is Animator) Animation(sb, (Animator)c);
+                else if (c is Rigidbody && ((Rigidbody)c).velocity != Vector3.zero) sb.Append(" velocity ").Append(((Rigidbody)c).velocity);
                 else if (c is ParticleSystem && ((ParticleSystem)c).emission.enabled) sb.Append(" particles");
                 else if (c is AudioSource && ((AudioSource)c).isPlaying) sb.Append(" plays ").Append(((AudioSource)c).clip.name);
             }

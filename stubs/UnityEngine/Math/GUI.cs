@@ -1,4 +1,7 @@
-// Part of the engine stand-in (UnityEngine): the immediate-mode GUI calls; nothing is drawn and no control is ever clicked.
+// Part of the engine stand-in (UnityEngine): the immediate-mode GUI calls; GUILayout's labels and buttons stand as objects that the screen lists and a click presses, nothing else is drawn.
+using System.Collections.Generic;
+using UnityEngine.UI;
+
 namespace UnityEngine
 {
     public static class GUI
@@ -103,14 +106,17 @@ namespace UnityEngine
     {
         public static void Label(string text, params GUILayoutOption[] options)
         {
+            GUIDrawn.Draw("Label", text);
         }
 
         public static void Label(string text, GUIStyle style, params GUILayoutOption[] options)
         {
+            GUIDrawn.Draw("Label", text);
         }
 
         public static void Label(GUIContent content, params GUILayoutOption[] options)
         {
+            GUIDrawn.Draw("Label", content.text);
         }
 
         public static void Box(string text, params GUILayoutOption[] options)
@@ -119,17 +125,17 @@ namespace UnityEngine
 
         public static bool Button(string text, params GUILayoutOption[] options)
         {
-            return false;
+            return GUIDrawn.Draw("Button", text);
         }
 
         public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options)
         {
-            return false;
+            return GUIDrawn.Draw("Button", text);
         }
 
         public static bool Button(GUIContent content, params GUILayoutOption[] options)
         {
-            return false;
+            return GUIDrawn.Draw("Button", content.text);
         }
 
         public static void BeginHorizontal(params GUILayoutOption[] options)
@@ -184,6 +190,56 @@ namespace UnityEngine
         public static GUILayoutOption ExpandHeight(bool expand)
         {
             return new GUILayoutOption(GUILayoutOption.Type.StretchHeight, expand ? 1 : 0);
+        }
+    }
+
+    /// <summary>
+    /// What the OnGUI calls of a frame drew with GUILayout: Label and Button objects with their texts, in the order
+    /// drawn, under a root "OnGUI" (a canvas, so the screen lists it). A click on a Button object makes its
+    /// GUILayout.Button call answer true once, on the next OnGUI call.
+    /// </summary>
+    static class GUIDrawn
+    {
+        static GameObject sRoot;
+        static int sCount;
+        static readonly HashSet<GameObject> sPressed = new HashSet<GameObject>();
+
+        internal static void Begin() { sCount = 0; }
+
+        /// <summary>Drops what this frame did not draw again (the root too when nothing was drawn).</summary>
+        internal static void End()
+        {
+            if (sRoot == null) return;
+            Trim();
+            if (sCount == 0) Object.DestroyImmediate(sRoot);
+        }
+
+        static void Trim()
+        {
+            while (sRoot.transform.childCount > sCount) Object.DestroyImmediate(sRoot.transform.GetChild(sCount).gameObject);
+        }
+
+        internal static bool Draw(string kind, string text)
+        {
+            if (sRoot == null)
+            {
+                sRoot = new GameObject("OnGUI", typeof(RectTransform));
+                sRoot.AddComponent<Canvas>();
+            }
+            Transform root = sRoot.transform;
+            if (sCount < root.childCount && root.GetChild(sCount).name != kind) Trim();
+            GameObject go;
+            if (sCount < root.childCount) go = root.GetChild(sCount).gameObject;
+            else
+            {
+                go = new GameObject(kind, typeof(RectTransform));
+                go.transform.SetParent(root, false);
+                go.AddComponent<Text>();
+                if (kind == "Button") go.AddComponent<Button>().onClick.AddListener(() => sPressed.Add(go));
+            }
+            sCount++;
+            go.GetComponent<Text>().text = text;
+            return sPressed.Remove(go);
         }
     }
 }
