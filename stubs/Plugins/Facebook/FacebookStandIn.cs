@@ -1,4 +1,4 @@
-// Stand-in for the Facebook service behind the Facebook.Unity SDK: the settings a host or test gives, the session, and the Graph calls made.
+// Stand-in for the Facebook service behind the Facebook.Unity SDK: the settings a host or test gives, the session, and the Graph calls made (an upload's files go to the log).
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -86,6 +86,9 @@ namespace Facebook.Unity
 		{
 			GraphCall call = new GraphCall { Query = query, Method = method, FormData = formData, Form = form };
 			GraphCalls.Add(call);
+			if (form != null)
+				foreach (Tuple<string, byte[], string, string> file in form.Files)
+					Debug.Log("Facebook upload " + query + ": " + file.Item3 + ", " + file.Item2.Length + " bytes");
 
 			Dictionary<string, object> answer = new Dictionary<string, object>();
 			string error = null;
