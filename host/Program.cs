@@ -1,5 +1,7 @@
 // The engine's part, and no more: the start scene, Core, frames, and a person's input from standard input.
 using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -42,6 +44,40 @@ public static class Host
         }
     }
 
+    /// <summary>The map the player is on, or null.</summary>
+    static Game.GameBundle.Map.MapWorld MapWorld()
+    {
+        Game.GameBundle.Scene.MapScene scene = Core.GameManager == null ? null : Core.GameManager.GetBundle<Game.GameBundle.GameBundle>().GetController<Game.GameBundle.Controller.SceneController>().GetScene<Game.GameBundle.Scene.MapScene>();
+        return scene == null || scene.cMap == null ? null : scene.cMap.GetMapWorld();
+    }
+
+    /// <summary>A finger on the screen where the world point shows, lifted.</summary>
+    static void Tap(Vector3 at)
+    {
+        foreach (TouchPhase phase in new[] { TouchPhase.Began, TouchPhase.Ended, TouchPhase.Canceled })
+        {
+            EngineHost.Touch(at, phase);
+            Frames(0.1f);
+        }
+    }
+
+    /// <summary>The shown objects under the path, with what the game knows more of them: a map unit's tile, a skeleton's animation.</summary>
+    static string World(string path)
+    {
+        Dictionary<GameObject, Game.GameBundle.Map.Tile> tiles = new Dictionary<GameObject, Game.GameBundle.Map.Tile>();
+        Game.GameBundle.Map.MapWorld map = MapWorld();
+        if (map != null)
+            foreach (Game.GameBundle.DataModel.Unit.BaseUnit unit in map.GetUnitStores((Game.GameBundle.DataModel.Unit.UnitType[])Enum.GetValues(typeof(Game.GameBundle.DataModel.Unit.UnitType))))
+                if (unit.Object != null && unit.Tile != null) tiles[unit.Object] = unit.Tile;
+        return EngineHost.World(path, go =>
+        {
+            string more = tiles.ContainsKey(go) ? " tile (" + tiles[go].x + ", " + tiles[go].y + ")" : "";
+            foreach (Spine.Unity.SkeletonAnimation skeleton in go.GetComponents<Spine.Unity.SkeletonAnimation>())
+                if (skeleton.AnimationName != null) more += " anim " + skeleton.AnimationName;
+            return more;
+        });
+    }
+
     public static int Main(string[] args)
     {
         string server = "127.0.0.1";
@@ -53,11 +89,25 @@ public static class Host
             else if (args[i] == "--fb-user") Facebook.Unity.FacebookStandIn.StandInUserId = args[i + 1];
         }
         StartScene(server, home);
-        string line;
-        while ((line = Console.ReadLine()) != null)
+        // standard input is read beside the frames, which go on in real time while no line has come
+        BlockingCollection<string> lines = new BlockingCollection<string>();
+        new Thread(() =>
         {
+            string read;
+            while ((read = Console.ReadLine()) != null) lines.Add(read);
+            lines.CompleteAdding();
+        }) { IsBackground = true }.Start();
+        while (!lines.IsCompleted)
+        {
+            string line;
+            if (!lines.TryTake(out line, (int)(STEP * 1000)))
+            {
+                if (!lines.IsCompleted) EngineHost.Frame(STEP);
+                continue;
+            }
             string[] words = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
             if (words.Length == 0) continue;
+            string rest = line.Trim().Substring(words[0].Length).Trim();
             try
             {
                 switch (words[0])
@@ -71,20 +121,35 @@ public static class Host
                         EngineHost.BeginDrag(words[1], float.Parse(by[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(by[1], System.Globalization.CultureInfo.InvariantCulture));
                         break;
                     case "letgo": EngineHost.EndDrag(); break;
-                    case "tap":     // tap <path>: a finger on a world object (a unit of the map), lifted
-                        Vector3 at = EngineHost.Find(words[1]).transform.position;
-                        foreach (TouchPhase phase in new[] { TouchPhase.Began, TouchPhase.Ended, TouchPhase.Canceled })
+                    case "drag": EngineHost.Drag(words[1], words[2]); break;    // drag <from> <to>: dropped onto the target
+                    case "tap":     // tap <path>: a finger on a world object (a unit of the map); tap <x> <y>: on that tile of the map
+                        int x, y;
+                        if (words.Length == 3 && int.TryParse(words[1], out x) && int.TryParse(words[2], out y))
                         {
-                            EngineHost.Touch(at, phase);
-                            Frames(0.1f);
+                            Game.GameBundle.Map.Tile tile = MapWorld() == null ? null : MapWorld().MapTile.GetTileByCoordinate(x, y);
+                            if (tile == null) throw new ArgumentException("no tile " + x + " " + y + " on the map");
+                            Tap(tile.Point);
                         }
+                        else Tap(EngineHost.Find(words[1]).transform.position);
+                        break;
+                    case "world": Console.Write(World(rest)); break;   // world <path>: the rest of the line is the path
+                    case "add":     // add <path> <type name>: a component of the game (or the engine) as a scene carries it; a missing root is made
+                        string at = rest.Substring(0, rest.LastIndexOf(' ')), name = rest.Substring(rest.LastIndexOf(' ') + 1);
+                        Type type = Array.Find(typeof(Core).Assembly.GetTypes(), t => t.Name == name || t.FullName == name) ?? typeof(GameObject).Assembly.GetType("UnityEngine." + name, true);
+                        GameObject target = EngineHost.Find(at);
+                        if (target == null && at.Contains("/")) throw new ArgumentException("no object at " + at);
+                        (target ?? new GameObject(at)).AddComponent(type);
+                        break;
+                    case "key":     // key <KeyCode> down|up
+                        if (words[2] != "down" && words[2] != "up") throw new ArgumentException("key <KeyCode> down|up");
+                        EngineHost.Key((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true), words[2] == "down");
                         break;
                     case "wait": Frames(float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture)); break;
                     case "screen": Console.Write(EngineHost.Screen()); break;
                     case "quit": EngineHost.Quit(); return 0;
                     default: Console.WriteLine("unknown command: " + words[0]); break;
                 }
-                if (words[0] == "click" || words[0] == "type") Frames(STEP);
+                if (Array.IndexOf(new[] { "click", "type", "drag", "add", "key" }, words[0]) >= 0) Frames(STEP);
             }
             catch (Exception e)
             {
