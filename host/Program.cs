@@ -74,6 +74,11 @@ public static class Host
             string more = tiles.ContainsKey(go) ? " tile (" + tiles[go].x + ", " + tiles[go].y + ")" : "";
             foreach (Spine.Unity.SkeletonAnimation skeleton in go.GetComponents<Spine.Unity.SkeletonAnimation>())
                 if (skeleton.AnimationName != null) more += " anim " + skeleton.AnimationName;
+            // the look: what each slot of a skeleton shows (a player's parts and equipment, an emotion's face)
+            foreach (Spine.Unity.SkeletonRenderer skeleton in go.GetComponents<Spine.Unity.SkeletonRenderer>())
+                if (skeleton.skeleton != null)
+                    foreach (Spine.Slot slot in skeleton.skeleton.Slots)
+                        if (slot.Attachment != null && !slot.Hide && !slot.Disable) more += " " + slot.Attachment.Name;
             return more;
         });
     }
