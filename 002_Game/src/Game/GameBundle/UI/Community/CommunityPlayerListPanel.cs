@@ -470,10 +470,12 @@ namespace Game.GameBundle.UI.Community
 
         /// <summary>
         /// Marks the type as loaded even when the count is 0. The list is drawn only if that type
-        /// is still the selected tab.
+        /// is still the selected tab. The end of a stale reply is dropped like its members (opening
+        /// the panel loads the list twice).
         /// </summary>
         private void AddMemberFinish(int loadId, GroupType type, int count)
         {
+            if (mLoadId[(int)type] != loadId) return;
 
             mLoadId[(int)type] = -1;
 
