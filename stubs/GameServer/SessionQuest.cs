@@ -371,18 +371,20 @@ namespace GameServer
         }
 
         /// <summary>
-        /// A taken quest whose goals are met is done: its gold, crystal and experience are paid (PLAYER_STATUS_INT) and it leaves
-        /// the list (QUEST_DELETE), written to p; false (nothing written) otherwise.
+        /// A taken quest whose goals are met, its items in the bag, is done: the items its goals ask for are taken (INVENTORY_UPDATE
+        /// or INVENTORY_DELETE), its gold, crystal and experience are paid (PLAYER_STATUS_INT) and it leaves the list (QUEST_DELETE),
+        /// written to p; false (nothing written) otherwise.
         /// </summary>
         bool Complete(WorldQuest q, PacketWriter p)
         {
             QuestLog log = Quests;
             lock (log)
             {
-                if (!log.Taken.ContainsKey(q.Id) || !GoalsMet(q, log.Taken[q.Id])) return false;
+                if (!log.Taken.ContainsKey(q.Id) || !GoalsMet(q, log.Taken[q.Id]) || q.Goals.Any(g => g.Type == GoalItem && ItemCount(g.Id) < g.Max)) return false;
                 log.Taken.Remove(q.Id);
                 log.Done.Add(q.Id);
             }
+            foreach (QuestGoal g in q.Goals) if (g.Type == GoalItem) TakeItem(p, g.Id, g.Max);
             Character c = mCharacter;
             lock (mServer.Store)
             {

@@ -112,6 +112,8 @@ namespace Game.Tests
             Click(DETAIL + "Buttons/ConfirmButton");
             WaitFor(() => Map.GetQuest("BQ001") == null && Map.GetPlayerStatus().Gold == 560, 10f, "the reward");
             Assert.Contains("BQ001", Log("Boarder").Done);
+            WaitFor(() => Map.GetInventoryManager().Find(i => i.Id == 2) == null, 10f, "the 3 Herbs delivered");
+            Assert.DoesNotContain(Backend.Store.Find("Boarder").Inventory, i => i.ItemId == 2);
             WaitFor(() => !Screen.Contains("Herb delivery"), 10f, "the quest off the board");
             Assert.Contains("Money\n      value \"560\"", Screen);
 
