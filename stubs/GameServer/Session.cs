@@ -503,12 +503,11 @@ namespace GameServer
                 new[] { (int)StatusID.MAX_HP, c.MaxHp }, new[] { (int)StatusID.HP, c.Hp }, new[] { (int)StatusID.MAX_MP, c.MaxMp },
                 new[] { (int)StatusID.MP, c.Mp }, new[] { (int)StatusID.MAX_EXP, c.MaxExp }, new[] { (int)StatusID.EXP, c.Exp },
                 new[] { (int)StatusID.GOLD, c.Gold }, new[] { (int)StatusID.CRYSTAL, mAccount.Crystal },
-                new[] { (int)StatusID.STR, 10 }, new[] { (int)StatusID.INT, 10 }, new[] { (int)StatusID.AGI, 10 },
-                new[] { (int)StatusID.DEX, 10 }, new[] { (int)StatusID.VIT, 10 }, new[] { (int)StatusID.WIS, 10 },
                 new[] { (int)StatusID.MOVE_SPEED, c.MoveSpeed },
             };
             p.Command(ServerPacket.PLAYER_STATUS_STRING).Int16((int)StatusID.NAME).String16(c.Name);
             foreach (int[] v in values) p.Command(ServerPacket.PLAYER_STATUS_INT).Int16(v[0]).Int32(v[1]);
+            WriteStats(p);
             WriteSkillTree(p);
             // PacketSpawnPlayer, 267 bytes.
             p.Command(ServerPacket.SPAWN_PLAYER).Int32(c.Id).Int16(c.X).Int16(c.Y).Byte(c.Direction).Fixed(c.Name, 90)

@@ -122,7 +122,7 @@ namespace GameServer
 
         //////////////// equipment and items ////////////////
 
-        /// <summary>The bag item at the index goes on; what was on that slot goes into the bag in its place; a weapon of another job switches the job.</summary>
+        /// <summary>The bag item at the index goes on, with the stats it changes; what was on that slot goes into the bag in its place; a weapon of another job switches the job.</summary>
         void OnEquip(int index)
         {
             Character c = mCharacter;
@@ -141,14 +141,14 @@ namespace GameServer
             }
             else p.Command(ServerPacket.INVENTORY_DELETE).Byte((int)InventoryType.MAIN).Int16(index);
             c.Equipment[2 * type] = item.ItemId;
-            Send(p.Command(ServerPacket.EQUIPMENT).Byte(type).Int32(item.ItemId));
+            Send(WriteStats(p.Command(ServerPacket.EQUIPMENT).Byte(type).Int32(item.ItemId)));
             SendView(type, item.ItemId);
             // A class-changing weapon (ids 1000-1999) of another job makes its wearer of that job.
             int job;
             if (item.ItemId >= 1000 && item.ItemId < 2000 && mServer.ItemJob.TryGetValue(item.ItemId, out job) && job != c.Job) SwitchJob(job);
         }
 
-        /// <summary>The equipped item goes into the first free bag slot.</summary>
+        /// <summary>The equipped item goes into the first free bag slot, with the stats it changes.</summary>
         void OnUnEquip(int type)
         {
             Character c = mCharacter;
@@ -161,7 +161,7 @@ namespace GameServer
             c.Equipment[2 * type] = 0;
             PacketWriter p = new PacketWriter();
             WriteInventoryAdd(p, item);
-            Send(p.Command(ServerPacket.EQUIPMENT).Byte(type).Int32(0));
+            Send(WriteStats(p.Command(ServerPacket.EQUIPMENT).Byte(type).Int32(0)));
             SendView(type, 0);
         }
 

@@ -78,6 +78,21 @@ namespace GameServer
             return mServer.ItemBonus.TryGetValue(itemId, out Dictionary<int, int> bonus) ? bonus : new Dictionary<int, int>();
         }
 
+        /// <summary>
+        /// The stats (PLAYER_STATUS_INT): 10 of each main stat (STR to WIS) and 0 of each other stat an item of the data set
+        /// gives, with the bonuses of the items worn; on entering a map and after each equip and unequip.
+        /// </summary>
+        PacketWriter WriteStats(PacketWriter p)
+        {
+            Dictionary<int, int> stats = Enumerable.Range((int)StatusID.STR, 6).ToDictionary(id => id, id => 10);
+            foreach (int id in mServer.ItemBonus.Values.SelectMany(b => b.Keys)) stats.TryAdd(id, 0);
+            lock (mServer.Store)
+                for (int type = 0; type < 12; type++)
+                    foreach (KeyValuePair<int, int> b in BonusOf(mCharacter.Equipment[2 * type])) stats[b.Key] += b.Value;
+            foreach (KeyValuePair<int, int> s in stats) p.Command(ServerPacket.PLAYER_STATUS_INT).Int16(s.Key).Int32(s.Value);
+            return p;
+        }
+
         /// <summary>The amount leaves the stack: INVENTORY_UPDATE with what is left, or INVENTORY_DELETE when none is.</summary>
         void OnDeleteItem(int type, int index, int amount)
         {

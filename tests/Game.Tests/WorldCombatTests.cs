@@ -48,6 +48,9 @@ namespace Game.Tests
             WaitFor(() => Map.GetPlayer().View.Equipment.GetSlot(PlayerEquipmentType.HAT).Id == 4, 10f, "the hat on the player");
             Assert.Equal(4, Stored("Hatter").Equipment[0]);
             Assert.DoesNotContain(Stored("Hatter").Inventory, i => i.ItemId == 4);
+            EngineHost.Click(EngineHost.Find("UI/EquipmentPanel(Clone)/MenuList/Container").transform.GetChild(1).gameObject);
+            WaitForScreen("StatusBoard(Clone)");
+            Assert.Contains("Def\n          Value \"3\"", Screen.Substring(Screen.IndexOf("StatusBoard(Clone)")));
         }
 
         [Fact]
