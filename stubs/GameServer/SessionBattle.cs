@@ -53,6 +53,8 @@ namespace GameServer
         readonly Dictionary<int, int> mMonsterHp = new Dictionary<int, int>();
         /// <summary>Buffs on monsters: monster id → (buff id, end tick).</summary>
         readonly Dictionary<int, KeyValuePair<int, long>> mMonsterBuff = new Dictionary<int, KeyValuePair<int, long>>();
+        /// <summary>The items whose cooldown runs: item id → end tick.</summary>
+        readonly Dictionary<int, long> mItemCooldown = new Dictionary<int, long>();
         /// <summary>The cast that ends the skill in use (kept so that it is not collected before it fires).</summary>
         System.Threading.Timer mCastTimer;
 
@@ -189,12 +191,13 @@ namespace GameServer
             foreach (Session other in mServer.InWorld(Channel, this)) other.Send(view);
         }
 
-        /// <summary>One usable item of that id is used up: its amount (or the slot), the restored HP and the item's cooldown.</summary>
+        /// <summary>One usable item of that id, unless its cooldown runs, is used up: its amount (or the slot), the restored HP and the item's cooldown.</summary>
         void OnUseItem(int itemId)
         {
             Character c = mCharacter;
             Item item = c.Inventory.Where(i => i.ItemId == itemId && i.Type == (int)ItemType.USABLE).OrderBy(i => i.Index).FirstOrDefault();
-            if (item == null || c.Hp <= 0) return;
+            if (item == null || c.Hp <= 0 || mItemCooldown.GetValueOrDefault(itemId) > Environment.TickCount64) return;
+            mItemCooldown[itemId] = Environment.TickCount64 + ItemCooldownMs;
             PacketWriter p = new PacketWriter();
             if (--item.Amount <= 0)
             {

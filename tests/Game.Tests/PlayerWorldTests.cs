@@ -283,6 +283,9 @@ namespace Game.Tests
             Assert.Equal(4, Backend.Store.Find("JdUser").Inventory.First(i => i.ItemId == 1).Amount);
             Assert.Contains("AmountText \" " + Backend.Store.Find("JdUser").Inventory.Count + "/24\"", Screen);   // an amount update adds no item
             Assert.True(Map.GetInventoryManager().GetItemUseable(1).CooldownTimer.CooldownTime > 0f, "the potion's cooldown runs");
+            Click(BOARD + "UseButton");   // within the cooldown: refused
+            Wait(0.5f);
+            Assert.Equal(4, Backend.Store.Find("JdUser").Inventory.First(i => i.ItemId == 1).Amount);
         }
 
         [Fact]
