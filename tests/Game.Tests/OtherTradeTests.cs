@@ -38,7 +38,8 @@ namespace Game.Tests
                 Click("UI/TradeAmountPanel(Clone)/PlusButton");
                 Click("UI/TradeAmountPanel(Clone)/PlusButton");
                 Click("UI/TradeAmountPanel(Clone)/OkButton");
-                Type(TRADE + "MyPlayer/Money/InputField", "100");
+                Type(TRADE + "MyPlayer/Money/InputField", "9999");   // capped to the 500 held
+                WaitFor(() => other.Received(new PacketWriter().Command(ServerPacket.TRADE_UPDATE_GOLD).Int32(500)), 5f, "the capped gold on the other side");
                 other.Send(new PacketWriter().Command(Commands.Game("TRADE_UPDATE_SLOT")).Int16(0).Int16(0).Int16(2)
                     .Command(Commands.Game("TRADE_UPDATE_GOLD")).Int32(50));
                 WaitForScreen("InputField [50]", 5f);
@@ -50,14 +51,14 @@ namespace Game.Tests
                 Click(TRADE + "TradeState/Ready");
                 other.Send(new PacketWriter().Command(Commands.Game("TRADE_DEAL")).Int16(10).Int32(50).Int16(1).Int16(0).Int16(2));
                 WaitFor(() => !Screen.Contains("TradePanel(Clone)"), 5f, "the trade closed");
-                Assert.Equal(new[] { 2, 5, 450 }, new[] { Held(1), Held(2), Map.GetPlayerStatus().Gold });
-                Assert.True(other.Received(new PacketWriter().Command(ServerPacket.PLAYER_STATUS_INT).Int16((int)Game.GameBundle.DataModel.MMO.StatusID.GOLD).Int32(550)
+                Assert.Equal(new[] { 2, 5, 50 }, new[] { Held(1), Held(2), Map.GetPlayerStatus().Gold });
+                Assert.True(other.Received(new PacketWriter().Command(ServerPacket.PLAYER_STATUS_INT).Int16((int)Game.GameBundle.DataModel.MMO.StatusID.GOLD).Int32(950)
                     .Command(ServerPacket.TRADE_END).Bool(false)));
                 lock (Backend.Store)
                 {
                     Character seller = Backend.Store.Find("KtSeller"), buyer = Backend.Store.Find("KtBuyer");
-                    Assert.Equal(new[] { 2, 5, 450 }, new[] { seller.Inventory.Single(i => i.ItemId == 1).Amount, seller.Inventory.Single(i => i.ItemId == 2).Amount, seller.Gold });
-                    Assert.Equal(new[] { 3, 2, 550 }, new[] { buyer.Inventory.Single(i => i.ItemId == 1).Amount, buyer.Inventory.Single(i => i.ItemId == 2).Amount, buyer.Gold });
+                    Assert.Equal(new[] { 2, 5, 50 }, new[] { seller.Inventory.Single(i => i.ItemId == 1).Amount, seller.Inventory.Single(i => i.ItemId == 2).Amount, seller.Gold });
+                    Assert.Equal(new[] { 3, 2, 950 }, new[] { buyer.Inventory.Single(i => i.ItemId == 1).Amount, buyer.Inventory.Single(i => i.ItemId == 2).Amount, buyer.Gold });
                 }
             }
         }

@@ -163,7 +163,7 @@ namespace UnityEngine
             if (field == null) throw new ArgumentException("no input field at " + path);
             field.text = text;
             Input.SetKey(KeyCode.Return, true);
-            field.onEndEdit.Invoke(text);
+            field.onEndEdit.Invoke(field.text);
             Input.SetKey(KeyCode.Return, false);
         }
 
