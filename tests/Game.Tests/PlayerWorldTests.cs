@@ -179,6 +179,10 @@ namespace Game.Tests
             Click(CHAT + "ChatZone/EmotionButton");
             EngineHost.Click(EngineHost.Find(CHAT + "Emotion/ScrollRect/Container").transform.GetChild(2).gameObject);
             WaitFor(() => Me.Object.GetComponentInChildren<RunPlayerEmotionComponent>() != null, 5f, "the emotion on the player");
+            WaitFor(() => Me.Object.GetComponentInChildren<RunPlayerEmotionComponent>() == null, 5f, "the emotion's end");
+            Click(CHAT + "ChatZone/EmotionButton");   // a second emotion, straight from the toggle
+            EngineHost.Click(EngineHost.Find(CHAT + "Emotion/ScrollRect/Container").transform.GetChild(3).gameObject);
+            WaitFor(() => Me.Object.GetComponentInChildren<RunPlayerEmotionComponent>() != null, 5f, "the second emotion on the player");
         }
 
         //////////////// status ////////////////

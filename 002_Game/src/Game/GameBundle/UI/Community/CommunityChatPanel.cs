@@ -850,9 +850,9 @@ namespace Game.GameBundle.UI.Community
 
 			cPacket.RunEmotion (mEmoId);
 
-			// Turning the toggle off also hides the emotion list through its onValueChanged
-			// handler.
-			mEmotionButton.isOn = false;
+			// Deselecting unlocks the toggle and turns it off, which also hides the emotion list
+			// through its onValueChanged handler.
+			mToggleManager.Deselect();
 		}
 
 		private void OnChatButton()
