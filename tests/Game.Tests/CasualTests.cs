@@ -58,6 +58,8 @@ namespace Game.Tests
             // decorating closed, the farm's button shows; the yard's warp on (0,6), up the screen to the right, leads back
             Click("UI/DecoratePanel(Clone)/CloseButton");
             WaitForScreen("OpenFarmPanel(Clone)");
+            Click("UI/MiniMenuPanel(Clone)/Head/MapButton");
+            WaitForScreen("Map <yard>\n          MapIcon(Clone) <minimap_player>", 5f);
             Map.GetPanel<Game.GameBundle.UI.JoyPanel>().GetControl.MoveAngle = 315f;
             WaitFor(() => Map.cMap.GetMapWorld().Name == "meadow" && Map.GetPlayer() != null && GameObject.Find("PointerManager") == null, 20f, "the player back on the meadow");
         }
