@@ -122,6 +122,9 @@ namespace Game.Tests
             Click("UI/HouseManagePanel(Clone)/Container/RotateButton");
             Tap(World.MapTile.GetTileByCoordinate(x, y).Point);
             Assert.Equal(x, chair.Tile.x);
+            Tap(World.MapTile.GetTileByCoordinate(saved.X, y).Point);   // the tile the chair has left takes a tap too
+            Assert.Equal(saved.X, chair.Tile.x);
+            Tap(World.MapTile.GetTileByCoordinate(x, y).Point);
             Click("UI/HouseManagePanel(Clone)/Container/OkButton");
             WaitFor(() => saved.X == x && saved.Direction == direction, 10f, "the chair saved at its new place");
             Click("UI/DecoratePanel(Clone)/CloseButton");

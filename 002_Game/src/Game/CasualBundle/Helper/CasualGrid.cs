@@ -544,7 +544,8 @@ namespace Game.CasualBundle.Helper
         }
 
         /// <summary>
-        /// The height is lowered by the same unit.Height that UpdateTile added.
+        /// The height is lowered by the same unit.Height that UpdateTile added, and the tile's
+        /// collider with it.
         /// </summary>
         public void RemoveTileType(BaseCasualUnit unit)
         {
@@ -556,6 +557,7 @@ namespace Game.CasualBundle.Helper
                 t.RemoveType();
                 t.AddonFurnitures.Remove(unit);
                 t.Height -= unit.Height;
+                UpdateGrid(mMap, t);
 
                 if (t.AddonFurnitures.Count == 0)
                     continue;
