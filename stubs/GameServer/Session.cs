@@ -524,8 +524,10 @@ namespace GameServer
             PacketWriter p = new PacketWriter()
                 .Command(ServerPacket.INVENTORY_UPDATE_SIZE).Byte((int)InventoryType.MAIN).Int16(c.BagSize)
                 .Command(ServerPacket.INVENTORY_UPDATE_SIZE).Byte((int)InventoryType.KEY).Int16(8);
-            foreach (Item item in c.Inventory)
-                WriteInventoryAdd(p, item);
+            // The bag's items once per world entry: the client keeps its bag across warps.
+            if (!mCheckpointsSent)
+                foreach (Item item in c.Inventory)
+                    WriteInventoryAdd(p, item);
             for (int type = 0; type < 12; type++)
                 if (c.Equipment[2 * type] != 0)
                     p.Command(ServerPacket.EQUIPMENT).Byte(type).Int32(c.Equipment[2 * type]);

@@ -24,7 +24,7 @@ namespace GameServer
 
         //////////////// checkpoints: the map JSON's "checkpoints" [{id,x,y,cost}], ids of db/check_point_db.json ////////////////
 
-        /// <summary>Whether this world entry had its CHECKPOINT list (the world map builds its spots from the first one only).</summary>
+        /// <summary>Whether this world entry had its first spawn: the bag and the CHECKPOINT list (the world map builds its spots from the first one only).</summary>
         bool mCheckpointsSent;
 
         /// <summary>The checkpoint the player stands on (0: none), so that a checkpoint activates once per visit.</summary>

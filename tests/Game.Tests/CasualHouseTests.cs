@@ -26,10 +26,7 @@ namespace Game.Tests
         /// <summary>Into the world with the items in the bag, through the meadow's warp onto the yard, where decorating opens.</summary>
         void DecorateYard(string email, string name, params GameServer.Item[] items)
         {
-            EnterWorld(email, name);
-            lock (Backend.Store)
-                foreach (GameServer.Character c in Backend.Store.SignIn(email).Slots)
-                    if (c != null) c.Inventory.AddRange(items);
+            EnterWorld(email, name, items);
             WalkIntoTheYard();
             WaitForIdle("the yard");
         }
@@ -169,12 +166,11 @@ namespace Game.Tests
         [Fact]
         public void ARoofPutOnAFinishedHouseIsSavedAndShownAfterReEntering()
         {
-            EnterWorld("roof@example.com", "Roofer");
+            EnterWorld("roof@example.com", "Roofer", new GameServer.Item { Index = 10, ItemId = 11, Type = 7, SubType = 2, Amount = 1 });
             lock (Backend.Store)
                 foreach (GameServer.Character c in Backend.Store.SignIn("roof@example.com").Slots)
                     if (c != null)
                     {
-                        c.Inventory.Add(new GameServer.Item { Index = 10, ItemId = 11, Type = 7, SubType = 2, Amount = 1 });
                         c.Land.Add(new GameServer.LandObject { Id = 951, Type = 256, X = 1, Y = 1, Data = (System.Collections.Hashtable)Libraries.JSON.JsonDecode("{\"itemId\":6,\"buildingState\":0,\"buildingType\":0,\"showState\":2}") });
                     }
             WalkIntoTheYard();

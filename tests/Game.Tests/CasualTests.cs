@@ -100,15 +100,9 @@ namespace Game.Tests
         [Fact]
         public void AnAnimalFromTheLivestockBagGoesIntoAStable()
         {
-            EnterWorld("farm@example.com", "Farmer");
             // the character owns a calf (ItemType PET, LiveStockType MAMMAL) and hay (PET_ITEM, FEED)
-            lock (Backend.Store)
-                foreach (GameServer.Character c in Backend.Store.SignIn("farm@example.com").Slots)
-                    if (c != null)
-                    {
-                        c.Inventory.Add(new GameServer.Item { Index = 10, ItemId = 9, Type = 9, SubType = 0, Amount = 1 });
-                        c.Inventory.Add(new GameServer.Item { Index = 11, ItemId = 10, Type = 10, SubType = 4, Amount = 2 });
-                    }
+            EnterWorld("farm@example.com", "Farmer", new GameServer.Item { Index = 10, ItemId = 9, Type = 9, SubType = 0, Amount = 1 },
+                new GameServer.Item { Index = 11, ItemId = 10, Type = 10, SubType = 4, Amount = 2 });
             WalkIntoTheYard();
             Click("UI/DecoratePanel(Clone)/CloseButton");
             WaitForScreen("OpenFarmPanel(Clone)");

@@ -214,12 +214,14 @@ namespace Game.Tests
 
         /// <summary>
         /// From the start to the world: LogIn, CreateCharacter, Play on the character list and on the channel
-        /// screen, the intro; ends in MapScene with the player spawned under the name and the HUD shown.
+        /// screen, the intro; ends in MapScene with the player spawned under the name and the HUD shown. The items join
+        /// the new character's bag on the server before it enters (the bag comes once per entry into the world).
         /// </summary>
-        protected void EnterWorld(string email, string name)
+        protected void EnterWorld(string email, string name, params GameServer.Item[] items)
         {
             LogIn(email);
             CreateCharacter(name);
+            lock (Backend.Store) Backend.Store.Find(name).Inventory.AddRange(items);
             Click("UI/CharacterInfoPanel(Clone)/PlayButton");
             WaitFor(() => Screen.Contains("NameText \"" + name + "\""), 15f, "the channel screen with " + name);
             WaitForIdle("the channel screen");

@@ -54,6 +54,13 @@ namespace Game.Tests
             WaitFor(() => Map.GetPlayer() != null && Map.GetPlayer().Tile != null, 5f, "the player respawned");
             Assert.Equal(6, Map.GetPlayer().Tile.x);
             Assert.Equal(6, Map.GetPlayer().Tile.y);
+            // back over the orchard's warp on (7,7): the bag and a quick slot hold what the server holds
+            Map.GetPanel<Game.GameBundle.UI.JoyPanel>().GetControl.MoveAngle = 90f;
+            WaitFor(() => Map.cMap.GetMapWorld().Name == "meadow" && Map.GetPlayer() != null, 10f, "back in the meadow");
+            Wait(1f);
+            Assert.Contains("Icon <potion_hp_small>\n          AmountBG\n          Amount \"3\"", Screen);
+            Click("UI/MainMenuPanel(Clone)/ContentMain/InventoryButton");
+            WaitForScreen("AmountText \" " + Backend.Store.Find("Warper").Inventory.Count + "/24\"");
         }
 
         const string COMMUNITY = "UI/CommunityPlayerListPanel(Clone)/";
