@@ -539,7 +539,7 @@ namespace GameServer
             WriteGuild(p, 0, GroupGuild);
             if (LandType() != 0) SpawnLand(p);
             WriteMonsters(p);
-            List<Session> others = mServer.InWorld(Channel, this);
+            List<Session> others = OthersOnThisMap();
             foreach (Session other in others) WriteSpawnPlayerUnit(p, other.Character);
             WriteQuests(p);
             // The tutorial (id 1) on the character's first entry into the world.
@@ -612,14 +612,20 @@ namespace GameServer
             Send(new PacketWriter().Command(Commands.Channel("CHANNEL_LEAVE")));
         }
 
-        /// <summary>The others on the channel see this player go.</summary>
+        /// <summary>The others on the map see this player go.</summary>
         void LeaveWorld()
         {
             if (!InWorld) return;
             InWorld = false;
             mClock.Dispose();
             byte[] gone = new PacketWriter().Command(ServerPacket.UNSPAWN_UNIT).Int32((int)UnitType.PLAYER).Int32(mCharacter.Id).ToArray();
-            foreach (Session other in mServer.InWorld(Channel, this)) other.Send(gone);
+            foreach (Session other in OthersOnThisMap()) other.Send(gone);
+        }
+
+        /// <summary>The others in the world who see this player's unit: those on its map, on a land the same owner's (a land is its character's own).</summary>
+        List<Session> OthersOnThisMap()
+        {
+            return mServer.InWorld(Channel, this).Where(s => s.Here == Here && (LandType() == 0 || s.Character == mCharacter)).ToList();
         }
 
         /// <summary>Int16 size (18 n), byte n, n waypoints: the others on the map see the player walk (UNIT_SYNC_WAYPOINT).</summary>
@@ -628,7 +634,7 @@ namespace GameServer
             if (!InWorld) return;
             byte[] relay = new PacketWriter().Command(ServerPacket.UNIT_SYNC_WAYPOINT).Int32((int)UnitType.PLAYER).Int32(mCharacter.Id)
                 .Bool(true).Bytes(body).ToArray();
-            foreach (Session other in mServer.InWorld(Channel, this)) other.Send(relay);
+            foreach (Session other in OthersOnThisMap()) other.Send(relay);
         }
 
         /// <summary>

@@ -45,6 +45,9 @@ namespace Game.Tests
         public void WalkingIntoTheWarpLoadsTheNextMap()
         {
             EnterWorld("jf-warp@example.com", "Warper");
+            using OtherPlayer stayer = new OtherPlayer("jf-stayer@example.com", "Stayer");
+            Func<bool> stayerShown = () => Map.cMap.GetMapWorld().HasUnit(Game.GameBundle.DataModel.Unit.UnitType.PLAYER, stayer.Id);
+            WaitFor(stayerShown, 10f, "the meadow's other player");
             WaitForScreen("Title \"Meadow\"", 5f);
             Click("UI/MiniMenuPanel(Clone)/Head/MapButton");
             Map.GetPanel<Game.GameBundle.UI.JoyPanel>().GetControl.MoveAngle = 45f;
@@ -54,9 +57,14 @@ namespace Game.Tests
             WaitFor(() => Map.GetPlayer() != null && Map.GetPlayer().Tile != null, 5f, "the player respawned");
             Assert.Equal(6, Map.GetPlayer().Tile.x);
             Assert.Equal(6, Map.GetPlayer().Tile.y);
+            // the meadow's player saw the warper go and is not on the orchard; back in the meadow it is there again
+            Assert.True(stayer.Received(new PacketWriter().Command(Game.GameBundle.Network.ServerPacket.UNSPAWN_UNIT).Int32((int)Game.GameBundle.DataModel.Unit.UnitType.PLAYER).Int32(Map.GetPlayer().Id)));
+            Wait(1f);
+            Assert.False(stayerShown(), "the meadow's player on the orchard");
             // back over the orchard's warp on (7,7): the bag and a quick slot hold what the server holds
             Map.GetPanel<Game.GameBundle.UI.JoyPanel>().GetControl.MoveAngle = 90f;
             WaitFor(() => Map.cMap.GetMapWorld().Name == "meadow" && Map.GetPlayer() != null, 10f, "back in the meadow");
+            WaitFor(stayerShown, 10f, "the meadow's other player again");
             Wait(1f);
             Assert.Contains("Icon <potion_hp_small>\n          AmountBG\n          Amount \"3\"", Screen);
             Click("UI/MainMenuPanel(Clone)/ContentMain/InventoryButton");
