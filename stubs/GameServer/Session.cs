@@ -179,7 +179,7 @@ namespace GameServer
             catch (Exception e) { Console.WriteLine("GameServer session: " + e); }
             finally
             {
-                LeaveWorld();
+                LeaveGame();
                 Channel = -1;
                 mServer.Remove(this);
                 mSocket.Close();
@@ -606,7 +606,7 @@ namespace GameServer
         /// <summary>Back to the channel phase (the client has switched already): channel CHANNEL_LEAVE.</summary>
         void OnLeaveChannel()
         {
-            LeaveWorld();
+            LeaveGame();
             mPhase = Phase.Channel;
             Channel = -1;
             Send(new PacketWriter().Command(Commands.Channel("CHANNEL_LEAVE")));

@@ -120,6 +120,24 @@ namespace GameServer
             return mServer.InWorld(Channel, this).FirstOrDefault(s => s.Character.Id == characterId);
         }
 
+        /// <summary>
+        /// The character leaves the world (logout, back to the channels): the others on the map see it go, its friends and
+        /// guild members in the world see it offline (GROUP_MEMBER_OFFLINE: byte type, Int32 id, bool offline).
+        /// </summary>
+        void LeaveGame()
+        {
+            LeaveWorld();
+            if (mPhase != Phase.Game) return;
+            int[] friends;
+            lock (mServer.Store) friends = mCharacter.Friends.ToArray();
+            foreach (int[] member in friends.Select(id => new[] { GroupFriend, id })
+                .Concat(mServer.Store.Guild(mCharacter.Guild).Where(c => c != mCharacter).Select(c => new[] { GroupGuild, c.Id })))
+            {
+                Session session = InWorldSession(member[1]);
+                if (session != null) session.Send(new PacketWriter().Command(ServerPacket.GROUP_MEMBER_OFFLINE).Byte(member[0]).Int32(mCharacter.Id).Bool(true));
+            }
+        }
+
         /// <summary>GROUP_MEMBER: len, Int32 loadId, byte type, Int32 id, s16 name, Int16 level, byte job, bool online.</summary>
         static PacketWriter WriteMember(PacketWriter p, int loadId, int type, Character c, bool online)
         {

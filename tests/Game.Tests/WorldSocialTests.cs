@@ -103,12 +103,13 @@ namespace Game.Tests
             WaitFor(() => buddy.Received(new PacketWriter().Byte(1).Int32(me).String16("Friendly")), 5f, "the invite on Buddy's side");
             buddy.Send(new PacketWriter().Command(Commands.Game("GROUP_ACCEPT")).Byte(1).Int32(me).Bool(true));
             WaitFor(() => Backend.Store.CharacterById(me).Friends.Contains(buddy.Id), 5f, "the friendship");
-            buddy.Dispose();
-            Wait(1f);
 
             Click(COMMUNITY + "MenuList/FriendButton");
             WaitForScreen("NameText \"Buddy\"", 5f);
-            Assert.Equal(Settings.ColorSettings.MENU_INACTIVE_COLOR, Child(BuddySlot(), "NameText").GetComponent<UnityEngine.UI.Text>().color);
+            UnityEngine.UI.Text buddyName = Child(BuddySlot(), "NameText").GetComponent<UnityEngine.UI.Text>();
+            Assert.NotEqual(Settings.ColorSettings.MENU_INACTIVE_COLOR, buddyName.color);
+            buddy.Dispose();
+            WaitFor(() => buddyName.color == Settings.ColorSettings.MENU_INACTIVE_COLOR, 5f, "Buddy offline in the open list");
 
             Click(BuddySlot());
             Click(COMMUNITY + "UnitMenuList/FriendRemoveButton");
@@ -136,6 +137,8 @@ namespace Game.Tests
                 UnityEngine.UI.Text[] names = EngineHost.Find(COMMUNITY + "PlayerList/Container").GetComponentsInChildren<UnityEngine.UI.Text>().Where(t => t.name == "NameText").ToArray();
                 Assert.Equal(Settings.ColorSettings.MENU_INACTIVE_COLOR, names.Single(t => t.text == "Away").color);
                 Assert.NotEqual(Settings.ColorSettings.MENU_INACTIVE_COLOR, names.Single(t => t.text == "Mate").color);
+                mate.Dispose();
+                WaitFor(() => names.Single(t => t.text == "Mate").color == Settings.ColorSettings.MENU_INACTIVE_COLOR, 5f, "Mate offline in the open list");
             }
         }
 
