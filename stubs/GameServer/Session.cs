@@ -179,7 +179,7 @@ namespace GameServer
             catch (Exception e) { Console.WriteLine("GameServer session: " + e); }
             finally
             {
-                LeaveWorld();
+                LeaveGame();
                 Channel = -1;
                 mServer.Remove(this);
                 mSocket.Close();
@@ -523,8 +523,10 @@ namespace GameServer
             PacketWriter p = new PacketWriter()
                 .Command(ServerPacket.INVENTORY_UPDATE_SIZE).Byte((int)InventoryType.MAIN).Int16(c.BagSize)
                 .Command(ServerPacket.INVENTORY_UPDATE_SIZE).Byte((int)InventoryType.KEY).Int16(8);
-            foreach (Item item in c.Inventory)
-                WriteInventoryAdd(p, item);
+            // The bag's items once per world entry: the client keeps its bag across warps.
+            if (!mCheckpointsSent)
+                foreach (Item item in c.Inventory)
+                    WriteInventoryAdd(p, item);
             for (int type = 0; type < 12; type++)
                 if (c.Equipment[2 * type] != 0)
                     p.Command(ServerPacket.EQUIPMENT).Byte(type).Int32(c.Equipment[2 * type]);
@@ -536,7 +538,7 @@ namespace GameServer
             WriteGuild(p, 0, GroupGuild);
             if (LandType() != 0) SpawnLand(p);
             WriteMonsters(p);
-            List<Session> others = mServer.InWorld(Channel, this);
+            List<Session> others = OthersOnThisMap();
             foreach (Session other in others) WriteSpawnPlayerUnit(p, other.Character);
             WriteQuests(p);
             // The tutorial (id 1) on the character's first entry into the world.
@@ -603,20 +605,26 @@ namespace GameServer
         /// <summary>Back to the channel phase (the client has switched already): channel CHANNEL_LEAVE.</summary>
         void OnLeaveChannel()
         {
-            LeaveWorld();
+            LeaveGame();
             mPhase = Phase.Channel;
             Channel = -1;
             Send(new PacketWriter().Command(Commands.Channel("CHANNEL_LEAVE")));
         }
 
-        /// <summary>The others on the channel see this player go.</summary>
+        /// <summary>The others on the map see this player go.</summary>
         void LeaveWorld()
         {
             if (!InWorld) return;
             InWorld = false;
             mClock.Dispose();
             byte[] gone = new PacketWriter().Command(ServerPacket.UNSPAWN_UNIT).Int32((int)UnitType.PLAYER).Int32(mCharacter.Id).ToArray();
-            foreach (Session other in mServer.InWorld(Channel, this)) other.Send(gone);
+            foreach (Session other in OthersOnThisMap()) other.Send(gone);
+        }
+
+        /// <summary>The others in the world who see this player's unit: those on its map, on a land the same owner's (a land is its character's own).</summary>
+        List<Session> OthersOnThisMap()
+        {
+            return mServer.InWorld(Channel, this).Where(s => s.Here == Here && (LandType() == 0 || s.Character == mCharacter)).ToList();
         }
 
         /// <summary>Int16 size (18 n), byte n, n waypoints: the others on the map see the player walk (UNIT_SYNC_WAYPOINT).</summary>
@@ -625,7 +633,7 @@ namespace GameServer
             if (!InWorld) return;
             byte[] relay = new PacketWriter().Command(ServerPacket.UNIT_SYNC_WAYPOINT).Int32((int)UnitType.PLAYER).Int32(mCharacter.Id)
                 .Bool(true).Bytes(body).ToArray();
-            foreach (Session other in mServer.InWorld(Channel, this)) other.Send(relay);
+            foreach (Session other in OthersOnThisMap()) other.Send(relay);
         }
 
         /// <summary>

@@ -45,6 +45,9 @@ namespace Game.Tests
         public void WalkingIntoTheWarpLoadsTheNextMap()
         {
             EnterWorld("jf-warp@example.com", "Warper");
+            using OtherPlayer stayer = new OtherPlayer("jf-stayer@example.com", "Stayer");
+            Func<bool> stayerShown = () => Map.cMap.GetMapWorld().HasUnit(Game.GameBundle.DataModel.Unit.UnitType.PLAYER, stayer.Id);
+            WaitFor(stayerShown, 10f, "the meadow's other player");
             WaitForScreen("Title \"Meadow\"", 5f);
             Click("UI/MiniMenuPanel(Clone)/Head/MapButton");
             Map.GetPanel<Game.GameBundle.UI.JoyPanel>().GetControl.MoveAngle = 45f;
@@ -54,6 +57,18 @@ namespace Game.Tests
             WaitFor(() => Map.GetPlayer() != null && Map.GetPlayer().Tile != null, 5f, "the player respawned");
             Assert.Equal(6, Map.GetPlayer().Tile.x);
             Assert.Equal(6, Map.GetPlayer().Tile.y);
+            // the meadow's player saw the warper go and is not on the orchard; back in the meadow it is there again
+            Assert.True(stayer.Received(new PacketWriter().Command(Game.GameBundle.Network.ServerPacket.UNSPAWN_UNIT).Int32((int)Game.GameBundle.DataModel.Unit.UnitType.PLAYER).Int32(Map.GetPlayer().Id)));
+            Wait(1f);
+            Assert.False(stayerShown(), "the meadow's player on the orchard");
+            // back over the orchard's warp on (7,7): the bag and a quick slot hold what the server holds
+            Map.GetPanel<Game.GameBundle.UI.JoyPanel>().GetControl.MoveAngle = 90f;
+            WaitFor(() => Map.cMap.GetMapWorld().Name == "meadow" && Map.GetPlayer() != null, 10f, "back in the meadow");
+            WaitFor(stayerShown, 10f, "the meadow's other player again");
+            Wait(1f);
+            Assert.Contains("Icon <potion_hp_small>\n          AmountBG\n          Amount \"3\"", Screen);
+            Click("UI/MainMenuPanel(Clone)/ContentMain/InventoryButton");
+            WaitForScreen("AmountText \" " + Backend.Store.Find("Warper").Inventory.Count + "/24\"");
         }
 
         const string COMMUNITY = "UI/CommunityPlayerListPanel(Clone)/";
@@ -88,12 +103,13 @@ namespace Game.Tests
             WaitFor(() => buddy.Received(new PacketWriter().Byte(1).Int32(me).String16("Friendly")), 5f, "the invite on Buddy's side");
             buddy.Send(new PacketWriter().Command(Commands.Game("GROUP_ACCEPT")).Byte(1).Int32(me).Bool(true));
             WaitFor(() => Backend.Store.CharacterById(me).Friends.Contains(buddy.Id), 5f, "the friendship");
-            buddy.Dispose();
-            Wait(1f);
 
             Click(COMMUNITY + "MenuList/FriendButton");
             WaitForScreen("NameText \"Buddy\"", 5f);
-            Assert.Equal(Settings.ColorSettings.MENU_INACTIVE_COLOR, Child(BuddySlot(), "NameText").GetComponent<UnityEngine.UI.Text>().color);
+            UnityEngine.UI.Text buddyName = Child(BuddySlot(), "NameText").GetComponent<UnityEngine.UI.Text>();
+            Assert.NotEqual(Settings.ColorSettings.MENU_INACTIVE_COLOR, buddyName.color);
+            buddy.Dispose();
+            WaitFor(() => buddyName.color == Settings.ColorSettings.MENU_INACTIVE_COLOR, 5f, "Buddy offline in the open list");
 
             Click(BuddySlot());
             Click(COMMUNITY + "UnitMenuList/FriendRemoveButton");
@@ -121,6 +137,8 @@ namespace Game.Tests
                 UnityEngine.UI.Text[] names = EngineHost.Find(COMMUNITY + "PlayerList/Container").GetComponentsInChildren<UnityEngine.UI.Text>().Where(t => t.name == "NameText").ToArray();
                 Assert.Equal(Settings.ColorSettings.MENU_INACTIVE_COLOR, names.Single(t => t.text == "Away").color);
                 Assert.NotEqual(Settings.ColorSettings.MENU_INACTIVE_COLOR, names.Single(t => t.text == "Mate").color);
+                mate.Dispose();
+                WaitFor(() => names.Single(t => t.text == "Mate").color == Settings.ColorSettings.MENU_INACTIVE_COLOR, 5f, "Mate offline in the open list");
             }
         }
 
