@@ -168,7 +168,7 @@ namespace Game.Tests
             WaitForScreen("DEF \"<color=#00FF00FF>3</color>\"");
             string stats = Screen.Substring(Screen.IndexOf("MiniStatBoard"));
             Assert.Contains("\n        DEF\n          Value \"0\"", stats);
-            Assert.Contains("ATK \"<color=#FFFFFFFF>0</color>\"", stats);
+            Assert.Contains(" ATK \"<color=#FFFFFFFF>5</color>\"", stats);
             Assert.Contains("Status1 <Icon_DEF>\n        Title \"ป้องกัน\"\n        Point \"3\"", Screen);
             Assert.Equal(0, Map.GetEquipment()[(int)PlayerEquipmentType.HAT].Id);
         }
