@@ -621,10 +621,10 @@ namespace GameServer
             foreach (Session other in OthersOnThisMap()) other.Send(gone);
         }
 
-        /// <summary>The others in the world who see this player's unit: those on its map, on a land the same owner's (a land is its character's own).</summary>
+        /// <summary>The others in the world who see this player's unit: those on its map; none on a land (a land is its character's own).</summary>
         List<Session> OthersOnThisMap()
         {
-            return mServer.InWorld(Channel, this).Where(s => s.Here == Here && (LandType() == 0 || s.Character == mCharacter)).ToList();
+            return mServer.InWorld(Channel, this).Where(s => LandType() == 0 && s.Here == Here).ToList();
         }
 
         /// <summary>Int16 size (18 n), byte n, n waypoints: the others on the map see the player walk (UNIT_SYNC_WAYPOINT).</summary>
