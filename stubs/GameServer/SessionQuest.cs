@@ -293,17 +293,12 @@ namespace GameServer
                 if (log.Taken.ContainsKey(q.Id)) return;
                 progress = new int[q.Goals.Count];
                 for (int goal = 0; goal < q.Goals.Count; goal++)
-                    if (q.Goals[goal].Type == GoalItem) progress[goal] = Math.Min(q.Goals[goal].Max, ItemCount(q.Goals[goal].Id));
+                    if (q.Goals[goal].Type == GoalItem) progress[goal] = Math.Min(q.Goals[goal].Max, Held(q.Goals[goal].Id));
                 log.Taken[q.Id] = progress;
             }
             PacketWriter p = new PacketWriter();
             WriteQuest(p, q, progress, false);
             Send(p);
-        }
-
-        int ItemCount(int itemId)
-        {
-            lock (mServer.Store) return mCharacter.Inventory.Where(i => i.ItemId == itemId).Sum(i => i.Amount);
         }
 
         /// <summary>QUEST_BEHAVIOR_UPDATE_FLAG: len, s16 id, byte goal, bool done.</summary>
@@ -338,7 +333,7 @@ namespace GameServer
         void QuestKill(PacketWriter p, int mobId) { QuestProgress(p, GoalMonster, mobId, n => n + 1); }
 
         /// <summary>An item of that id came into the bag.</summary>
-        void QuestCollect(PacketWriter p, int itemId) { QuestProgress(p, GoalItem, itemId, n => ItemCount(itemId)); }
+        void QuestCollect(PacketWriter p, int itemId) { QuestProgress(p, GoalItem, itemId, n => Held(itemId)); }
 
         /// <summary>The quest given up: QUEST_DELETE (len, raw id); it can be taken again.</summary>
         void OnQuestDelete(string id)
@@ -380,7 +375,7 @@ namespace GameServer
             QuestLog log = Quests;
             lock (log)
             {
-                if (!log.Taken.ContainsKey(q.Id) || !GoalsMet(q, log.Taken[q.Id]) || q.Goals.Any(g => g.Type == GoalItem && ItemCount(g.Id) < g.Max)) return false;
+                if (!log.Taken.ContainsKey(q.Id) || !GoalsMet(q, log.Taken[q.Id]) || q.Goals.Any(g => g.Type == GoalItem && Held(g.Id) < g.Max)) return false;
                 log.Taken.Remove(q.Id);
                 log.Done.Add(q.Id);
             }
