@@ -115,7 +115,8 @@ namespace BaseGame
 				store.SourceAttribute.OnPropertyChanged += store.SourceChagned;
 
 				// The reverse converter swaps the type arguments, so a number-to-string conversion
-				// applies only in the direction whose source is the numeric type.
+				// applies in the direction whose source is the numeric type, and a string-to-number
+				// one in the other.
 				store.DestinationChagned = this.Changed<TDestinationProperty, TSourceProperty>(srcAttribute, srcField);
 				store.DestinationAttribute.OnPropertyChanged += store.DestinationChagned;
 				mStoreList.Add(store);
@@ -177,6 +178,10 @@ namespace BaseGame
 			else if (sourcePropertyType.Name == "UInt64" && destinationPropertyType.Name == "String")
 			{
 				return (value) => { field.SetValue(instance, ((UInt64)value).ToString()); };
+			}
+			else if (sourcePropertyType.Name == "String" && destinationPropertyType.IsPrimitive)
+			{
+				return (value) => { field.SetValue(instance, Convert.ChangeType(value, destinationPropertyType)); };
 			}
 			return (value) => { field.SetValue(instance, value); };
 		}
