@@ -203,7 +203,7 @@ namespace BaseUI
 			IUIPanel panel;
 			if (mPanels.TryGetValue(name, out panel))
 			{
-				panel.Destroy();
+				mScene.RemovePanel(name);
 				mPanels.Remove(name);
 			}
 		}
