@@ -155,7 +155,7 @@ namespace BaseUI
                 else {
                     // A single field with an empty Path binds to the root object, or to the root's
                     // component.
-                    Transform transform = (attr.Path == string.Empty) ? this.mObject.transform : this.mObject.transform.Find(attr.Path);
+                    Transform transform = (attr.Path == string.Empty || attr.Path == "/") ? this.mObject.transform : this.mObject.transform.Find(attr.Path);
                     if (info.FieldType == typeof(GameObject))
                     {
                         info.SetValue(this, (transform != null) ? transform.gameObject : null);

@@ -151,7 +151,7 @@ namespace BaseUI
 
                 }
                 else {
-                    Transform transform = (attr.Path == string.Empty) ? this.mObject.transform : this.mObject.transform.Find(attr.Path);
+                    Transform transform = (attr.Path == string.Empty || attr.Path == "/") ? this.mObject.transform : this.mObject.transform.Find(attr.Path);
                     if (info.FieldType == typeof(GameObject))
                     {
                         info.SetValue(this, (transform != null) ? transform.gameObject : null);
