@@ -40,7 +40,7 @@ namespace Components
         public void Reset()
         {
             mRect.anchoredPosition = mOrigin;
-            mRect.localScale = mScale;
+            mRect.localScale = new Vector3(mScale.x, mScale.y, mRect.localScale.z);
             mClick = false;
         }
 
@@ -48,6 +48,7 @@ namespace Components
         {
             // The guard stops a second pointer-down from adding the offset again. For example, a
             // scale of 1 becomes 1.3, never 1.6.
+            OnDownLisenter(eventData);
             if(mClick) return;
 
             Vector2 origin = mRect.anchoredPosition;
@@ -64,6 +65,7 @@ namespace Components
 
         public void OnPointerUp(PointerEventData eventData)
         {
+            OnUpLisenter(eventData);
             if(!mClick) return;
             Reset();
         }
