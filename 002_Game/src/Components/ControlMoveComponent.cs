@@ -207,8 +207,9 @@ namespace Components
         {
             Vector3 position = mPlayer.Position;
 
-            // Standing still records nothing, which keeps duplicate points off the sync list.
-            if (mLastPoint == position) return;
+            // Standing still records nothing except an idle stop, which keeps duplicate points off
+            // the sync list.
+            if (mLastPoint == position && flag != (byte)ActionType.IDLE) return;
 
             var waypoint = new MoveWaypoint();
             waypoint.Direction = (byte)mPlayer.Direction;
