@@ -49,8 +49,6 @@ namespace Components
 
         public void OnInitializePotentialDrag(PointerEventData evt)
         {
-            // Raycast blocking is turned off at press time; it is restored only in OnEndDrag.
-            mCanvasGroup.blocksRaycasts = false;
             OnInitializePotentialDragLisenter(this, evt);
         }
 
@@ -63,6 +61,8 @@ namespace Components
             }
 
             mSelect = evt;
+            // Raycast blocking is turned off when the drag begins; it is restored only in OnEndDrag.
+            mCanvasGroup.blocksRaycasts = false;
             OnBeginDragLisenter(this, evt);
         }
 
@@ -140,8 +140,8 @@ namespace Components
             {
                 return;
             }
-            // Passes the pointer's selected object, which may be null.
-            OnPointerEnterLisenter(eventData.selectedObject);
+            // Passes the object being dragged, which may be null.
+            OnPointerEnterLisenter(eventData.pointerDrag);
         }
 
         public void OnPointerExit(PointerEventData eventData)
@@ -151,7 +151,7 @@ namespace Components
                 return;
             }
 
-            OnPointerExitLisenter(eventData.selectedObject);
+            OnPointerExitLisenter(eventData.pointerDrag);
         }
     }
 }
