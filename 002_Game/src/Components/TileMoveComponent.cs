@@ -303,11 +303,20 @@ namespace Components
                         }
                         mStartPaths = paths.ToArray();
 
-                        mEndPaths = mPathFinder.FindPaths(mChangeStartX, mChangeStartY, mChangeEndX, mChangeEndY);
+                        try
+                        {
+                            mEndPaths = mPathFinder.FindPaths(mChangeStartX, mChangeStartY, mChangeEndX, mChangeEndY);
 
-                        StartMove(mStartPaths.Concat(mEndPaths).ToArray());
+                            StartMove(mStartPaths.Concat(mEndPaths).ToArray());
+                        }
+                        catch(Exception e)
+                        {
+                            Debug.Log(e.Message);
+                        }
                     }
                 }
+
+                if(!enabled) moveEnd();
             }
             else
             if(mPaths != null && mPos < mPaths.Length)
