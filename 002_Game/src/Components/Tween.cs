@@ -63,15 +63,17 @@ namespace Components
                 if(timer >= 1f)
                 {
                     this.enabled = false;
+                    mSpeedMove = 0f;
 
                     if(mCallback != null)
                         mCallback();
+                    return;
                 }
             }
 
-            // Ends all effects, stops any move, puts the camera back to the saved position and
-            // rotation, and runs the callback.
-            if(mShake_intensity <= 0)
+            // Once the shake is over and no move is running, ends all effects, puts the camera
+            // back to the saved position and rotation, and runs the callback.
+            if(mShake_intensity <= 0 && mSpeedMove <= 0f)
             {
                 enabled = false;
                 mSpeedMove = 0f;
