@@ -78,11 +78,12 @@ namespace Game.CasualBundle.UI.House
             get { return mItemId; }
             set
             {
-                // Clearing only hides the icon and leaves the old name text in place.
+                // Clearing hides the icon and restores the default name text.
                 if (mItemId != 0 && value == 0)
                 {
                     mItemId = 0;
                     mItemIcon.enabled = false;
+                    ReloadIcon();
                 }
                 else if (mItemId != value)
                 {
