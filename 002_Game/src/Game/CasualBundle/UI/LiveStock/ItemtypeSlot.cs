@@ -160,14 +160,17 @@ namespace Game.CasualBundle.UI.LiveStock
             set
             {
                 mEquipt = value;
-                // Only unequipped slots accept drops. Each false assignment adds another
-                // DropComponent, so repeating it registers the drop handler more than once.
+                // Only unequipped slots accept drops. A DropComponent is added only when none
+                // exists, so the drop handler is registered once.
                 if (!mEquipt)
                 {
-                    this.mObject.AddComponent<DropComponent>().OnDropLisenter += (drop, evt) =>
+                    if (this.mObject.GetComponents<DropComponent>().Length == 0)
                     {
-                        Dispatch(ItemtypeSlot.EVENT_DROP_ITEM, this, evt.pointerDrag);
-                    };
+                        this.mObject.AddComponent<DropComponent>().OnDropLisenter += (drop, evt) =>
+                        {
+                            Dispatch(ItemtypeSlot.EVENT_DROP_ITEM, this, evt.pointerDrag);
+                        };
+                    }
                 }
                 else if (this.mObject.GetComponent<DropComponent>() != null)
                 {
