@@ -125,9 +125,8 @@ namespace Game.CasualBundle.UI.LiveStock
         private void OnSelectTab(int id)
         {
             mScrollbar.value = 1;
-            // The grid is always sized from the animal-tab entry whichever tab is selected, and
-            // mSlotSize is never written here, so it stays 0 and gives the 32-slot minimum.
-            UpdateSize(mSlotSize[TAB_ANIMAL]);
+            // The grid is sized from the selected tab's last known item count; Refresh updates it.
+            UpdateSize(mSlotSize[id]);
 
             mCurrentTab = id;
 
@@ -208,10 +207,11 @@ namespace Game.CasualBundle.UI.LiveStock
                 return (item.Type == ItemType.PET || item.Type == ItemType.PET_ITEM) && item.SubType == (int)type;
             });
 
-            mAmountMax.text = mSlotSize[0].ToString();
+            mSlotSize[mCurrentTab] = iterators.Length;
+            UpdateSize(mSlotSize[mCurrentTab]);
+            mAmountMax.text = mSlotSize[mCurrentTab].ToString();
 
-            // Assumes the grid has at least as many slots as matching items; more items than slots
-            // would index past mSlotList.
+            // The grid was resized above to hold at least as many slots as matching items.
             for (int i = 0; i < iterators.Length; i++)
             {
                 mSlotList[i].SetItem(iterators[i].Item);
@@ -220,7 +220,7 @@ namespace Game.CasualBundle.UI.LiveStock
             // Slots that held items in the previous refresh but not in this one are cleared.
             if (mIterator.Length > iterators.Length)
             {
-                for (int j = iterators.Length; j < mIterator.Length; j++)
+                for (int j = iterators.Length; j < mIterator.Length && j < mSlotList.Length; j++)
                 {
                     mSlotList[j].ResetItem();
                 }
