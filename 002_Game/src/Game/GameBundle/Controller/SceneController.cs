@@ -57,7 +57,7 @@ namespace Game.GameBundle.Controller
 
 			// Only types whose direct base is a closed BaseSceneExtension<> are kept, and only
 			// when its scene argument derives directly from BaseScene.
-			if (type.BaseType.GetGenericTypeDefinition () != typeof(BaseSceneExtension<>)) {
+			if (type.BaseType == null || !type.BaseType.IsGenericType || type.BaseType.GetGenericTypeDefinition () != typeof(BaseSceneExtension<>)) {
 				return;
 			}
 
