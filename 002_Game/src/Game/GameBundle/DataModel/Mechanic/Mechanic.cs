@@ -100,7 +100,8 @@ namespace Game.GameBundle.DataModel.Mechanic
                 delegate(MechanicSkelDataAsset dataAsset)
                 {
 
-                    // No null check on mObject here, unlike SetScale.
+                    // The unit may be destroyed before the asset arrives, so the load is skipped.
+                    if (mAnimation == null) return;
                     mAnimation.skeletonDataAsset = dataAsset.SkelDataAsset;
                     mAnimation.initialSkinName = dataAsset.Skin;
                     mAnimation.Initialize(true);
@@ -118,7 +119,7 @@ namespace Game.GameBundle.DataModel.Mechanic
             bool isCached =  SpineResource.Instance.GetMechanicAssetAsync(id,
                  delegate (MechanicSkelDataAsset dataAsset)
                  {
-                     
+                     if (mAnimation == null) return;
                      mAnimation.skeletonDataAsset = dataAsset.SkelDataAsset;
                      mAnimation.initialSkinName = dataAsset.Skin;
                      mAnimation.Initialize(true);
@@ -133,11 +134,6 @@ namespace Game.GameBundle.DataModel.Mechanic
                          loadSuccess();
                      
                  });
-            // When the asset is already cached, AppearanceChanged fires here as well as in the
-            // callback.
-            if (isCached && AppearanceChanged != null)
-
-                AppearanceChanged(this);
             
         }
 
