@@ -210,7 +210,7 @@ namespace Game.GameBundle.DataModel.Player
 					stateInfo.IsName ("FrontPrepare") || stateInfo.IsName ("BackPrepare") ||
 					stateInfo.IsName ("SkillFront 11") || stateInfo.IsName ("SkillBack 11")) {
 					mAnimator.SetTrigger ("Hit");
-				} else if (stateInfo.IsName ("SkillFront") || stateInfo.IsName ("SkillBack") && mAnimator.GetInteger ("SkillId") == 3) {
+				} else if ((stateInfo.IsName ("SkillFront") || stateInfo.IsName ("SkillBack")) && mAnimator.GetInteger ("SkillId") == 3) {
 					mAnimator.SetTrigger ("Hit");
 				}
 			}
