@@ -245,7 +245,7 @@ namespace Game.GameBundle.DataModel.Player {
         }
 
         /// <summary>
-        /// Hides the attachments but leaves the HideAttachments entries disabled on the spine.
+        /// Hides the attachments and lifts the HideAttachments entries disabled on the spine.
         /// </summary>
         public void Reset(int type) {
             var slot = mSlots[type];
@@ -253,6 +253,10 @@ namespace Game.GameBundle.DataModel.Player {
             if (slot.Equipment != null) {
                 foreach (var attachment in slot.Equipment.Attachments) {
                     mSpine.SetAttachmentHide(attachment.Key, attachment.Key, true);
+                }
+
+                foreach (var x in slot.Equipment.HideAttachments) {
+                    mSpine.RemoveDisable(x);
                 }
             }
 
