@@ -22,6 +22,10 @@ namespace Game.GameBundle.DataModel.Quest
         /// </summary>
         protected override void UpdateDetail()
         {
+            if (mDescription == null)
+            {
+                return;
+            }
             Detail = mDescription.Replace("{amount}", mAmount.ToString()).Replace("{max}", Max.ToString());
         }
 
