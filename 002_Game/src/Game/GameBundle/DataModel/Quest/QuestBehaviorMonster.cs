@@ -17,6 +17,7 @@ namespace Game.GameBundle.DataModel.Quest
 
         protected override void UpdateDetail()
         {
+            if (mDescription == null) return;
             Detail = mDescription.Replace("{amount}", mAmount.ToString()).Replace("{max}", Max.ToString());
         }
 
