@@ -30,6 +30,6 @@ namespace Game.GameBundle.DataModel.Unit
 		STALL			= 1 << 12,
 		MECHANIC		= 1 << 13,
 
-		ALL				= 0xFF,
+		ALL				= 0x3FFF,
 	}
 }
