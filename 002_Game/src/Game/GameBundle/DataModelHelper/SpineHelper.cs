@@ -224,12 +224,12 @@ namespace Game.GameBundle.DataModelHelper
 
             if (callback != null)
             {
-                mUpdateData.Callback += callback;
+                mGlobalUpdateList[this].Callback += callback;
             }
 
             if (finishCallback != null)
             {
-                mUpdateData.FinishCallback += finishCallback;
+                mGlobalUpdateList[this].FinishCallback += finishCallback;
             }
 
             // Later SetAttachmentImage calls go into a new batch, so they do not change work
