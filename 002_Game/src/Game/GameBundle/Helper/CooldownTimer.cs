@@ -71,6 +71,7 @@ namespace Game.GameBundle.Helper
             if (IsRunning)
             {
                 IsRunning = false;
+                mCooldownTime.Value = 0;
                 BaseGame.BaseGame.Instance.RemoveOnUpdate(Update);
             }
         }
