@@ -108,9 +108,9 @@ namespace Game.GameBundle.Map
 							}
 							else
 							{
-								// A tie at the current best distance toggles the choice, so an
-								// even number of ties leaves no candidate and the walk stops.
-								tempIndex = tempIndex >= 0 ? -1 : i;
+								// A tie at the current best distance keeps the earlier candidate,
+								// or takes this tile when there is none yet.
+								tempIndex = tempIndex >= 0 ? tempIndex : i;
 							}
 						}					
 					}
