@@ -565,7 +565,10 @@ namespace Game.GameBundle.Map
 				store.Data.Clear();
 			}
 
-			mUnitSortList.Clear();
+			foreach (var unit in mUnitSortList.ToList())
+			{
+				if (!mStores[unit.Type].Static) RemoveSortUnit(unit);
+			}
 		}
 
 		private void OnSortMoveUnit(int evt, BaseUnit unit, params object[] args)
@@ -680,8 +683,8 @@ namespace Game.GameBundle.Map
 				return;
 			}
 
-			// The following nodes each shift down by one order value; attachment orders are left
-			// unchanged.
+			// The following nodes are renumbered from the removed unit's order, two values each,
+			// one for the node and one for its attachment.
 			LinkedListNode<BaseUnit> node = unit.SortNode.Next;
 			int sort = unit.SortingOrder;
 
@@ -690,6 +693,7 @@ namespace Game.GameBundle.Map
 			while (node != null)
 			{
 				node.Value.SortingOrder = sort++;
+				sortAttachment(node.Value, sort++);
 
 				node = node.Next;
 			}
