@@ -151,14 +151,14 @@ namespace Game.GameBundle.Network
 		}
 		
 		/// <summary>
-		/// Copies at Position but grows Size, so it only appends correctly when Position equals
-		/// Size. Input longer than Free is silently truncated.
+		/// Appends at Size and grows Size.
+		/// Input longer than Free is silently truncated.
 		/// </summary>
 		public void Write(byte[] buffer)
 		{
 			int free = Free;
 			int length = buffer.Length > free ? free : buffer.Length;
-			Array.Copy(buffer, 0, mBuffer, mPosition, length);
+			Array.Copy(buffer, 0, mBuffer, mSize, length);
 			mSize += length;
 		}
 
@@ -330,7 +330,7 @@ namespace Game.GameBundle.Network
 			CheckReadable(position, length);
 			Array.Copy(mBuffer, position, bytes, 0, length);
 			Marshal.Copy(bytes, 0, ptr, size);
-			T result = (T)Marshal.PtrToStructure(Marshal.UnsafeAddrOfPinnedArrayElement(bytes, 0), typeof(T));
+			T result = (T)Marshal.PtrToStructure(ptr, typeof(T));
 			Marshal.FreeHGlobal(ptr);
 			mReadPosition += length;
 			return result;
@@ -452,7 +452,7 @@ namespace Game.GameBundle.Network
 		{
 			int size = Marshal.SizeOf(packet);
 			IntPtr ptr = Marshal.AllocHGlobal(size);
-			Marshal.StructureToPtr(packet, ptr, true);
+			Marshal.StructureToPtr(packet, ptr, false);
 			Marshal.Copy(ptr, mBuffer, mSize, size);
 			Marshal.FreeHGlobal(ptr);
 			mSize += size;

@@ -57,7 +57,7 @@ namespace Game.GameBundle.Network
 			int size = Marshal.SizeOf(packet);
 			byte[] bytes = new byte[size];
 			IntPtr ptr = Marshal.AllocHGlobal(size);
-			Marshal.StructureToPtr(packet, ptr, true);
+			Marshal.StructureToPtr(packet, ptr, false);
 			Marshal.Copy(ptr, bytes, 0, size);
 			Marshal.FreeHGlobal(ptr);
 			return bytes;
