@@ -74,7 +74,7 @@ namespace Game.GameBundle.Network
 			Array.Copy(bytes, position, temp, 0, length);
 			IntPtr ptr = Marshal.AllocHGlobal(size);
 			Marshal.Copy(temp, 0, ptr, size);
-			T result = (T)Marshal.PtrToStructure(Marshal.UnsafeAddrOfPinnedArrayElement(temp, 0), typeof(T));
+			T result = (T)Marshal.PtrToStructure(ptr, typeof(T));
 			Marshal.FreeHGlobal(ptr);
 			return result;
 		}
