@@ -76,6 +76,7 @@ namespace Game.GameBundle.Scene
 		private ItemEquip[] mEquipment2;
 		private PacketPlayerUpdateView mEquip;
 		private int idCount;
+		private bool mSkipped;
 		private Components.ControlMoveComponent cMove;
 		private SyncControl mDash;
 		private SyncControl mJump;
@@ -239,6 +240,7 @@ namespace Game.GameBundle.Scene
 		private void OnSkip (int evt, object[] arguments)
 		{
 			Debug.Log ("OnSkip");
+			mSkipped = true;
 			idCount = 0;
 			UnityEngine.Object.Destroy (mSoundEffect);
 			UnityEngine.Object.Destroy (obj);
@@ -1262,6 +1264,9 @@ namespace Game.GameBundle.Scene
 		private void RunScript (SceneState state)
 		{
 			Debug.Log ("99");
+			if (mSkipped) {
+				return;
+			}
 			// An empty script, or a resume after the last entry, ends the scene here and rejoins
 			// the server channel.
 			if (state.Position == state.End) {
@@ -1321,6 +1326,7 @@ namespace Game.GameBundle.Scene
 			Debug.Log ("OnServerJoinChannel");
 			SetCreateCharecter (true);
 			cPacket.Wait(true);
+			mServerBinder.Clear();
 			Core.UnLockUI ();
 			LoadingPanel.LoadingShow(delegate(int evt,object[] args) {
 				AppearanceResource.Instance.Reset ();
