@@ -110,6 +110,7 @@ namespace Game.GameBundle.UI
         public static void AlertShow (int type, string title, string message, bool modal = false, bool closeable = false)
         {
             AlertPanel a = AlertPanel.GetInstance ();
+            a.ClearTimer ();
             a.RemoveListeners ();
 			a.AddListener(AlertPanel.EVENT_BUTTON, (  evt,  args) => {
 					a.Hide ();
@@ -126,6 +127,7 @@ namespace Game.GameBundle.UI
         public static void AlertShow (int type, string title, string message, ListenerCallback callback ,bool modal = false, int buttons = BUTTON_OK, bool closeable = false)
         {
             AlertPanel a = AlertPanel.GetInstance ();
+            a.ClearTimer ();
             a.RemoveListeners ();
 			a.AddListener(AlertPanel.EVENT_BUTTON, callback);
             a.Title = title;
