@@ -142,6 +142,13 @@ namespace Game.GameBundle.UI
         {
             if (!this.mRun)
             {
+                this.mBG.color = new Color(1f, 1f, 1f, 1f);
+                Color titleColor = mTitleText.color;
+                titleColor.a = 1f;
+                this.mTitleText.color = titleColor;
+                Color subTitleColor = mSubTitleText.color;
+                subTitleColor.a = 1f;
+                this.mSubTitleText.color = subTitleColor;
                 this.mObject.transform.localPosition = new Vector3(0f, 140f);
                 string job = string.Empty;
                 job = ((JobID)arguments[0]).ToString();
