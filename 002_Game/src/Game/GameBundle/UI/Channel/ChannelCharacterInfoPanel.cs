@@ -355,6 +355,13 @@ namespace Game.GameBundle.UI.Channel
 
 		private void OnActivePlayer(bool success, string message)
 		{
+			if(!success)
+			{
+				AlertPanel.AlertShow(AlertType.OK, "ผิดพลาด", message, true, false);
+				Core.UnLockUI();
+				return;
+			}
+
 			SetCreateCharecter(true);
 			// Puts the packet controller into waiting before the scene switch.
 			cPacket.Wait (true);
