@@ -141,12 +141,12 @@ namespace Game.GameBundle.UI.CreateCharacter
         }
 
         /// <summary>
-        /// Returns whether the page changed. Range with int bounds excludes Records, so the last
-        /// page is never chosen, and with one record the result is always page 1.
+        /// Returns whether the page changed. Range with int bounds excludes its upper bound, so it
+        /// is Records + 1, and with one record the result is always page 1.
         /// </summary>
         public bool Random()
         {
-            int newPage = UnityEngine.Random.Range(1, mPagination.Records);
+            int newPage = UnityEngine.Random.Range(1, mPagination.Records + 1);
             bool isChange = newPage != mPagination.Page;
             mPagination.Page = newPage;
             return isChange;
