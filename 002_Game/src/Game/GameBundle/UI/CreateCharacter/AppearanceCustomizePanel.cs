@@ -215,7 +215,7 @@ namespace Game.GameBundle.UI.CreateCharacter
                 mAppearanceSelectList[(int)mGender, i] = appearances[appearanceIndex];
             }
             mCreatePanel.RandomReady();
-            mSlotManager.Open(mAppearanceSelectList[(int)mGender, mCurrentTap]);
+            mSlotManager.Open(mAppearanceSelectList[(int)mGender, GetCurrentType()]);
         }
 
         /// <summary>
@@ -319,7 +319,7 @@ namespace Game.GameBundle.UI.CreateCharacter
         /// </summary>
         private void OnChangeAppearance(int evt, object[] arguments)
         {
-            int type = mCurrentTap;
+            int type = GetCurrentType();
             int list = (int)arguments[0];
             mAppearanceSelectList[(int)mGender, type] = list;
             Dispatch(EVENT_CHANGE_APPEARANCE, type, list);
@@ -329,8 +329,15 @@ namespace Game.GameBundle.UI.CreateCharacter
         {
             int gender = (int)mGender;
             AppearanceControlView[] controls = gender == 0 ? mMaleControlList : mFemaleControlList;
-            int type = mCurrentTap;
+            int type = GetCurrentType();
             Dispatch(EVENT_CHANGE_APPEARANCE, type, id);
+        }
+
+        private int GetCurrentType()
+        {
+            if (mGender == Gender.FEMALE && mCurrentTap == (int)PlayerAppearanceType.BEARD)
+                return (int)PlayerAppearanceType.BACK_HAIR;
+            return mCurrentTap;
         }
 
         private void OnSelectSlot(int id)
