@@ -34,6 +34,7 @@ namespace Game.GameBundle.UI.CutScene
 		{
 			mPagination = new Pagination(0, 3);
 			mMessageList = new List<string>();
+			mLastIndex = -1;
 			mPagination.OnPageChangeListener += OnNext;
 			mPagination.OnPageUpdateListener += OnRefresh;
 			mNextButton.onClick.AddListener(OnNextButton);
@@ -85,9 +86,9 @@ namespace Game.GameBundle.UI.CutScene
 
 		private void OnRefresh(Pagination pagination)
 		{
-			// Rendering resumes from the last index already typed, so earlier lines on the page
+			// Rendering resumes after the last index already typed, so earlier lines on the page
 			// are not typed twice.
-			mRenderStartIndex = mLastIndex;
+			mRenderStartIndex = mLastIndex + 1;
 			mRenderEndIndex = mPagination.PageEndIndex;
 			mLastIndex = mPagination.PageEndIndex - 1;
 			MessageStartRender();
