@@ -228,6 +228,7 @@ namespace Game.GameBundle.UI.Equipment
 			mEquipmentPanel.RemoveListener(EVENT_DELETE_ITEM, OnHidePanel);
 
 			mMiniInvPanel.RemoveListener(EVENT_SELECT, OnEquip);
+			GetPanel<InventoryBoard>().RemoveListener(21, OnEquip);
 
 			if (mPlayerImage != null)
 			{
@@ -372,9 +373,10 @@ namespace Game.GameBundle.UI.Equipment
 				slot.Toggle.isOn = false;
 			}
 
-			// This fires after every slot change, using whatever OnEquip stored last. Until an
-			// equip has gone through OnEquip, mItemDelete is null.
-			Dispatch(EVENT_DELETE_ITEM, mItemDelete.ItemId, mItemDelete.Index, mitemTypeDelete);
+			// This fires after a slot change, using whatever OnEquip stored last. Until an
+			// equip has gone through OnEquip, mItemDelete is null and nothing is dispatched.
+			if (mItemDelete != null)
+				Dispatch(EVENT_DELETE_ITEM, mItemDelete.ItemId, mItemDelete.Index, mitemTypeDelete);
 		}
 
 		public void OnUpdateInventory()
