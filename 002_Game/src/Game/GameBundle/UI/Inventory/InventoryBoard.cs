@@ -594,6 +594,9 @@ namespace Game.GameBundle.UI.Inventory {
             InventoryType type = (InventoryType) arguments[0];
             // The size is recorded for every inventory type, even when the view does not refresh.
             int size = mSlotSize[(int) type] = (int) arguments[1];
+            if (mCurrentTab == -1) {
+                return;
+            }
             if (type == InventoryType.KEY && mCurrentTab != TAB_KEY_ITEM) {
                 return;
             }
