@@ -195,9 +195,9 @@ namespace Game.GameBundle.UI.Inventory
 		Text HouseCount;
 		[UIPath("TapList/Container/Garden/Notification/Number")]
 		Text GardenCount;
-		[UIPath("TapList/Container/Pet/Icon/Notification/Number")]
+		[UIPath("TapList/Container/Pet/Notification/Number")]
 		Text PetCount;
-		[UIPath("TapList/Container/PetItem/Icon/Notification/Number")]
+		[UIPath("TapList/Container/PetItem/Notification/Number")]
 		Text PetItemCount;
 
 		[UIPath("LeftButton")]
