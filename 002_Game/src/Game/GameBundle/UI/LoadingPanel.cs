@@ -117,6 +117,11 @@ namespace Game.GameBundle.UI
 
         private void RunHide()
         {
+            if (mRunning && mFlag == 0f)
+            {
+                RemoveOnUpdate(OnShowTimer);
+                mRunning = false;
+            }
             if (!mRunning)
             {
                 mRunning = true;
