@@ -208,6 +208,12 @@ namespace Game.GameBundle.UI
                 SystemResource.Instance.SetConfig("password", mPassword.text);
                 SystemResource.Instance.SetConfig("email_remember", mUsernameRemember.isOn);
             }
+            else
+            {
+                SystemResource.Instance.SetConfig("email", "");
+                SystemResource.Instance.SetConfig("password", "");
+                SystemResource.Instance.SetConfig("email_remember", false);
+            }
             SystemResource.Instance.SaveConfig();
 
             Account account = new Account();
