@@ -53,10 +53,6 @@ namespace Game.GameBundle.UI.Map
 			}
 		}
 
-		/// <summary>
-		/// mPosition is never assigned here, so this returns the zero vector. SetPosition moves
-		/// only the RectTransform.
-		/// </summary>
 		public Vector3 Position
 		{
 			get
@@ -93,6 +89,7 @@ namespace Game.GameBundle.UI.Map
 		{
             mImagePosition.rectTransform.anchoredPosition = new Vector3(position.x,-position.y);
             mImagePosition.rectTransform.localScale = new Vector3(1,1);
+            mPosition = position;
 		}
         /// <summary>
         /// Icon priority: player-saved &gt; blue quest &gt; yellow quest. A lower-priority icon

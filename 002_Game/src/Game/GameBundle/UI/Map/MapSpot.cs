@@ -60,6 +60,7 @@ namespace Game.GameBundle.UI.Map
             // grows upward.
             mImagePosition.rectTransform.anchoredPosition = new Vector3(position.x, -position.y);
             mImagePosition.rectTransform.localScale = new Vector3(1f, 1f);
+            mPosition = position;
         }
 
 		/// <summary>
@@ -110,6 +111,7 @@ namespace Game.GameBundle.UI.Map
 		public void SetIconHideEvent()
 		{
 			mEventIcon.gameObject.SetActive(false);
+			mEvenIcon = 0;
 		}
 
 		public override void Destroy()
