@@ -302,10 +302,10 @@ namespace Game.GameBundle.UI.Map
             OnZoom();
 
             // Centring happens after the zoom so spot positions already reflect the new scale;
-            // mCurrentMapCenter is still the previous value here and is only updated afterwards.
-            OnSetIconPlayerInCenter();
-
+            // mCurrentMapCenter is set first because OnSetIconPlayerInCenter centres on it.
             mCurrentMapCenter = mCenter.transform.position;
+
+            OnSetIconPlayerInCenter();
 
             mWorldMapMode = WorldMapMode.CheckPointMode;
         }
