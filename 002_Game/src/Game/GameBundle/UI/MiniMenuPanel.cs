@@ -72,8 +72,8 @@ namespace Game.GameBundle.UI
         }
 
         /// <summary>
-        /// Runs on main menu select and chat open. It hides an open minimap and resets the flag, so
-        /// the later reopen check in OnShowUI finds it false.
+        /// Runs on main menu select and chat open. It hides an open minimap and keeps the flag set, so
+        /// the later reopen check in OnShowUI finds it true.
         /// </summary>
         private void OnCloseUI(int evt, object[] agument)
         {
@@ -81,16 +81,15 @@ namespace Game.GameBundle.UI
             {
                 mMapImage.sprite = Service.UIResource.Instance.GetInterfaceSprite("GUI_Main_001_button_map");
                 this.GetPanel<MinimapPanel>().OnHidePanel();
-                OnOpenMap = false;
             }
         }
 
         private void OnShowUI(int evt, object[] agument)
         {
-            // Reopens only when the flag is still set. Because OnCloseUI clears it, this path
-            // shows the map only if the flag was set again in between.
+            // Reopens only when the flag is still set, that is when the player had opened the map.
             if (OnOpenMap)
             {
+                mMapImage.sprite = Service.UIResource.Instance.GetInterfaceSprite("GUI_Main_001_button_cross");
                 this.GetPanel<MinimapPanel>().OnShowFromMiniMenu();
             }
         }
