@@ -122,6 +122,10 @@ namespace Game.GameBundle.UI.Party
             // converted to an image.
             newPlayer.View.Apply(() =>
             {
+                if (this.mPlayerImage != null)
+                {
+                    this.mPlayerImage.Destory();
+                }
                 this.mPlayerImage = newPlayer.Spine.ToImage(true, true);
                 this.mPlayerImage.SetParent(this.mViewPoint.gameObject);
                 this.mPlayerImage.SetScale(1.2f, 1.2f);
