@@ -94,6 +94,7 @@ namespace Game.GameBundle.UI {
 
         if(items != null) {
           foreach(BaseUnit item in items.Values) {
+            if(item == null || item.Object == null) { continue; }
 
             var posPlayer = mPlayer.Object.transform.position;
             var posItem = item.Object.transform.position;
