@@ -81,6 +81,10 @@ namespace Game.GameBundle.UI.Quest {
       var q = (Game.GameBundle.DataModel.Quest.Quest)arguments[0];
       mTitle.text = q.Name;
       mDesciption.text = q.Description;
+      for (int i = 0; i < mReward.Length; i++) {
+        mReward[i].transform.gameObject.SetActive(false);
+        mRewardCount[i].transform.gameObject.SetActive(false);
+      }
       // Slots fill in reward order; more than eight rewards would index past the arrays.
       if (q.Rewards != null) {
         mIndexCurrent = 0;
