@@ -80,7 +80,7 @@ namespace Game.GameBundle.UI.Quest
             mMap = GetScene<Scene.MapScene>();              //เรียกใช้ GetScene เก็บไว้ใน mMap
 
             // The numbers 21, 22, 23 and 29 are event ids on mf, not line numbers. Destroy removes
-            // 23 and 22 but not 21 or 29.
+            // all four.
             mf.AddListener(23, OnQuestUpdate);              //เพิ่ม Evenet Qeust Update บรรทัด 23
             mf.AddListener(22, OnQuestDelete);              //เพิ่ม Evenet Qeust Delete บรรทัด 22
             mf.AddListener(21, OnQuestConfirm);             //เพิ่ม Evenet Qeust Accept บรรทัด 21
@@ -510,7 +510,7 @@ namespace Game.GameBundle.UI.Quest
             }
             else
             {
-                mAbandons.gameObject.SetActive(true);
+                mAbandons.gameObject.SetActive(quest.Type != QuestType.SCENARIO);
                 mFollow.gameObject.SetActive(true);
                 mAccept.gameObject.SetActive(false);
                 mCancle.gameObject.SetActive(false);
@@ -566,6 +566,12 @@ namespace Game.GameBundle.UI.Quest
             mf.RemoveListener(EVENT_CLOSE_QUEST, OnDeSelect);
             mf.RemoveListener(23, OnQuestUpdate);
             mf.RemoveListener(22, OnQuestDelete);
+            mf.RemoveListener(21, OnQuestConfirm);
+            mf.RemoveListener(29, OnQuestComplete);
+            QuestMissionPanel q = GetPanel<QuestMissionPanel>();
+            q.RemoveListener(EVENT_QUEST_UPDATE, OnSelect);
+            q.RemoveListener(EVENT_CLOSE_QUEST, OnDeSelect);
+            GetPanel<QuestPanel>().RemoveListener(EVENT_CLOSE_QUEST, OnDeSelect);
             mf.RemoveListener(EVENT_QUEST_UPDATE, OnSelect);
             mf.RemoveListener(EVENT_CLOSE_QUEST, OnDeSelect);
             mObjectiveList.Clear();
