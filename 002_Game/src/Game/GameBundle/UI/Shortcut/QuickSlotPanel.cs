@@ -62,9 +62,9 @@ namespace Game.GameBundle.UI.Shortcut
                 mQuickSlotList[i] = new List<QuickSlot>();
                 for (int j = 0; j < SLOT_SIZE; j++)
                 {
-                    // The slot index passed here is the preset number plus one, so all slots of a
-                    // preset share one index.
-                    QuickSlot slot = new QuickSlot(i + 1);
+                    // The slot index passed here is the slot number plus one, so each slot of a
+                    // preset has its own index.
+                    QuickSlot slot = new QuickSlot(j + 1);
                     slot.Object.transform.SetParent(mPresetContent[i].transform);
                     // Slots dispatch EVENT_SELECT, which has the same value (10) as
                     // EVENT_USE_ITEM, so this listener receives slot taps.
