@@ -159,7 +159,7 @@ namespace Game.GameBundle.UI.Skill
             MapScene mScene = GetScene<MapScene>();
             mScene.AddListener((int)MapScene.SystemEvent.CHANGE_MAP, OnChangeMap);
             mScene.AddListener((int)MapScene.SystemEvent.UPDATE_SKILL, OnUpdateSkill);
-            mf.AddListener((int)MapScene.SystemEvent.SWITCH_JOB_EVENT, OnSwitchJob);
+            mScene.AddListener((int)MapScene.SystemEvent.SWITCH_JOB_EVENT, OnSwitchJob);
             mScene.AddListener((int)MapScene.SystemEvent.STATUS_COMMING, LoadConfigJobPoint);
 
             //ได้รับ Event จาก Skill Chaing 
@@ -221,6 +221,7 @@ namespace Game.GameBundle.UI.Skill
             {
                 mSelectedSkill.IsSelectSkill = false;
                 mSelectedSkill = null;
+                SetNoneUpskillButton();
             }
         }
         private void OnSelectTab(int id)
@@ -356,7 +357,7 @@ namespace Game.GameBundle.UI.Skill
             AlertPanel.AlertShow (2, "ยืนยันรายการ", "คุณต้องการอัพสกิล \"" + Service.MMOResource.Instance.GetSkillInfo((int)mSelectedSkill.SkillID).SkillName + "\" ใช่หรือไม่", (int pevt, object[] pargs) => {
                 AlertPanel.AlertHide();
                 bool isOk = (bool)pargs[1];
-                if(isOk == false){
+                if(isOk == false || mSelectedSkill == null){
                     return;
                 }
             //1. ไม่ติด Lock ท่า Skill ประกอบด้วย , 2. Skill ปัจจุบัน , 3. Value สกิลปัจจุบัน , 4.Max สกิล , 5.Point ของ Skill ปัจจุบัน
@@ -723,11 +724,15 @@ namespace Game.GameBundle.UI.Skill
         public void SetUpskillButton(int Point)
         {
             mUpSkillPointText.text = Point.ToString();
-            // When upgrading is not allowed, the button's interactable state is left as it was.
-            // Only the cost text changes.
+            // When upgrading is not allowed, the button is disabled and only the cost text is
+            // shown.
             if (CanUpgradeSkill)
             {
                 mUpSkillPointButton.interactable = mSkillPoint >= Point ? true : false;
+            }
+            else
+            {
+                mUpSkillPointButton.interactable = false;
             }
         }
         private void SetNoneUpskillButton()
