@@ -49,8 +49,8 @@ namespace Game.GameBundle.UI.Skill
         public override void Show()
         {
             // Opening picks the first slot only when nothing is chosen, so reopening keeps the
-            // last class. It indexes slot 0, which fails if the tree event has not come yet.
-            if (mCurrentJob == JobID.NONE)
+            // last class. It is skipped while no slots exist because the tree event has not come yet.
+            if (mCurrentJob == JobID.NONE && mJobSlotList.Count > 0)
             {
                 OnOpenPanel();
             }
