@@ -102,7 +102,9 @@ namespace Game.GameBundle.UI.Unit
 		{
 			// Reusing the bubble resets the timer and alpha, so the 5 second display starts over.
 			SetDefault();
-			Object.transform.position = Camera.main.WorldToScreenPoint(mUnitInfo.Transform.position);
+			if(mUnitInfo != null){
+				Object.transform.position = Camera.main.WorldToScreenPoint(mUnitInfo.Transform.position);
+			}
 
 			mMessageText.text = message;
 			mColor = color == Color.white ? Color.black : color;
