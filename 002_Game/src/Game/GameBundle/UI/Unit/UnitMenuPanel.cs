@@ -278,13 +278,12 @@ namespace Game.GameBundle.UI.Unit
 			
 			foreach (BaseUnit unit in units) {
 				if (unit.Id != charId) {
-					SelectPlayer = (Player)units[0];
-					Dispatch(EVENT_TARGET_PLAYER, units[0]);
-					break;
+					SelectPlayer = (Player)unit;
+					Dispatch(EVENT_TARGET_PLAYER, unit);
+					return;
 				}
-				Dispatch(EVENT_TARGET_PLAYER, units[0]);
-				break;
 			}
+			Dispatch(EVENT_TARGET_PLAYER, units[0]);
 		}
 
 		private void OnTouchWalk(ComponentEvent evt) {
