@@ -646,6 +646,8 @@ namespace Game.OtherBundle.UI.Npc
         public void SetName(string name)
         {
             Show();
+            // Clear runs before the name is set, so the name survives on either side.
+            Clear();
             // Side 0 puts the name on the right and the portrait on the left, the other side the
             // reverse; see SelectSide.
             if (mNpcSide == 0)
@@ -656,9 +658,6 @@ namespace Game.OtherBundle.UI.Npc
             {
                 mNameNPC.text = name;
             }
-            // Clear runs after the name is set and nulls mNameNPC, so the name survives only on
-            // side 0.
-            Clear();
             mCutScene = true;
         }
 
