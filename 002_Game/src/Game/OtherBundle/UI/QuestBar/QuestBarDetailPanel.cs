@@ -281,7 +281,7 @@ namespace Game.OtherBundle.UI.QuestBar {
 				mNonAbandons.gameObject.SetActive(false);
 			}
 			// Only SUCCEED offers hand-in. Every other state shows the disabled confirm button and
-			// the abandon button.
+			// the abandon button, which SCENARIO quests do not get.
 			if(q.getQuestState() == QuestState.SUCCEED) {
 				mAccept.gameObject.SetActive(false);
                 mNonAccept.gameObject.SetActive(false);
@@ -294,7 +294,7 @@ namespace Game.OtherBundle.UI.QuestBar {
                 mNonAccept.gameObject.SetActive(false);
 				mConfirm.gameObject.SetActive(false);
                 mNonConfirm.gameObject.SetActive(true);
-				mAbandons.gameObject.SetActive(true);
+				mAbandons.gameObject.SetActive(quest.Type != QuestType.SCENARIO);
 			}
 		}
 		/// <summary>
