@@ -79,12 +79,12 @@ namespace Game.OtherBundle.UI.QuestBar {
 		}
 		
 		/// <summary>
-		/// Setting this also shows or hides the lock to match, before the toggle changes.
+		/// Setting this also shows or hides the lock to match the quest state, before the toggle changes.
 		/// </summary>
 		public bool IsSelectQuest {
 			get { return mButton.isOn; }
 			set {
-				SetOnOffLockButton(value);
+				SetOnOffLockButton(questState == QuestState.NONE);
 				mButton.isOn = value;
 			}
 		}
