@@ -232,7 +232,7 @@ namespace Game.OtherBundle.UI.Shop
             {
                 // Icon loading is async. The result is applied only if the same item is still
                 // selected, so a late load for an older pick cannot overwrite the current one.
-                if (mCurrentSlot.ItemId == item.Id)
+                if (mCurrentSlot != null && mCurrentSlot.ItemId == item.Id)
                 {
                     mIcon.sprite = item.Icon;
                     mName = item.Name;
