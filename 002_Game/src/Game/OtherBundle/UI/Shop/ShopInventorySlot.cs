@@ -240,8 +240,12 @@ namespace Game.OtherBundle.UI.Shop
         {
             get
             {
-                // The displayed text is the only store for the amount. The text must therefore
-                // always hold an integer, or int.Parse throws.
+                // The displayed text is the only store for the amount. Empty text, as on a fresh
+                // slot, reads as zero; any other text must hold an integer, or int.Parse throws.
+                if (string.IsNullOrEmpty(mItemAmount.text))
+                {
+                    return 0;
+                }
                 return int.Parse(mItemAmount.text);
             }
             set
