@@ -157,6 +157,7 @@ namespace Game.OtherBundle.UI.Shop
                 mBinder.Clear();
             }
 
+            if (mMainMenuPanel != null)
             mMainMenuPanel.RemoveListener(EVENT_TRADE, (evt, args) =>
             {
                 Hide();
