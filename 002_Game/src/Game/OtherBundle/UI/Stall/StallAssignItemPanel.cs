@@ -211,6 +211,7 @@ namespace Game.OtherBundle.UI.Stall
         {
             // Argument order is item, inventory index, amount, unit price, mini slot index;
             // listeners read them by position.
+            if (!mIsReady) return;
             object[] arguments = new object[] { mItem, ItemIndex, Amount, mPrice, mMiniSlotIndex };
             Dispatch(EVENT_ASSIGN_COMPLETE, arguments);
             // Closing after dispatch brings back the item list and turns off the detail toggle so
@@ -283,7 +284,8 @@ namespace Game.OtherBundle.UI.Stall
         {
             // An empty field means price 1. Thousands separators from the previous "N0" display
             // are stripped before parsing, so "1,250" becomes 1250 and is shown again as "1,250".
-            mPrice = arg0 == string.Empty ? 1 : int.Parse(arg0.Replace(",", string.Empty));
+            int parsed;
+            mPrice = arg0 != string.Empty && int.TryParse(arg0.Replace(",", string.Empty), out parsed) && parsed > 0 ? parsed : 1;
             mPriceInputField.text = mPrice.ToString("N0");
         }
 
@@ -297,6 +299,11 @@ namespace Game.OtherBundle.UI.Stall
             mItem = miniInvSlot.Item;
             ItemId = miniInvSlot.ItemId;
             mMaxAmount = miniInvSlot.ItemAmount;
+            if (Amount > mMaxAmount)
+            {
+                Amount = mMaxAmount;
+                mItemAmountText.text = Amount.ToString();
+            }
             // mItemIndex is the position the mini inventory panel reports, used for the main
             // inventory detail; mMiniSlotIndex is the slot's own index. Both are passed on.
             mItemIndex = miniInvPanel.GetIndex(miniInvSlot);
