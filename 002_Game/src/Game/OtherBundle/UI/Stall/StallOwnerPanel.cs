@@ -263,8 +263,8 @@ namespace Game.OtherBundle.UI.Stall
 			}
 			get {
 				// Setters use N0, so a value of 1000 or more gets a group separator, such as
-				// "1,000", and int.Parse without number styles rejects it.
-				return int.Parse (mItemAmountText.text);
+				// "1,000", which the number styles accept.
+				return int.Parse (mItemAmountText.text, System.Globalization.NumberStyles.Number);
 			}
 		}
 
@@ -277,7 +277,7 @@ namespace Game.OtherBundle.UI.Stall
 				mTotalViewText.text = value.ToString("N0");
 			}
 			get {
-				return int.Parse (mTotalViewText.text);
+				return int.Parse (mTotalViewText.text, System.Globalization.NumberStyles.Number);
 			}
 		}
 
@@ -290,7 +290,7 @@ namespace Game.OtherBundle.UI.Stall
 				mTotalRatingText.text = value.ToString("N0");
 			}
 			get {
-				return int.Parse (mTotalRatingText.text);
+				return int.Parse (mTotalRatingText.text, System.Globalization.NumberStyles.Number);
 			}
 		}
 
@@ -312,7 +312,7 @@ namespace Game.OtherBundle.UI.Stall
 				}
 			}
 			get {
-				return int.Parse (mMoneyAmountText.text);
+				return int.Parse (mMoneyAmountText.text, System.Globalization.NumberStyles.Number);
 			}
 		}
 	}
