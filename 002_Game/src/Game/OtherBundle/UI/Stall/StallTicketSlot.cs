@@ -50,6 +50,10 @@ namespace Game.OtherBundle.UI.Stall
       
       ItemResource.Instance.LoadItemAsync(itemId, (item) => {
 
+        // The row may already be destroyed when the load completes.
+        if ( mIcon == null )
+          return;
+
         // The callback may fire for another item, so only a matching id updates the row.
         if ( itemId == item.Id )
         {
