@@ -28,9 +28,9 @@ namespace Game.OtherBundle.UI.Tutorial
         public TutorialCircle(int index)
         {
             mIndex = index;
-            // A new dot starts switched on; the display turns the others off when one is selected.
-            mImageOn.SetActive(true);
-            mImageOff.SetActive(false);
+            // A new dot starts switched off; the display turns one on when it is selected.
+            mImageOn.SetActive(false);
+            mImageOff.SetActive(true);
 
             TouchEventComponent component = mObject.gameObject.AddComponent<TouchEventComponent>();
             component.OnPointerClickLisenter += (click, evt) =>
