@@ -42,18 +42,21 @@ namespace Game.OtherBundle.UI.Tutorial
         {
             Show();
 
-            // Each call makes five new dots and adds another touch component, so the dots and drag
-            // handlers add up if this runs again.
-            mTutorialCircleList = new TutorialCircle[5];
-            for (int i = 0; i < 5; ++i)
+            // The five dots and the touch component are made on the first call only, so the dots
+            // and drag handlers do not add up if this runs again.
+            if (mTutorialCircleList == null)
             {
-                AddTutorialCircle(new TutorialCircle(i));
-            }
+                mTutorialCircleList = new TutorialCircle[5];
+                for (int i = 0; i < 5; ++i)
+                {
+                    AddTutorialCircle(new TutorialCircle(i));
+                }
 
-            TouchEventComponent component = mObject.gameObject.AddComponent<TouchEventComponent>();
-            component.OnBeginDragLisenter += OnBeginDrag;
-            component.OnEndDragLisenter += OnEndDrag;
-            component.OnDragLisenter += OnDrag;
+                TouchEventComponent component = mObject.gameObject.AddComponent<TouchEventComponent>();
+                component.OnBeginDragLisenter += OnBeginDrag;
+                component.OnEndDragLisenter += OnEndDrag;
+                component.OnDragLisenter += OnDrag;
+            }
         }
 
         private void OnSetCircleOff()
