@@ -59,9 +59,10 @@ namespace Libraries
             // The expression gets the current count before it is increased.
             if (mExpression(mCount))
                 mCount++;
+            else
+                return;
 
-            // Once the count reaches max, every later call that leaves it unchanged runs the
-            // callback again.
+            // The callback runs only when a call increases the count to max.
             if (mCount == mFinish)
                 mCallback();
         }
