@@ -607,7 +607,7 @@ namespace Libraries.Expands
                         //SW Height，西邊高度
                         if (thisInfo.swHeight > 0 && posTileHeight - cornerSETile.Height <= downHigh)
                         {
-                            vertexStart += thisSet.vertices.Count;
+                            vertexStart = Mesh_vertices.Count + thisSet.vertices.Count;
                             int nextHeight = thisInfo.tile.Height - thisInfo.swHeight;
                             if (thisInfo.sPoint != noUsePoint && thisInfo.wPoint != noUsePoint)
                             {
