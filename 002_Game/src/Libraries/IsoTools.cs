@@ -290,8 +290,8 @@ namespace Libraries
 			area.Add (fp);
 			IsoPoints = new List<Vector2> ();
 			for (int i = 0; i < ds + 1; i++) {
-				// The arc is centred on add, which is 0 or 180, and is not rotated by frontAngle.
-				float frontAngle2 = (add - scopeDegree / 2 + i * dp) * Mathf.Deg2Rad;
+				// The arc is centred on frontAngle, turned by add, which is 0 or 180.
+				float frontAngle2 = frontAngle + (add - scopeDegree / 2 + i * dp) * Mathf.Deg2Rad;
 				Vector2 vector2;
 				vector2.x = fp.x + Mathf.Cos (frontAngle2) * width * radius;
 				vector2.y = fp.y + Mathf.Sin (frontAngle2) * height * radius;
