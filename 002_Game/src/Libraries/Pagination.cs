@@ -53,6 +53,11 @@ namespace Libraries
 			{
 				this.Page = 1;
 			}
+			else if (mLimit != preveLimit)
+			{
+				mIndex = (mCurrentPage - 1) * mLimit;
+				OnPageUpdateListener (this);
+			}
 			else if (mCurrentPage == prevePage || mCurrentPage == mTotalPage)
 			{
 				if (mRecords != preveRecords)
