@@ -53,7 +53,7 @@ namespace Libraries
 				// events from switching to another toggle are ignored.
 				if(!value && mCanDeselect)
 				{
-					if(mCurrent.Menu == menu)
+					if(mCurrent != null && mCurrent.Menu == menu)
 					{
 						mCurrent.Menu.interactable = true;
 						OnDeselect(mCurrent.Id);
