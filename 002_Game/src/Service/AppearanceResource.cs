@@ -161,7 +161,8 @@ namespace Service
 					if (texture.name[1] != '_') continue;
 					if (!texture.name.Contains("_mask")) {
 						atmData.Attachments.Add(texture.name, texture);
-						atmData.MaskAttachments.Add(texture.name + "_mask", null);
+						if (!atmData.MaskAttachments.ContainsKey(texture.name + "_mask"))
+							atmData.MaskAttachments.Add(texture.name + "_mask", null);
 					} else
 						atmData.MaskAttachments[texture.name] = texture;
 				}

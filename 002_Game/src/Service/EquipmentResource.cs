@@ -65,7 +65,8 @@ namespace Service
                     if (!csTexture.name.Contains("_mask"))
                     {    
                         equip.Attachments.Add(csTexture.name, csTexture);
-                        equip.MaskAttachments.Add(csTexture.name+"_mask", null);
+                        if (!equip.MaskAttachments.ContainsKey(csTexture.name + "_mask"))
+                            equip.MaskAttachments.Add(csTexture.name+"_mask", null);
                     }
                     else
                     {
