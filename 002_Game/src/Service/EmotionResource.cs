@@ -86,7 +86,7 @@ namespace Service
             }
             else
             {
-                callback(data);
+                if (callback != null) callback(data);
             }
             return flag;
         }

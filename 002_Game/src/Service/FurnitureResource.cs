@@ -131,7 +131,7 @@ namespace Service
             }
             else
             {
-                callback(asset);
+                if (callback != null) callback(asset);
             }
             return flag;
         }
