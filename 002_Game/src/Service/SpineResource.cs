@@ -82,9 +82,9 @@ namespace Service
 			}
 			foreach (StallSkelDataAsset stallSkelDataAsset in this.mStallSkelDataAsset.Values)
 			{
-				// This unloads the skeleton shared with the unit entry for "market", which the
-				// loop above has already unloaded.
-				this.UnloadSkeletonDataAsset(stallSkelDataAsset.SkelDataAsset, false);
+				// The skeleton is shared with the unit entry for "market", which the loop above
+				// has already unloaded, so only the reference is dropped here.
+				stallSkelDataAsset.SkelDataAsset = null;
 			}
 			this.mStallSkelDataAsset.Clear();
 			for (int k = 0; k < this.mMechanicSkelDataAsset.Length; k++)
@@ -94,7 +94,10 @@ namespace Service
 				{
 					// Mechanic and effect materials come from their own bundle loads and nothing
 					// else refers to them, so the materials are unloaded as well.
-					this.UnloadSkeletonDataAsset(mechanicSkelDataAsset.SkelDataAsset, true);
+					if (mechanicSkelDataAsset.SkelDataAsset != null)
+					{
+						this.UnloadSkeletonDataAsset(mechanicSkelDataAsset.SkelDataAsset, true);
+					}
 					this.mMechanicSkelDataAsset[k] = null;
 				}
 			}
@@ -103,7 +106,10 @@ namespace Service
 				EffectSkelDataAsset effectSkelDataAsset = this.mEffectSkelDataAsset[l];
 				if (effectSkelDataAsset != null)
 				{
-					this.UnloadSkeletonDataAsset(effectSkelDataAsset.SkelDataAsset, true);
+					if (effectSkelDataAsset.SkelDataAsset != null)
+					{
+						this.UnloadSkeletonDataAsset(effectSkelDataAsset.SkelDataAsset, true);
+					}
 					this.mEffectSkelDataAsset[l] = null;
 				}
 			}
