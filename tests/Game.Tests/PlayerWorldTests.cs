@@ -67,6 +67,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheStopAtTheWallReachesTheOthers()
+        {
+            InWorld("JdWalled");
+            using (OtherPlayer other = new OtherPlayer("jd-wallwatch@example.com", "JdWallWatch"))
+            {
+                WaitFor(() => Map.cMap.GetMapWorld().GetUnit<Player>(Game.GameBundle.DataModel.Unit.UnitType.PLAYER, other.Id) != null, 10f, "the other player");
+                EngineHost.BeginDrag(JOY, 0, -40);   // into the blocked (4,4), where the walk stands still
+                Wait(2f);
+                Vector3 stop = Me.Position;
+                EngineHost.EndDrag();
+                WaitFor(() => other.Received(new PacketWriter().Command(Game.GameBundle.Network.ServerPacket.UNIT_SYNC_WAYPOINT).Int32((int)Game.GameBundle.DataModel.Unit.UnitType.PLAYER)
+                    .Int32(Me.Id).Bool(true).Int16(18).Byte(1).Byte(Me.Direction).Float(stop.x).Float(stop.y).Float(0f).Float(0f).Byte((byte)ActionType.IDLE)), 5f, "the stop at the other player");
+            }
+        }
+
+        [Fact]
         public void AnotherPlayersWaypointsMoveItsUnit()
         {
             InWorld("JdLooker");
