@@ -132,6 +132,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ASmallerStackDroppedAfterwardsLowersTheChosenAmount()
+        {
+            EnterWorld("st-amount@example.com", "StAmount");
+            ClaimSpot(1);
+            Click("UI/StallAssignItemListPanel(Clone)/Container/StallAssignItemSlot(Clone)/AssignButton");
+            EngineHost.Drag("UI/MiniInventoryPanel(Clone)/SlotList/Container/InventorySlot(Clone)", ASSIGN.TrimEnd('/'));
+            Wait(Host.STEP);
+            for (int i = 0; i < 4; i++) Click(ASSIGN + "Amount/PlusButton");
+            Assert.Equal("5", EngineHost.Find(ASSIGN + "Amount/Amount/Text").GetComponent<UnityEngine.UI.Text>().text);   // all five red potions
+            EngineHost.Drag("UI/MiniInventoryPanel(Clone)/SlotList/Container/InventorySlot(Clone)#2", ASSIGN.TrimEnd('/'));
+            Wait(Host.STEP);
+            Assert.Equal("3", EngineHost.Find(ASSIGN + "Amount/Amount/Text").GetComponent<UnityEngine.UI.Text>().text);   // the three herbs
+            Click(MENU + "CloseButton");
+            Assert.Contains("PlayerStatusBarPanel(Clone)", Screen);
+        }
+
+        [Fact]
         public void CancellingTheStallBringsTheMapBackAndFreesTheSpot()
         {
             EnterWorld("st-cancel@example.com", "StCancel");
