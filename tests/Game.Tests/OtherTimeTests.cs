@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Game.GameBundle.Map;
 using GameServer;
 using UnityEngine;
@@ -106,6 +107,7 @@ namespace Game.Tests
             WaitForScreen("TutorialDisplay(Clone)", 30f);
             Assert.DoesNotContain("PlayerStatusBarPanel(Clone)", Screen);
             Assert.Equal(5, EngineHost.Find(TUTORIAL + "Container").transform.childCount);
+            Assert.True(EngineHost.Find(TUTORIAL + "Container").transform.Cast<Transform>().Count(dot => dot.Find("ImageTrue").gameObject.activeSelf) <= 1);
 
             EngineHost.BeginDrag(TUTORIAL + "Image", -200, 0);
             EngineHost.EndDrag();
