@@ -80,6 +80,9 @@ namespace Game.Tests
             EnterWorld("jk-switch@example.com", "Switcher");
             WaitForScreen("Title \"Meadow\"", 5f);
             WaitFor(() => !Screen.Contains("AnnouncementPanel(Clone)"), 10f, "the map banner gone");
+            Backend.Announce("Quest", "Slimes", -1);   // a quest banner, which turns the main banner's texts transparent
+            WaitForScreen("Title \"Quest\"", 5f);
+            WaitFor(() => !Screen.Contains("AnnouncementPanel(Clone)"), 15f, "the quest banner gone");
             Click("UI/MainMenuPanel(Clone)/SwitchButton");
             Click("UI/MainMenuPanel(Clone)/ContentMain/EquipmentButton");
             WaitForScreen("EquipmentBoard(Clone)");
@@ -89,6 +92,7 @@ namespace Game.Tests
             Click("UI/MiniInventoryPanel(Clone)/SlotList/Container/InventorySlot(Clone)");
             WaitForScreen("Title \"สลับอาชีพเป็น VANGUARD สำเร็จ\"", 5f);
             Assert.Contains("SubTitle \"สลับอาชีพ\"", Screen);
+            Assert.Contains("Title \"สลับอาชีพเป็น VANGUARD สำเร็จ\"\n", Screen);   // opaque again: no colour follows the text
             Assert.Equal(Game.GameBundle.DataModel.MMO.JobID.VANGUARD, Map.GetPlayerStatus().Job);
             Assert.Equal(1001, Map.GetEquipment()[(int)Game.GameBundle.DataModel.Player.PlayerEquipmentType.HAND_RIGHT].Id);
             // Back to the wooden sword, then the Vanguard's own weapon again at once: no job switch, so no wait.
