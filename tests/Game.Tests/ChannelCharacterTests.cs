@@ -98,6 +98,9 @@ namespace Game.Tests
             EngineHost.Click(swatch);
             WaitForIdle("the new hair colour");
             Assert.Contains("Text \"Front Hair F2\"", Screen);
+            Click("UI/AppearanceCustomizePanel(Clone)/TapAppearance/Mustache");   // a female has no beard: the tab lists back hair
+            EngineHost.Click(EngineHost.Find("UI/AppearanceCustomizePanel(Clone)/Board/SlotList/Container").transform.GetChild(1).gameObject);
+            WaitForIdle("the new back hair");
             SaveCharacter("Aria");
             WaitForScreen("NameText \"Aria\"");
             Assert.Contains("JobText \"Traveler Lv. 1\"", Screen);
@@ -106,6 +109,7 @@ namespace Game.Tests
             Assert.Equal(1, c.Gender);
             Assert.Equal(112, BitConverter.ToInt32(c.Appearance, 8));               // front hair
             Assert.Equal(0xE8C872FFu, BitConverter.ToUInt32(c.Appearance, 12));     // its colour: the hair list's second
+            Assert.Equal(212, BitConverter.ToInt32(c.Appearance, 16));              // back hair
         }
 
         [Fact]
