@@ -29,5 +29,27 @@ namespace Game.Tests
             WaitForScreen("ChannelChoice(Clone)");
             Assert.Contains("PopulationText", Screen);
         }
+
+        [Fact]
+        public void UncheckingRememberForgetsTheSavedLogin()
+        {
+            foreach (bool remember in new[] { true, false })
+            {
+                EngineHost.Clear();
+                Start();
+                WaitFor(() => EngineHost.Find(LOGIN + "PreLoginButton/LoginButton") != null, 20f, "the login screen");
+                Assert.Equal(!remember, Screen.Contains("[remember@example.com]"));   // saved by the login before, if any
+                Type(LOGIN + "PreLogin/UsernameInputField", "remember@example.com");
+                Type(LOGIN + "PreLogin/PasswordInputField", "secret");
+                Click(LOGIN + "PreLogin/RememberPasswordToggle");
+                Assert.Contains("RememberPasswordToggle (" + (remember ? "on" : "off") + ")", Screen);
+                Click(LOGIN + "PreLoginButton/LoginButton");
+                WaitForScreen("ChannelPanel(Clone)");
+            }
+            EngineHost.Clear();
+            Start();
+            WaitFor(() => EngineHost.Find(LOGIN + "PreLoginButton/LoginButton") != null, 20f, "the login screen");
+            Assert.DoesNotContain("[remember@example.com]", Screen);
+        }
     }
 }
