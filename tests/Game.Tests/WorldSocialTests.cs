@@ -27,6 +27,12 @@ namespace Game.Tests
             Assert.Contains("<minimap_receive_quest>", Screen);
             Assert.Contains("<minimap_shop_useitem>", Screen);
             Assert.DoesNotContain("<minimap-none>", Screen);
+            // a main menu hides the open minimap; closing it brings the minimap back
+            Click("UI/MainMenuPanel(Clone)/SwitchButton");
+            Click("UI/MainMenuPanel(Clone)/ContentMain/QuestButton");
+            WaitFor(() => !Screen.Contains("<minimap_warp>"), 5f, "the minimap hidden");
+            Click("UI/QuestPanel(Clone)/CloseButton");
+            WaitForScreen("<minimap_warp>", 5f);
         }
 
         [Fact]
