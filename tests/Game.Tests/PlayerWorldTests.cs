@@ -248,6 +248,18 @@ namespace Game.Tests
             }
         }
 
+        [Fact]
+        public void ATapOnTheOwnTileSharedWithAnotherPlayerSelectsTheOther()
+        {
+            InWorld("JdCrowd");
+            using (OtherPlayer other = new OtherPlayer("jd-crowded@example.com", "JdCrowded"))
+            {
+                WaitFor(() => Map.cMap.GetMapWorld().GetUnit<Player>(Game.GameBundle.DataModel.Unit.UnitType.PLAYER, other.Id) != null, 10f, "the other player");
+                WorldQuestTests.Tap(Map.GetPlayer());   // both stand on the start tile, the own player first
+                WaitFor(() => Map.GetPanel<Game.GameBundle.UI.Unit.UnitMenuPanel>().SelectPlayer?.Id == other.Id, 5f, "the other player selected");
+            }
+        }
+
         //////////////// inventory ////////////////
 
         GameObject Slot(int i) { return EngineHost.Find(BOARD + "SlotList/Container").transform.GetChild(i).gameObject; }
