@@ -198,6 +198,14 @@ namespace Game.Tests
             Material[] parts = house.Object.GetComponent<MeshRenderer>().materials;
             Assert.Equal("house_roof_red", parts[3].mainTexture.name);
             Assert.Equal("house_outer_wall", parts[2].mainTexture.name);
+            // the roof dragged from its slot back into the bag: the slot shows the plain default again
+            WaitForIdle("the yard");
+            Click("UI/DecoratePanel(Clone)/CloseButton");
+            Tap(house.Object.transform.position);
+            WaitForScreen("ItemNameText \"Red Roof\"");
+            EngineHost.Drag("UI/HouseEquipmentPanel(Clone)/EquipList/Container/HouseEquipmentSlot(Clone)#3", MINI + "SlotList/Container/InventorySlot(Clone)");
+            Wait(0.5f);
+            Assert.Contains("TypeText \"[หลังคา]\"\n          ItemNameText \"พื้นฐาน\"", Screen);
         }
 
         [Fact]
