@@ -116,5 +116,32 @@ namespace Game.Tests
             Wait(0.5f);
             Assert.Contains("ItemIcon <calf>", Screen);
         }
+
+        [Fact]
+        public void ALivestockBagOfMoreThanThirtyTwoAnimalsShowsThemAll()
+        {
+            // a bag grown to 48 slots with 33 calves, one a slot, before the character enters the world
+            LogIn("herd@example.com");
+            CreateCharacter("Herder");
+            lock (Backend.Store)
+            {
+                Backend.Store.Find("Herder").BagSize = 48;
+                for (int i = 0; i < 33; i++) Backend.Store.Find("Herder").Inventory.Add(new GameServer.Item { Index = 10 + i, ItemId = 9, Type = 9, SubType = 0, Amount = 1 });
+            }
+            Click("UI/CharacterInfoPanel(Clone)/PlayButton");
+            WaitFor(() => Screen.Contains("NameText \"Herder\""), 15f, "the channel screen with Herder");
+            WaitForIdle("the channel screen");
+            Click("UI/ChannelCharacterInfoPanel(Clone)/PlayButton");
+            PassIntro();
+            WaitFor(() => Map?.GetPlayer() != null && EngineHost.Find("UILoading/LoadingPanel(Clone)")?.activeInHierarchy != true, 30f, "the player in the world");
+            WalkIntoTheYard();
+            Click("UI/DecoratePanel(Clone)/CloseButton");
+            WaitForScreen("OpenFarmPanel(Clone)");
+            Click("UI/OpenFarmPanel(Clone)/Toggle");
+            WaitForScreen("MammalFarmPanel(Clone)");
+            Click("UI/MammalFarmPanel(Clone)/Panel/AButton");
+            WaitForScreen("LiveStockInventoryPanel(Clone)");
+            WaitForScreen("Min \"33\"", 5f);
+        }
     }
 }
