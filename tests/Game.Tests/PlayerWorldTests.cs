@@ -130,6 +130,9 @@ namespace Game.Tests
             InWorld("JdPath");
             Me.TileMoving.MoveTo(6, 2, -1, -1, 0);
             WaitFor(() => Me.Tile.x == 6 && Me.Tile.y == 2, 10f, "the player on (6, 2), now " + Me.Tile.x + "," + Me.Tile.y);
+            // Past the blocked (4, 4): on the way two neighbours lie equally close to the goal.
+            Me.TileMoving.MoveTo(3, 4, -1, -1, 0);
+            WaitFor(() => Me.Tile.x == 3 && Me.Tile.y == 4, 10f, "the player on (3, 4), now " + Me.Tile.x + "," + Me.Tile.y);
         }
 
         //////////////// chat ////////////////
