@@ -49,7 +49,7 @@ namespace Game.Tests
         static GameServer.QuestLog Log(string name) { return GameServer.QuestLog.Of(Backend.Store.Find(name)); }
 
         /// <summary>Talks to the Merchant and picks its quest board: the Side tab's rows.</summary>
-        static void OpenBoard()
+        internal static void OpenBoard()
         {
             TalkTo("Merchant");
             WaitForScreen("NPCButtonChoice(Clone) <npc_button_questbar>");
@@ -58,7 +58,7 @@ namespace Game.Tests
         }
 
         /// <summary>A row's detail, accepted on the confirmation; the quest joins the quest log.</summary>
-        static void Accept(int row, string id)
+        internal static void Accept(int row, string id)
         {
             ClickChild(ROWS, row, "Detail");
             WaitFor(() => Shown(DETAIL + "Buttons/AcceptButton"), 10f, "the Accept button");

@@ -82,7 +82,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AbandonedQuestLeavesTheListAndIsOfferedAgain()
+        public void AScenarioQuestCannotBeAbandonedASideQuestLeavesTheList()
         {
             EnterWorld("ji-abandon@example.com", "Abandoner");
             AcceptQuest();
@@ -90,16 +90,25 @@ namespace Game.Tests
             Click("UI/MainMenuPanel(Clone)/ContentMain/QuestButton");
             WaitForScreen("Title \"Slime trouble\"");
             Click("UI/QuestMissionPanel(Clone)/Info/List/QuestInfoPanel(Clone)/Detail");
+            WaitFor(() => EngineHost.Find(DETAIL + "NonAbandonedButton")?.activeInHierarchy == true, 10f, "the scenario quest's cannot-abandon badge");
+            Assert.False(EngineHost.Find(DETAIL + "AbandonedButton").activeInHierarchy);
+            Click("UI/MainMenuPanel(Clone)/SwitchButton");
+
+            OtherNpcTests.OpenBoard();
+            OtherNpcTests.Accept(0, "BQ001");
+            Click("UI/QuestBarPanel(Clone)/ExitButton");
+            Click("UI/MainMenuPanel(Clone)/SwitchButton");
+            Click("UI/MainMenuPanel(Clone)/ContentMain/QuestButton");
+            Click("UI/QuestPanel(Clone)/TapList/Side");
+            WaitForScreen("Title \"Herb delivery\"");
+            Click("UI/QuestMissionPanel(Clone)/Info/List/QuestInfoPanel(Clone)/Detail");
             WaitFor(() => EngineHost.Find(DETAIL + "AbandonedButton")?.activeInHierarchy == true, 10f, "the Abandon button");
             Click(DETAIL + "AbandonedButton");
             WaitForScreen("AlertPanel(Clone)");
             Click(ALERT_OK);
-            WaitFor(() => Map.GetQuest("MQ001") == null, 10f, "the quest gone");
-            Assert.Empty(Log("Abandoner").Taken);
+            WaitFor(() => Map.GetQuest("BQ001") == null, 10f, "the quest gone");
+            Assert.DoesNotContain("BQ001", Log("Abandoner").Taken.Keys);
             WaitFor(() => !Screen.Contains("QuestInfoPanel(Clone)"), 10f, "the row gone");
-
-            Click("UI/QuestPanel(Clone)/CloseButton");
-            AcceptQuest();
         }
 
         [Fact]
