@@ -67,6 +67,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheStopAtTheWallReachesTheOthers()
+        {
+            InWorld("JdWalled");
+            using (OtherPlayer other = new OtherPlayer("jd-wallwatch@example.com", "JdWallWatch"))
+            {
+                WaitFor(() => Map.cMap.GetMapWorld().GetUnit<Player>(Game.GameBundle.DataModel.Unit.UnitType.PLAYER, other.Id) != null, 10f, "the other player");
+                EngineHost.BeginDrag(JOY, 0, -40);   // into the blocked (4,4), where the walk stands still
+                Wait(2f);
+                Vector3 stop = Me.Position;
+                EngineHost.EndDrag();
+                WaitFor(() => other.Received(new PacketWriter().Command(Game.GameBundle.Network.ServerPacket.UNIT_SYNC_WAYPOINT).Int32((int)Game.GameBundle.DataModel.Unit.UnitType.PLAYER)
+                    .Int32(Me.Id).Bool(true).Int16(18).Byte(1).Byte(Me.Direction).Float(stop.x).Float(stop.y).Float(0f).Float(0f).Byte((byte)ActionType.IDLE)), 5f, "the stop at the other player");
+            }
+        }
+
+        [Fact]
         public void AnotherPlayersWaypointsMoveItsUnit()
         {
             InWorld("JdLooker");
@@ -114,6 +130,9 @@ namespace Game.Tests
             InWorld("JdPath");
             Me.TileMoving.MoveTo(6, 2, -1, -1, 0);
             WaitFor(() => Me.Tile.x == 6 && Me.Tile.y == 2, 10f, "the player on (6, 2), now " + Me.Tile.x + "," + Me.Tile.y);
+            // Past the blocked (4, 4): on the way two neighbours lie equally close to the goal.
+            Me.TileMoving.MoveTo(3, 4, -1, -1, 0);
+            WaitFor(() => Me.Tile.x == 3 && Me.Tile.y == 4, 10f, "the player on (3, 4), now " + Me.Tile.x + "," + Me.Tile.y);
         }
 
         //////////////// chat ////////////////
@@ -229,6 +248,18 @@ namespace Game.Tests
                 string detail = Screen.Substring(Screen.IndexOf("PlayerDetailPanel(Clone)"));
                 foreach (string shown in new[] { "PlayerNameText \"JdViewed\"", "JobIcon <traveler>", "LevelText \"LV.1\"", "GoldText \"500\"", "CrystalText \"100\"" })
                     Assert.Contains(shown, detail);
+            }
+        }
+
+        [Fact]
+        public void ATapOnTheOwnTileSharedWithAnotherPlayerSelectsTheOther()
+        {
+            InWorld("JdCrowd");
+            using (OtherPlayer other = new OtherPlayer("jd-crowded@example.com", "JdCrowded"))
+            {
+                WaitFor(() => Map.cMap.GetMapWorld().GetUnit<Player>(Game.GameBundle.DataModel.Unit.UnitType.PLAYER, other.Id) != null, 10f, "the other player");
+                WorldQuestTests.Tap(Map.GetPlayer());   // both stand on the start tile, the own player first
+                WaitFor(() => Map.GetPanel<Game.GameBundle.UI.Unit.UnitMenuPanel>().SelectPlayer?.Id == other.Id, 5f, "the other player selected");
             }
         }
 

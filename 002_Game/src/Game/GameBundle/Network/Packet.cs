@@ -57,7 +57,7 @@ namespace Game.GameBundle.Network
 			int size = Marshal.SizeOf(packet);
 			byte[] bytes = new byte[size];
 			IntPtr ptr = Marshal.AllocHGlobal(size);
-			Marshal.StructureToPtr(packet, ptr, true);
+			Marshal.StructureToPtr(packet, ptr, false);
 			Marshal.Copy(ptr, bytes, 0, size);
 			Marshal.FreeHGlobal(ptr);
 			return bytes;
@@ -74,7 +74,7 @@ namespace Game.GameBundle.Network
 			Array.Copy(bytes, position, temp, 0, length);
 			IntPtr ptr = Marshal.AllocHGlobal(size);
 			Marshal.Copy(temp, 0, ptr, size);
-			T result = (T)Marshal.PtrToStructure(Marshal.UnsafeAddrOfPinnedArrayElement(temp, 0), typeof(T));
+			T result = (T)Marshal.PtrToStructure(ptr, typeof(T));
 			Marshal.FreeHGlobal(ptr);
 			return result;
 		}
