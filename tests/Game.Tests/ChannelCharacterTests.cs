@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Issue 4: the channel list and the character slots (list, create, refused name, delete, unlock).</summary>
+    /// <summary>The channel list and the character slots (list, create, refused name, delete, unlock).</summary>
     public class ChannelCharacterTests : GameTest
     {
         const string CHANNELS = "UI/ChannelPanel(Clone)/Container/Content";

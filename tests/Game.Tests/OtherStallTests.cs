@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Issue 8 job 4: the street stall (a ticket on a stall spot, stocking, the sign, visitors buying, liking and chatting, revenue, closing).</summary>
+    /// <summary>The street stall (a ticket on a stall spot, stocking, the sign, visitors buying, liking and chatting, revenue, closing).</summary>
     public class OtherStallTests : GameTest
     {
         const string MENU = "UI/StallCreateMenuPanel(Clone)/";

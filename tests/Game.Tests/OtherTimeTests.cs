@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Issue 8 jobs 6 and 7: the map's lighting and weather on the server's clock, the tutorial of a first entry.</summary>
+    /// <summary>The map's lighting and weather on the server's clock, the tutorial of a first entry.</summary>
     public class OtherTimeTests : GameTest, IDisposable
     {
         const string TUTORIAL = "UI/TutorialDisplay(Clone)/";

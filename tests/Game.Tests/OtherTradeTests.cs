@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Issue 8 job 3: a trade with another player.</summary>
+    /// <summary>A trade with another player.</summary>
     public class OtherTradeTests : GameTest
     {
         const string TRADE = "UI/TradePanel(Clone)/";

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Issue 6 part 2: the world map and its checkpoints, the item pick-up notice and the job-switch banner.</summary>
+    /// <summary>The world map and its checkpoints, the item pick-up notice and the job-switch banner.</summary>
     public class WorldMapTests : GameTest
     {
         const string WORLDMAP = "UI/WorldmapPanel(Clone)/";

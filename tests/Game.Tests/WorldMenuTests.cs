@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>In the world, part 2: the first play's intro, the calendar, the settings, the unit menu and the screenshot.</summary>
+    /// <summary>In the world: the first play's intro, the calendar, the settings, the unit menu and the screenshot.</summary>
     public class WorldMenuTests : GameTest, IDisposable
     {
         public void Dispose() { GameServer.Backend.Clock = () => DateTime.Now; }

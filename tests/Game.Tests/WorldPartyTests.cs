@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Issue 6 jobs 2 and 8: the party and the unit menu on another player.</summary>
+    /// <summary>The party and the unit menu on another player.</summary>
     public class WorldPartyTests : GameTest
     {
         const string MENU = "UI/UnitMenuPanel(Clone)/Container";

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Issue 6 part A: quests, party, friends and groups, notifications, maps.</summary>
+    /// <summary>Quests, party, friends and groups, notifications, maps.</summary>
     public class WorldSocialTests : GameTest
     {
         const string MINIMAP = "UI/MinimapPanel(Clone)/MinimapForMinimenu/Frame/Map";
