@@ -22,7 +22,7 @@ namespace BaseUI
         protected GameObject mObject;
         protected RectTransform mTransform;
         protected IGameManager mGameManager;
-        protected IScene mf;
+        protected IScene mScene;
         protected ISystemExtension mExtension;
         protected UIModal mModal;
 
@@ -40,8 +40,8 @@ namespace BaseUI
         /// <param name="scene">Scene.</param>
         public void SetScene(IScene scene)
         {
-            this.mf = scene;
-            this.mGameManager = this.mf.GetGameManager();
+            this.mScene = scene;
+            this.mGameManager = this.mScene.GetGameManager();
             // Tagged fields are filled only here, not at construction. Calling SetScene before
             // Object is set fails when it reaches mObject.
             this.PathInjection();
@@ -166,7 +166,7 @@ namespace BaseUI
         public T GetScene<T>() where T : IScene
         {
             // A direct cast, so it throws if the scene is not of type T.
-            return (T)mf;
+            return (T)mScene;
         }
 
         public T GetExtension<T>() where T : ISystemExtension
@@ -176,22 +176,22 @@ namespace BaseUI
 
         public T GetPanel<T>() where T : IUIPanel
         {
-            return mf.GetPanel<T>();
+            return mScene.GetPanel<T>();
         }
 
         public T GetPanel<T>(string name) where T : IUIPanel
         {
-            return mf.GetPanel<T>(name);
+            return mScene.GetPanel<T>(name);
         }
 
         public Dictionary<string,IUIPanel> GetPanels()
         {
-            return mf.GetPanels();
+            return mScene.GetPanels();
         }
 
         public bool IsReady<T>() where T : IUIPanel
         {
-            return mf.IsReady<T>();
+            return mScene.IsReady<T>();
         }
 
         /// <summary>
@@ -200,7 +200,7 @@ namespace BaseUI
         /// </summary>
         public bool IsReady()
         {
-            return mf.IsReady(GetType().Name);
+            return mScene.IsReady(GetType().Name);
         }
 
         public GameObject Object

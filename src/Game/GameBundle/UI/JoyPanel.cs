@@ -61,9 +61,9 @@ using Game.GameBundle.DataModel.Player;
 
         public override void Init(object[] arguments)
         {
-            mf.AddListener(34, OnWarp);
-            mf.AddListener(15, OnPlayerSpawn);
-            mf.AddListener(16, OnPlayerUnSpawn);
+            mScene.AddListener(34, OnWarp);
+            mScene.AddListener(15, OnPlayerSpawn);
+            mScene.AddListener(16, OnPlayerUnSpawn);
             mMapScene = GetScene<MapScene>();
         }
 

@@ -104,8 +104,8 @@ namespace Game.CasualBundle.UI.LiveStock
             mSlotManager.OnSelect += this.OnSelectSlot;
             mSlotManager.OnDeselect += this.OnDeselectSlot;
             mSlotSize = new int[2];
-            mf.AddListener(17, OnUpdateItem);
-            mf.AddListener(18, OnUpdateItem);
+            mScene.AddListener(17, OnUpdateItem);
+            mScene.AddListener(18, OnUpdateItem);
 
             mModeSelect = MAMMAL_MODE;
         }

@@ -286,11 +286,11 @@ namespace Game.GameBundle.UI.Inventory {
             mMap = GetScene<MapScene>();
             mScrollbar.OnInitializePotentialDrag(EventSetting.Pointer);
             
-            mf.AddListener(17, OnUpdateItem);
-            mf.AddListener(18, OnUpdateItem);
-            mf.AddListener(19, OnUpdateSize);
+            mScene.AddListener(17, OnUpdateItem);
+            mScene.AddListener(18, OnUpdateItem);
+            mScene.AddListener(19, OnUpdateSize);
 
-            mf.AddListener(14, OnChangeMapEnd);
+            mScene.AddListener(14, OnChangeMapEnd);
 
             mUseItemButton.onClick.AddListener(OnUseItemButton);
             mDropButton.onClick.AddListener(OnDropButton);
@@ -345,10 +345,10 @@ namespace Game.GameBundle.UI.Inventory {
         public override void Destroy() {
             mSlotManager.Clear(true);
             mTabManager.Clear(true);
-            mf.RemoveListener(17, OnUpdateItem);
-            mf.RemoveListener(18, OnUpdateItem);
-            mf.RemoveListener(19, OnUpdateSize);
-            mf.RemoveListener(14, OnChangeMapEnd);
+            mScene.RemoveListener(17, OnUpdateItem);
+            mScene.RemoveListener(18, OnUpdateItem);
+            mScene.RemoveListener(19, OnUpdateSize);
+            mScene.RemoveListener(14, OnChangeMapEnd);
             mInventoryPanel.RemoveListener(10, OnOpenInventoryBoard);
             mInventoryPanel.RemoveListener(1, OnInventoryPanelHide);
 

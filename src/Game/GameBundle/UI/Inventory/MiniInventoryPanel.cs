@@ -326,10 +326,10 @@ namespace Game.GameBundle.UI.Inventory
 			mSlotSize = new int[2];
 
 			mScrollbar.OnInitializePotentialDrag(Settings.EventSetting.Pointer);
-			mf.AddListener(EVENT_HOUSE_PLANT_ITEM, OnChangeMapEnd);
-			mf.AddListener(EVENT_DOUBLE_TAP, OnAddItem);
-			mf.AddListener(EVENT_END_DRAG, OnDeleteItem);
-			mf.AddListener(19, OnUpdateSize);
+			mScene.AddListener(EVENT_HOUSE_PLANT_ITEM, OnChangeMapEnd);
+			mScene.AddListener(EVENT_DOUBLE_TAP, OnAddItem);
+			mScene.AddListener(EVENT_END_DRAG, OnDeleteItem);
+			mScene.AddListener(19, OnUpdateSize);
 
 			mInventoryBoard.AddListener(10, OnUpdateNotification);
 			mDropButton.onClick.AddListener(OnDropButton);
@@ -373,10 +373,10 @@ namespace Game.GameBundle.UI.Inventory
 		{
 			mSlotManager.Clear(true);
 			mTabManager.Clear(true);
-			mf.RemoveListener(EVENT_HOUSE_PLANT_ITEM, OnChangeMapEnd);
-			mf.RemoveListener(EVENT_DOUBLE_TAP, OnAddItem);
-			mf.RemoveListener(EVENT_END_DRAG, OnDeleteItem);
-			mf.RemoveListener(19, OnUpdateSize);
+			mScene.RemoveListener(EVENT_HOUSE_PLANT_ITEM, OnChangeMapEnd);
+			mScene.RemoveListener(EVENT_DOUBLE_TAP, OnAddItem);
+			mScene.RemoveListener(EVENT_END_DRAG, OnDeleteItem);
+			mScene.RemoveListener(19, OnUpdateSize);
 
 			mEquipmentPanel.RemoveListener(1, OnHidePanel);
 			mInventoryBoard.RemoveListener(10, OnUpdateNotification);

@@ -79,12 +79,12 @@ namespace Game.GameBundle.UI.Quest
             // The map scene is cached once here, and the button handlers use it to play sounds.
             mMap = GetScene<Scene.MapScene>();              //เรียกใช้ GetScene เก็บไว้ใน mMap
 
-            // The numbers 21, 22, 23 and 29 are event ids on mf, not line numbers. Destroy removes
+            // The numbers 21, 22, 23 and 29 are event ids on mScene, not line numbers. Destroy removes
             // all four.
-            mf.AddListener(23, OnQuestUpdate);              //เพิ่ม Evenet Qeust Update บรรทัด 23
-            mf.AddListener(22, OnQuestDelete);              //เพิ่ม Evenet Qeust Delete บรรทัด 22
-            mf.AddListener(21, OnQuestConfirm);             //เพิ่ม Evenet Qeust Accept บรรทัด 21
-            mf.AddListener(29, OnQuestComplete);           //เพิ่ม Evenet Qeust Compelt บรรทัด 29
+            mScene.AddListener(23, OnQuestUpdate);              //เพิ่ม Evenet Qeust Update บรรทัด 23
+            mScene.AddListener(22, OnQuestDelete);              //เพิ่ม Evenet Qeust Delete บรรทัด 22
+            mScene.AddListener(21, OnQuestConfirm);             //เพิ่ม Evenet Qeust Accept บรรทัด 21
+            mScene.AddListener(29, OnQuestComplete);           //เพิ่ม Evenet Qeust Compelt บรรทัด 29
 
             // The scrollbar is primed with the shared pointer event so that dragging starts
             // without waiting for a drag threshold.
@@ -562,18 +562,18 @@ namespace Game.GameBundle.UI.Quest
         // สถาณการ ทำลาย
         public override void Destroy()
         {
-            mf.RemoveListener(EVENT_QUEST_UPDATE, OnSelect);
-            mf.RemoveListener(EVENT_CLOSE_QUEST, OnDeSelect);
-            mf.RemoveListener(23, OnQuestUpdate);
-            mf.RemoveListener(22, OnQuestDelete);
-            mf.RemoveListener(21, OnQuestConfirm);
-            mf.RemoveListener(29, OnQuestComplete);
+            mScene.RemoveListener(EVENT_QUEST_UPDATE, OnSelect);
+            mScene.RemoveListener(EVENT_CLOSE_QUEST, OnDeSelect);
+            mScene.RemoveListener(23, OnQuestUpdate);
+            mScene.RemoveListener(22, OnQuestDelete);
+            mScene.RemoveListener(21, OnQuestConfirm);
+            mScene.RemoveListener(29, OnQuestComplete);
             QuestMissionPanel q = GetPanel<QuestMissionPanel>();
             q.RemoveListener(EVENT_QUEST_UPDATE, OnSelect);
             q.RemoveListener(EVENT_CLOSE_QUEST, OnDeSelect);
             GetPanel<QuestPanel>().RemoveListener(EVENT_CLOSE_QUEST, OnDeSelect);
-            mf.RemoveListener(EVENT_QUEST_UPDATE, OnSelect);
-            mf.RemoveListener(EVENT_CLOSE_QUEST, OnDeSelect);
+            mScene.RemoveListener(EVENT_QUEST_UPDATE, OnSelect);
+            mScene.RemoveListener(EVENT_CLOSE_QUEST, OnDeSelect);
             mObjectiveList.Clear();
             mDataBinder.Clear();
             base.Destroy();

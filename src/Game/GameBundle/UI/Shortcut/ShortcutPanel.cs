@@ -172,9 +172,9 @@ namespace Game.GameBundle.UI.Shortcut
 		{
 			// The map-change and load events drive the update loop: slot checks are suspended
 			// while a map changes and restarted once it has loaded.
-			mf.AddListener(EVENT_CAST_OR_CANCEL, OnChangeMapEnd);
-			mf.AddListener(EVENT_USE_SKILL, OnChangeMapBegin);
-			mf.AddListener(EVENT_ATTACK, OnLoadMapEnd);
+			mScene.AddListener(EVENT_CAST_OR_CANCEL, OnChangeMapEnd);
+			mScene.AddListener(EVENT_USE_SKILL, OnChangeMapBegin);
+			mScene.AddListener(EVENT_ATTACK, OnLoadMapEnd);
 
 			mDataBindingBinder.Add<float, float>(() => mDashCooldown.CooldownTime, () => DashCooldown, DataBindingFlag.ONE);
 			mDataBindingBinder.Add<float, float>(() => mDashCooldown.CooldownRate, () => DashCooldownRate, DataBindingFlag.ONE);
@@ -182,9 +182,9 @@ namespace Game.GameBundle.UI.Shortcut
 
 		public override void Destroy()
 		{
-			mf.RemoveListener(EVENT_CAST_OR_CANCEL, OnChangeMapEnd);
-			mf.RemoveListener(EVENT_USE_SKILL, OnChangeMapBegin);
-			mf.RemoveListener(EVENT_ATTACK, OnLoadMapEnd);
+			mScene.RemoveListener(EVENT_CAST_OR_CANCEL, OnChangeMapEnd);
+			mScene.RemoveListener(EVENT_USE_SKILL, OnChangeMapBegin);
+			mScene.RemoveListener(EVENT_ATTACK, OnLoadMapEnd);
 			RemoveOnUpdate(OnUpdate);
 
 			mDataBindingBinder.Clear();

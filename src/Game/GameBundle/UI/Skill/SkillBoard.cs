@@ -156,17 +156,17 @@ namespace Game.GameBundle.UI.Skill
             mPresetContent = new List<GameObject>();
             mJobStanceList = new Dictionary<JobID, List<SkillBoardStance>>();
             mStanceHeaderList = new Dictionary<JobID, List<SkillBoardStanceHeader>>();
-            MapScene mScene = GetScene<MapScene>();
-            mScene.AddListener((int)MapScene.SystemEvent.CHANGE_MAP, OnChangeMap);
-            mScene.AddListener((int)MapScene.SystemEvent.UPDATE_SKILL, OnUpdateSkill);
-            mScene.AddListener((int)MapScene.SystemEvent.SWITCH_JOB_EVENT, OnSwitchJob);
-            mScene.AddListener((int)MapScene.SystemEvent.STATUS_COMMING, LoadConfigJobPoint);
+            MapScene scene = GetScene<MapScene>();
+            scene.AddListener((int)MapScene.SystemEvent.CHANGE_MAP, OnChangeMap);
+            scene.AddListener((int)MapScene.SystemEvent.UPDATE_SKILL, OnUpdateSkill);
+            scene.AddListener((int)MapScene.SystemEvent.SWITCH_JOB_EVENT, OnSwitchJob);
+            scene.AddListener((int)MapScene.SystemEvent.STATUS_COMMING, LoadConfigJobPoint);
 
             //ได้รับ Event จาก Skill Chaing 
-            var mSkillChaing = GetPanel<SkillPanel>();
-            mSkillChaing.AddListener(EVENT_SKILL_PLUS, OnOpenSkillBoard);
-            mSkillChaing.AddListener(EVENT_SKILL_SELECT, OnSwitchJobEndLoadSkill);
-            mSkillChaing.AddListener(1, OnClosePanel);
+            var skillPanel = GetPanel<SkillPanel>();
+            skillPanel.AddListener(SkillPanel.EVENT_OPEN_SKILL_BOARD, OnOpenSkillBoard);
+            skillPanel.AddListener(SkillPanel.EVENT_END_LOAD_SKILLTREE, OnSwitchJobEndLoadSkill);
+            skillPanel.AddListener(EVENT_HIDE, OnClosePanel);
         }
         public override void Hide()
         {

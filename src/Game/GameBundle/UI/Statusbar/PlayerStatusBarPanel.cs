@@ -104,11 +104,11 @@ namespace Game.GameBundle.UI.Statusbar
 			mDataBindingBinder.Add<int, int> (() => mStatus.MaxExp, () => MaxExp, DataBindingFlag.ONE);
 			mDataBindingBinder.Add<int, int> (() => mStatus.Exp, () => Exp, DataBindingFlag.ONE);
 
-			var mf = GetScene<MapScene> ();
+			var scene = GetScene<MapScene> ();
 			// Selecting self slides the main block to MovePoint, and selecting a member slides it
 			// back to BackPoint, each over 0.2 seconds.
-			mf.AddListener (44, OnSelectSelf);
-			mf.AddListener (45, OnSelectMember);
+			scene.AddListener (44, OnSelectSelf);
+			scene.AddListener (45, OnSelectMember);
 			mButton.onClick.AddListener (OnClick);
 		}
 

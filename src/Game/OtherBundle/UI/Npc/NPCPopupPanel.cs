@@ -178,7 +178,7 @@ namespace Game.OtherBundle.UI.Npc
             mNextButtonBar.onClick.AddListener(OnNextButton);
             mNextButtonBarCutScene.onClick.AddListener(OnNextButtonCutscene);
             // Closing the popup through its own event also runs the exit cleanup.
-            mf.AddListener(EVENT_CLOSE_NPC_POPUP, OnWarpEnd);
+            mScene.AddListener(EVENT_CLOSE_NPC_POPUP, OnWarpEnd);
         }
 
 

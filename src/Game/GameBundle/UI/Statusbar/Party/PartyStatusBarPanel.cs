@@ -43,9 +43,9 @@ namespace Game.GameBundle.UI.Statusbar.Party
             panel.AddListener(EVENT_PARTY_STATUS, AddPartyMember);
             panel.AddListener(EVENT_PARTY_STATUS_UPDATE, RemovePartyMember);
 
-            mf = GetScene<MapScene>();
-            mf.AddListener(45, OnSelectParty);
-            mf.AddListener(44, ClearSelectParty2);
+            mScene = GetScene<MapScene>();
+            mScene.AddListener(45, OnSelectParty);
+            mScene.AddListener(44, ClearSelectParty2);
 
             var packetEvent = cPacket.GetPacketEvent();
             mPacketBinder = cPacket.CreateBinder();
