@@ -61,7 +61,7 @@ namespace Game.CasualBundle.UI.House
             mEquipBinder = new BaseGame.DataBindingBinder();
             mMockItems = new Dictionary<int, MockItem>();
 
-            mScene.AddListener(EVENT_CLICK_OK_BUTTON, OnChangeMapEnd);
+            mScene.AddListener(MapScene.EVENT_CHANGE_MAP_END, OnChangeMapEnd);
             GetPanel<MiniInventoryPanel>().AddListener(EVENT_SAVE, OnDragOut);
             GetPanel<HousePanel>().AddListener(EVENT_EQUIP_ITEM, OnSave);
             mHouseInvPanel = GetPanel<MiniInventoryPanel>();
@@ -113,7 +113,7 @@ namespace Game.CasualBundle.UI.House
             {
                 slot.Destroy();
             }
-            mScene.RemoveListener(EVENT_CLICK_OK_BUTTON, OnChangeMapEnd);
+            mScene.RemoveListener(MapScene.EVENT_CHANGE_MAP_END, OnChangeMapEnd);
             GetPanel<MiniInventoryPanel>().RemoveListener(EVENT_SAVE, OnDragOut);
             base.Destroy();
         }

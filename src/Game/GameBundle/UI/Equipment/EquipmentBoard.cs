@@ -145,7 +145,7 @@ namespace Game.GameBundle.UI.Equipment
 			mScrollbar.OnInitializePotentialDrag(Settings.EventSetting.Pointer);
 
 			mMiniInvPanel.AddListener(EVENT_SELECT, OnEquip);
-			GetPanel<InventoryBoard>().AddListener(21, OnEquip);
+			GetPanel<InventoryBoard>().AddListener(InventoryBoard.EVENT_EQUIP, OnEquip);
 
 			mStatus = mMap.GetPlayerStatus();
 			mStatusBinder = new DataBindingBinder();
@@ -228,7 +228,7 @@ namespace Game.GameBundle.UI.Equipment
 			mEquipmentPanel.RemoveListener(EVENT_DELETE_ITEM, OnHidePanel);
 
 			mMiniInvPanel.RemoveListener(EVENT_SELECT, OnEquip);
-			GetPanel<InventoryBoard>().RemoveListener(21, OnEquip);
+			GetPanel<InventoryBoard>().RemoveListener(InventoryBoard.EVENT_EQUIP, OnEquip);
 
 			if (mPlayerImage != null)
 			{
@@ -449,8 +449,8 @@ namespace Game.GameBundle.UI.Equipment
 				return;
 
 			int index = mMiniInvPanel.GetIndex(slot);
-			// A slot of InventoryBoard (its event 21) is looked up in that board's own iterator.
-			if (evt == 21)
+			// A slot of InventoryBoard (its EVENT_EQUIP) is looked up in that board's own iterator.
+			if (evt == InventoryBoard.EVENT_EQUIP)
 			{
 				var iterator = GetPanel<InventoryBoard>().GetInventoryIterator(slot.Index);
 				index = iterator != null ? iterator.Index : -1;

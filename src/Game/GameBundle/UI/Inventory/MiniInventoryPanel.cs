@@ -326,10 +326,10 @@ namespace Game.GameBundle.UI.Inventory
 			mSlotSize = new int[2];
 
 			mScrollbar.OnInitializePotentialDrag(Settings.EventSetting.Pointer);
-			mScene.AddListener(EVENT_HOUSE_PLANT_ITEM, OnChangeMapEnd);
-			mScene.AddListener(EVENT_DOUBLE_TAP, OnAddItem);
-			mScene.AddListener(EVENT_END_DRAG, OnDeleteItem);
-			mScene.AddListener(19, OnUpdateSize);
+			mScene.AddListener(MapScene.EVENT_CHANGE_MAP_END, OnChangeMapEnd);
+			mScene.AddListener(MapScene.EVENT_INVENTORY_ADD, OnAddItem);
+			mScene.AddListener(MapScene.EVENT_INVENTORY_DELETE, OnDeleteItem);
+			mScene.AddListener(MapScene.EVENT_INVENTORY_SIZE, OnUpdateSize);
 
 			mInventoryBoard.AddListener(10, OnUpdateNotification);
 			mDropButton.onClick.AddListener(OnDropButton);
@@ -373,10 +373,10 @@ namespace Game.GameBundle.UI.Inventory
 		{
 			mSlotManager.Clear(true);
 			mTabManager.Clear(true);
-			mScene.RemoveListener(EVENT_HOUSE_PLANT_ITEM, OnChangeMapEnd);
-			mScene.RemoveListener(EVENT_DOUBLE_TAP, OnAddItem);
-			mScene.RemoveListener(EVENT_END_DRAG, OnDeleteItem);
-			mScene.RemoveListener(19, OnUpdateSize);
+			mScene.RemoveListener(MapScene.EVENT_CHANGE_MAP_END, OnChangeMapEnd);
+			mScene.RemoveListener(MapScene.EVENT_INVENTORY_ADD, OnAddItem);
+			mScene.RemoveListener(MapScene.EVENT_INVENTORY_DELETE, OnDeleteItem);
+			mScene.RemoveListener(MapScene.EVENT_INVENTORY_SIZE, OnUpdateSize);
 
 			mEquipmentPanel.RemoveListener(1, OnHidePanel);
 			mInventoryBoard.RemoveListener(10, OnUpdateNotification);

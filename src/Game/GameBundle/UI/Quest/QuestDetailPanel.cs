@@ -79,12 +79,12 @@ namespace Game.GameBundle.UI.Quest
             // The map scene is cached once here, and the button handlers use it to play sounds.
             mMap = GetScene<Scene.MapScene>();              //เรียกใช้ GetScene เก็บไว้ใน mMap
 
-            // The numbers 21, 22, 23 and 29 are event ids on mScene, not line numbers. Destroy removes
-            // all four.
-            mScene.AddListener(23, OnQuestUpdate);              //เพิ่ม Evenet Qeust Update บรรทัด 23
-            mScene.AddListener(22, OnQuestDelete);              //เพิ่ม Evenet Qeust Delete บรรทัด 22
-            mScene.AddListener(21, OnQuestConfirm);             //เพิ่ม Evenet Qeust Accept บรรทัด 21
-            mScene.AddListener(29, OnQuestComplete);           //เพิ่ม Evenet Qeust Compelt บรรทัด 29
+            // The map scene's quest events (the Thai notes' numbers are these event ids, not line
+            // numbers). Destroy removes all four.
+            mScene.AddListener(Scene.MapScene.EVENT_QUEST_UPDATE, OnQuestUpdate);              //เพิ่ม Evenet Qeust Update บรรทัด 23
+            mScene.AddListener(Scene.MapScene.EVENT_QUEST_DELETE, OnQuestDelete);              //เพิ่ม Evenet Qeust Delete บรรทัด 22
+            mScene.AddListener(Scene.MapScene.EVENT_QUEST_ADD, OnQuestConfirm);             //เพิ่ม Evenet Qeust Accept บรรทัด 21
+            mScene.AddListener(Scene.MapScene.EVENT_QUEST_COMPLETE, OnQuestComplete);           //เพิ่ม Evenet Qeust Compelt บรรทัด 29
 
             // The scrollbar is primed with the shared pointer event so that dragging starts
             // without waiting for a drag threshold.
@@ -564,10 +564,10 @@ namespace Game.GameBundle.UI.Quest
         {
             mScene.RemoveListener(EVENT_QUEST_UPDATE, OnSelect);
             mScene.RemoveListener(EVENT_CLOSE_QUEST, OnDeSelect);
-            mScene.RemoveListener(23, OnQuestUpdate);
-            mScene.RemoveListener(22, OnQuestDelete);
-            mScene.RemoveListener(21, OnQuestConfirm);
-            mScene.RemoveListener(29, OnQuestComplete);
+            mScene.RemoveListener(Scene.MapScene.EVENT_QUEST_UPDATE, OnQuestUpdate);
+            mScene.RemoveListener(Scene.MapScene.EVENT_QUEST_DELETE, OnQuestDelete);
+            mScene.RemoveListener(Scene.MapScene.EVENT_QUEST_ADD, OnQuestConfirm);
+            mScene.RemoveListener(Scene.MapScene.EVENT_QUEST_COMPLETE, OnQuestComplete);
             QuestMissionPanel q = GetPanel<QuestMissionPanel>();
             q.RemoveListener(EVENT_QUEST_UPDATE, OnSelect);
             q.RemoveListener(EVENT_CLOSE_QUEST, OnDeSelect);

@@ -172,9 +172,9 @@ namespace Game.GameBundle.UI.Shortcut
 		{
 			// The map-change and load events drive the update loop: slot checks are suspended
 			// while a map changes and restarted once it has loaded.
-			mScene.AddListener(EVENT_CAST_OR_CANCEL, OnChangeMapEnd);
-			mScene.AddListener(EVENT_USE_SKILL, OnChangeMapBegin);
-			mScene.AddListener(EVENT_ATTACK, OnLoadMapEnd);
+			mScene.AddListener(MapScene.EVENT_CHANGE_MAP_END, OnChangeMapEnd);
+			mScene.AddListener(MapScene.EVENT_CHANGE_MAP_BEGIN, OnChangeMapBegin);
+			mScene.AddListener(MapScene.EVENT_LOAD_MAP_END, OnLoadMapEnd);
 
 			mDataBindingBinder.Add<float, float>(() => mDashCooldown.CooldownTime, () => DashCooldown, DataBindingFlag.ONE);
 			mDataBindingBinder.Add<float, float>(() => mDashCooldown.CooldownRate, () => DashCooldownRate, DataBindingFlag.ONE);
@@ -182,9 +182,9 @@ namespace Game.GameBundle.UI.Shortcut
 
 		public override void Destroy()
 		{
-			mScene.RemoveListener(EVENT_CAST_OR_CANCEL, OnChangeMapEnd);
-			mScene.RemoveListener(EVENT_USE_SKILL, OnChangeMapBegin);
-			mScene.RemoveListener(EVENT_ATTACK, OnLoadMapEnd);
+			mScene.RemoveListener(MapScene.EVENT_CHANGE_MAP_END, OnChangeMapEnd);
+			mScene.RemoveListener(MapScene.EVENT_CHANGE_MAP_BEGIN, OnChangeMapBegin);
+			mScene.RemoveListener(MapScene.EVENT_LOAD_MAP_END, OnLoadMapEnd);
 			RemoveOnUpdate(OnUpdate);
 
 			mDataBindingBinder.Clear();

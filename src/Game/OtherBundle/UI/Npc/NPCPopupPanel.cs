@@ -177,8 +177,8 @@ namespace Game.OtherBundle.UI.Npc
             mSkipButton.onClick.AddListener(OnSkipButton);
             mNextButtonBar.onClick.AddListener(OnNextButton);
             mNextButtonBarCutScene.onClick.AddListener(OnNextButtonCutscene);
-            // Closing the popup through its own event also runs the exit cleanup.
-            mScene.AddListener(EVENT_CLOSE_NPC_POPUP, OnWarpEnd);
+            // A map load, the end of a warp, also runs the exit cleanup.
+            mScene.AddListener(MapScene.EVENT_LOAD_MAP, OnWarpEnd);
         }
 
 
