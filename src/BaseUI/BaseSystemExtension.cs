@@ -58,7 +58,7 @@ namespace BaseUI
 				// are skipped.
 				if (field.FieldType.BaseType == typeof(BaseUIPanel))
 				{
-					BaseUIPanel panel = (BaseUIPanel)mScene.GetPanel<BaseUIPanel>(field.FieldType.Name);
+					BaseUIPanel panel = mScene.GetPanel<BaseUIPanel>(field.FieldType.Name);
 					field.SetValue(this, panel);
 				}
 			}
@@ -70,7 +70,7 @@ namespace BaseUI
 				{
 					if (field.FieldType.BaseType == typeof(BaseUIPanel))
 					{
-						BaseUIPanel panel = (BaseUIPanel)mScene.GetPanel<BaseUIPanel>(field.FieldType.Name);
+						BaseUIPanel panel = mScene.GetPanel<BaseUIPanel>(field.FieldType.Name);
 						field.SetValue(pair.Value, panel);
 					}
 				}

@@ -158,7 +158,7 @@ namespace Libraries
 			int numerator = longest >> 1;
 
 			for (int i = 0; i <= longest; i++) { 
-				points.Add (new Vector2 ((int)x, (int)y));
+				points.Add (new Vector2 (x, y));
 				numerator += shortest;
 				// Once the accumulated minor-axis error reaches longest, a diagonal step is taken
 				// and the error is reduced; otherwise only the main axis moves.

@@ -300,7 +300,7 @@ namespace Game.GameBundle.Controller
 		public void EquipmentDetail(int detailId, PlayerEquipmentType type)
 		{
 			Reqeust(PacketCommand.EQUIPMENT_DETAIL, 5);
-			mSend.WriteInt32((int)detailId);
+			mSend.WriteInt32(detailId);
 			mSend.WriteByte((byte)type);
 		}
 		/////////////
@@ -309,7 +309,7 @@ namespace Game.GameBundle.Controller
 		public void ItemDetail(int detailId)
 		{
 			Reqeust(PacketCommand.EQUIPMENT_DETAIL, 4);
-			mSend.WriteInt32((int)detailId);
+			mSend.WriteInt32(detailId);
 		}
 		//////////////
 		// INVENTORY //
@@ -317,7 +317,7 @@ namespace Game.GameBundle.Controller
 		public void InventoryDetail(int detailId, InventoryType type, int index)
 		{
 			Reqeust(PacketCommand.INVENTORY_DETAIL, 7);
-			mSend.WriteInt32((int)detailId);
+			mSend.WriteInt32(detailId);
 			mSend.WriteByte((byte)type);
 			mSend.WriteInt16((short)index);
 		}
@@ -421,7 +421,7 @@ namespace Game.GameBundle.Controller
 		public void GroupMember(int loadId, GroupType type)
 		{
 			Reqeust(PacketCommand.GROUP_MEMBER, 5);
-			mSend.WriteInt32((int)loadId);
+			mSend.WriteInt32(loadId);
 			mSend.WriteByte((byte)type);
 		}
 		public void GroupInvite(GroupType type, string name)
@@ -456,7 +456,7 @@ namespace Game.GameBundle.Controller
 		public void StatusDetail(int loadId, int id)
 		{
 			Reqeust(PacketCommand.STATUS_DETAIL, 8);
-			mSend.WriteInt32((int)loadId);
+			mSend.WriteInt32(loadId);
 			mSend.WriteInt32((int)id);
 		}
 		////////////
@@ -978,7 +978,7 @@ namespace Game.GameBundle.Controller
 		public void TradeItemDetail(int detailId, bool isOwn, int index)
 		{
 			Reqeust(PacketCommand.TRADE_ITEM_DETAIL, 6);
-			mSend.WriteInt32((int)detailId);
+			mSend.WriteInt32(detailId);
 			mSend.WriteBool(isOwn);
 			mSend.WriteByte((byte)index);
 		}
@@ -987,7 +987,7 @@ namespace Game.GameBundle.Controller
 		/////////////
 		public void MiniMapSpawn(string mapName)
 		{
-			byte[] mapNName = Encoding.UTF8.GetBytes((string)mapName);
+			byte[] mapNName = Encoding.UTF8.GetBytes(mapName);
 			// 2 = Int16 name length ahead of the name bytes. An outer Int16 size field is written
 			// in front of it as well.
 			int size = 2 + mapNName.Length;
@@ -1002,7 +1002,7 @@ namespace Game.GameBundle.Controller
 		}
 		public void MapIconSpawn(string mapName)
 		{
-			byte[] nextMap = Encoding.UTF8.GetBytes((string)mapName);
+			byte[] nextMap = Encoding.UTF8.GetBytes(mapName);
 			int size = 2 + nextMap.Length;
 			Reqeust(PacketCommand.MAPICON_SPAWN, 2 + size);
 			mSend.WriteInt16((short)size);

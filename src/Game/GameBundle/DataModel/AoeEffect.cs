@@ -212,7 +212,7 @@ namespace Game.GameBundle.DataModel
 			mObject = IsoMapForCloudWalker.updateDangerAreaFX (this.mPosition, this.mTile.Height, this.mObject, newAngle, this.DangerAreaMaterial, this.FrameDangerAreaMaterial, mMapTile, pointList, pointOfLines, upHigh, downHigh, daType);
 			WaveMovingComponent wave = (mObject.GetComponent<WaveMovingComponent> ());
 			// Speed is one per cast duration in seconds, for example 500 ms gives 2.
-			wave.speed = 1 / ((float)mCastTime / 1000);
+			wave.speed = 1 / (mCastTime / 1000);
 		}
 
 		public override void Destroy ()
@@ -269,7 +269,7 @@ namespace Game.GameBundle.DataModel
 
 			mObject = IsoMapForCloudWalker.updateDangerAreaFX (this.mPosition, this.mTile.Height, this.mObject, newAngle, this.DangerAreaMaterial, this.FrameDangerAreaMaterial, mMap.MapTile, pointList, pointLine, daUp, daDown, daType);
 			WaveMovingComponent wave = (mObject.GetComponent<WaveMovingComponent> ());
-			wave.speed = 1 / ((float)mCastTime / 1000);
+			wave.speed = 1 / (mCastTime / 1000);
 
 
 		}

@@ -903,7 +903,7 @@ namespace Game.GameBundle.UI.Inventory
 				InventoryManager manager = this.GetScene<MapScene>().GetInventoryManager();
 				ItemInventory itemInv = manager.GetItem(inventoryType, index);
 
-				this.GetPanel<InventoryPanel>().UpdateNumberCount ((InventoryType) inventoryType, itemInv.Type,-1);
+				this.GetPanel<InventoryPanel>().UpdateNumberCount (inventoryType, itemInv.Type,-1);
 
 				Service.SystemResource.Instance.SetConfig(st.CharId+"_inventory_" + index, slot.ItemId);
 				Service.SystemResource.Instance.SaveConfig();

@@ -81,7 +81,7 @@ namespace Game.GameBundle.UI.Party
             playerListPanel.AddListener(10, AddMember);
             playerListPanel.AddListener(11, RemoveMember);
 
-            PartyStatusBarPanel partyPanel = (PartyStatusBarPanel)this.GetPanel<PartyStatusBarPanel>();
+            PartyStatusBarPanel partyPanel = this.GetPanel<PartyStatusBarPanel>();
             partyPanel.AddListener(10, OnPartyStatus);
             partyPanel.AddListener(11, OnPartyStatusUpdate);
 
@@ -109,7 +109,7 @@ namespace Game.GameBundle.UI.Party
             playerListPanel.RemoveListener(10, AddMember);
             playerListPanel.RemoveListener(11, RemoveMember);
 
-            PartyStatusBarPanel partyPanel = (PartyStatusBarPanel)this.GetPanel<PartyStatusBarPanel>();
+            PartyStatusBarPanel partyPanel = this.GetPanel<PartyStatusBarPanel>();
             partyPanel.RemoveListener(10, OnPartyStatus);
             partyPanel.RemoveListener(11, OnPartyStatusUpdate);
 

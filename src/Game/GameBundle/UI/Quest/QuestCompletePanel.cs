@@ -139,7 +139,7 @@ namespace Game.GameBundle.UI.Quest {
     }
 
     public override void Destroy() {
-      ((IListener)mChar).RemoveListener((int)UIEvent.QUEST_COMPLETE, OnQuestComplete);
+      mChar.RemoveListener((int)UIEvent.QUEST_COMPLETE, OnQuestComplete);
 
       base.Destroy();
     }

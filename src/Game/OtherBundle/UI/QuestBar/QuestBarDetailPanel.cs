@@ -411,10 +411,10 @@ namespace Game.OtherBundle.UI.QuestBar {
         }
 
 		public override void Destroy() {
-			((IListener)mScene).RemoveListener(QuestBarMissionPanel.EVENT_SELECT_QUESTBAR, OnSelect);
-			((IListener)mScene).RemoveListener(QuestBarMissionPanel.EVENT_DESELECT_QUESTBAR, OnDeSelect);
-			((IListener)mScene).RemoveListener(QuestBarMissionPanel.EVENT_SELECT_QUESTBAR, OnSelect);
-			((IListener)mScene).RemoveListener(QuestBarMissionPanel.EVENT_DESELECT_QUESTBAR, OnDeSelect);
+			mScene.RemoveListener(QuestBarMissionPanel.EVENT_SELECT_QUESTBAR, OnSelect);
+			mScene.RemoveListener(QuestBarMissionPanel.EVENT_DESELECT_QUESTBAR, OnDeSelect);
+			mScene.RemoveListener(QuestBarMissionPanel.EVENT_SELECT_QUESTBAR, OnSelect);
+			mScene.RemoveListener(QuestBarMissionPanel.EVENT_DESELECT_QUESTBAR, OnDeSelect);
 			mObjectiveList.Clear();
 			mDataBinder.Clear();
 			base.Destroy();

@@ -268,7 +268,7 @@ namespace Game.OtherBundle.UI.Shop
                 }
 
                 mAmount = 1;
-                mAmountValue.text = ((int)mAmount).ToString();
+                mAmountValue.text = mAmount.ToString();
 
                 mIsStackable = mCurrentSlot.IsStackable;
 
@@ -282,7 +282,7 @@ namespace Game.OtherBundle.UI.Shop
                 mMoneyType = MoneyType.GOLD;
 
                 mAmount = 1;
-                mAmountValue.text = ((int)mAmount).ToString();
+                mAmountValue.text = mAmount.ToString();
 
                 // For a sale the price comes from the server. Until OnShopSellOpen answers, mPrice
                 // stays 0 and mIsReady stays false.
