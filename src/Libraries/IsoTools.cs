@@ -244,8 +244,7 @@ namespace Libraries
 		public static List<Vector2> CreateFrontEllispeCircle (float posWithNoHeightX, float posWithNoHeightY, float ellispeAngle, float range, float radius, float scopeDegree, bool isReverse, float width, float height, float degreePerPoint)
 		{
 			List<Vector2> IsoPoints = new List<Vector2> ();
-			List<Vector2> result = CreateFrontEllispeCircle (posWithNoHeightX, posWithNoHeightY, ellispeAngle, range, radius, scopeDegree, isReverse, width, height, degreePerPoint, out IsoPoints);
-			return result;
+			return CreateFrontEllispeCircle (posWithNoHeightX, posWithNoHeightY, ellispeAngle, range, radius, scopeDegree, isReverse, width, height, degreePerPoint, out IsoPoints);
 		}
 		/// <summary>
 		/// Builds a fan: the first point is the arc centre fp, then ds + 1 points on the ellipse
@@ -317,8 +316,7 @@ namespace Libraries
 		public static List<Vector2> CreateFrontSquare (float posWithNoHeightX, float posWithNoHeightY, float ellispeAngle, float range, float scope, float insideWidth, float outsideWidth, float width, float height)
 		{
 			List<Vector2> IsoPoints = new List<Vector2> ();
-			List<Vector2> result = CreateFrontSquare (posWithNoHeightX, posWithNoHeightY, ellispeAngle, range, scope, insideWidth, outsideWidth, width, height, out IsoPoints);
-			return result;
+			return CreateFrontSquare (posWithNoHeightX, posWithNoHeightY, ellispeAngle, range, scope, insideWidth, outsideWidth, width, height, out IsoPoints);
 		}
 		public static List<Vector2> CreateFrontSquare (float posWithNoHeightX, float posWithNoHeightY, float ellispeAngle, float range, float scope, float insideWidth, float outsideWidth, float width, float height, out List<Vector2> IsoPoints)
 		{

@@ -41,8 +41,7 @@ namespace Game.GameBundle
 
 		public void Run()
 		{
-			var game = GetController <GameController>();
-			game.Run();
+			GetController <GameController>().Run();
 		}
 	}
 }

@@ -205,8 +205,7 @@ namespace Game.GameBundle.Scene
 		private void ChangeNameColor(Player ply)
 		{
 			CommunityPlayerListPanel partyPanel = GetPanel<CommunityPlayerListPanel>();
-			bool chkParty=partyPanel.FindPlayer(GroupType.PARTY, ply.Id);
-			if(chkParty)
+			if(partyPanel.FindPlayer(GroupType.PARTY, ply.Id))
 			{
 				ply.Info.NameColor(GroupType.PARTY);
 			}

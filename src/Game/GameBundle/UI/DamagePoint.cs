@@ -176,8 +176,7 @@ namespace Game.GameBundle.UI
             // to 1500 ms.
             double t = mTimer * 1000;
             double T = 1500;
-            double TS = 0;
-            TS = 300;
+            double TS = 300;
 
             // The final size is twice fontSize, so a normal hit settles at 36.
             mDamage.fontSize = (int)(fontSize * (t <= TS ? easing(1 - (TS - t) / TS, 0, 1.3, 2.4, 1.7, 1.4, 1) : 1)*2);

@@ -457,8 +457,7 @@ namespace Game.GameBundle.UI.Equipment
 				mJobIcon.sprite = Service.UIResource.Instance.GetJobIcon(value);
 				// The job label is the enum name in upper case, so renaming a JobID member changes
 				// the text shown.
-				string title = value.ToString().ToUpper();
-				mJobName.text = title;
+				mJobName.text = value.ToString().ToUpper();
 			}
 		}
 		//-- [Main Status] --//

@@ -170,8 +170,7 @@ namespace Game.GameBundle.UI.Quest {
         public bool QuestComplete {
             get { return success; }
             set {
-                var obj = mCheckmark.gameObject;
-                obj.SetActive(value);
+                mCheckmark.gameObject.SetActive(value);
                 success = value;
             }
         }

@@ -77,9 +77,7 @@ namespace Game.GameBundle.UI.Quest
         private void OnNonQuest(int evt, object[] arguments)
         {
             var count = (int)arguments[0];
-            // The flag is true only when the count is exactly 0, despite its name.
-            var hasQuest = (count == 0) ? true : false;
-            mNoQuest.gameObject.SetActive(hasQuest);
+            mNoQuest.gameObject.SetActive(count == 0);
         }
 
         // ฟังก์ชั่นที่ใช้เรียกใช้ เมื่อกดหรือกำหนดตัวเลือก
