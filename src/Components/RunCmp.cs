@@ -33,7 +33,7 @@ namespace Components
             if (Input.GetKeyDown(KeyCode.A)) mIsLeft = true;
             else if (Input.GetKeyUp(KeyCode.A)) mIsLeft = false;
 
-            bool Is = true;
+            bool moving = true;
 
             // Diagonal pairs are checked first. Opposite keys held together resolve to whichever
             // branch comes first.
@@ -78,10 +78,10 @@ namespace Components
                 mEndPoint.y = 0;
             }
             else
-                Is = false;
+                moving = false;
 
             // With no key held, the velocity is left as it was and is not zeroed.
-            if (Is)
+            if (moving)
             {
                 rb.velocity = mEndPoint;
             }

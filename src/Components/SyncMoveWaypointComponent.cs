@@ -174,10 +174,10 @@ namespace Components
                 case ActionType.IDLE:
                     if (mWaypointList == null) return;
                     int Count = mWaypointList.Count == 0?1:mWaypointList.Count;
-                    float mfull = 15f;
+                    float backlogDivisor = 15f;
                     // A backlog speeds movement up by count/15. For example, 6 queued gives 1.4×.
                     // Fewer than 2 queued runs at normal speed.
-                    float speed = 1+ ((float)Count / mfull);
+                    float speed = 1+ (Count / backlogDivisor);
                     speed = (mWaypointList.Count < 2) ? 1 : speed; 
                     mTimer += Time.deltaTime * speed;
                     mUnit.Position = Vector3.Lerp(mStartPoint, mEndPoint, mTimer / mTime);

@@ -164,12 +164,12 @@ namespace Game.CasualBundle.Components
          {        
 			if (checkMoveMap(mover) == false && up && !isMouseOverUI)
 			{
-				List<BaseCasualUnit> sterAll = GetOverlapColliders(map, new UnitType[] { UnitType.FURNITURE }).Cast<BaseCasualUnit>().ToList();
-				if (sterAll.Count == 1) {
-					Dispatch (EVENT_SELECT_A_PLACED_FURNITURE, new object[] { sterAll [0] });
+				List<BaseCasualUnit> placedFurnitures = GetOverlapColliders(map, new UnitType[] { UnitType.FURNITURE }).Cast<BaseCasualUnit>().ToList();
+				if (placedFurnitures.Count == 1) {
+					Dispatch (EVENT_SELECT_A_PLACED_FURNITURE, new object[] { placedFurnitures [0] });
 				} 
-				else if (sterAll.Count > 1) {
-					Dispatch (EVENT_SELECT_PLACED_FURNITURES, new object[] { sterAll });
+				else if (placedFurnitures.Count > 1) {
+					Dispatch (EVENT_SELECT_PLACED_FURNITURES, new object[] { placedFurnitures });
 				}
 			}
 		

@@ -177,8 +177,8 @@ namespace Game.GameBundle.UI
             var mStatus = GetScene<MapScene>().GetPlayerStatus();
             mMap = GetScene<MapScene>();
             
-            var mInventoryBoard = GetPanel<Inventory.InventoryPanel>();
-            mInventoryBoard.AddListener(EVENT_DESELECT_MAIN_MENU, OnInventoryAlertCount);
+            var inventoryPanel = GetPanel<Inventory.InventoryPanel>();
+            inventoryPanel.AddListener(EVENT_DESELECT_MAIN_MENU, OnInventoryAlertCount);
 
             var mSkillBoard = GetPanel<Skill.SkillBoard>();
             mSkillBoard.AddListener((int)SkillBoard.Event.AlertNotification, OnSkillAlertNotification);
@@ -186,8 +186,8 @@ namespace Game.GameBundle.UI
             // through as given.
             mDataBinding.Add(() => mStatus.JobPoint, () => mSkillBoard.SkillPoint, DataBindingFlag.ONE);
 
-            var mQuestBoard = GetPanel<Quest.QuestPanel>();
-            mQuestBoard.AddListener((int)Quest.QuestPanel.Event.ChangeQuestState, OnQuestAlertCount);
+            var questPanel = GetPanel<Quest.QuestPanel>();
+            questPanel.AddListener((int)Quest.QuestPanel.Event.ChangeQuestState, OnQuestAlertCount);
 
             // The switch button shows or hides the whole menu bar. Turning it on closes the chat
             // panel and opens the first menu. Turning it off closes the current menu before

@@ -290,8 +290,8 @@ namespace Game.OtherBundle.UI.Npc
             // cache.
             var asset = SystemResource.Instance.LoadAssetBundle("npc_image/" + viewId);
 
-            var assetd = new NPCImage();
-            assetd.Action = new Sprite[IMAGE_ACTION_SIZE - 1];
+            var npcImage = new NPCImage();
+            npcImage.Action = new Sprite[IMAGE_ACTION_SIZE - 1];
             // Loading stops at the first missing sprite, so the later slots stay null; Reset
             // relies on this and stops at the first null.
             for (int i = 1; i < IMAGE_ACTION_SIZE; i++)
@@ -299,18 +299,18 @@ namespace Game.OtherBundle.UI.Npc
                 var image = asset.LoadAsset<Sprite>("a" + i);
                 if (image == null)
                     break;
-                assetd.Action[i - 1] = image;
+                npcImage.Action[i - 1] = image;
             }
-            assetd.Eye = new Sprite[IMAGE_EYE_SIZE - 1];
+            npcImage.Eye = new Sprite[IMAGE_EYE_SIZE - 1];
             for (int i = 1; i < IMAGE_EYE_SIZE; i++)
             {
                 var image = asset.LoadAsset<Sprite>("e" + i);
                 if (image == null)
                     break;
-                assetd.Eye[i - 1] = image;
+                npcImage.Eye[i - 1] = image;
             }
             // The cache entry is filled even when some sprites are missing.
-            mNPCImageList[viewId] = assetd;
+            mNPCImageList[viewId] = npcImage;
 
             SystemResource.Instance.FreeAssetBundle(asset);
         }

@@ -243,7 +243,7 @@ namespace Game.OtherBundle.UI.Stall
             MiniInventoryPanel invPanel = GetPanel<MiniInventoryPanel>();
             invPanel.Refresh();
 
-            // Mended: the mini inventory has a slot per item of the tab (at least 9), not one per
+            // The mini inventory has a slot per item of the tab (at least 9), not one per
             // bag slot, so the walk stops after the tab's last item.
             for (int i = 0; i < mInvSize && invPanel.GetInventoryIterator(i) != null; i++)
             {

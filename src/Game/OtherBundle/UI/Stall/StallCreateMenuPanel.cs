@@ -89,8 +89,8 @@ namespace Game.OtherBundle.UI.Stall
                 if (item.IsActive())
                     item.SetInactive();
             }
-            // The remembered menu goes back to TICKET, with every slot toggled off; the menu hides
-            // (mended: it never did, so its EVENT_HIDE never brought the map back).
+            // The remembered menu goes back to TICKET, with every slot toggled off; the menu hides,
+            // so its EVENT_HIDE brings the map back.
             mCurrentMenu = StallCreateMenu.TICKET;
             Hide();
         }
