@@ -99,12 +99,9 @@ namespace Game.Tests
             Assert.Equal(1, Amount(2));
         }
     
-        [Fact]
-        public void AnAnimalFromTheLivestockBagGoesIntoAStable()
+        /// <summary>Walks into the yard, leaves decorating and opens the mammal farm's stables with the livestock bag.</summary>
+        static void OpenTheStablesWithTheLivestockBag()
         {
-            // the character owns a calf (ItemType PET, LiveStockType MAMMAL) and hay (PET_ITEM, FEED)
-            EnterWorld("farm@example.com", "Farmer", new GameServer.Item { Index = 10, ItemId = 9, Type = 9, SubType = 0, Amount = 1 },
-                new GameServer.Item { Index = 11, ItemId = 10, Type = 10, SubType = 4, Amount = 2 });
             WalkIntoTheYard();
             Click("UI/DecoratePanel(Clone)/CloseButton");
             WaitForScreen("OpenFarmPanel(Clone)");
@@ -112,6 +109,15 @@ namespace Game.Tests
             WaitForScreen("MammalFarmPanel(Clone)");
             Click("UI/MammalFarmPanel(Clone)/Panel/AButton");
             WaitForScreen("LiveStockInventoryPanel(Clone)");
+        }
+
+        [Fact]
+        public void AnAnimalFromTheLivestockBagGoesIntoAStable()
+        {
+            // the character owns a calf (ItemType PET, LiveStockType MAMMAL) and hay (PET_ITEM, FEED)
+            EnterWorld("farm@example.com", "Farmer", new GameServer.Item { Index = 10, ItemId = 9, Type = 9, SubType = 0, Amount = 1 },
+                new GameServer.Item { Index = 11, ItemId = 10, Type = 10, SubType = 4, Amount = 2 });
+            OpenTheStablesWithTheLivestockBag();
             EngineHost.Drag("UI/LiveStockInventoryPanel(Clone)/SlotList/Container/InventorySlot(Clone)", "UI/LiveStockPanel(Clone)/Stables/Container/ItemtypeSlot(Clone)");
             Wait(0.5f);
             Assert.Contains("ItemIcon <calf>", Screen);
@@ -134,13 +140,7 @@ namespace Game.Tests
             Click("UI/ChannelCharacterInfoPanel(Clone)/PlayButton");
             PassIntro();
             WaitFor(() => Map?.GetPlayer() != null && EngineHost.Find("UILoading/LoadingPanel(Clone)")?.activeInHierarchy != true, 30f, "the player in the world");
-            WalkIntoTheYard();
-            Click("UI/DecoratePanel(Clone)/CloseButton");
-            WaitForScreen("OpenFarmPanel(Clone)");
-            Click("UI/OpenFarmPanel(Clone)/Toggle");
-            WaitForScreen("MammalFarmPanel(Clone)");
-            Click("UI/MammalFarmPanel(Clone)/Panel/AButton");
-            WaitForScreen("LiveStockInventoryPanel(Clone)");
+            OpenTheStablesWithTheLivestockBag();
             WaitForScreen("Min \"33\"", 5f);
         }
     }
