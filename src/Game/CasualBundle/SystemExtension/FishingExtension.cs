@@ -61,7 +61,7 @@ namespace Game.CasualBundle.SystemExtension {
             mFishingPanel.AddListener(12, (evt, args) => {
                 GetPanel<JoyPanel>().Show();
             });
-            mScene.AddListener(15, OnPlayerSpawn);
+            mScene.AddListener(MapScene.EVENT_PLAYER_SPAWN, OnPlayerSpawn);
             mRnd = new System.Random();
             
         }

@@ -46,11 +46,11 @@ namespace Game.GameBundle.UI
         public override void Init(object[] arguments)
         {
             this.mMapScene = this.GetScene<Game.GameBundle.Scene.MapScene>();
-            // Event 37 carries a JobID in arguments[0]; event 12 carries the loaded MapWorld in
-            // arguments[0].
-            this.mMapScene.AddListener(37, new ListenerCallback(this.OnAnnouncementSwitchJob));
-            this.mMapScene.AddListener(AnnouncementPanel.EVENT_NPC_TALK, new ListenerCallback(this.OnLoadMapBegin));
-            this.mMapScene.AddListener(12, new ListenerCallback(this.OnLoadMapEnd));
+            // MapScene.EVENT_SWITCH_JOB carries a JobID in arguments[0]; MapScene.EVENT_LOAD_MAP_END
+            // carries the loaded MapWorld in arguments[0].
+            this.mMapScene.AddListener(MapScene.EVENT_SWITCH_JOB, new ListenerCallback(this.OnAnnouncementSwitchJob));
+            this.mMapScene.AddListener(MapScene.EVENT_LOAD_MAP_BEGIN, new ListenerCallback(this.OnLoadMapBegin));
+            this.mMapScene.AddListener(MapScene.EVENT_LOAD_MAP_END, new ListenerCallback(this.OnLoadMapEnd));
             this.mTick = 0f;
         }     
 

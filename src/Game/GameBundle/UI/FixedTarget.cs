@@ -30,14 +30,14 @@ namespace Game.GameBundle.UI {
       MapScene scene = GetScene<MapScene>();
       // Must stay paired with the RemoveListener calls in Destroy, with the same event numbers and
       // handlers.
-      scene.AddListener(42, OnCheckTarget);
-      scene.AddListener(41, OnNonTarget);
+      scene.AddListener(MapScene.EVENT_CHECK_TARGET, OnCheckTarget);
+      scene.AddListener(MapScene.EVENT_NO_TARGET, OnNonTarget);
     }
 
     public override void Destroy() {
       MapScene scene = GetScene<MapScene>();
-      scene.RemoveListener(42, OnCheckTarget);
-      scene.RemoveListener(41, OnNonTarget);
+      scene.RemoveListener(MapScene.EVENT_CHECK_TARGET, OnCheckTarget);
+      scene.RemoveListener(MapScene.EVENT_NO_TARGET, OnNonTarget);
       base.Destroy();
     }
 

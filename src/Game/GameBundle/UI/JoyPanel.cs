@@ -61,9 +61,9 @@ using Game.GameBundle.DataModel.Player;
 
         public override void Init(object[] arguments)
         {
-            mScene.AddListener(34, OnWarp);
-            mScene.AddListener(15, OnPlayerSpawn);
-            mScene.AddListener(16, OnPlayerUnSpawn);
+            mScene.AddListener(MapScene.EVENT_WARP, OnWarp);
+            mScene.AddListener(MapScene.EVENT_PLAYER_SPAWN, OnPlayerSpawn);
+            mScene.AddListener(MapScene.EVENT_PLAYER_UNSPAWN, OnPlayerUnSpawn);
             mMapScene = GetScene<MapScene>();
         }
 

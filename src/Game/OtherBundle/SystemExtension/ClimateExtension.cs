@@ -21,7 +21,7 @@ namespace Game.OtherBundle.SystemExtension {
             mPacketBinder = cPacket.CreateBinder();
             mPacketBinder.Add < System.Action < Game.OtherBundle.DataModel.MapClimate > > ("MapClimateStart", packetEvent.MapClimateStart, OnMapClimateStart);
             mPacketBinder.Add < System.Action > ("MapClimateStop", packetEvent.MapClimateStop, OnMapClimateStop);
-            mScene.AddListener(11, OnLoadMap);
+            mScene.AddListener(Game.GameBundle.Scene.MapScene.EVENT_LOAD_MAP, OnLoadMap);
             AddOnUpdate(OnUpdate);
         }
         private void OnLoadMap(int evt, object[] arguments) {

@@ -104,8 +104,8 @@ namespace Game.CasualBundle.UI.LiveStock
             mSlotManager.OnSelect += this.OnSelectSlot;
             mSlotManager.OnDeselect += this.OnDeselectSlot;
             mSlotSize = new int[2];
-            mScene.AddListener(17, OnUpdateItem);
-            mScene.AddListener(18, OnUpdateItem);
+            mScene.AddListener(MapScene.EVENT_INVENTORY_ADD, OnUpdateItem);
+            mScene.AddListener(MapScene.EVENT_INVENTORY_DELETE, OnUpdateItem);
 
             mModeSelect = MAMMAL_MODE;
         }

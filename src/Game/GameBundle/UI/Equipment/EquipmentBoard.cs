@@ -134,9 +134,9 @@ namespace Game.GameBundle.UI.Equipment
 		public override void Init(object[] arguments)
 		{
 			mMap = GetScene<MapScene>();
-			mMap.AddListener(32, OnUpdateView);
-			mMap.AddListener(16, OnCharacterUnSpawm);
-			mMap.AddListener(14, OnChangeMapEnd);
+			mMap.AddListener(MapScene.EVENT_PLAYER_UPDATE_VIEW, OnUpdateView);
+			mMap.AddListener(MapScene.EVENT_PLAYER_UNSPAWN, OnCharacterUnSpawm);
+			mMap.AddListener(MapScene.EVENT_CHANGE_MAP_END, OnChangeMapEnd);
 
 			mEquipmentPanel = GetPanel<EquipmentPanel>();
 			mEquipmentPanel.AddListener(EVENT_SELECT, OnOpenPanel);
@@ -220,9 +220,9 @@ namespace Game.GameBundle.UI.Equipment
 			mEquipBinder.Clear();
 			mStatusBinder.Clear();
 
-			mMap.RemoveListener(32, OnUpdateView);
-			mMap.RemoveListener(16, OnCharacterUnSpawm);
-			mMap.RemoveListener(14, OnChangeMapEnd);
+			mMap.RemoveListener(MapScene.EVENT_PLAYER_UPDATE_VIEW, OnUpdateView);
+			mMap.RemoveListener(MapScene.EVENT_PLAYER_UNSPAWN, OnCharacterUnSpawm);
+			mMap.RemoveListener(MapScene.EVENT_CHANGE_MAP_END, OnChangeMapEnd);
 
 			mEquipmentPanel.RemoveListener(EVENT_SELECT, OnOpenPanel);
 			mEquipmentPanel.RemoveListener(EVENT_DELETE_ITEM, OnHidePanel);

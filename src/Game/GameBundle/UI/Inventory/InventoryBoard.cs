@@ -286,11 +286,11 @@ namespace Game.GameBundle.UI.Inventory {
             mMap = GetScene<MapScene>();
             mScrollbar.OnInitializePotentialDrag(EventSetting.Pointer);
             
-            mScene.AddListener(17, OnUpdateItem);
-            mScene.AddListener(18, OnUpdateItem);
-            mScene.AddListener(19, OnUpdateSize);
+            mScene.AddListener(MapScene.EVENT_INVENTORY_ADD, OnUpdateItem);
+            mScene.AddListener(MapScene.EVENT_INVENTORY_DELETE, OnUpdateItem);
+            mScene.AddListener(MapScene.EVENT_INVENTORY_SIZE, OnUpdateSize);
 
-            mScene.AddListener(14, OnChangeMapEnd);
+            mScene.AddListener(MapScene.EVENT_CHANGE_MAP_END, OnChangeMapEnd);
 
             mUseItemButton.onClick.AddListener(OnUseItemButton);
             mDropButton.onClick.AddListener(OnDropButton);
@@ -345,10 +345,10 @@ namespace Game.GameBundle.UI.Inventory {
         public override void Destroy() {
             mSlotManager.Clear(true);
             mTabManager.Clear(true);
-            mScene.RemoveListener(17, OnUpdateItem);
-            mScene.RemoveListener(18, OnUpdateItem);
-            mScene.RemoveListener(19, OnUpdateSize);
-            mScene.RemoveListener(14, OnChangeMapEnd);
+            mScene.RemoveListener(MapScene.EVENT_INVENTORY_ADD, OnUpdateItem);
+            mScene.RemoveListener(MapScene.EVENT_INVENTORY_DELETE, OnUpdateItem);
+            mScene.RemoveListener(MapScene.EVENT_INVENTORY_SIZE, OnUpdateSize);
+            mScene.RemoveListener(MapScene.EVENT_CHANGE_MAP_END, OnChangeMapEnd);
             mInventoryPanel.RemoveListener(10, OnOpenInventoryBoard);
             mInventoryPanel.RemoveListener(1, OnInventoryPanelHide);
 

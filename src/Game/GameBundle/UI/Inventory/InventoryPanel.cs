@@ -101,11 +101,11 @@ namespace Game.GameBundle.UI.Inventory
 			});
 			
 			MapScene map = GetScene<MapScene>();
-			map.AddListener(33, LoadShortcut);
-			map.AddListener(12, OnLoadMapEnd);
-			map.AddListener(17, OnAddItem);
-			map.AddListener(18, OnDeleteItem);
-			map.AddListener(19, OnUpdateSize);
+			map.AddListener(MapScene.EVENT_LOAD_CONFIG, LoadShortcut);
+			map.AddListener(MapScene.EVENT_LOAD_MAP_END, OnLoadMapEnd);
+			map.AddListener(MapScene.EVENT_INVENTORY_ADD, OnAddItem);
+			map.AddListener(MapScene.EVENT_INVENTORY_DELETE, OnDeleteItem);
+			map.AddListener(MapScene.EVENT_INVENTORY_SIZE, OnUpdateSize);
 			
 			Game.GameBundle.UI.Equipment.EquipmentBoard equipBoard = GetPanel<Game.GameBundle.UI.Equipment.EquipmentBoard>();
 			equipBoard.AddListener(12, OnUpdateDelete);

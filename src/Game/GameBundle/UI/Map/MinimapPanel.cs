@@ -96,8 +96,8 @@ namespace Game.GameBundle.UI.Map
 
 			// On a map change the update loop stops, and after the load the compact view is
 			// rebuilt if it was active, then again with the player's spot once the player spawns.
-			mMapScene.AddListener(10, OnChangeMapBegin);
-			mScene.AddListener(12, OnLoadMapEnd);
+			mMapScene.AddListener(MapScene.EVENT_LOAD_MAP_BEGIN, OnChangeMapBegin);
+			mScene.AddListener(MapScene.EVENT_LOAD_MAP_END, OnLoadMapEnd);
 			mMapScene.AddListener(MapScene.EVENT_PLAYER_SPAWN, OnLoadMapEnd);
 
 			mMapPanel.AddListener(MapPanel.EVENT_OPEN_MINI_MAP, OnOpenMinimap);

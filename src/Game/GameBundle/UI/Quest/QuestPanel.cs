@@ -72,8 +72,8 @@ namespace Game.GameBundle.UI.Quest
             mQuestToggle.OnSelect += (id) => Dispatch(EVENT_SELECT, mQuestInfoList[id]);
 
             // Scene events 22 (quest deleted) and 23 (quest updated) carry the quest first.
-            mMap.AddListener(22, OnQuestChange);
-            mMap.AddListener(23, OnQuestChange);
+            mMap.AddListener(MapScene.EVENT_QUEST_DELETE, OnQuestChange);
+            mMap.AddListener(MapScene.EVENT_QUEST_UPDATE, OnQuestChange);
         }
 
         // เปิดแท็บปัจจุบัน พร้อมหน้ารายการ
@@ -132,7 +132,7 @@ namespace Game.GameBundle.UI.Quest
         {
             var quest = (DataModel.Quest.Quest)arguments[0];
             // Only a removed quest or one not listed yet changes the rows; progress updates do not.
-            if (IsShow() && quest.Type == mCurrentType && (evt == 22 || !mQuestInfoList.Exists(x => x.ID == quest.Id)))
+            if (IsShow() && quest.Type == mCurrentType && (evt == MapScene.EVENT_QUEST_DELETE || !mQuestInfoList.Exists(x => x.ID == quest.Id)))
                 OnRefresh();
             else
                 DispatchQuestState();
@@ -213,8 +213,8 @@ namespace Game.GameBundle.UI.Quest
 
         public override void Destroy()
         {
-            mMap.RemoveListener(22, OnQuestChange);
-            mMap.RemoveListener(23, OnQuestChange);
+            mMap.RemoveListener(MapScene.EVENT_QUEST_DELETE, OnQuestChange);
+            mMap.RemoveListener(MapScene.EVENT_QUEST_UPDATE, OnQuestChange);
 
             for (int i = 0; i < mQuestInfoList.Count; i++)
             {

@@ -207,7 +207,7 @@ namespace Game.GameBundle.UI.Setting
 
             // Saved sound settings are applied when the scene raises event 33, not in Init. Init
             // only wires up the handlers.
-            scene.AddListener(33, LoadSoundCofig);
+            scene.AddListener(MapScene.EVENT_LOAD_CONFIG, LoadSoundCofig);
         }
 
         void OnLeaveChannel()

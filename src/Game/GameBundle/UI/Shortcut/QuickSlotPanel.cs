@@ -80,7 +80,7 @@ namespace Game.GameBundle.UI.Shortcut
         {
             // Event 14 from MapScene triggers a reload of every slot icon once the map change
             // ends.
-            GetScene<MapScene>().AddListener(14, OnChangeMapEnd);
+            GetScene<MapScene>().AddListener(MapScene.EVENT_CHANGE_MAP_END, OnChangeMapEnd);
 
             mOffBG.onClick.AddListener(() =>
             {

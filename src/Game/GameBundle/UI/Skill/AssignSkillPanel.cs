@@ -117,11 +117,11 @@ namespace Game.GameBundle.UI.Skill
             mapScene = GetScene<MapScene>();
             // These event ids come from MapScene and ShortcutPanel; Destroy must remove exactly
             // the same pairs.
-            mapScene.AddListener(33, LoadShortcut);
-            mapScene.AddListener(11, OnLoadMapEnd);
-            mapScene.AddListener(35, OnEndLoadSkillTree);
-            mapScene.AddListener(36, OnEndLoadSkillTree);
-            mapScene.AddListener(32, LoadJobChange);
+            mapScene.AddListener(MapScene.EVENT_LOAD_CONFIG, LoadShortcut);
+            mapScene.AddListener(MapScene.EVENT_LOAD_MAP, OnLoadMapEnd);
+            mapScene.AddListener(MapScene.EVENT_END_LOAD_SKILL_TREE, OnEndLoadSkillTree);
+            mapScene.AddListener(MapScene.EVENT_UPDATE_SKILL_LEVEL, OnEndLoadSkillTree);
+            mapScene.AddListener(MapScene.EVENT_PLAYER_UPDATE_VIEW, LoadJobChange);
 
             GetPanel<ShortcutPanel>().AddListener(17, OnRotate);
 
@@ -132,11 +132,11 @@ namespace Game.GameBundle.UI.Skill
         {
             mSlotManager.Clear(false);
 
-            mapScene.RemoveListener(33, LoadShortcut);
-            mapScene.RemoveListener(11, OnLoadMapEnd);
-            mapScene.RemoveListener(35, OnEndLoadSkillTree);
-            mapScene.RemoveListener(36, OnEndLoadSkillTree);
-            mapScene.RemoveListener(32, LoadJobChange);
+            mapScene.RemoveListener(MapScene.EVENT_LOAD_CONFIG, LoadShortcut);
+            mapScene.RemoveListener(MapScene.EVENT_LOAD_MAP, OnLoadMapEnd);
+            mapScene.RemoveListener(MapScene.EVENT_END_LOAD_SKILL_TREE, OnEndLoadSkillTree);
+            mapScene.RemoveListener(MapScene.EVENT_UPDATE_SKILL_LEVEL, OnEndLoadSkillTree);
+            mapScene.RemoveListener(MapScene.EVENT_PLAYER_UPDATE_VIEW, LoadJobChange);
 
             GetPanel<ShortcutPanel>().RemoveListener(17, OnRotate);
 

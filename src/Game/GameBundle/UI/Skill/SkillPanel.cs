@@ -41,7 +41,7 @@ namespace Game.GameBundle.UI.Skill
             mapScene = GetScene<MapScene>();
             // The job list is built only when the scene raises event 35, so it stays empty until
             // the skill tree finishes loading.
-            mapScene.AddListener(35, OnEndLoadSkillTree);
+            mapScene.AddListener(MapScene.EVENT_END_LOAD_SKILL_TREE, OnEndLoadSkillTree);
 
             mCloseButton.onClick.AddListener(() => { GetPanel<MainMenuPanel>().DeselectToggle(); });
         }

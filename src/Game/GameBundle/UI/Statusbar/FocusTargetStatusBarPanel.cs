@@ -72,10 +72,10 @@ namespace Game.GameBundle.UI.Statusbar
         {
             MapScene mapScene = GetScene<MapScene>();
             mFocusTargetBuffInfo = mapScene.AddPanel<FocusTargetBuffInfo>(mBuffInfo);
-            mapScene.AddListener(10, OnLoadMapBegin);
-            mapScene.AddListener(40, OnFocusMonster);
-            mapScene.AddListener(39, OnFocusPlayer);
-            mapScene.AddListener(41, OnNonTarget);
+            mapScene.AddListener(MapScene.EVENT_LOAD_MAP_BEGIN, OnLoadMapBegin);
+            mapScene.AddListener(MapScene.EVENT_FOCUS_MONSTER, OnFocusMonster);
+            mapScene.AddListener(MapScene.EVENT_FOCUS_PLAYER, OnFocusPlayer);
+            mapScene.AddListener(MapScene.EVENT_NO_TARGET, OnNonTarget);
         }
 
         private void OnSelectMainMenu(int evt, object[] arguments)
@@ -381,10 +381,10 @@ namespace Game.GameBundle.UI.Statusbar
         public override void Destroy()
         {
             MapScene mapScene = GetScene<MapScene>();
-            mapScene.RemoveListener(10, OnLoadMapBegin);
-            mapScene.RemoveListener(40, OnFocusMonster);
-            mapScene.RemoveListener(39, OnFocusPlayer);
-            mapScene.RemoveListener(41, OnNonTarget);
+            mapScene.RemoveListener(MapScene.EVENT_LOAD_MAP_BEGIN, OnLoadMapBegin);
+            mapScene.RemoveListener(MapScene.EVENT_FOCUS_MONSTER, OnFocusMonster);
+            mapScene.RemoveListener(MapScene.EVENT_FOCUS_PLAYER, OnFocusPlayer);
+            mapScene.RemoveListener(MapScene.EVENT_NO_TARGET, OnNonTarget);
 
             // Removes main-menu listeners that Init never adds here. Removal must tolerate absent
             // handlers.

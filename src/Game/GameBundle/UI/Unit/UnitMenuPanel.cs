@@ -69,7 +69,7 @@ namespace Game.GameBundle.UI.Unit
 		public override void Init (params object[] arguments)
 		{
 			mMapScene = GetScene<MapScene>();
-			mMapScene.AddListener(EVENT_TARGET_NPC, OnLoadMapEnd);
+			mMapScene.AddListener(MapScene.EVENT_LOAD_MAP_END, OnLoadMapEnd);
 
 			mPlayerListPanel = GetPanel<CommunityPlayerListPanel>();
 			mPartyPanel = GetPanel<PartyPanel>();

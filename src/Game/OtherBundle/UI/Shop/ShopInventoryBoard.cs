@@ -112,8 +112,8 @@ namespace Game.OtherBundle.UI.Shop
 
             #region Component
             mMapScene = this.GetScene<MapScene>();
-            mMapScene.AddListener(17, OnAddItem);
-            mMapScene.AddListener(18, OnDeleteItem);
+            mMapScene.AddListener(MapScene.EVENT_INVENTORY_ADD, OnAddItem);
+            mMapScene.AddListener(MapScene.EVENT_INVENTORY_DELETE, OnDeleteItem);
             mInventoryManager = mMapScene.GetInventoryManager();
             #endregion
 
@@ -134,8 +134,8 @@ namespace Game.OtherBundle.UI.Shop
             mShopMenuPanel.RemoveListener(EVENT_SELECT, OnOpenShopInventory);
             mShopMenuPanel.RemoveListener(1, OnShopInventoryPanelHide);
 
-            mMapScene.RemoveListener(17, OnAddItem);
-            mMapScene.RemoveListener(18, OnDeleteItem);
+            mMapScene.RemoveListener(MapScene.EVENT_INVENTORY_ADD, OnAddItem);
+            mMapScene.RemoveListener(MapScene.EVENT_INVENTORY_DELETE, OnDeleteItem);
 
             foreach (var item in mTapMenuList)
             {

@@ -76,7 +76,7 @@ namespace Game.OtherBundle.UI.Stall
             GetPanel<StallAssignItemPanel>().AddListener(10, AssignSlot);
             GetPanel<MiniInventoryPanel>().AddListener(15, OnSelectMiniInventoryTab);
 
-            GetScene<MapScene>().AddListener(19, UpdateSize);
+            GetScene<MapScene>().AddListener(MapScene.EVENT_INVENTORY_SIZE, UpdateSize);
         }
 
         public override void Destroy()

@@ -117,7 +117,7 @@ namespace Game.OtherBundle.UI.Trade
             GetPanel<MiniInventoryPanel>().AddListener(15, OnSelectMiniInventoryTab);
             GetPanel<MiniInventoryPanel>().AddListener(17, OnDoubleTap);
             GetPanel<MiniInventoryPanel>().AddListener(16, OnDragOut);
-            GetScene<MapScene>().AddListener(19, UpdateSize);
+            GetScene<MapScene>().AddListener(MapScene.EVENT_INVENTORY_SIZE, UpdateSize);
 
             //ready process
             mMyPlayerReadyToggle.onValueChanged.AddListener(delegate (bool confirm)

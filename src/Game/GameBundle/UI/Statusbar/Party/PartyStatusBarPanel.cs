@@ -44,8 +44,8 @@ namespace Game.GameBundle.UI.Statusbar.Party
             panel.AddListener(EVENT_PARTY_STATUS_UPDATE, RemovePartyMember);
 
             mScene = GetScene<MapScene>();
-            mScene.AddListener(45, OnSelectParty);
-            mScene.AddListener(44, ClearSelectParty2);
+            mScene.AddListener(MapScene.EVENT_SELECT_MEMBER, OnSelectParty);
+            mScene.AddListener(MapScene.EVENT_SELECT_SELF, ClearSelectParty2);
 
             var packetEvent = cPacket.GetPacketEvent();
             mPacketBinder = cPacket.CreateBinder();
