@@ -51,7 +51,7 @@ namespace Game.OtherBundle.SystemExtension
             mPacketBinder.Add("ShowTutorial", pEvt.ShowTutorial, new Action<Int32>(OnShowTutorial));
 
             // Event 1 from the tutorial display shows the map scene again.
-            GetPanel<TutorialDisplay>().AddListener(1, OnShowUI);
+            GetPanel<TutorialDisplay>().AddListener(BaseUIPanel.EVENT_HIDE, OnShowUI);
 
         }
 

@@ -265,7 +265,7 @@ namespace Game.GameBundle.UI.Community
 				Hide();
 			});
 
-			mMenuPanel.AddListener(1, delegate (int evt, object[] args)
+			mMenuPanel.AddListener(BaseUIPanel.EVENT_HIDE, delegate (int evt, object[] args)
 			{
 				Hide();
 			});
@@ -319,7 +319,7 @@ namespace Game.GameBundle.UI.Community
 				Hide();
 			});
 
-			mMenuPanel.RemoveListener(1, delegate (int evt, object[] args)
+			mMenuPanel.RemoveListener(BaseUIPanel.EVENT_HIDE, delegate (int evt, object[] args)
 			{
 				Hide();
 			});

@@ -202,7 +202,7 @@ namespace Game.GameBundle.UI.Community
             // An incoming invite hides this panel so the confirmation alert is shown on its own.
             mMenuPanel.AddListener(EVENT_INVITE, (evt, args) => { this.Hide(); });
             // Event 1 from the menu panel closes the list and resets the current type to NONE.
-            mMenuPanel.AddListener(1, OnClosePanel);
+            mMenuPanel.AddListener(BaseUIPanel.EVENT_HIDE, OnClosePanel);
 
             mUnitMenuPanel = GetPanel<UnitMenuPanel>();
 
@@ -1127,7 +1127,7 @@ namespace Game.GameBundle.UI.Community
 
             mMenuPanel.RemoveListener(EVENT_ADD_MEMBER, OnOpenPanel);
             mMenuPanel.RemoveListener(EVENT_INVITE, (evt, args) => { this.Hide(); });
-            mMenuPanel.RemoveListener(1, OnClosePanel);
+            mMenuPanel.RemoveListener(BaseUIPanel.EVENT_HIDE, OnClosePanel);
 
             foreach (KeyValuePair<int, CommunityPlayerSlot> entry in mPlayerSlot)
             {

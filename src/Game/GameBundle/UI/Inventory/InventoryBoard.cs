@@ -303,7 +303,7 @@ namespace Game.GameBundle.UI.Inventory {
 
             mInventoryPanel = GetPanel<InventoryPanel>();
             mInventoryPanel.AddListener(10, OnOpenInventoryBoard);
-            mInventoryPanel.AddListener(1, OnInventoryPanelHide);
+            mInventoryPanel.AddListener(BaseUI.BaseUIPanel.EVENT_HIDE, OnInventoryPanelHide);
 
             mInventoryManager = GetScene<MapScene>().GetInventoryManager();
 
@@ -350,7 +350,7 @@ namespace Game.GameBundle.UI.Inventory {
             mScene.RemoveListener(MapScene.EVENT_INVENTORY_SIZE, OnUpdateSize);
             mScene.RemoveListener(MapScene.EVENT_CHANGE_MAP_END, OnChangeMapEnd);
             mInventoryPanel.RemoveListener(10, OnOpenInventoryBoard);
-            mInventoryPanel.RemoveListener(1, OnInventoryPanelHide);
+            mInventoryPanel.RemoveListener(BaseUI.BaseUIPanel.EVENT_HIDE, OnInventoryPanelHide);
 
             for (int i = 0; i < mSlotList.Length; i++) {
                 mSlotList[i].Destroy();

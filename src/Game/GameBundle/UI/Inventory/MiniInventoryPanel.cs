@@ -378,7 +378,7 @@ namespace Game.GameBundle.UI.Inventory
 			mScene.RemoveListener(MapScene.EVENT_INVENTORY_DELETE, OnDeleteItem);
 			mScene.RemoveListener(MapScene.EVENT_INVENTORY_SIZE, OnUpdateSize);
 
-			mEquipmentPanel.RemoveListener(1, OnHidePanel);
+			mEquipmentPanel.RemoveListener(BaseUIPanel.EVENT_HIDE, OnHidePanel);
 			mInventoryBoard.RemoveListener(10, OnUpdateNotification);
 			// Slots are destroyed after listeners are removed, so no callbacks reach a destroyed
 			// slot.

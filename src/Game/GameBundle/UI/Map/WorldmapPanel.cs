@@ -259,7 +259,7 @@ namespace Game.GameBundle.UI.Map
 
             // Event 1 from the map panel closes this panel, but only while it is showing (see
             // OnCloseMapPanel).
-            mMapPanel.AddListener(1, OnCloseMapPanel);
+            mMapPanel.AddListener(BaseUI.BaseUIPanel.EVENT_HIDE, OnCloseMapPanel);
 
             mDetailButton.onClick.AddListener(OnMapDetail);
             mGoMinimapButton.onClick.AddListener(OnGoMimimap);

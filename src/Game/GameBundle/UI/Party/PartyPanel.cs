@@ -75,7 +75,7 @@ namespace Game.GameBundle.UI.Party
             communityMenu.AddListener(11, OnOpenPanel);
             communityMenu.AddListener(12, (evt, args) => { Hide(); });
             communityMenu.AddListener(13, (evt, args) => { Hide(); });
-            communityMenu.AddListener(1, (evt, args) => { Hide(); });
+            communityMenu.AddListener(BaseUI.BaseUIPanel.EVENT_HIDE, (evt, args) => { Hide(); });
 
             CommunityPlayerListPanel playerListPanel = this.GetPanel<CommunityPlayerListPanel>();
             playerListPanel.AddListener(10, AddMember);
@@ -103,7 +103,7 @@ namespace Game.GameBundle.UI.Party
             communityMenu.RemoveListener(11, OnOpenPanel);
             communityMenu.RemoveListener(12, (evt, args) => { Hide(); });
             communityMenu.RemoveListener(13, (evt, args) => { Hide(); });
-            communityMenu.RemoveListener(1, (evt, args) => { Hide(); });
+            communityMenu.RemoveListener(BaseUI.BaseUIPanel.EVENT_HIDE, (evt, args) => { Hide(); });
 
             CommunityPlayerListPanel playerListPanel = this.GetPanel<CommunityPlayerListPanel>();
             playerListPanel.RemoveListener(10, AddMember);

@@ -91,7 +91,7 @@ namespace Game.GameBundle.UI.Setting
             var settingPanel = GetPanel<SettingPanel>();
 
             // Event 1 on the settings panel closes this board.
-            settingPanel.AddListener(1, OnCloseSettingBoard);
+            settingPanel.AddListener(BaseUIPanel.EVENT_HIDE, OnCloseSettingBoard);
 
             ////背景
             mSoundBGOnText.onClick.AddListener(() =>

@@ -35,7 +35,7 @@ namespace Game.GameBundle.UI.Setting
 
             // Event 1 is the same number the board listens to on this panel in order to hide
             // itself.
-            AddListener( 1, OnHidePanel);
+            AddListener( EVENT_HIDE, OnHidePanel);
 
             mCloseButton.onClick.AddListener(() =>
             {

@@ -125,7 +125,7 @@ namespace Game.GameBundle.UI.Skill
 
             GetPanel<ShortcutPanel>().AddListener(17, OnRotate);
 
-            GetPanel<SkillPanel>().AddListener(1, OnClosePanel);
+            GetPanel<SkillPanel>().AddListener(BaseUIPanel.EVENT_HIDE, OnClosePanel);
         }
 
         public override void Destroy()
@@ -140,7 +140,7 @@ namespace Game.GameBundle.UI.Skill
 
             GetPanel<ShortcutPanel>().RemoveListener(17, OnRotate);
 
-            GetPanel<SkillPanel>().RemoveListener(1, OnClosePanel);
+            GetPanel<SkillPanel>().RemoveListener(BaseUIPanel.EVENT_HIDE, OnClosePanel);
 
             for (int i = 0; i < PRESET_SIZE; i++)
             {

@@ -94,7 +94,7 @@ namespace Game.OtherBundle.UI.Shop
 
             mShopMenu = this.GetPanel<ShopMenuPanel>();
             mShopMenu.AddListener(10, OnSelectTrade);
-            mShopMenu.AddListener(1, OnHide);
+            mShopMenu.AddListener(BaseUI.BaseUIPanel.EVENT_HIDE, OnHide);
 
             mShopInv = this.GetPanel<ShopInventoryBoard>();
             mShopInv.AddListener(ShopInventoryBoard.EVENT_SELECT, OnSelect);
@@ -158,7 +158,7 @@ namespace Game.OtherBundle.UI.Shop
             RemoveUpdate();
 
             mShopMenu.RemoveListener(10, OnSelectTrade);
-            mShopMenu.RemoveListener(1, OnHide);
+            mShopMenu.RemoveListener(BaseUI.BaseUIPanel.EVENT_HIDE, OnHide);
             mShopInv.RemoveListener(ShopInventoryBoard.EVENT_SELECT, OnSelect);
             mShopInv.RemoveListener(ShopInventoryBoard.EVENT_DESELECT, OnDeselect);
 

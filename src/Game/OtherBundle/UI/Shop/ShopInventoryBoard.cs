@@ -120,7 +120,7 @@ namespace Game.OtherBundle.UI.Shop
             #region DATA
             mShopMenuPanel = this.GetPanel<ShopMenuPanel>();
             mShopMenuPanel.AddListener(EVENT_SELECT, OnOpenShopInventory);
-            mShopMenuPanel.AddListener(1, OnShopInventoryPanelHide);
+            mShopMenuPanel.AddListener(BaseUI.BaseUIPanel.EVENT_HIDE, OnShopInventoryPanelHide);
 
             mSlotList = new List<ShopInventorySlot>();
             mTapMenuList = new List<ShopInventoryTapMenu>();
@@ -132,7 +132,7 @@ namespace Game.OtherBundle.UI.Shop
         public override void Destroy()
         {
             mShopMenuPanel.RemoveListener(EVENT_SELECT, OnOpenShopInventory);
-            mShopMenuPanel.RemoveListener(1, OnShopInventoryPanelHide);
+            mShopMenuPanel.RemoveListener(BaseUI.BaseUIPanel.EVENT_HIDE, OnShopInventoryPanelHide);
 
             mMapScene.RemoveListener(MapScene.EVENT_INVENTORY_ADD, OnAddItem);
             mMapScene.RemoveListener(MapScene.EVENT_INVENTORY_DELETE, OnDeleteItem);

@@ -53,7 +53,7 @@ namespace Game.OtherBundle.UI.Stall
             mToggleManager.OnDeselect += (id) => OnDeselect(id);
 
             StallCreateMenuPanel scmp = GetPanel<StallCreateMenuPanel>();
-            scmp.AddListener(1, (evt, args) =>
+            scmp.AddListener(BaseUIPanel.EVENT_HIDE, (evt, args) =>
             {
                 HidePanel();
             });

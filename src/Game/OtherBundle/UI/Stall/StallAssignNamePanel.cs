@@ -46,7 +46,7 @@ namespace Game.OtherBundle.UI.Stall
             // stall create event
             StallCreateMenuPanel createPanel = GetPanel<StallCreateMenuPanel>();
             // Event 1 from the create menu panel also hides this panel.
-            createPanel.AddListener(1, (evt, args) =>
+            createPanel.AddListener(BaseUIPanel.EVENT_HIDE, (evt, args) =>
             {
                 Hide();
             });

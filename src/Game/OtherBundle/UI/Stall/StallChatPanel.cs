@@ -49,7 +49,7 @@ namespace Game.OtherBundle.UI.Stall
                 Hide();
             });
             mStallMenuPanel.AddListener(EVENT_CHAT_REQUEST, OnOpenPanel);
-            mStallMenuPanel.AddListener(1, OnClose);
+            mStallMenuPanel.AddListener(BaseUIPanel.EVENT_HIDE, OnClose);
         }
 
         public override void Destroy()
@@ -59,7 +59,7 @@ namespace Game.OtherBundle.UI.Stall
                 Hide();
             });
             mStallMenuPanel.RemoveListener(EVENT_CHAT_REQUEST, OnOpenPanel);
-            mStallMenuPanel.RemoveListener(1, OnClose);
+            mStallMenuPanel.RemoveListener(BaseUIPanel.EVENT_HIDE, OnClose);
             base.Destroy();
         }
 

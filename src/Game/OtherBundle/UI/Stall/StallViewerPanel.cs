@@ -60,7 +60,7 @@ namespace Game.OtherBundle.UI.Stall
       // Events 10 and 11 both open the panel; event 1 clears and hides it.
       mStallMenuPanel.AddListener(10, OnOpenPanel);
       mStallMenuPanel.AddListener(11, OnOpenPanel);
-      mStallMenuPanel.AddListener(1, OnClose);
+      mStallMenuPanel.AddListener(BaseUIPanel.EVENT_HIDE, OnClose);
 
       mViewerCount = 0;
       TotalViewer = 0;
