@@ -99,13 +99,13 @@ namespace Components
             // This uses the action from the previous waypoint.
             if (mAction == ActionType.IDLE)
             {
-                mUnit.Dispatch(10);
+                mUnit.Dispatch(BaseUnitMove.EVENT_ANIMATION_IDLE);
             }
 
             if (mWaypointList.Count == 0)
             {
                 enabled = false;
-                mUnit.Dispatch(12);
+                mUnit.Dispatch(BaseUnitMove.EVENT_MOVE_END);
                 return;
             }
 
@@ -134,17 +134,17 @@ namespace Components
             {
                 case ActionType.MOVE:
                 case ActionType.IDLE:
-                    mUnit.Dispatch(enabled ? 11 : 12);
+                    mUnit.Dispatch(enabled ? BaseUnitMove.EVENT_MOVE_BEGIN : BaseUnitMove.EVENT_MOVE_END);
                     break;
                 case ActionType.DASH:
-                    mUnit.Dispatch(12);
-                    mUnit.Dispatch(15);
+                    mUnit.Dispatch(BaseUnitMove.EVENT_MOVE_END);
+                    mUnit.Dispatch(BaseUnitMove.EVENT_DASH);
                     break;
                 case ActionType.FORWARD:
-                    mUnit.Dispatch(12);
+                    mUnit.Dispatch(BaseUnitMove.EVENT_MOVE_END);
                     break;
                 case ActionType.JUMP:
-                    mUnit.Dispatch(12);
+                    mUnit.Dispatch(BaseUnitMove.EVENT_MOVE_END);
 
                     // The jump target must lie on a tile in this map. The visual target is raised
                     // by 16 per height unit.
@@ -157,8 +157,8 @@ namespace Components
                     mEndDummyPoint.y = t.Point.y + h;
 
                     // The animation speed is scaled by how long the jump actually lasts.
-                    mUnit.Dispatch(14, MapSettings.JUMP_ANIMATION_TIME / mDuration);
-                    mUnit.Dispatch(13);
+                    mUnit.Dispatch(BaseUnitMove.EVENT_JUMP_SPEED, MapSettings.JUMP_ANIMATION_TIME / mDuration);
+                    mUnit.Dispatch(BaseUnitMove.EVENT_JUMP);
                     break;
             }
         }

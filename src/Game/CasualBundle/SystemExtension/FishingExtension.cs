@@ -95,8 +95,8 @@ namespace Game.CasualBundle.SystemExtension {
 
         private void OnPlayerSpawn(int evt,object[] arguments) {
             mPlayer = arguments[0] as Player;
-            mPlayer.AddListener(11, (move, unit, args) => { SetFishing(false); });//On Move
-            mPlayer.AddListener(18, (move, unit, args)=> { SetFishing(false); });
+            mPlayer.AddListener(BaseUnitMove.EVENT_MOVE_BEGIN, (move, unit, args) => { SetFishing(false); });//On Move
+            mPlayer.AddListener(BaseUnitMove.EVENT_HIT, (move, unit, args)=> { SetFishing(false); });
             SetFishing(false);
         }
 

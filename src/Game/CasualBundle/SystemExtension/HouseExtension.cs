@@ -918,7 +918,7 @@ namespace Game.CasualBundle.SystemExtension
         {
             // The player's tile listener is added before play mode starts, so the first tile
             // change already sees mHouse.
-            mScene.GetPlayer().AddListener(0, OnPlayerUpdateTile);
+            mScene.GetPlayer().AddListener(BaseUnit.EVENT_UPDATE_TILE, OnPlayerUpdateTile);
             OnPlayMode(evt, arguments);
         }
         private void OnInterActiveUnitCasual(int evt, object[] arguments)

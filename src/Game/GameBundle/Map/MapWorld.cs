@@ -423,14 +423,14 @@ namespace Game.GameBundle.Map
 
 			if (register.IsSortOrder)
 			{
-				// Sorted units re-sort on event 1, and also on event 0 when the sort order is
-				// real-time.
+				// Sorted units re-sort on BaseUnit.EVENT_WARP_TILE, and also on EVENT_UPDATE_TILE when
+				// the sort order is real-time.
 				AddSortUnit(unit);
-				unit.AddListener(1, OnSortMoveUnit);
+				unit.AddListener(BaseUnit.EVENT_WARP_TILE, OnSortMoveUnit);
 
 				if (register.SortOrder.RealTime)
 				{
-					unit.AddListener(0, OnSortMoveUnit);
+					unit.AddListener(BaseUnit.EVENT_UPDATE_TILE, OnSortMoveUnit);
 				}
 			}
 		}
@@ -456,11 +456,11 @@ namespace Game.GameBundle.Map
 			if (register.IsSortOrder)
 			{
 				RemoveSortUnit(unit);
-				unit.RemoveListener(1, OnSortMoveUnit);
+				unit.RemoveListener(BaseUnit.EVENT_WARP_TILE, OnSortMoveUnit);
 
 				if (register.SortOrder.RealTime)
 				{
-					unit.RemoveListener(0, OnSortMoveUnit);
+					unit.RemoveListener(BaseUnit.EVENT_UPDATE_TILE, OnSortMoveUnit);
 				}
 			}
 

@@ -221,7 +221,7 @@ namespace Game.GameBundle.DataModel.Player
 				{
 					base.Direction = value;
 
-					Dispatch(2, new object[0]);
+					Dispatch(EVENT_UPDATE_DIRECTION, new object[0]);
 				}
 			}
 		}

@@ -32,57 +32,57 @@ namespace Game.GameBundle.DataModel.Player
 			mAnimator	= player.Spine.Animation.GetAnimator();
 			mEffectAnimator	= player.SpineEffect.GetAnimator ();
 
-			mPlayer.AddListener(10,		(int evt, BaseUnit unit, object[] args) =>
+			mPlayer.AddListener(BaseUnitMove.EVENT_ANIMATION_IDLE,		(int evt, BaseUnit unit, object[] args) =>
 				{
 					Idle();
 				}); //멈춤 재생
 
-			mPlayer.AddListener(11,		(int evt, BaseUnit unit, object[] args) =>
+			mPlayer.AddListener(BaseUnitMove.EVENT_MOVE_BEGIN,		(int evt, BaseUnit unit, object[] args) =>
 				{
 					StartMove();
 				}); //이동 재생
 
-			mPlayer.AddListener(22,		(int evt, BaseUnit unit, object[] args) =>
+			mPlayer.AddListener(BaseUnitMove.EVENT_RUN_BEGIN,		(int evt, BaseUnit unit, object[] args) =>
 				{
 					StartRun();
 				});
 
-			mPlayer.AddListener(12,	(int evt, BaseUnit unit, object[] args) =>
+			mPlayer.AddListener(BaseUnitMove.EVENT_MOVE_END,	(int evt, BaseUnit unit, object[] args) =>
 				{
 					StopMove();
 				}); //멈춤 재생
 
 
-			mPlayer.AddListener(15,		(int evt, BaseUnit unit, object[] args) =>
+			mPlayer.AddListener(BaseUnitMove.EVENT_DASH,		(int evt, BaseUnit unit, object[] args) =>
 				{
 					Dash();
 				}); //Dash 재생
 
-			mPlayer.AddListener(13,		(int evt, BaseUnit unit, object[] args) =>
+			mPlayer.AddListener(BaseUnitMove.EVENT_JUMP,		(int evt, BaseUnit unit, object[] args) =>
 				{
 					Jump();
 				}); //Jump 재생
 
-			mPlayer.AddListener(17,	(int evt, BaseUnit unit, object[] args) => 
+			mPlayer.AddListener(BaseUnitMove.EVENT_ATTACK,	(int evt, BaseUnit unit, object[] args) => 
 				{
-					// Event 17 carries the combo index as int and the attack speed as float, in
+					// EVENT_ATTACK carries the combo index as int and the attack speed as float, in
 					// that order.
 					AttackCombo ((int)args [0], (float)args [1]);
 				}); //공격 재생
 
-			mPlayer.AddListener (18, (int evt, BaseUnit unit, object[] args) => 
+			mPlayer.AddListener (BaseUnitMove.EVENT_HIT, (int evt, BaseUnit unit, object[] args) => 
 				{
 					Hit((bool)args[0]);
 				});
 
-			mPlayer.AddListener(19,	(int evt, BaseUnit unit, object[] args) => 
+			mPlayer.AddListener(BaseUnitMove.EVENT_SKILL,	(int evt, BaseUnit unit, object[] args) => 
 				{
-					// Event 19 carries the skill id as int and the combo flag as bool, in that
+					// EVENT_SKILL carries the skill id as int and the combo flag as bool, in that
 					// order.
 					this.Skill ((int)args [0], (bool)args [1]);
 				}); //스킬 재생
 
-			mPlayer.AddListener(14,	(int evt, BaseUnit unit, object[] args) =>
+			mPlayer.AddListener(BaseUnitMove.EVENT_JUMP_SPEED,	(int evt, BaseUnit unit, object[] args) =>
 				{
 					mAnimator.SetFloat("JumpAnimationSpeed", (float)args[0]);
 				});

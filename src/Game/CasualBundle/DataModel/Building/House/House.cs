@@ -187,14 +187,14 @@ namespace Game.CasualBundle.DataModel.Building.House
         }
 
         /// <summary>
-        /// Fires the house event and then event 0 each time, even when nothing changed.
+        /// Fires the house event and then EVENT_UPDATE_TILE each time, even when nothing changed.
         /// </summary>
         public void HouseSortHideParts(ShowState state)
         {
             mShowState = state;
             HideParts(state);
             Dispatch(EVENT_OPEN_CLOSE_HOUSE);
-            Dispatch(0);
+            Dispatch(EVENT_UPDATE_TILE);
         }
 
         /// <summary>
