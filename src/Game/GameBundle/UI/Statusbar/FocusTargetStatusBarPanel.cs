@@ -116,14 +116,14 @@ namespace Game.GameBundle.UI.Statusbar
             mBinder = null;
             if (mPlayerLock != null)
             {
-                mPlayerLock.RemoveListener(20, CastBegin);
-                mPlayerLock.RemoveListener(21, CastEnd);
+                mPlayerLock.RemoveListener(MapScene.EVENT_UNIT_CAST_BEGIN, CastBegin);
+                mPlayerLock.RemoveListener(MapScene.EVENT_UNIT_CAST_END, CastEnd);
                 mPlayerLock = null;
             }
             if (mMonsterLock != null)
             {
-                mMonsterLock.RemoveListener(20, CastBegin);
-                mMonsterLock.RemoveListener(21, CastEnd);
+                mMonsterLock.RemoveListener(MapScene.EVENT_UNIT_CAST_BEGIN, CastBegin);
+                mMonsterLock.RemoveListener(MapScene.EVENT_UNIT_CAST_END, CastEnd);
                 mMonsterLock = null;
             }
         }
@@ -156,8 +156,8 @@ namespace Game.GameBundle.UI.Statusbar
             mBinder.Add(() => mStatusPly.HP, () => PlayerInfoHP, DataBindingFlag.ONE);
             mBinder.Add(() => mStatusPly.MaxHP, () => PlayerInfoHP, DataBindingFlag.ONE);
             mBinder.Add(() => mStatusPly.Job, () => JobID, DataBindingFlag.ONE);
-            player.AddListener(20, CastBegin);
-            player.AddListener(21, CastEnd);
+            player.AddListener(MapScene.EVENT_UNIT_CAST_BEGIN, CastBegin);
+            player.AddListener(MapScene.EVENT_UNIT_CAST_END, CastEnd);
             // Asks the server for this player's buffs. They arrive through AddBuff after the list
             // was cleared above.
             cPacket.BuffTarget(UnitType.PLAYER, player.Id);
@@ -189,8 +189,8 @@ namespace Game.GameBundle.UI.Statusbar
             mBinder.Add(() => mStatusMob.Name, () => Name, DataBindingFlag.ONE);
             mBinder.Add(() => mStatusMob.HP, () => MonsterInfoHP, DataBindingFlag.ONE);
             mBinder.Add(() => mStatusMob.MaxHP, () => MonsterInfoHP, DataBindingFlag.ONE);
-            mob.AddListener(20, CastBegin);
-            mob.AddListener(21, CastEnd);
+            mob.AddListener(MapScene.EVENT_UNIT_CAST_BEGIN, CastBegin);
+            mob.AddListener(MapScene.EVENT_UNIT_CAST_END, CastEnd);
             cPacket.BuffTarget(UnitType.MONSTER, mob.Id);
 
             mFocusTargetBuffInfo.Show();

@@ -88,8 +88,8 @@ namespace Game.GameBundle.UI.Statusbar
             mBinder.Add(() => mStatus.HP, () => InfoHP, DataBindingFlag.ONE);
             mBinder.Add(() => mStatus.MaxHP, () => InfoHP, DataBindingFlag.ONE);
 
-            mob.AddListener(20, CastBegin);
-            mob.AddListener(21, CastEnd);
+            mob.AddListener(MapScene.EVENT_UNIT_CAST_BEGIN, CastBegin);
+            mob.AddListener(MapScene.EVENT_UNIT_CAST_END, CastEnd);
         }
 
         /// <summary>
@@ -127,8 +127,8 @@ namespace Game.GameBundle.UI.Statusbar
             mBinder = null;
             if (mUnit != null)
             {
-                mUnit.RemoveListener(20, CastBegin);
-                mUnit.RemoveListener(21, CastEnd);
+                mUnit.RemoveListener(MapScene.EVENT_UNIT_CAST_BEGIN, CastBegin);
+                mUnit.RemoveListener(MapScene.EVENT_UNIT_CAST_END, CastEnd);
             }
             mUnit = null;
         }
