@@ -43,9 +43,9 @@ namespace Game.GameBundle.Controller
 		public override void OnListener()
 		{
 			AddOnUpdate(OnUpdate);
-			// Event 13 triggers the game-data resources, which are loaded only after patching
-			// completes.
-			mBundle.AddListener(13, OnPatcherComplete);
+			// SystemEvent.LoadControllerLoadResource triggers the game-data resources, which are
+			// loaded only after patching completes.
+			mBundle.AddListener((int)SystemEvent.LoadControllerLoadResource, OnPatcherComplete);
 		}
 		public override void OnInit()
 		{
@@ -68,7 +68,7 @@ namespace Game.GameBundle.Controller
                 new MaterialResource();
                 new EmotionResource();
 				// The listener removes itself so the resources are created only once.
-				mBundle.RemoveListener(13, OnPatcherComplete);
+				mBundle.RemoveListener((int)SystemEvent.LoadControllerLoadResource, OnPatcherComplete);
 		}
 
 

@@ -86,8 +86,8 @@ namespace Game.GameBundle.UI
             mFBLoginButton.onClick.AddListener(OnFBLogin);
             mEmailLoginButton.onClick.AddListener(OnEmailLogin);
             mBackButton.onClick.AddListener(OnBack);
-            bGame.AddListener(1, OnServerConnect);
-            bGame.AddListener(4, OnServerLogin);
+            bGame.AddListener((int)CommandName.CONNECT, OnServerConnect);
+            bGame.AddListener((int)CommandName.NOTICE, OnServerLogin);
             if (Service.SystemResource.Instance.HasConfig("email"))
             {
                 mUsername.text = Service.SystemResource.Instance.GetConfigString("email");
@@ -227,8 +227,8 @@ namespace Game.GameBundle.UI
         
         public override void Destroy()
         {
-            bGame.RemoveListener(1, OnServerConnect);
-            bGame.RemoveListener(4, OnServerLogin);
+            bGame.RemoveListener((int)CommandName.CONNECT, OnServerConnect);
+            bGame.RemoveListener((int)CommandName.NOTICE, OnServerLogin);
             base.Destroy();
         }
     }
