@@ -250,17 +250,17 @@ namespace Game.GameBundle.UI.Community
 
 			mMenuPanel = this.GetPanel<CommunityMenuPanel>();
 
-			mMenuPanel.AddListener(EVENT_SYSTEM_AlERT, delegate (int evt, object[] args)
+			mMenuPanel.AddListener((int)CommunityMenuPanel.CommunityMenu.CHAT, delegate (int evt, object[] args)
 			{
 				Show();
 			});
 
-			mMenuPanel.AddListener(EVENT_CHAT_COUNT_CHANGED, delegate (int evt, object[] args)
+			mMenuPanel.AddListener((int)CommunityMenuPanel.CommunityMenu.PARTY, delegate (int evt, object[] args)
 			{
 				Hide();
 			});
 
-			mMenuPanel.AddListener(13, delegate (int evt, object[] args)
+			mMenuPanel.AddListener((int)CommunityMenuPanel.Event.CloseMenu, delegate (int evt, object[] args)
 			{
 				Hide();
 			});
@@ -271,7 +271,7 @@ namespace Game.GameBundle.UI.Community
 			});
 
 			mPlayerListPanel = this.GetPanel<CommunityPlayerListPanel>();
-			mPlayerListPanel.AddListener(15, OnWhisper);
+			mPlayerListPanel.AddListener(CommunityPlayerListPanel.EVENT_WHISPER, OnWhisper);
 
 			mAlertCount = 0;
 
@@ -304,17 +304,17 @@ namespace Game.GameBundle.UI.Community
 
 			// RemoveListener is passed a new anonymous delegate, not the instance given to
 			// AddListener in Init.
-			mMenuPanel.RemoveListener(EVENT_SYSTEM_AlERT, delegate (int evt, object[] args)
+			mMenuPanel.RemoveListener((int)CommunityMenuPanel.CommunityMenu.CHAT, delegate (int evt, object[] args)
 			{
 				Show();
 			});
 
-			mMenuPanel.RemoveListener(EVENT_CHAT_COUNT_CHANGED, delegate (int evt, object[] args)
+			mMenuPanel.RemoveListener((int)CommunityMenuPanel.CommunityMenu.PARTY, delegate (int evt, object[] args)
 			{
 				Hide();
 			});
 
-			mMenuPanel.RemoveListener(13, delegate (int evt, object[] args)
+			mMenuPanel.RemoveListener((int)CommunityMenuPanel.Event.CloseMenu, delegate (int evt, object[] args)
 			{
 				Hide();
 			});
@@ -324,7 +324,7 @@ namespace Game.GameBundle.UI.Community
 				Hide();
 			});
 
-			mPlayerListPanel.RemoveListener(15, OnWhisper);
+			mPlayerListPanel.RemoveListener(CommunityPlayerListPanel.EVENT_WHISPER, OnWhisper);
 
 			// The slots are destroyed and their list entries nulled, but the list itself keeps its
 			// length.
@@ -365,9 +365,9 @@ namespace Game.GameBundle.UI.Community
 		private ChatRoomSlot AddChatRoom(ChatType type, int id, string nameRoom, bool isSendType = false)
 		{
 			ChatRoomSlot chatroom = new ChatRoomSlot(type, id, nameRoom, isSendType);
-			chatroom.AddListener(EVENT_CHAT_BALLOON, OnCloseChatRoom);
-			chatroom.AddListener(EVENT_CHAT_COUNT_CHANGED, OnUpdateMessage);
-			chatroom.AddListener(EVENT_SYSTEM_AlERT, OnSelectChatRoom);
+			chatroom.AddListener(ChatRoomSlot.EVENT_CLOSE, OnCloseChatRoom);
+			chatroom.AddListener(ChatRoomSlot.EVENT_MESSAGE_CHANGED, OnUpdateMessage);
+			chatroom.AddListener(ChatRoomSlot.EVENT_SELECT, OnSelectChatRoom);
 
 			if (isSendType)
 			{
@@ -835,7 +835,7 @@ namespace Game.GameBundle.UI.Community
 
 			EmotionSlot mEmotionSlot = new EmotionSlot(emoId);
 			mEmotionSlot.Object.transform.SetParent(mContent.transform);
-			mEmotionSlot.AddListener(EVENT_CHAT_BALLOON, RunEmotion);
+			mEmotionSlot.AddListener(EmotionSlot.EVENT_SELECT, RunEmotion);
 			mEmotionSlotList.Add(mEmotionSlot);
 			
 		}

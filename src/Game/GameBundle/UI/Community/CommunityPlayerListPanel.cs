@@ -198,10 +198,10 @@ namespace Game.GameBundle.UI.Community
 
             mMenuPanel = GetPanel<CommunityMenuPanel>();
 
-            mMenuPanel.AddListener(EVENT_ADD_MEMBER, OnOpenPanel);
+            mMenuPanel.AddListener((int)CommunityMenuPanel.CommunityMenu.PLAYER_LIST, OnOpenPanel);
             // An incoming invite hides this panel so the confirmation alert is shown on its own.
-            mMenuPanel.AddListener(EVENT_INVITE, (evt, args) => { this.Hide(); });
-            // Event 1 from the menu panel closes the list and resets the current type to NONE.
+            mMenuPanel.AddListener((int)CommunityMenuPanel.Event.CloseMenu, (evt, args) => { this.Hide(); });
+            // EVENT_HIDE from the menu panel closes the list and resets the current type to NONE.
             mMenuPanel.AddListener(BaseUIPanel.EVENT_HIDE, OnClosePanel);
 
             mUnitMenuPanel = GetPanel<UnitMenuPanel>();
@@ -564,8 +564,8 @@ namespace Game.GameBundle.UI.Community
 
             CommunityPlayerSlot slot = new CommunityPlayerSlot();
             slot.Object.transform.SetParent(this.mPlayerContainer);
-            slot.AddListener(EVENT_ADD_MEMBER, OnSelect);
-            slot.AddListener(EVENT_REMOVE_MEMBER, OnDeselect);
+            slot.AddListener(CommunityPlayerSlot.EVENT_SELECT, OnSelect);
+            slot.AddListener(CommunityPlayerSlot.EVENT_DESELECT, OnDeselect);
 
             slot.UpdateDetail(member);
 
@@ -1065,22 +1065,22 @@ namespace Game.GameBundle.UI.Community
         public void AddMenuListener()
         {
             RemoveMenuListener();
-            mUnitMenuPanel.AddListener(20, OnViewDetail);
-            mUnitMenuPanel.AddListener(21, OnGroupInvite);
-            mUnitMenuPanel.AddListener(22, OnGroupRemove);
-            mUnitMenuPanel.AddListener(23, OnChangePartyLeader);
-            mUnitMenuPanel.AddListener(24, OnWhisper);
-            mUnitMenuPanel.AddListener(25, OnClose);
+            mUnitMenuPanel.AddListener(UnitMenuPanel.EVENT_VIEW_DETAIL, OnViewDetail);
+            mUnitMenuPanel.AddListener(UnitMenuPanel.EVENT_GROUP_INVITE, OnGroupInvite);
+            mUnitMenuPanel.AddListener(UnitMenuPanel.EVENT_GROUP_REMOVE, OnGroupRemove);
+            mUnitMenuPanel.AddListener(UnitMenuPanel.EVENT_CHANGE_PARTY_LEADER, OnChangePartyLeader);
+            mUnitMenuPanel.AddListener(UnitMenuPanel.EVENT_WHISPER, OnWhisper);
+            mUnitMenuPanel.AddListener(UnitMenuPanel.EVENT_CLOSE, OnClose);
         }
 
         public void RemoveMenuListener()
         {
-            mUnitMenuPanel.RemoveListener(20, OnViewDetail);
-            mUnitMenuPanel.RemoveListener(21, OnGroupInvite);
-            mUnitMenuPanel.RemoveListener(22, OnGroupRemove);
-            mUnitMenuPanel.RemoveListener(23, OnChangePartyLeader);
-            mUnitMenuPanel.RemoveListener(24, OnWhisper);
-            mUnitMenuPanel.RemoveListener(25, OnClose);
+            mUnitMenuPanel.RemoveListener(UnitMenuPanel.EVENT_VIEW_DETAIL, OnViewDetail);
+            mUnitMenuPanel.RemoveListener(UnitMenuPanel.EVENT_GROUP_INVITE, OnGroupInvite);
+            mUnitMenuPanel.RemoveListener(UnitMenuPanel.EVENT_GROUP_REMOVE, OnGroupRemove);
+            mUnitMenuPanel.RemoveListener(UnitMenuPanel.EVENT_CHANGE_PARTY_LEADER, OnChangePartyLeader);
+            mUnitMenuPanel.RemoveListener(UnitMenuPanel.EVENT_WHISPER, OnWhisper);
+            mUnitMenuPanel.RemoveListener(UnitMenuPanel.EVENT_CLOSE, OnClose);
         }
 
         /// <summary>
@@ -1125,8 +1125,8 @@ namespace Game.GameBundle.UI.Community
 
             mPacketBinder.Clear();
 
-            mMenuPanel.RemoveListener(EVENT_ADD_MEMBER, OnOpenPanel);
-            mMenuPanel.RemoveListener(EVENT_INVITE, (evt, args) => { this.Hide(); });
+            mMenuPanel.RemoveListener((int)CommunityMenuPanel.CommunityMenu.PLAYER_LIST, OnOpenPanel);
+            mMenuPanel.RemoveListener((int)CommunityMenuPanel.Event.CloseMenu, (evt, args) => { this.Hide(); });
             mMenuPanel.RemoveListener(BaseUIPanel.EVENT_HIDE, OnClosePanel);
 
             foreach (KeyValuePair<int, CommunityPlayerSlot> entry in mPlayerSlot)

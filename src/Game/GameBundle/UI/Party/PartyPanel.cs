@@ -72,18 +72,18 @@ namespace Game.GameBundle.UI.Party
             mPacketBinder.Add<System.Action<int>>("PartyUpdateLeader", packetEvent.PartyUpdateLeader, UpdateLeader);
 
             CommunityMenuPanel communityMenu = this.GetPanel<CommunityMenuPanel>();
-            communityMenu.AddListener(11, OnOpenPanel);
-            communityMenu.AddListener(12, (evt, args) => { Hide(); });
-            communityMenu.AddListener(13, (evt, args) => { Hide(); });
+            communityMenu.AddListener((int)CommunityMenuPanel.CommunityMenu.PARTY, OnOpenPanel);
+            communityMenu.AddListener((int)CommunityMenuPanel.CommunityMenu.CHAT, (evt, args) => { Hide(); });
+            communityMenu.AddListener((int)CommunityMenuPanel.Event.CloseMenu, (evt, args) => { Hide(); });
             communityMenu.AddListener(BaseUI.BaseUIPanel.EVENT_HIDE, (evt, args) => { Hide(); });
 
             CommunityPlayerListPanel playerListPanel = this.GetPanel<CommunityPlayerListPanel>();
-            playerListPanel.AddListener(10, AddMember);
-            playerListPanel.AddListener(11, RemoveMember);
+            playerListPanel.AddListener(CommunityPlayerListPanel.EVENT_ADD_MEMBER, AddMember);
+            playerListPanel.AddListener(CommunityPlayerListPanel.EVENT_REMOVE_MEMBER, RemoveMember);
 
             PartyStatusBarPanel partyPanel = this.GetPanel<PartyStatusBarPanel>();
-            partyPanel.AddListener(10, OnPartyStatus);
-            partyPanel.AddListener(11, OnPartyStatusUpdate);
+            partyPanel.AddListener(PartyStatusBarPanel.EVENT_PARTY_STATUS, OnPartyStatus);
+            partyPanel.AddListener(PartyStatusBarPanel.EVENT_PARTY_STATUS_UPDATE, OnPartyStatusUpdate);
 
             //Data-binding (Player's status)
             mStatus = this.GetScene<MapScene>().GetPlayerStatus();
@@ -100,18 +100,18 @@ namespace Game.GameBundle.UI.Party
         public override void Destroy()
         {
             CommunityMenuPanel communityMenu = this.GetPanel<CommunityMenuPanel>();
-            communityMenu.RemoveListener(11, OnOpenPanel);
-            communityMenu.RemoveListener(12, (evt, args) => { Hide(); });
-            communityMenu.RemoveListener(13, (evt, args) => { Hide(); });
+            communityMenu.RemoveListener((int)CommunityMenuPanel.CommunityMenu.PARTY, OnOpenPanel);
+            communityMenu.RemoveListener((int)CommunityMenuPanel.CommunityMenu.CHAT, (evt, args) => { Hide(); });
+            communityMenu.RemoveListener((int)CommunityMenuPanel.Event.CloseMenu, (evt, args) => { Hide(); });
             communityMenu.RemoveListener(BaseUI.BaseUIPanel.EVENT_HIDE, (evt, args) => { Hide(); });
 
             CommunityPlayerListPanel playerListPanel = this.GetPanel<CommunityPlayerListPanel>();
-            playerListPanel.RemoveListener(10, AddMember);
-            playerListPanel.RemoveListener(11, RemoveMember);
+            playerListPanel.RemoveListener(CommunityPlayerListPanel.EVENT_ADD_MEMBER, AddMember);
+            playerListPanel.RemoveListener(CommunityPlayerListPanel.EVENT_REMOVE_MEMBER, RemoveMember);
 
             PartyStatusBarPanel partyPanel = this.GetPanel<PartyStatusBarPanel>();
-            partyPanel.RemoveListener(10, OnPartyStatus);
-            partyPanel.RemoveListener(11, OnPartyStatusUpdate);
+            partyPanel.RemoveListener(PartyStatusBarPanel.EVENT_PARTY_STATUS, OnPartyStatus);
+            partyPanel.RemoveListener(PartyStatusBarPanel.EVENT_PARTY_STATUS_UPDATE, OnPartyStatusUpdate);
 
             mDataBindingBinder.Clear();
             mPacketBinder.Clear();
