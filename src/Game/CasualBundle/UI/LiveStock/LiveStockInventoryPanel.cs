@@ -171,7 +171,7 @@ namespace Game.CasualBundle.UI.LiveStock
         private void AddInventorySlot(InventorySlot slot)
         {
             slot.Object.transform.SetParent(this.mTFSlotList);
-            slot.AddListener(10, OnDropItem);
+            slot.AddListener(InventorySlot.EVENT_DROP_ITEM, OnDropItem);
             mSlotManager.Add(slot.Index, slot.Object.GetComponent<Toggle>());
             mSlotList[slot.Index] = slot;
         }

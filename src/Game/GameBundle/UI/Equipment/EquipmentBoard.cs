@@ -282,9 +282,9 @@ namespace Game.GameBundle.UI.Equipment
 		{
 			slot.Object.transform.SetParent(mTFSlotList);
 			slot.Object.transform.localPosition = mSlotPosition[index];
-			slot.AddListener(EVENT_SELECT, OnSlotChangeItem);
-			slot.AddListener(13, OnSlotChangeName);
-			slot.AddListener(14, OnEmptyName);
+			slot.AddListener(EquipmentSlot.EVENT_CHANGE_ITEM, OnSlotChangeItem);
+			slot.AddListener(EquipmentSlot.EVENT_CHANGE_NAME, OnSlotChangeName);
+			slot.AddListener(EquipmentSlot.EVENT_EMPTY_NAME, OnEmptyName);
 			slot.AddListener(EVENT_DELETE_ITEM, OnUnequip);
 
 			// The toggle id is the numeric slot type. OnSelect relies on this, because it indexes

@@ -302,7 +302,7 @@ namespace Game.GameBundle.UI.Inventory {
             
 
             mInventoryPanel = GetPanel<InventoryPanel>();
-            mInventoryPanel.AddListener(10, OnOpenInventoryBoard);
+            mInventoryPanel.AddListener(InventoryPanel.EVENT_OPEN_INVENTORY_BOARD, OnOpenInventoryBoard);
             mInventoryPanel.AddListener(BaseUI.BaseUIPanel.EVENT_HIDE, OnInventoryPanelHide);
 
             mInventoryManager = GetScene<MapScene>().GetInventoryManager();
@@ -349,7 +349,7 @@ namespace Game.GameBundle.UI.Inventory {
             mScene.RemoveListener(MapScene.EVENT_INVENTORY_DELETE, OnUpdateItem);
             mScene.RemoveListener(MapScene.EVENT_INVENTORY_SIZE, OnUpdateSize);
             mScene.RemoveListener(MapScene.EVENT_CHANGE_MAP_END, OnChangeMapEnd);
-            mInventoryPanel.RemoveListener(10, OnOpenInventoryBoard);
+            mInventoryPanel.RemoveListener(InventoryPanel.EVENT_OPEN_INVENTORY_BOARD, OnOpenInventoryBoard);
             mInventoryPanel.RemoveListener(BaseUI.BaseUIPanel.EVENT_HIDE, OnInventoryPanelHide);
 
             for (int i = 0; i < mSlotList.Length; i++) {
@@ -450,7 +450,7 @@ namespace Game.GameBundle.UI.Inventory {
         /// </summary>
         public void AddInventorySlot(InventorySlot slot) {
             slot.Object.transform.SetParent(mTFSlotList);
-            slot.AddListener(11, OnBeginDrag);
+            slot.AddListener(InventorySlot.EVENT_DRAG_BEGIN, OnBeginDrag);
             mSlotManager.Add(slot.Index, slot.GetToggle());
             mSlotList[slot.Index] = slot;
         }

@@ -83,7 +83,7 @@ namespace Game.GameBundle.UI.Inventory
 					// before indexing the list.
 					QuickSlot slot = new QuickSlot(j+1, true);
 					slot.Object.transform.SetParent(mQuickSlotContainer);
-					slot.AddListener(12, OnDropItem);
+					slot.AddListener(QuickSlot.EVENT_DROP_ITEM, OnDropItem);
 					slot.AddListener(EVENT_ALERT_COUNT, OnResetItem);
 					mQuickSlotList[i].Add(slot);
 				}
@@ -108,7 +108,7 @@ namespace Game.GameBundle.UI.Inventory
 			map.AddListener(MapScene.EVENT_INVENTORY_SIZE, OnUpdateSize);
 			
 			Game.GameBundle.UI.Equipment.EquipmentBoard equipBoard = GetPanel<Game.GameBundle.UI.Equipment.EquipmentBoard>();
-			equipBoard.AddListener(12, OnUpdateDelete);
+			equipBoard.AddListener(Game.GameBundle.UI.Equipment.EquipmentBoard.EVENT_DELETE_ITEM, OnUpdateDelete);
 			
 			mStatus = GetScene<MapScene>().GetPlayerStatus();
 			mAccount = GetScene<MapScene>().GetAccount();

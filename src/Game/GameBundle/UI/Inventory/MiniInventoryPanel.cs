@@ -331,7 +331,7 @@ namespace Game.GameBundle.UI.Inventory
 			mScene.AddListener(MapScene.EVENT_INVENTORY_DELETE, OnDeleteItem);
 			mScene.AddListener(MapScene.EVENT_INVENTORY_SIZE, OnUpdateSize);
 
-			mInventoryBoard.AddListener(10, OnUpdateNotification);
+			mInventoryBoard.AddListener(InventoryBoard.EVENT_UPDATE_ITEM_NOTIFICATION, OnUpdateNotification);
 			mDropButton.onClick.AddListener(OnDropButton);
 			mDropButton.gameObject.AddComponent<DropComponent>().OnDropLisenter += (drop, evt) =>
 			{
@@ -379,7 +379,7 @@ namespace Game.GameBundle.UI.Inventory
 			mScene.RemoveListener(MapScene.EVENT_INVENTORY_SIZE, OnUpdateSize);
 
 			mEquipmentPanel.RemoveListener(BaseUIPanel.EVENT_HIDE, OnHidePanel);
-			mInventoryBoard.RemoveListener(10, OnUpdateNotification);
+			mInventoryBoard.RemoveListener(InventoryBoard.EVENT_UPDATE_ITEM_NOTIFICATION, OnUpdateNotification);
 			// Slots are destroyed after listeners are removed, so no callbacks reach a destroyed
 			// slot.
 			for (int i = 0; i < mSlotList.Length; ++i)
@@ -513,10 +513,10 @@ namespace Game.GameBundle.UI.Inventory
 		public void AddInventorySlot(InventorySlot slot)
 		{
 			slot.Object.transform.SetParent(mTFSlotList);
-			slot.AddListener(EVENT_EQUIP, OnDropItem);
-			slot.AddListener(EVENT_HOUSE_EQUIP, OnDoubleTap);
-			// Slot event 12 is re-sent as EVENT_END_DRAG with the slot's first two arguments.
-			slot.AddListener(12, (evt, args) => Dispatch(EVENT_END_DRAG, new object[] { args[0], args[1] }));
+			slot.AddListener(InventorySlot.EVENT_DROP_ITEM, OnDropItem);
+			slot.AddListener(InventorySlot.EVENT_DOUBLE_TAP, OnDoubleTap);
+			// InventorySlot.EVENT_DRAG_END is re-sent as EVENT_END_DRAG with the slot's first two arguments.
+			slot.AddListener(InventorySlot.EVENT_DRAG_END, (evt, args) => Dispatch(EVENT_END_DRAG, new object[] { args[0], args[1] }));
 			mSlotManager.Add(slot.Index, slot.GetToggle());
 			mSlotList[slot.Index] = slot;
 		}

@@ -93,7 +93,7 @@ namespace Game.OtherBundle.UI.Shop
             mAlert = this.GetPanel<ShopAlertPanel>();
 
             mShopMenu = this.GetPanel<ShopMenuPanel>();
-            mShopMenu.AddListener(10, OnSelectTrade);
+            mShopMenu.AddListener(ShopMenuPanel.EVENT_TRADE, OnSelectTrade);
             mShopMenu.AddListener(BaseUI.BaseUIPanel.EVENT_HIDE, OnHide);
 
             mShopInv = this.GetPanel<ShopInventoryBoard>();
@@ -157,7 +157,7 @@ namespace Game.OtherBundle.UI.Shop
         {
             RemoveUpdate();
 
-            mShopMenu.RemoveListener(10, OnSelectTrade);
+            mShopMenu.RemoveListener(ShopMenuPanel.EVENT_TRADE, OnSelectTrade);
             mShopMenu.RemoveListener(BaseUI.BaseUIPanel.EVENT_HIDE, OnHide);
             mShopInv.RemoveListener(ShopInventoryBoard.EVENT_SELECT, OnSelect);
             mShopInv.RemoveListener(ShopInventoryBoard.EVENT_DESELECT, OnDeselect);

@@ -58,23 +58,23 @@ namespace Game.OtherBundle.UI.Stall
                 HidePanel();
             });
 
-            scmp.AddListener(10, (evt, args) =>
+            scmp.AddListener(StallCreateMenuPanel.EVENT_OPEN_TICKET_PANEL, (evt, args) =>
             {
                 HidePanel();
             });
 
-            scmp.AddListener(11, (evt, args) =>
+            scmp.AddListener(StallCreateMenuPanel.EVENT_OPEN_ASSIGN_ITEM_PANEL, (evt, args) =>
             {
                 Show();
             });
 
-            scmp.AddListener(12, (evt, args) =>
+            scmp.AddListener(StallCreateMenuPanel.EVENT_OPEN_ASSIGN_NAME_PANEL, (evt, args) =>
             {
                 HidePanel();
             });
 
-            GetPanel<StallAssignItemPanel>().AddListener(10, AssignSlot);
-            GetPanel<MiniInventoryPanel>().AddListener(15, OnSelectMiniInventoryTab);
+            GetPanel<StallAssignItemPanel>().AddListener(StallAssignItemPanel.EVENT_ASSIGN_COMPLETE, AssignSlot);
+            GetPanel<MiniInventoryPanel>().AddListener(MiniInventoryPanel.EVENT_SELECT_TAB, OnSelectMiniInventoryTab);
 
             GetScene<MapScene>().AddListener(MapScene.EVENT_INVENTORY_SIZE, UpdateSize);
         }
@@ -112,9 +112,9 @@ namespace Game.OtherBundle.UI.Stall
             mSlotList.Add(slot);
             mToggleManager.Add(index, slot.ToggleButton);
 
-            slot.AddListener(10, OnAssignItem);
-            slot.AddListener(11, OnDropItem);
-            slot.AddListener(12, OnDeleteItem);
+            slot.AddListener(StallAssignItemSlot.EVENT_ASSIGN_ITEM, OnAssignItem);
+            slot.AddListener(StallAssignItemSlot.EVENT_DROP_ITEM, OnDropItem);
+            slot.AddListener(StallAssignItemSlot.EVENT_DELETE_ITEM, OnDeleteItem);
         }
 
         private void OnAssignItem(int evt, object[] arguments)

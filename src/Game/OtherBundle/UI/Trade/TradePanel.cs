@@ -113,10 +113,10 @@ namespace Game.OtherBundle.UI.Trade
             InitSlot(mSlotManager, mSlotList, mMyPlayerSlotList, true);
             InitSlot(mOtherSlotManager, mOtherSlotList, mOtherPlayerSlotList, false);
 
-            GetPanel<TradeAmountPanel>().AddListener(11, OnDragIn);
-            GetPanel<MiniInventoryPanel>().AddListener(15, OnSelectMiniInventoryTab);
-            GetPanel<MiniInventoryPanel>().AddListener(17, OnDoubleTap);
-            GetPanel<MiniInventoryPanel>().AddListener(16, OnDragOut);
+            GetPanel<TradeAmountPanel>().AddListener(TradeAmountPanel.EVENT_OK, OnDragIn);
+            GetPanel<MiniInventoryPanel>().AddListener(MiniInventoryPanel.EVENT_SELECT_TAB, OnSelectMiniInventoryTab);
+            GetPanel<MiniInventoryPanel>().AddListener(MiniInventoryPanel.EVENT_DOUBLE_TAP, OnDoubleTap);
+            GetPanel<MiniInventoryPanel>().AddListener(MiniInventoryPanel.EVENT_INVENTORY_DROP, OnDragOut);
             GetScene<MapScene>().AddListener(MapScene.EVENT_INVENTORY_SIZE, UpdateSize);
 
             //ready process
