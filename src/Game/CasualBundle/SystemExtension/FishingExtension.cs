@@ -50,15 +50,15 @@ namespace Game.CasualBundle.SystemExtension {
             mPacketBinder.Add<Action<bool>>("FishingEnd", incoming.FishingEnd, OnFishingEnd);
           
             
-            GetPanel<FishingStartPanel>().AddListener(11, OnStart);
+            GetPanel<FishingStartPanel>().AddListener(FishingStartPanel.EVENT_FISHING_START, OnStart);
             FishingReelPanel reel = GetPanel<FishingReelPanel>();
-            reel.AddListener(11, OnPull);
-            reel.AddListener(12, OnRelease);
+            reel.AddListener(FishingReelPanel.EVENT_FISHING_PULL, OnPull);
+            reel.AddListener(FishingReelPanel.EVENT_FISHING_RELEASE, OnRelease);
             mFishingPanel = GetPanel<FishingPanel>();
-            mFishingPanel.AddListener(11, (evt, args) => {
+            mFishingPanel.AddListener(FishingPanel.EVENT_BEGIN_FIGHT, (evt, args) => {
                 GetPanel<JoyPanel>().Hide();
             });
-            mFishingPanel.AddListener(12, (evt, args) => {
+            mFishingPanel.AddListener(FishingPanel.EVENT_END_FIGHT, (evt, args) => {
                 GetPanel<JoyPanel>().Show();
             });
             mScene.AddListener(MapScene.EVENT_PLAYER_SPAWN, OnPlayerSpawn);

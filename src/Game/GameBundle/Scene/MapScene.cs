@@ -220,13 +220,13 @@ namespace Game.GameBundle.Scene
 			mEquipment = new ItemEquip[(int)PlayerEquipmentType.SHOES + 1];
 			for (int i = 0; i < mEquipment.Length; i++) mEquipment[i] = new ItemEquip();
 
-			GetPanel<PlayerStatusBarPanel>().AddListener(10, OnSelectSelf);
-			GetPanel<PartyStatusBarPanel>().AddListener(12, OnSelectMember);
-			GetPanel<SwitchTarget>().AddListener(10, OnSwitchTarget);
-			GetPanel<FixedTarget>().AddListener(10, OnFixedTarget);
-			GetPanel<UnitMenuPanel>().AddListener(10, OnSelectUnit);
-			GetPanel<UnitMenuPanel>().AddListener(11, OnSelectUnit);
-			GetPanel<UnitMenuPanel>().AddListener(12, OnSelectUnit);
+			GetPanel<PlayerStatusBarPanel>().AddListener(PlayerStatusBarPanel.EVENT_PLAYER_STATUS_BAR, OnSelectSelf);
+			GetPanel<PartyStatusBarPanel>().AddListener(PartyStatusBarPanel.EVENT_PARTY_STATUS_BAR, OnSelectMember);
+			GetPanel<SwitchTarget>().AddListener(SwitchTarget.EVENT_SWITCH_TARGET, OnSwitchTarget);
+			GetPanel<FixedTarget>().AddListener(FixedTarget.EVENT_FIXED_TARGET, OnFixedTarget);
+			GetPanel<UnitMenuPanel>().AddListener(UnitMenuPanel.EVENT_TARGET_MONSTER, OnSelectUnit);
+			GetPanel<UnitMenuPanel>().AddListener(UnitMenuPanel.EVENT_TARGET_PLAYER, OnSelectUnit);
+			GetPanel<UnitMenuPanel>().AddListener(UnitMenuPanel.EVENT_TARGET_NPC, OnSelectUnit);
 			GetPanel<ShortcutPanel>().AddListener(ShortcutPanel.EVENT_INTERACTIVE, OnInterActive);
 			GetPanel<ShortcutPanel>().AddListener(ShortcutPanel.EVENT_CASUAL_INTERACTIVE, OnInterActiveCasual);
 			GetPanel<ShortcutPanel>().AddListener(ShortcutPanel.EVENT_AUTO_ATTACK, OnAttack);

@@ -96,7 +96,7 @@ using Game.GameBundle.DataModel.Player;
             mControl.Player = player;
             mControl.Init();
             mControl.SpeedInt = speed;
-            mControl.AddListener(0, OnMoveUpdate);
+            mControl.AddListener(ControlMoveComponent.EVENT_MOVE_UPDATE, OnMoveUpdate);
         }
 
         private void OnPlayerUnSpawn(int evt, object[] arguments)

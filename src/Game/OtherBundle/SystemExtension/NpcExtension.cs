@@ -32,14 +32,14 @@ namespace Game.OtherBundle.SystemExtension {
             Game.OtherBundle.UI.Npc.NPCPopupPanel npcPanel = this.GetPanel < Game.OtherBundle.UI.Npc.NPCPopupPanel > ();
             // Listener ids are compared with the event numbers each panel raises, so changing them
             // here means changing them in the panel too.
-            npcPanel.AddListener(10, OnCloseUI);
-            npcPanel.AddListener(11, OnShowUI);
+            npcPanel.AddListener(Game.OtherBundle.UI.Npc.NPCPopupPanel.EVENT_OPEN_NPC_POPUP, OnCloseUI);
+            npcPanel.AddListener(Game.OtherBundle.UI.Npc.NPCPopupPanel.EVENT_CLOSE_NPC_POPUP, OnShowUI);
             Game.OtherBundle.UI.QuestBar.QuestBarPanel questPanel = this.GetPanel < Game.OtherBundle.UI.QuestBar.QuestBarPanel > ();
-            questPanel.AddListener(14, OnShowUI);
-            this.GetPanel < Game.OtherBundle.UI.Shop.ShopMenuPanel > ().AddListener(11, OnShowUI);
-            this.GetPanel < Game.GameBundle.UI.AnnouncementPanel > ().AddListener(10, OnShowUI);
-            this.GetPanel < Game.GameBundle.UI.Map.WorldmapPanel > ().AddListener(10, OnShowUI);
-            this.GetPanel < Game.GameBundle.UI.Quest.QuestDetailPanel > ().AddListener(11, CheckUIShow);
+            questPanel.AddListener(Game.OtherBundle.UI.QuestBar.QuestBarPanel.EVENT_QUESTBAR_CLOSE, OnShowUI);
+            this.GetPanel < Game.OtherBundle.UI.Shop.ShopMenuPanel > ().AddListener(Game.OtherBundle.UI.Shop.ShopMenuPanel.EVENT_SHOP_CLOSE, OnShowUI);
+            this.GetPanel < Game.GameBundle.UI.AnnouncementPanel > ().AddListener(Game.GameBundle.UI.AnnouncementPanel.EVENT_NPC_TALK, OnShowUI);
+            this.GetPanel < Game.GameBundle.UI.Map.WorldmapPanel > ().AddListener(Game.GameBundle.UI.Map.WorldmapPanel.EVENT_CLOSE_MAP, OnShowUI);
+            this.GetPanel < Game.GameBundle.UI.Quest.QuestDetailPanel > ().AddListener(Game.GameBundle.UI.Quest.QuestDetailPanel.EVENT_CLOSE_QUEST, CheckUIShow);
         }
         public void OnNPCMessage(string data) {
             this.GetPanel < Game.OtherBundle.UI.Npc.NPCPopupPanel > ().OnNPCMessage(data);

@@ -32,7 +32,7 @@ namespace Game.OtherBundle.SystemExtension {
             mPacketBinder.Add < System.Action > ("QuestBarNPCOpen", packetEvent.QuestBarNPCOpen, OnOpenQuestBarNPC);
             mPacketBinder.Add < System.Action < string, Game.GameBundle.DataModel.Quest.QuestType > > ("QuestBarComplete", packetEvent.QuestBarComplete, SaveQuestSelectComplete);
             Game.OtherBundle.UI.QuestBar.QuestBarPanel questBarPanel = this.GetPanel < Game.OtherBundle.UI.QuestBar.QuestBarPanel > ();
-            questBarPanel.AddListener(14, OnQuestBarClose);
+            questBarPanel.AddListener(Game.OtherBundle.UI.QuestBar.QuestBarPanel.EVENT_QUESTBAR_CLOSE, OnQuestBarClose);
         }
 
         private void OnOpenQuestBar(short[] numberquest) {

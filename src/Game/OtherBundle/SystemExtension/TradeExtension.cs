@@ -58,11 +58,11 @@ namespace Game.OtherBundle.SystemExtension
             mPacketBinder.Add("TradeAccept", pEvt.TradeAccept, new Action<String>(OnTradeAccept));
             mPacketBinder.Add("TradeEnd", pEvt.TradeEnd, new Action<bool>(OnTradeCancel));
             // Event 26 from the unit menu starts a trade with the player selected there.
-            GetPanel<UnitMenuPanel>().AddListener(26, OnInitTrade);
+            GetPanel<UnitMenuPanel>().AddListener(UnitMenuPanel.EVENT_TRADE, OnInitTrade);
 
-            GetPanel<TradeMenuPanel>().AddListener(11, OnCancel);
+            GetPanel<TradeMenuPanel>().AddListener(TradeMenuPanel.EVENT_CLOSE, OnCancel);
 
-            GetPanel<TradePanel>().AddListener(10, OnTradeItemDetail);
+            GetPanel<TradePanel>().AddListener(TradePanel.EVENT_ITEM_DETAIL, OnTradeItemDetail);
 
             AddOnUpdate(OnUpdate);
 

@@ -35,8 +35,8 @@
               });
 
               var menu = this.GetPanel<MainMenuPanel>();
-              // Any event 10 from MainMenuPanel closes decoration too.
-              menu.AddListener(10, (evt, args) => {
+              // Any EVENT_SELECT_MAIN_MENU from MainMenuPanel closes decoration too.
+              menu.AddListener(MainMenuPanel.EVENT_SELECT_MAIN_MENU, (evt, args) => {
                   Dispatch(EVENT_CLOSE);
               });
           }

@@ -52,7 +52,7 @@ namespace Game.CasualBundle.UI.House
             });
 
             Game.GameBundle.UI.MainMenuPanel panel = GetPanel<Game.GameBundle.UI.MainMenuPanel>();
-            panel.AddListener(10, (evt, args) => {
+            panel.AddListener(Game.GameBundle.UI.MainMenuPanel.EVENT_SELECT_MAIN_MENU, (evt, args) => {
                 Dispatch(HouseStagePanel.EVENT_CLOSE);
             });
         }

@@ -114,9 +114,9 @@ namespace Game.GameBundle.DataModel.Player
 			// second bubble.
 			if (mBalloon == null) {
 				mBalloon = new UnitBalloonText(message, color, mInfo);
-				// Event 10 from the balloon clears the reference, so the next message builds a new
-				// balloon.
-				mBalloon.AddListener(10, OnFadeComplete);
+				// UnitBalloonText.EVENT_FADE_COMPLETE clears the reference, so the next message
+				// builds a new balloon.
+				mBalloon.AddListener(UnitBalloonText.EVENT_FADE_COMPLETE, OnFadeComplete);
 			}
 			else {
 				mBalloon.SetText(message, color);

@@ -89,11 +89,11 @@ namespace Game.GameBundle.UI.CreateCharacter
 			mAppPanel = this.GetPanel<AppearanceCustomizePanel>();
 			// Event 10 from the appearance panel is a gender change and 11 is a single part
 			// change. The colour panel's 10 is a colour change.
-			mAppPanel.AddListener(10, OnChangeGender);
-			mAppPanel.AddListener(11, OnChangeAppearance);
+			mAppPanel.AddListener(AppearanceCustomizePanel.EVENT_CHANGE_GENDER, OnChangeGender);
+			mAppPanel.AddListener(AppearanceCustomizePanel.EVENT_CHANGE_APPEARANCE, OnChangeAppearance);
 
 			mColorPanel = this.GetPanel<AppearanceColorPanel>();
-			mColorPanel.AddListener(10, OnChangeColor);
+			mColorPanel.AddListener(AppearanceColorPanel.EVENT_CHANGE_COLOR, OnChangeColor);
 
 			PacketEvent packetEvent = cServer.GetPacketEvent();
 			mPacketBinder = cServer.CreateBinder();

@@ -103,7 +103,7 @@ namespace Game.GameBundle.UI.Map
 			mMapPanel.AddListener(MapPanel.EVENT_OPEN_MINI_MAP, OnOpenMinimap);
 			mMapPanel.AddListener(MapPanel.EVENT_CLOSE_MAP, OnCloseMapPanel);
 
-			GetPanel<PartyStatusBarPanel>().AddListener(10, OnPartyStatus);
+			GetPanel<PartyStatusBarPanel>().AddListener(PartyStatusBarPanel.EVENT_PARTY_STATUS, OnPartyStatus);
 
 			mQuestionButton.onClick.AddListener(() =>
 			{
@@ -568,9 +568,9 @@ namespace Game.GameBundle.UI.Map
 				{
 					mapIcon.Object.transform.SetParent(mMinimap.gameObject.transform);
 					mapIcon.Object.transform.localPosition = new Vector2(unitPosX + (mSize / 2), unitPosY);
-					// Only full-view icons forward event 11 to OnNextMap, letting a warp open its
-					// target map.
-					mapIcon.AddListener(11, OnNextMap);
+					// Only full-view icons forward MapIcon.EVENT_CLICK to OnNextMap, letting a warp
+					// open its target map.
+					mapIcon.AddListener(MapIcon.EVENT_CLICK, OnNextMap);
 				}
 				mMapIcons.Add(key, mapIcon);
 			}

@@ -567,14 +567,14 @@ namespace Game.GameBundle.UI.Map
             // A file name equal to an existing one throws, which also aborts the rest of
             // OnCheckpoints.
             mCheckPointSpots.Add(spot.FileName, spot);
-            spot.AddListener(0, OnRequestCheckPointDetail);
+            spot.AddListener(CheckPointSpot.EVENT_REQUEST_CHECKPOINT_DETAIL, OnRequestCheckPointDetail);
         }
 
         public void AddMapSpot(MapSpot spot)
         {
             mMapSpots.Add(spot.MapName, spot);
             OnActivepointInfo(spot.MapId, spot.MapName);
-            spot.AddListener(0, OnRequestMapDetail);
+            spot.AddListener(MapSpot.EVENT_REQUEST_MAP_DETAIL, OnRequestMapDetail);
         }
 
         private void OnActivepointInfo(int id, string name)

@@ -45,9 +45,9 @@ namespace Game.GameBundle.UI.Quest
 
             QuestPanel q = GetPanel<QuestPanel>();
             q.AddListener(EVENT_SELECT, OnSelect);
-            // Event 12 from QuestPanel carries the number of quests, and a count of 0 shows the
+            // QuestPanel.EVENT_COUNT carries the number of quests, and a count of 0 shows the
             // no-quest notice.
-            q.AddListener(12, OnNonQuest);
+            q.AddListener(QuestPanel.EVENT_COUNT, OnNonQuest);
 
             // The notice starts hidden until the first count arrives.
             mNoQuest.gameObject.SetActive(false);

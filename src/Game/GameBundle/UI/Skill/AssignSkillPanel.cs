@@ -123,7 +123,7 @@ namespace Game.GameBundle.UI.Skill
             mapScene.AddListener(MapScene.EVENT_UPDATE_SKILL_LEVEL, OnEndLoadSkillTree);
             mapScene.AddListener(MapScene.EVENT_PLAYER_UPDATE_VIEW, LoadJobChange);
 
-            GetPanel<ShortcutPanel>().AddListener(17, OnRotate);
+            GetPanel<ShortcutPanel>().AddListener(ShortcutPanel.EVENT_ROTATE, OnRotate);
 
             GetPanel<SkillPanel>().AddListener(BaseUIPanel.EVENT_HIDE, OnClosePanel);
         }
@@ -138,7 +138,7 @@ namespace Game.GameBundle.UI.Skill
             mapScene.RemoveListener(MapScene.EVENT_UPDATE_SKILL_LEVEL, OnEndLoadSkillTree);
             mapScene.RemoveListener(MapScene.EVENT_PLAYER_UPDATE_VIEW, LoadJobChange);
 
-            GetPanel<ShortcutPanel>().RemoveListener(17, OnRotate);
+            GetPanel<ShortcutPanel>().RemoveListener(ShortcutPanel.EVENT_ROTATE, OnRotate);
 
             GetPanel<SkillPanel>().RemoveListener(BaseUIPanel.EVENT_HIDE, OnClosePanel);
 

@@ -389,8 +389,8 @@ namespace Game.GameBundle.UI.Statusbar
             // Removes main-menu listeners that Init never adds here. Removal must tolerate absent
             // handlers.
             MainMenuPanel panel = GetPanel<MainMenuPanel>();
-            panel.RemoveListener(10, OnSelectMainMenu);
-            panel.RemoveListener(11, OnDeSelectMainMenu);
+            panel.RemoveListener(MainMenuPanel.EVENT_SELECT_MAIN_MENU, OnSelectMainMenu);
+            panel.RemoveListener(MainMenuPanel.EVENT_DESELECT_MAIN_MENU, OnDeSelectMainMenu);
 
             CastEnd();
             base.Destroy();

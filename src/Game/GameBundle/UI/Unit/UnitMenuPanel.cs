@@ -316,11 +316,11 @@ namespace Game.GameBundle.UI.Unit
 			MapWorld mapWorld = (MapWorld)arguments [0];
 			mPointer = mapWorld.GetPointer(mMapScene.GetPlayer());
 			
-			mPointer.AddListener(EVENT_TARGET_PLAYER, OnSelectPlayer);
-			mPointer.AddListener(EVENT_TARGET_NPC, OnSelectMonster);
-			mPointer.AddListener(EVENT_TOUCH_WALK, OnSelectNPC);
-			mPointer.AddListener(16, OnCloseMenu);
-			mPointer.AddListener(17, OnTouchWalk);
+			mPointer.AddListener(CombatPointerComponent.EVENT_SELECT_PLAYER, OnSelectPlayer);
+			mPointer.AddListener(CombatPointerComponent.EVENT_SELECT_MONSTER, OnSelectMonster);
+			mPointer.AddListener(CombatPointerComponent.EVENT_SELECT_NPC, OnSelectNPC);
+			mPointer.AddListener(CombatPointerComponent.EVENT_CANCEL_SELECTION, OnCloseMenu);
+			mPointer.AddListener(CombatPointerComponent.EVENT_TOUCH_WALK, OnTouchWalk);
 		}
 
 		public Player SelectPlayer {

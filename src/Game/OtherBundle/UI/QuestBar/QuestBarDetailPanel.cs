@@ -77,10 +77,10 @@ namespace Game.OtherBundle.UI.QuestBar {
 			questMission.AddListener(QuestBarMissionPanel.EVENT_SELECT_QUESTBAR, OnSelect);
 			questMission.AddListener(QuestBarMissionPanel.EVENT_DESELECT_QUESTBAR, OnDeSelect);
 			var questPanel = GetPanel<QuestBarPanel>();
-			// Event 13 from QuestBarPanel carries an int type in arguments[0]. Its handler,
-			// OnNonQuest, compares that value with TYPE_NON_ACCEPT and TYPE_ABANDON.
-			questPanel.AddListener(13, OnNonQuest);
-			questPanel.AddListener(QuestBarMissionPanel.EVENT_DESELECT_QUESTBAR, OnDeSelect);
+			// QuestBarPanel.EVENT_NON_SELECT_QUESTBAR carries an int type in arguments[0]. Its
+			// handler, OnNonQuest, compares that value with TYPE_NON_ACCEPT and TYPE_ABANDON.
+			questPanel.AddListener(QuestBarPanel.EVENT_NON_SELECT_QUESTBAR, OnNonQuest);
+			questPanel.AddListener(QuestBarPanel.EVENT_DESELECT_QUESTBAR, OnDeSelect);
 
             mAccept.onClick.AddListener(() => {
 				// The lookup happens at click time, so it sees the quest list as it is then. The

@@ -25,10 +25,10 @@ namespace Game.OtherBundle.UI.QuestBar {
 			mMap = GetScene<MapScene>();
 			mScrollbar.OnInitializePotentialDrag(Settings.EventSetting.Pointer);
 			var questbar = GetPanel<QuestBarPanel>();
-			questbar.AddListener(EVENT_SELECT_QUESTBAR, OnSelect);
-			// Event 12 carries an int in arguments[0], where 0 shows the "no quest" text and any
-			// other value hides it.
-			questbar.AddListener(12, OnNonQuest);
+			questbar.AddListener(QuestBarPanel.EVENT_SELECT_QUESTBAR, OnSelect);
+			// QuestBarPanel.EVENT_NONE_QUESTBAR carries an int in arguments[0], where 0 shows the
+			// "no quest" text and any other value hides it.
+			questbar.AddListener(QuestBarPanel.EVENT_NONE_QUESTBAR, OnNonQuest);
 			mNoQuest.gameObject.SetActive(false);
 		}
 

@@ -61,7 +61,7 @@ namespace Game.OtherBundle.UI.Stall
             mScrollbar.OnInitializePotentialDrag(Settings.EventSetting.Pointer);
             // main menu event
             MainMenuPanel main = GetPanel<MainMenuPanel>();
-            main.AddListener(10, (evt, args) =>
+            main.AddListener(MainMenuPanel.EVENT_SELECT_MAIN_MENU, (evt, args) =>
             {
                 OnClose();
             });
