@@ -44,21 +44,21 @@ namespace Game.OtherBundle.UI.Stall
             mScrollbar.onValueChanged.AddListener(OnScrollbar);
 
             mStallMenuPanel = GetPanel<StallMenuPanel>();
-            mStallMenuPanel.AddListener(EVENT_STALL_CHAT, (evt, args) =>
+            mStallMenuPanel.AddListener(StallMenuPanel.EVENT_OPEN_STALL_SHOP, (evt, args) =>
             {
                 Hide();
             });
-            mStallMenuPanel.AddListener(EVENT_CHAT_REQUEST, OnOpenPanel);
+            mStallMenuPanel.AddListener(StallMenuPanel.EVENT_OPEN_STALL_CHAT, OnOpenPanel);
             mStallMenuPanel.AddListener(BaseUIPanel.EVENT_HIDE, OnClose);
         }
 
         public override void Destroy()
         {
-            mStallMenuPanel.RemoveListener(EVENT_STALL_CHAT, (evt, args) =>
+            mStallMenuPanel.RemoveListener(StallMenuPanel.EVENT_OPEN_STALL_SHOP, (evt, args) =>
             {
                 Hide();
             });
-            mStallMenuPanel.RemoveListener(EVENT_CHAT_REQUEST, OnOpenPanel);
+            mStallMenuPanel.RemoveListener(StallMenuPanel.EVENT_OPEN_STALL_CHAT, OnOpenPanel);
             mStallMenuPanel.RemoveListener(BaseUIPanel.EVENT_HIDE, OnClose);
             base.Destroy();
         }

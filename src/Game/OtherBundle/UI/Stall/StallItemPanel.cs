@@ -46,14 +46,12 @@ namespace Game.OtherBundle.UI.Stall
 			mScrollbar.OnInitializePotentialDrag (Settings.EventSetting.Pointer);
 
 			mStallMenuPanel = GetPanel<StallMenuPanel>();
-			// Listens on the menu panel for this panel's own event number; the number is shared
-			// with the menu panel's shop event, so opening the shop menu shows this panel.
-			mStallMenuPanel.AddListener(EVENT_STALL_ITEM_COUNT, (int evt, object[] args) => {
+			// Opening the menu panel's shop shows this panel.
+			mStallMenuPanel.AddListener(StallMenuPanel.EVENT_OPEN_STALL_SHOP, (int evt, object[] args) => {
 				Show();
 			});
-			// Event number 11 is also the menu panel's chat event, so switching to chat hides this
-			// panel.
-			mStallMenuPanel.AddListener(EVENT_BUY, (int evt, object[] args) => {
+			// Switching the menu panel to chat hides this panel.
+			mStallMenuPanel.AddListener(StallMenuPanel.EVENT_OPEN_STALL_CHAT, (int evt, object[] args) => {
 				Hide();
 			});
 			mStallMenuPanel.AddListener(StallMenuPanel.EVENT_HIDE, OnClose);
@@ -69,10 +67,10 @@ namespace Game.OtherBundle.UI.Stall
 		{
 			// A new lambda is a different delegate from the one added in Init, so this removal
 			// does not match that listener.
-			mStallMenuPanel.RemoveListener(EVENT_STALL_ITEM_COUNT, (int evt, object[] args) => {
+			mStallMenuPanel.RemoveListener(StallMenuPanel.EVENT_OPEN_STALL_SHOP, (int evt, object[] args) => {
 				Show();
 			});
-			mStallMenuPanel.RemoveListener(EVENT_BUY, (int evt, object[] args) => {
+			mStallMenuPanel.RemoveListener(StallMenuPanel.EVENT_OPEN_STALL_CHAT, (int evt, object[] args) => {
 				Hide();
 			});
 			mStallMenuPanel.RemoveListener(StallMenuPanel.EVENT_HIDE, OnClose);

@@ -84,10 +84,9 @@ namespace Game.OtherBundle.UI.Stall
 			mRateToggle.onValueChanged.AddListener((bool flag) => { Dispatch(EVENT_STALL_LIKE, flag); });
 
 			mStallMenuPanel = GetPanel<StallMenuPanel>();
-			// These use this panel's event numbers 10 and 11, which match the menu panel's shop
-			// and chat events, so either menu opens this panel.
-			mStallMenuPanel.AddListener(EVENT_GET_REVENUE, OnOpenPanel);
-			mStallMenuPanel.AddListener(EVENT_STALL_LIKE, OnOpenPanel);
+			// Either the menu panel's shop or its chat opens this panel.
+			mStallMenuPanel.AddListener(StallMenuPanel.EVENT_OPEN_STALL_SHOP, OnOpenPanel);
+			mStallMenuPanel.AddListener(StallMenuPanel.EVENT_OPEN_STALL_CHAT, OnOpenPanel);
 			mStallMenuPanel.AddListener(StallMenuPanel.EVENT_HIDE, (int evt, object[] args) => {
 				Hide();
 			});
@@ -100,8 +99,8 @@ namespace Game.OtherBundle.UI.Stall
 
 		public override void Destroy ()
 		{
-			mStallMenuPanel.RemoveListener(EVENT_GET_REVENUE, OnOpenPanel);
-			mStallMenuPanel.RemoveListener(EVENT_STALL_LIKE, OnOpenPanel);
+			mStallMenuPanel.RemoveListener(StallMenuPanel.EVENT_OPEN_STALL_SHOP, OnOpenPanel);
+			mStallMenuPanel.RemoveListener(StallMenuPanel.EVENT_OPEN_STALL_CHAT, OnOpenPanel);
 			// A new lambda does not match the delegate added in Init.
 			mStallMenuPanel.RemoveListener(StallMenuPanel.EVENT_HIDE, (int evt, object[] args) => {
 				Hide();

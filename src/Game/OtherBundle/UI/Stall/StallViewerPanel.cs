@@ -57,9 +57,9 @@ namespace Game.OtherBundle.UI.Stall
       mSlotManager.OnDeselect += new System.Action<int>(OnDeselectSlot);
 
       mStallMenuPanel = GetPanel<StallMenuPanel>();
-      // Events 10 and 11 both open the panel; event 1 clears and hides it.
-      mStallMenuPanel.AddListener(10, OnOpenPanel);
-      mStallMenuPanel.AddListener(11, OnOpenPanel);
+      // The shop and chat events both open the panel; EVENT_HIDE clears and hides it.
+      mStallMenuPanel.AddListener(StallMenuPanel.EVENT_OPEN_STALL_SHOP, OnOpenPanel);
+      mStallMenuPanel.AddListener(StallMenuPanel.EVENT_OPEN_STALL_CHAT, OnOpenPanel);
       mStallMenuPanel.AddListener(BaseUIPanel.EVENT_HIDE, OnClose);
 
       mViewerCount = 0;
