@@ -50,18 +50,18 @@ namespace Game.CasualBundle.SystemExtension {
             mPacketBinder.Add<Action<bool>>("FishingEnd", incoming.FishingEnd, OnFishingEnd);
           
             
-            GetPanel<FishingStartPanel>().AddListener(11, OnStart);
+            GetPanel<FishingStartPanel>().AddListener(FishingStartPanel.EVENT_FISHING_START, OnStart);
             FishingReelPanel reel = GetPanel<FishingReelPanel>();
-            reel.AddListener(11, OnPull);
-            reel.AddListener(12, OnRelease);
+            reel.AddListener(FishingReelPanel.EVENT_FISHING_PULL, OnPull);
+            reel.AddListener(FishingReelPanel.EVENT_FISHING_RELEASE, OnRelease);
             mFishingPanel = GetPanel<FishingPanel>();
-            mFishingPanel.AddListener(11, (evt, args) => {
+            mFishingPanel.AddListener(FishingPanel.EVENT_BEGIN_FIGHT, (evt, args) => {
                 GetPanel<JoyPanel>().Hide();
             });
-            mFishingPanel.AddListener(12, (evt, args) => {
+            mFishingPanel.AddListener(FishingPanel.EVENT_END_FIGHT, (evt, args) => {
                 GetPanel<JoyPanel>().Show();
             });
-            mScene.AddListener(15, OnPlayerSpawn);
+            mScene.AddListener(MapScene.EVENT_PLAYER_SPAWN, OnPlayerSpawn);
             mRnd = new System.Random();
             
         }
@@ -95,8 +95,8 @@ namespace Game.CasualBundle.SystemExtension {
 
         private void OnPlayerSpawn(int evt,object[] arguments) {
             mPlayer = arguments[0] as Player;
-            mPlayer.AddListener(11, (move, unit, args) => { SetFishing(false); });//On Move
-            mPlayer.AddListener(18, (move, unit, args)=> { SetFishing(false); });
+            mPlayer.AddListener(BaseUnitMove.EVENT_MOVE_BEGIN, (move, unit, args) => { SetFishing(false); });//On Move
+            mPlayer.AddListener(BaseUnitMove.EVENT_HIT, (move, unit, args)=> { SetFishing(false); });
             SetFishing(false);
         }
 

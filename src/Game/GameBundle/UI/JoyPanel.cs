@@ -61,9 +61,9 @@ using Game.GameBundle.DataModel.Player;
 
         public override void Init(object[] arguments)
         {
-            mScene.AddListener(34, OnWarp);
-            mScene.AddListener(15, OnPlayerSpawn);
-            mScene.AddListener(16, OnPlayerUnSpawn);
+            mScene.AddListener(MapScene.EVENT_WARP, OnWarp);
+            mScene.AddListener(MapScene.EVENT_PLAYER_SPAWN, OnPlayerSpawn);
+            mScene.AddListener(MapScene.EVENT_PLAYER_UNSPAWN, OnPlayerUnSpawn);
             mMapScene = GetScene<MapScene>();
         }
 
@@ -96,7 +96,7 @@ using Game.GameBundle.DataModel.Player;
             mControl.Player = player;
             mControl.Init();
             mControl.SpeedInt = speed;
-            mControl.AddListener(0, OnMoveUpdate);
+            mControl.AddListener(ControlMoveComponent.EVENT_MOVE_UPDATE, OnMoveUpdate);
         }
 
         private void OnPlayerUnSpawn(int evt, object[] arguments)

@@ -134,9 +134,9 @@ namespace Game.GameBundle.UI.Equipment
 		public override void Init(object[] arguments)
 		{
 			mMap = GetScene<MapScene>();
-			mMap.AddListener(32, OnUpdateView);
-			mMap.AddListener(16, OnCharacterUnSpawm);
-			mMap.AddListener(14, OnChangeMapEnd);
+			mMap.AddListener(MapScene.EVENT_PLAYER_UPDATE_VIEW, OnUpdateView);
+			mMap.AddListener(MapScene.EVENT_PLAYER_UNSPAWN, OnCharacterUnSpawm);
+			mMap.AddListener(MapScene.EVENT_CHANGE_MAP_END, OnChangeMapEnd);
 
 			mEquipmentPanel = GetPanel<EquipmentPanel>();
 			mEquipmentPanel.AddListener(EVENT_SELECT, OnOpenPanel);
@@ -220,9 +220,9 @@ namespace Game.GameBundle.UI.Equipment
 			mEquipBinder.Clear();
 			mStatusBinder.Clear();
 
-			mMap.RemoveListener(32, OnUpdateView);
-			mMap.RemoveListener(16, OnCharacterUnSpawm);
-			mMap.RemoveListener(14, OnChangeMapEnd);
+			mMap.RemoveListener(MapScene.EVENT_PLAYER_UPDATE_VIEW, OnUpdateView);
+			mMap.RemoveListener(MapScene.EVENT_PLAYER_UNSPAWN, OnCharacterUnSpawm);
+			mMap.RemoveListener(MapScene.EVENT_CHANGE_MAP_END, OnChangeMapEnd);
 
 			mEquipmentPanel.RemoveListener(EVENT_SELECT, OnOpenPanel);
 			mEquipmentPanel.RemoveListener(EVENT_DELETE_ITEM, OnHidePanel);
@@ -282,9 +282,9 @@ namespace Game.GameBundle.UI.Equipment
 		{
 			slot.Object.transform.SetParent(mTFSlotList);
 			slot.Object.transform.localPosition = mSlotPosition[index];
-			slot.AddListener(EVENT_SELECT, OnSlotChangeItem);
-			slot.AddListener(13, OnSlotChangeName);
-			slot.AddListener(14, OnEmptyName);
+			slot.AddListener(EquipmentSlot.EVENT_CHANGE_ITEM, OnSlotChangeItem);
+			slot.AddListener(EquipmentSlot.EVENT_CHANGE_NAME, OnSlotChangeName);
+			slot.AddListener(EquipmentSlot.EVENT_EMPTY_NAME, OnEmptyName);
 			slot.AddListener(EVENT_DELETE_ITEM, OnUnequip);
 
 			// The toggle id is the numeric slot type. OnSelect relies on this, because it indexes

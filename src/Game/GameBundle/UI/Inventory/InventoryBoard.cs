@@ -286,11 +286,11 @@ namespace Game.GameBundle.UI.Inventory {
             mMap = GetScene<MapScene>();
             mScrollbar.OnInitializePotentialDrag(EventSetting.Pointer);
             
-            mScene.AddListener(17, OnUpdateItem);
-            mScene.AddListener(18, OnUpdateItem);
-            mScene.AddListener(19, OnUpdateSize);
+            mScene.AddListener(MapScene.EVENT_INVENTORY_ADD, OnUpdateItem);
+            mScene.AddListener(MapScene.EVENT_INVENTORY_DELETE, OnUpdateItem);
+            mScene.AddListener(MapScene.EVENT_INVENTORY_SIZE, OnUpdateSize);
 
-            mScene.AddListener(14, OnChangeMapEnd);
+            mScene.AddListener(MapScene.EVENT_CHANGE_MAP_END, OnChangeMapEnd);
 
             mUseItemButton.onClick.AddListener(OnUseItemButton);
             mDropButton.onClick.AddListener(OnDropButton);
@@ -302,8 +302,8 @@ namespace Game.GameBundle.UI.Inventory {
             
 
             mInventoryPanel = GetPanel<InventoryPanel>();
-            mInventoryPanel.AddListener(10, OnOpenInventoryBoard);
-            mInventoryPanel.AddListener(1, OnInventoryPanelHide);
+            mInventoryPanel.AddListener(InventoryPanel.EVENT_OPEN_INVENTORY_BOARD, OnOpenInventoryBoard);
+            mInventoryPanel.AddListener(BaseUI.BaseUIPanel.EVENT_HIDE, OnInventoryPanelHide);
 
             mInventoryManager = GetScene<MapScene>().GetInventoryManager();
 
@@ -345,12 +345,12 @@ namespace Game.GameBundle.UI.Inventory {
         public override void Destroy() {
             mSlotManager.Clear(true);
             mTabManager.Clear(true);
-            mScene.RemoveListener(17, OnUpdateItem);
-            mScene.RemoveListener(18, OnUpdateItem);
-            mScene.RemoveListener(19, OnUpdateSize);
-            mScene.RemoveListener(14, OnChangeMapEnd);
-            mInventoryPanel.RemoveListener(10, OnOpenInventoryBoard);
-            mInventoryPanel.RemoveListener(1, OnInventoryPanelHide);
+            mScene.RemoveListener(MapScene.EVENT_INVENTORY_ADD, OnUpdateItem);
+            mScene.RemoveListener(MapScene.EVENT_INVENTORY_DELETE, OnUpdateItem);
+            mScene.RemoveListener(MapScene.EVENT_INVENTORY_SIZE, OnUpdateSize);
+            mScene.RemoveListener(MapScene.EVENT_CHANGE_MAP_END, OnChangeMapEnd);
+            mInventoryPanel.RemoveListener(InventoryPanel.EVENT_OPEN_INVENTORY_BOARD, OnOpenInventoryBoard);
+            mInventoryPanel.RemoveListener(BaseUI.BaseUIPanel.EVENT_HIDE, OnInventoryPanelHide);
 
             for (int i = 0; i < mSlotList.Length; i++) {
                 mSlotList[i].Destroy();
@@ -450,7 +450,7 @@ namespace Game.GameBundle.UI.Inventory {
         /// </summary>
         public void AddInventorySlot(InventorySlot slot) {
             slot.Object.transform.SetParent(mTFSlotList);
-            slot.AddListener(11, OnBeginDrag);
+            slot.AddListener(InventorySlot.EVENT_DRAG_BEGIN, OnBeginDrag);
             mSlotManager.Add(slot.Index, slot.GetToggle());
             mSlotList[slot.Index] = slot;
         }

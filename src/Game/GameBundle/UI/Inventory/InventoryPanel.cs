@@ -83,7 +83,7 @@ namespace Game.GameBundle.UI.Inventory
 					// before indexing the list.
 					QuickSlot slot = new QuickSlot(j+1, true);
 					slot.Object.transform.SetParent(mQuickSlotContainer);
-					slot.AddListener(12, OnDropItem);
+					slot.AddListener(QuickSlot.EVENT_DROP_ITEM, OnDropItem);
 					slot.AddListener(EVENT_ALERT_COUNT, OnResetItem);
 					mQuickSlotList[i].Add(slot);
 				}
@@ -101,14 +101,14 @@ namespace Game.GameBundle.UI.Inventory
 			});
 			
 			MapScene map = GetScene<MapScene>();
-			map.AddListener(33, LoadShortcut);
-			map.AddListener(12, OnLoadMapEnd);
-			map.AddListener(17, OnAddItem);
-			map.AddListener(18, OnDeleteItem);
-			map.AddListener(19, OnUpdateSize);
+			map.AddListener(MapScene.EVENT_LOAD_CONFIG, LoadShortcut);
+			map.AddListener(MapScene.EVENT_LOAD_MAP_END, OnLoadMapEnd);
+			map.AddListener(MapScene.EVENT_INVENTORY_ADD, OnAddItem);
+			map.AddListener(MapScene.EVENT_INVENTORY_DELETE, OnDeleteItem);
+			map.AddListener(MapScene.EVENT_INVENTORY_SIZE, OnUpdateSize);
 			
 			Game.GameBundle.UI.Equipment.EquipmentBoard equipBoard = GetPanel<Game.GameBundle.UI.Equipment.EquipmentBoard>();
-			equipBoard.AddListener(12, OnUpdateDelete);
+			equipBoard.AddListener(Game.GameBundle.UI.Equipment.EquipmentBoard.EVENT_DELETE_ITEM, OnUpdateDelete);
 			
 			mStatus = GetScene<MapScene>().GetPlayerStatus();
 			mAccount = GetScene<MapScene>().GetAccount();

@@ -96,14 +96,14 @@ namespace Game.GameBundle.UI.Map
 
 			// On a map change the update loop stops, and after the load the compact view is
 			// rebuilt if it was active, then again with the player's spot once the player spawns.
-			mMapScene.AddListener(10, OnChangeMapBegin);
-			mScene.AddListener(12, OnLoadMapEnd);
+			mMapScene.AddListener(MapScene.EVENT_LOAD_MAP_BEGIN, OnChangeMapBegin);
+			mScene.AddListener(MapScene.EVENT_LOAD_MAP_END, OnLoadMapEnd);
 			mMapScene.AddListener(MapScene.EVENT_PLAYER_SPAWN, OnLoadMapEnd);
 
 			mMapPanel.AddListener(MapPanel.EVENT_OPEN_MINI_MAP, OnOpenMinimap);
 			mMapPanel.AddListener(MapPanel.EVENT_CLOSE_MAP, OnCloseMapPanel);
 
-			GetPanel<PartyStatusBarPanel>().AddListener(10, OnPartyStatus);
+			GetPanel<PartyStatusBarPanel>().AddListener(PartyStatusBarPanel.EVENT_PARTY_STATUS, OnPartyStatus);
 
 			mQuestionButton.onClick.AddListener(() =>
 			{
@@ -568,9 +568,9 @@ namespace Game.GameBundle.UI.Map
 				{
 					mapIcon.Object.transform.SetParent(mMinimap.gameObject.transform);
 					mapIcon.Object.transform.localPosition = new Vector2(unitPosX + (mSize / 2), unitPosY);
-					// Only full-view icons forward event 11 to OnNextMap, letting a warp open its
-					// target map.
-					mapIcon.AddListener(11, OnNextMap);
+					// Only full-view icons forward MapIcon.EVENT_CLICK to OnNextMap, letting a warp
+					// open its target map.
+					mapIcon.AddListener(MapIcon.EVENT_CLICK, OnNextMap);
 				}
 				mMapIcons.Add(key, mapIcon);
 			}

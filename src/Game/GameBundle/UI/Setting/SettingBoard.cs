@@ -91,7 +91,7 @@ namespace Game.GameBundle.UI.Setting
             var settingPanel = GetPanel<SettingPanel>();
 
             // Event 1 on the settings panel closes this board.
-            settingPanel.AddListener(1, OnCloseSettingBoard);
+            settingPanel.AddListener(BaseUIPanel.EVENT_HIDE, OnCloseSettingBoard);
 
             ////背景
             mSoundBGOnText.onClick.AddListener(() =>
@@ -207,7 +207,7 @@ namespace Game.GameBundle.UI.Setting
 
             // Saved sound settings are applied when the scene raises event 33, not in Init. Init
             // only wires up the handlers.
-            scene.AddListener(33, LoadSoundCofig);
+            scene.AddListener(MapScene.EVENT_LOAD_CONFIG, LoadSoundCofig);
         }
 
         void OnLeaveChannel()

@@ -72,10 +72,10 @@ namespace Game.GameBundle.UI.Statusbar
         {
             MapScene mapScene = GetScene<MapScene>();
             mFocusTargetBuffInfo = mapScene.AddPanel<FocusTargetBuffInfo>(mBuffInfo);
-            mapScene.AddListener(10, OnLoadMapBegin);
-            mapScene.AddListener(40, OnFocusMonster);
-            mapScene.AddListener(39, OnFocusPlayer);
-            mapScene.AddListener(41, OnNonTarget);
+            mapScene.AddListener(MapScene.EVENT_LOAD_MAP_BEGIN, OnLoadMapBegin);
+            mapScene.AddListener(MapScene.EVENT_FOCUS_MONSTER, OnFocusMonster);
+            mapScene.AddListener(MapScene.EVENT_FOCUS_PLAYER, OnFocusPlayer);
+            mapScene.AddListener(MapScene.EVENT_NO_TARGET, OnNonTarget);
         }
 
         private void OnSelectMainMenu(int evt, object[] arguments)
@@ -116,14 +116,14 @@ namespace Game.GameBundle.UI.Statusbar
             mBinder = null;
             if (mPlayerLock != null)
             {
-                mPlayerLock.RemoveListener(20, CastBegin);
-                mPlayerLock.RemoveListener(21, CastEnd);
+                mPlayerLock.RemoveListener(MapScene.EVENT_UNIT_CAST_BEGIN, CastBegin);
+                mPlayerLock.RemoveListener(MapScene.EVENT_UNIT_CAST_END, CastEnd);
                 mPlayerLock = null;
             }
             if (mMonsterLock != null)
             {
-                mMonsterLock.RemoveListener(20, CastBegin);
-                mMonsterLock.RemoveListener(21, CastEnd);
+                mMonsterLock.RemoveListener(MapScene.EVENT_UNIT_CAST_BEGIN, CastBegin);
+                mMonsterLock.RemoveListener(MapScene.EVENT_UNIT_CAST_END, CastEnd);
                 mMonsterLock = null;
             }
         }
@@ -156,8 +156,8 @@ namespace Game.GameBundle.UI.Statusbar
             mBinder.Add(() => mStatusPly.HP, () => PlayerInfoHP, DataBindingFlag.ONE);
             mBinder.Add(() => mStatusPly.MaxHP, () => PlayerInfoHP, DataBindingFlag.ONE);
             mBinder.Add(() => mStatusPly.Job, () => JobID, DataBindingFlag.ONE);
-            player.AddListener(20, CastBegin);
-            player.AddListener(21, CastEnd);
+            player.AddListener(MapScene.EVENT_UNIT_CAST_BEGIN, CastBegin);
+            player.AddListener(MapScene.EVENT_UNIT_CAST_END, CastEnd);
             // Asks the server for this player's buffs. They arrive through AddBuff after the list
             // was cleared above.
             cPacket.BuffTarget(UnitType.PLAYER, player.Id);
@@ -189,8 +189,8 @@ namespace Game.GameBundle.UI.Statusbar
             mBinder.Add(() => mStatusMob.Name, () => Name, DataBindingFlag.ONE);
             mBinder.Add(() => mStatusMob.HP, () => MonsterInfoHP, DataBindingFlag.ONE);
             mBinder.Add(() => mStatusMob.MaxHP, () => MonsterInfoHP, DataBindingFlag.ONE);
-            mob.AddListener(20, CastBegin);
-            mob.AddListener(21, CastEnd);
+            mob.AddListener(MapScene.EVENT_UNIT_CAST_BEGIN, CastBegin);
+            mob.AddListener(MapScene.EVENT_UNIT_CAST_END, CastEnd);
             cPacket.BuffTarget(UnitType.MONSTER, mob.Id);
 
             mFocusTargetBuffInfo.Show();
@@ -381,16 +381,16 @@ namespace Game.GameBundle.UI.Statusbar
         public override void Destroy()
         {
             MapScene mapScene = GetScene<MapScene>();
-            mapScene.RemoveListener(10, OnLoadMapBegin);
-            mapScene.RemoveListener(40, OnFocusMonster);
-            mapScene.RemoveListener(39, OnFocusPlayer);
-            mapScene.RemoveListener(41, OnNonTarget);
+            mapScene.RemoveListener(MapScene.EVENT_LOAD_MAP_BEGIN, OnLoadMapBegin);
+            mapScene.RemoveListener(MapScene.EVENT_FOCUS_MONSTER, OnFocusMonster);
+            mapScene.RemoveListener(MapScene.EVENT_FOCUS_PLAYER, OnFocusPlayer);
+            mapScene.RemoveListener(MapScene.EVENT_NO_TARGET, OnNonTarget);
 
             // Removes main-menu listeners that Init never adds here. Removal must tolerate absent
             // handlers.
             MainMenuPanel panel = GetPanel<MainMenuPanel>();
-            panel.RemoveListener(10, OnSelectMainMenu);
-            panel.RemoveListener(11, OnDeSelectMainMenu);
+            panel.RemoveListener(MainMenuPanel.EVENT_SELECT_MAIN_MENU, OnSelectMainMenu);
+            panel.RemoveListener(MainMenuPanel.EVENT_DESELECT_MAIN_MENU, OnDeSelectMainMenu);
 
             CastEnd();
             base.Destroy();

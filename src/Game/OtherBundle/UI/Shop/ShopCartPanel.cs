@@ -93,8 +93,8 @@ namespace Game.OtherBundle.UI.Shop
             mAlert = this.GetPanel<ShopAlertPanel>();
 
             mShopMenu = this.GetPanel<ShopMenuPanel>();
-            mShopMenu.AddListener(10, OnSelectTrade);
-            mShopMenu.AddListener(1, OnHide);
+            mShopMenu.AddListener(ShopMenuPanel.EVENT_TRADE, OnSelectTrade);
+            mShopMenu.AddListener(BaseUI.BaseUIPanel.EVENT_HIDE, OnHide);
 
             mShopInv = this.GetPanel<ShopInventoryBoard>();
             mShopInv.AddListener(ShopInventoryBoard.EVENT_SELECT, OnSelect);
@@ -157,8 +157,8 @@ namespace Game.OtherBundle.UI.Shop
         {
             RemoveUpdate();
 
-            mShopMenu.RemoveListener(10, OnSelectTrade);
-            mShopMenu.RemoveListener(1, OnHide);
+            mShopMenu.RemoveListener(ShopMenuPanel.EVENT_TRADE, OnSelectTrade);
+            mShopMenu.RemoveListener(BaseUI.BaseUIPanel.EVENT_HIDE, OnHide);
             mShopInv.RemoveListener(ShopInventoryBoard.EVENT_SELECT, OnSelect);
             mShopInv.RemoveListener(ShopInventoryBoard.EVENT_DESELECT, OnDeselect);
 

@@ -112,15 +112,15 @@ namespace Game.OtherBundle.UI.Shop
 
             #region Component
             mMapScene = this.GetScene<MapScene>();
-            mMapScene.AddListener(17, OnAddItem);
-            mMapScene.AddListener(18, OnDeleteItem);
+            mMapScene.AddListener(MapScene.EVENT_INVENTORY_ADD, OnAddItem);
+            mMapScene.AddListener(MapScene.EVENT_INVENTORY_DELETE, OnDeleteItem);
             mInventoryManager = mMapScene.GetInventoryManager();
             #endregion
 
             #region DATA
             mShopMenuPanel = this.GetPanel<ShopMenuPanel>();
             mShopMenuPanel.AddListener(EVENT_SELECT, OnOpenShopInventory);
-            mShopMenuPanel.AddListener(1, OnShopInventoryPanelHide);
+            mShopMenuPanel.AddListener(BaseUI.BaseUIPanel.EVENT_HIDE, OnShopInventoryPanelHide);
 
             mSlotList = new List<ShopInventorySlot>();
             mTapMenuList = new List<ShopInventoryTapMenu>();
@@ -132,10 +132,10 @@ namespace Game.OtherBundle.UI.Shop
         public override void Destroy()
         {
             mShopMenuPanel.RemoveListener(EVENT_SELECT, OnOpenShopInventory);
-            mShopMenuPanel.RemoveListener(1, OnShopInventoryPanelHide);
+            mShopMenuPanel.RemoveListener(BaseUI.BaseUIPanel.EVENT_HIDE, OnShopInventoryPanelHide);
 
-            mMapScene.RemoveListener(17, OnAddItem);
-            mMapScene.RemoveListener(18, OnDeleteItem);
+            mMapScene.RemoveListener(MapScene.EVENT_INVENTORY_ADD, OnAddItem);
+            mMapScene.RemoveListener(MapScene.EVENT_INVENTORY_DELETE, OnDeleteItem);
 
             foreach (var item in mTapMenuList)
             {
