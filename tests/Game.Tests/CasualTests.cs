@@ -134,12 +134,7 @@ namespace Game.Tests
                 Backend.Store.Find("Herder").BagSize = 48;
                 for (int i = 0; i < 33; i++) Backend.Store.Find("Herder").Inventory.Add(new GameServer.Item { Index = 10 + i, ItemId = 9, Type = 9, SubType = 0, Amount = 1 });
             }
-            Click("UI/CharacterInfoPanel(Clone)/PlayButton");
-            WaitFor(() => Screen.Contains("NameText \"Herder\""), 15f, "the channel screen with Herder");
-            WaitForIdle("the channel screen");
-            Click("UI/ChannelCharacterInfoPanel(Clone)/PlayButton");
-            PassIntro();
-            WaitFor(() => Map?.GetPlayer() != null && EngineHost.Find("UILoading/LoadingPanel(Clone)")?.activeInHierarchy != true, 30f, "the player in the world");
+            Play("Herder");
             OpenTheStablesWithTheLivestockBag();
             WaitForScreen("Min \"33\"", 5f);
         }

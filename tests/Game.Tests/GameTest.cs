@@ -222,6 +222,12 @@ namespace Game.Tests
             LogIn(email);
             CreateCharacter(name);
             lock (Backend.Store) Backend.Store.Find(name).Inventory.AddRange(items);
+            Play(name);
+        }
+
+        /// <summary>From the character screen with the new character: to the channels, into the world, past the intro.</summary>
+        protected void Play(string name)
+        {
             Click("UI/CharacterInfoPanel(Clone)/PlayButton");
             WaitFor(() => Screen.Contains("NameText \"" + name + "\""), 15f, "the channel screen with " + name);
             WaitForIdle("the channel screen");
