@@ -82,14 +82,7 @@ namespace Game.GameBundle.UI
             }
             else if (!this.mRun)
             {
-                this.mBG.color = new Color(1f, 1f, 1f, 1f);
-                Color titleColor = mTitleText.color;
-                titleColor.a = 1f;
-                this.mTitleText.color = titleColor;
-                Color subTitleColor = mSubTitleText.color;
-                subTitleColor.a = 1f;
-                this.mSubTitleText.color = subTitleColor;
-                this.mObject.transform.localPosition = new Vector3(0f, 140f);
+                this.ResetBanner();
                 this.mTitleText.text = title;
                 this.mSubTitleText.text = subTitle;
                 // Tick is in milliseconds; e.g. 3000 becomes 3 seconds.
@@ -138,18 +131,24 @@ namespace Game.GameBundle.UI
             }
         }
 
+        /// <summary>The main banner opaque again (a quest banner fades it out) and at its place.</summary>
+        private void ResetBanner()
+        {
+            this.mBG.color = new Color(1f, 1f, 1f, 1f);
+            Color titleColor = mTitleText.color;
+            titleColor.a = 1f;
+            this.mTitleText.color = titleColor;
+            Color subTitleColor = mSubTitleText.color;
+            subTitleColor.a = 1f;
+            this.mSubTitleText.color = subTitleColor;
+            this.mObject.transform.localPosition = new Vector3(0f, 140f);
+        }
+
         public void OnAnnouncementSwitchJob(int evt, object[] arguments)
         {
             if (!this.mRun)
             {
-                this.mBG.color = new Color(1f, 1f, 1f, 1f);
-                Color titleColor = mTitleText.color;
-                titleColor.a = 1f;
-                this.mTitleText.color = titleColor;
-                Color subTitleColor = mSubTitleText.color;
-                subTitleColor.a = 1f;
-                this.mSubTitleText.color = subTitleColor;
-                this.mObject.transform.localPosition = new Vector3(0f, 140f);
+                this.ResetBanner();
                 string job = string.Empty;
                 job = ((JobID)arguments[0]).ToString();
                 this.mTitleText.text = "สลับอาชีพเป็น " + job + " สำเร็จ";
