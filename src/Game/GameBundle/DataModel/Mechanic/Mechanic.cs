@@ -116,7 +116,7 @@ namespace Game.GameBundle.DataModel.Mechanic
         public void SetAppearance(int id,string name, bool loop, System.Action loadSuccess = null)
         {
            
-            bool isCached =  SpineResource.Instance.GetMechanicAssetAsync(id,
+            SpineResource.Instance.GetMechanicAssetAsync(id,
                  delegate (MechanicSkelDataAsset dataAsset)
                  {
                      if (mAnimation == null) return;
