@@ -200,6 +200,7 @@ namespace Game.Tests
             Assert.Equal("house_outer_wall", parts[2].mainTexture.name);
             // the roof dragged from its slot back into the bag: the slot shows the plain default again
             WaitForIdle("the yard");
+            WaitForScreen("DecoratePanel(Clone)");
             Click("UI/DecoratePanel(Clone)/CloseButton");
             Tap(house.Object.transform.position);
             WaitForScreen("ItemNameText \"Red Roof\"");
