@@ -80,11 +80,13 @@ namespace Components
             else
                 moving = false;
 
-            // With no key held, the velocity is left as it was and is not zeroed.
+            // With no key held, the body stops.
             if (moving)
             {
                 rb.velocity = mEndPoint;
             }
+            else
+                rb.velocity = Vector3.zero;
         }
     }
 }

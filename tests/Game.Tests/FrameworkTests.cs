@@ -96,6 +96,22 @@ namespace Game.Tests
             Assert.Equal(new[] { "start", "tick", "inner", "tick", "once x", "tick", "outer done" }, log.ToArray());
         }
 
+        [Fact]
+        public void RunCmpStopsTheBodyWhenTheKeysAreLetGo()
+        {
+            GameObject body = new GameObject("Body");
+            Rigidbody rb = body.AddComponent<Rigidbody>();
+            body.AddComponent<Components.RunCmp>();
+
+            EngineHost.Key(KeyCode.D, true);
+            EngineHost.Frame(0.1f);
+            Assert.Equal(new Vector3(3, 0, 0), rb.velocity);
+
+            EngineHost.Key(KeyCode.D, false);
+            EngineHost.Frame(0.1f);
+            Assert.Equal(Vector3.zero, rb.velocity);
+        }
+
         static IEnumerator Outer(List<string> log)
         {
             log.Add("start");
