@@ -144,6 +144,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ALandObjectRemovalFitsASendBufferThatIsNearlyFull()
+        {
+            Start();
+            WaitForScreen("LoginPanel(Clone)", 20f);
+            Game.GameBundle.GameBundle game = Core.GameManager.GetBundle<Game.GameBundle.GameBundle>();
+            Game.GameBundle.Network.DataBuffer send = game.GetController<Game.GameBundle.Controller.ServerController>().GetBufferSender();
+            // room for the command and an Int32 only: the request has to make room for the Int64 id it writes
+            send.Size = send.Max - 6;
+            game.GetController<Game.GameBundle.Controller.PacketController>().LandObjectRemove(951);
+            Assert.Equal(951L, System.BitConverter.ToInt64(send.Buffer, send.Size - 8));
+            send.Size = 0;
+        }
+
+        [Fact]
         public void APlantedSeedGrowsThroughItsStage()
         {
             DecorateYard("plant@example.com", "Planter", new GameServer.Item { Index = 10, ItemId = 7, Type = 6, SubType = 1, Amount = 1 });

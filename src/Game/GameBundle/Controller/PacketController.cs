@@ -724,7 +724,7 @@ namespace Game.GameBundle.Controller
 		}
 		public void LandObjectRemove(int Id)
 		{
-			Reqeust(PacketCommand.LAND_OBJECT_REMOVE, 4);
+			Reqeust(PacketCommand.LAND_OBJECT_REMOVE, 8);
 			mSend.WriteInt64(Id);
 		}
 		public void LandObjectInfo(int itemId, byte state)
