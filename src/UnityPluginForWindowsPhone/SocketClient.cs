@@ -97,10 +97,8 @@ namespace UnityPluginForWindowsPhone
 		{
 			if (e.SocketError == SocketError.Success)
 			{
-				// The event args are created after OnConnect fires, so a listener that starts
-				// receiving inside OnConnect sees null ReceiveEvent and SendEvent.
-				OnConnect(true);
-
+				// The event args are created before OnConnect fires, so a listener may start
+				// receiving and sending inside OnConnect.
 				mReceiveEvent = new SocketAsyncEventArgs();
 				mReceiveEvent.RemoteEndPoint = mSocket.RemoteEndPoint;
 				mReceiveEvent.Completed += OnReceiveAsync;
@@ -108,6 +106,8 @@ namespace UnityPluginForWindowsPhone
 				mSendEvent = new SocketAsyncEventArgs();
 				mSendEvent.RemoteEndPoint = mSocket.RemoteEndPoint;
 				mSendEvent.Completed += OnSendAsync;
+
+				OnConnect(true);
 			}
 			else
 			{

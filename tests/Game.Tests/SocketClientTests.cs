@@ -64,6 +64,55 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AConnectListenerCanStartReceivingAndSendingInsideOnConnect()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            Thread echo = new Thread(() =>
+            {
+                using (TcpClient peer = listener.AcceptTcpClient())
+                {
+                    NetworkStream stream = peer.GetStream();
+                    byte[] buffer = new byte[2];
+                    int read = 0;
+                    while (read < 2) read += stream.Read(buffer, read, 2 - read);
+                    stream.Write(buffer, 0, 2);
+                    Thread.Sleep(200);
+                }
+            });
+            echo.IsBackground = true;
+            echo.Start();
+
+            SocketClient client = new SocketClient();
+            Exception thrown = null;
+            byte[] received = null;
+            client.OnConnect += ok =>
+            {
+                try
+                {
+                    client.ReceiveEvent.SetBuffer(new byte[16], 0, 16);
+                    client.ReceiveAsync();
+                    client.SendEvent.SetBuffer(new byte[] { 7, 9 }, 0, 2);
+                    client.SendAsync();
+                }
+                catch (Exception e)
+                {
+                    thrown = e;
+                }
+            };
+            client.OnReceive += (buffer, offset, count) => { received = new byte[count]; Array.Copy(buffer, offset, received, 0, count); };
+            client.Connect("127.0.0.1", port);
+
+            WaitFor(() => received != null || thrown != null);
+            Assert.Null(thrown);
+            Assert.Equal(new byte[] { 7, 9 }, received);
+            client.Close();
+            echo.Join();
+            listener.Stop();
+        }
+
+        [Fact]
         public void RefusedPortReportsConnectionRefused()
         {
             TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
