@@ -24,7 +24,7 @@ namespace Game.Tests
         }
 
 
-        static PacketManager GamePackets
+        internal static PacketManager GamePackets
         {
             get { return (PacketManager)typeof(ServerController).GetField("mPacketManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Controller<ServerController>()); }
         }

@@ -115,6 +115,25 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ARemovalOfAMemberAfterThePartyIsOverLeavesTheNextPartysCountRight()
+        {
+            EnterWorld("jj-again@example.com", "JjAgain");
+            using (OtherPlayer mate = new OtherPlayer("jj-back@example.com", "JjBack"))
+            {
+                FormParty(mate, "JjBack");
+                mate.Send(new PacketWriter().Command(Commands.Game("GROUP_DELETE")).Byte(2).Int32(mate.Id));
+                WaitFor(() => !Screen.Contains("PlayerName \"JjBack\""), 5f, "the party over");
+                // the mate's removal comes once more, late
+                DataBuffer buffer = new DataBuffer(64);
+                buffer.Write(new PacketWriter().Command(ServerPacket.GROUP_DELETE).Byte(2).Int32(mate.Id).ToArray());
+                WorldEntryTests.GamePackets.Parse(buffer);
+                FormParty(mate, "JjBack");
+                OpenPartyPanel();
+                Assert.Contains("Text \"ปาร์ตี้ของ JjAgain (2/4)\"", Screen);
+            }
+        }
+
+        [Fact]
         public void TheSlimesDropGoesToThePartysVoteAndNeedBeatsGreed()
         {
             EnterWorld("jn-needer@example.com", "JnNeeder");

@@ -280,11 +280,9 @@ namespace Game.GameBundle.UI.Party
                         this.mContainer.gameObject.SetActive(false);
                         ui.ClearMemberDetail();
                         SortSlot(i);
+                        mPlayerCount--;
                     }
                 }
-
-                // Decremented even when no slot matched the id.
-                mPlayerCount--;
 
                 // A party of one is not kept: the last remaining player gets an empty window.
                 if (mPlayerCount == 1)

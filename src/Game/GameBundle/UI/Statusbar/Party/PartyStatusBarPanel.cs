@@ -181,8 +181,7 @@ namespace Game.GameBundle.UI.Statusbar.Party
         }
 
         /// <summary>
-        /// arguments[1] is the character id, and -1 removes every bar. An unknown id throws on the
-        /// indexer.
+        /// arguments[1] is the character id, and -1 removes every bar. An unknown id is ignored.
         /// </summary>
         private void RemovePartyMember(int evt, object[] arguments)
         {
@@ -205,8 +204,12 @@ namespace Game.GameBundle.UI.Statusbar.Party
                 return;
             }
 
-            mPartyMemberList[charId].Destroy();
-            mPartyMemberList.Remove(charId);
+            PartyStatusBar bar;
+            if (mPartyMemberList.TryGetValue(charId, out bar))
+            {
+                bar.Destroy();
+                mPartyMemberList.Remove(charId);
+            }
         }
 
         private void OnPartyInfo(PacketPartyInfo packet)
