@@ -294,6 +294,7 @@ namespace Game.GameBundle.UI.Equipment
 			mEquipmentPanel = GetPanel<EquipmentPanel>();
 			mEquipmentPanel.RemoveListener((int)EquipmentPanel.Event.OpenEvet, OnOpenPanel);
 			mEquipmentPanel.RemoveListener((int)EquipmentPanel.Event.Close, OnHidePanel);
+			mEquipmentPanel.RemoveListener((int)EquipmentPanel.Event.Exit, OnHidePanel);
 
 			// The bindings are cleared before the base teardown so that no binding targets this
 			// panel after it is destroyed.
