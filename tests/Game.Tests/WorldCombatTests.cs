@@ -187,5 +187,29 @@ namespace Game.Tests
                 "SkillName \"Skill TRA001 2\"", "Description \"Strikes the target for 20 damage.\"" })
                 Assert.Contains(shown, detail);
         }
+
+        [Fact]
+        public void AtLevelFourTheSkillDetailShowsNoneOfTheFirstThreeLevelsChoices()
+        {
+            EnterWorld("jm-skillfour@example.com", "JmFourth");
+            OpenMenu("SkillButton", "SkillBoard(Clone)");
+            WaitForScreen("NameText \"Skill TRA001\"");
+            Click("UI/SkillBoard(Clone)/SkillSlot/Board/SkillBoardSlot(Clone)/Toggle");
+            WaitForScreen("SkillName \"Skill TRA001 2\"");
+            for (int level = 2; level <= 4; level++)
+            {
+                Click("UI/SkillBoard(Clone)/SkillPoint/UpSkillButton");
+                WaitForScreen("AlertPanel(Clone)");
+                Click(ALERT_OK);
+                WaitForScreen("NameText \"Skill TRA001\"\n          LevelText \"LV." + level + "\"");
+            }
+            Click("UI/SkillBoard(Clone)/SkillSlot/Board/SkillBoardSlot(Clone)/Toggle");
+            Click("UI/SkillBoard(Clone)/SkillSlot/Board/SkillBoardSlot(Clone)/Toggle");
+            WaitForScreen("SkillName \"Skill TRA001 5\"");
+            string detail = Screen.Substring(Screen.IndexOf("DescriptionSkillPanel(Clone)"));
+            Assert.Contains("ShortDescription \"Skill TRA001  hit\"", detail);
+            Assert.Contains("Description \"Strikes the target for  damage.\"", detail);
+            Assert.DoesNotContain("10,20,30", detail);
+        }
     }
 }

@@ -306,6 +306,7 @@ namespace Game.GameBundle.UI
 			bool Level1 = false;
 			bool Level2 = true;
 			bool Level3 = true;
+			int choice = 0;
 			// Scans one character at a time. Text outside square brackets is always kept; inside
 			// brackets, comma-separated choices are filtered by Level. Example: "Deals [10,20,30]
 			// damage" gives "Deals 10 damage" at level 1, "20" at level 2 and "30" at level 3.
@@ -319,6 +320,7 @@ namespace Game.GameBundle.UI
 					Level1 = false;
 					Level2 = true;
 					Level3 = true;
+					choice = 0;
 					find = false;
 					continue;
 				}
@@ -357,6 +359,15 @@ namespace Game.GameBundle.UI
 						if (Level2 || Level3) {
 							continue;
 						}
+					} else {
+						if (description [i] == ',') {
+							choice++;
+							continue;
+						}
+
+						if (choice != Level - 1) {
+							continue;
+						}
 					}
 				}
 
@@ -377,6 +388,7 @@ namespace Game.GameBundle.UI
 			bool Level1 = false;
 			bool Level2 = true;
 			bool Level3 = true;
+			int choice = 0;
 			for (int i = 0; i < description.Length; i++) {
 				if (description [i] == '(') {
 					find = true;
@@ -385,6 +397,7 @@ namespace Game.GameBundle.UI
 					Level1 = false;
 					Level2 = true;
 					Level3 = true;
+					choice = 0;
 					find = false;
 					continue;
 				}
@@ -419,6 +432,15 @@ namespace Game.GameBundle.UI
 						}
 
 						if (Level2 || Level3) {
+							continue;
+						}
+					} else {
+						if (description [i] == ',') {
+							choice++;
+							continue;
+						}
+
+						if (choice != Level - 1) {
 							continue;
 						}
 					}
