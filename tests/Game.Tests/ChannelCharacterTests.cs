@@ -113,6 +113,37 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnEyeColourPickedBeforeTheEyesHaveLoadedLeavesTheCreateScreenWorking()
+        {
+            Account account = Backend.Store.SignIn("jb-early-eyes@example.com");
+            LogIn("jb-early-eyes@example.com");
+            OpenCreateScreenList();
+            EngineHost.Click(Child(Child(CharacterSlots()[0], "CreateDisplay"), "CreateDisplayBotton"));
+            WaitForScreen("AlertPanel(Clone)");
+            Click(ALERT_OK);
+            WaitFor(() => Screen.Contains("AppearanceColorSlot(Clone)"), 15f, "the colour lists");
+            System.IO.TextWriter game = Console.Out;
+            System.IO.StringWriter log = new System.IO.StringWriter();
+            Console.SetOut(log);
+            try
+            {
+                EngineHost.Click("UI/AppearanceCustomizePanel(Clone)/TapAppearance/Eye");   // the preview is still loading
+                EngineHost.Click("UI/AppearanceColorPanel(Clone)/EyeColorList/Container/AppearanceColorSlot(Clone)#2");
+            }
+            finally { Console.SetOut(game); }
+            Assert.DoesNotContain("Exception:", log.ToString());
+            WaitForIdle("the create screen");
+            Click("UI/AppearanceColorPanel(Clone)/EyeColorList/Container/AppearanceColorSlot(Clone)#3");
+            WaitForIdle("the new eye colour");
+            SaveCharacter("Early");
+            WaitForScreen("NameText \"Early\"");
+
+            Character c = account.Slots[0];
+            Assert.Equal(501, BitConverter.ToInt32(c.Appearance, 40));              // eyes
+            Assert.Equal(0x27AE60FFu, BitConverter.ToUInt32(c.Appearance, 44));     // their colour: the eye list's third
+        }
+
+        [Fact]
         public void ATakenNameShowsTheClientsMessageAndStaysOnTheCreateScreen()
         {
             OtherPlayerOn(0, "jb-owner@example.com", "Taken").Close();

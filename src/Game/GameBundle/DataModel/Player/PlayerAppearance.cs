@@ -188,9 +188,8 @@ namespace Game.GameBundle.DataModel.Player {
         public void SetColor(int type, Color color) {
             var slot = mSlots[type];
 
-            // Eyes recolor only the "f_eyes" attachment with the "f_eyes_mask" mask, and unlike
-            // the other parts the appearance is used without a null check.
-            if (type == (int)PlayerAppearanceType.EYES) {
+            // Eyes recolor only the "f_eyes" attachment with the "f_eyes_mask" mask.
+            if (type == (int)PlayerAppearanceType.EYES && slot.Appearance != null) {
                 var texture = slot.Appearance.Attachment.Attachments["f_eyes"];
                 mSpine.SetAttachmentImage("f_eyes", "f_eyes", texture, color, slot.Appearance.Attachment.MaskAttachments["f_eyes_mask"]);
                 slot.Color = color;
