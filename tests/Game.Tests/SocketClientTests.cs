@@ -19,26 +19,34 @@ namespace Game.Tests
             }
         }
 
+        /// <summary>The peer: accepts one client, reads count bytes and writes them back reversed.</summary>
+        static Thread Echo(TcpListener listener, int count)
+        {
+            Thread echo = new Thread(() =>
+            {
+                using (TcpClient peer = listener.AcceptTcpClient())
+                {
+                    NetworkStream stream = peer.GetStream();
+                    byte[] buffer = new byte[count];
+                    int read = 0;
+                    while (read < count) read += stream.Read(buffer, read, count - read);
+                    Array.Reverse(buffer);
+                    stream.Write(buffer, 0, count);
+                    Thread.Sleep(200);
+                }
+            });
+            echo.IsBackground = true;
+            echo.Start();
+            return echo;
+        }
+
         [Fact]
         public void ConnectsSendsAndReceivesOverLoopback()
         {
             TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            Thread echo = new Thread(() =>
-            {
-                using (TcpClient peer = listener.AcceptTcpClient())
-                {
-                    NetworkStream stream = peer.GetStream();
-                    byte[] buffer = new byte[3];
-                    int read = 0;
-                    while (read < 3) read += stream.Read(buffer, read, 3 - read);
-                    Array.Reverse(buffer);
-                    stream.Write(buffer, 0, 3);
-                    Thread.Sleep(200);
-                }
-            });
-            echo.Start();
+            Thread echo = Echo(listener, 3);
 
             SocketClient client = new SocketClient();
             bool connected = false;
@@ -69,20 +77,7 @@ namespace Game.Tests
             TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            Thread echo = new Thread(() =>
-            {
-                using (TcpClient peer = listener.AcceptTcpClient())
-                {
-                    NetworkStream stream = peer.GetStream();
-                    byte[] buffer = new byte[2];
-                    int read = 0;
-                    while (read < 2) read += stream.Read(buffer, read, 2 - read);
-                    stream.Write(buffer, 0, 2);
-                    Thread.Sleep(200);
-                }
-            });
-            echo.IsBackground = true;
-            echo.Start();
+            Thread echo = Echo(listener, 2);
 
             SocketClient client = new SocketClient();
             Exception thrown = null;
@@ -106,7 +101,7 @@ namespace Game.Tests
 
             WaitFor(() => received != null || thrown != null);
             Assert.Null(thrown);
-            Assert.Equal(new byte[] { 7, 9 }, received);
+            Assert.Equal(new byte[] { 9, 7 }, received);
             client.Close();
             echo.Join();
             listener.Stop();
