@@ -124,7 +124,7 @@ namespace Game.Tests
             WaitFor(() => Screen.Contains("AppearanceColorSlot(Clone)"), 15f, "the colour lists");
             System.IO.TextWriter game = Console.Out;
             System.IO.StringWriter log = new System.IO.StringWriter();
-            Console.SetOut(log);
+            Console.SetOut(new Tee(game, log));
             try
             {
                 EngineHost.Click("UI/AppearanceCustomizePanel(Clone)/TapAppearance/Eye");   // the preview is still loading

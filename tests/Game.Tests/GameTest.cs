@@ -20,6 +20,16 @@ namespace Game.Tests
         protected static readonly string Server = Environment.GetEnvironmentVariable("GAME_TEST_SERVER") ?? "127.0.0.1";
         protected readonly string Home = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
 
+        /// <summary>The game's log goes on where it went and is kept, to find the engine's "Exception:" lines.</summary>
+        protected class Tee : TextWriter
+        {
+            readonly TextWriter mA, mB;
+            public Tee(TextWriter a, TextWriter b) { mA = a; mB = b; }
+            public override System.Text.Encoding Encoding { get { return mA.Encoding; } }
+            public override void Write(char value) { mA.Write(value); mB.Write(value); }
+            public override void Flush() { mA.Flush(); }
+        }
+
         protected static Backend Backend
         {
             get

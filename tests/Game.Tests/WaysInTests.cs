@@ -18,16 +18,6 @@ namespace Game.Tests
         readonly TextWriter mOut;
         readonly StringWriter mLog = new StringWriter();
 
-        /// <summary>The game's log goes on where it went and is kept, to find the engine's "Exception:" lines.</summary>
-        class Tee : TextWriter
-        {
-            readonly TextWriter mA, mB;
-            public Tee(TextWriter a, TextWriter b) { mA = a; mB = b; }
-            public override System.Text.Encoding Encoding { get { return mA.Encoding; } }
-            public override void Write(char value) { mA.Write(value); mB.Write(value); }
-            public override void Flush() { mA.Flush(); }
-        }
-
         public WaysInTests()
         {
             mOut = Console.Out;
