@@ -163,8 +163,8 @@ namespace Game.GameBundle.Controller
 			pm.AddPacket((int)ServerPacket.SHOP_SELL_OPEN, 6, ParseSellOpen);
 			pm.AddPacket((int)ServerPacket.UNIT_STATUS_INT, 14, ParseUnitStatusInt);
 			pm.AddPacket((int)ServerPacket.UNIT_STATUS_STRING, 2, ParseUnitStatusString);
-			// Registered as 2, the Int16 length prefix only. The damage fields are checked against
-			// that length before they are read.
+			// 26 = the fixed damage fields, which follow the Int16 length prefix. The damage fields
+			// are checked against that length before they are read.
 			pm.AddPacket((int)ServerPacket.UNIT_DAMAGE, 26, ParseUnitDamage);
 			pm.AddPacket((int)ServerPacket.UNIT_INTERACTIVE, 5, ParseUnitInterActive);
 			pm.AddPacket((int)ServerPacket.UNIT_SYNC_WAYPOINT_CANCEL, 8, ParseSyncWaypointCancel);
