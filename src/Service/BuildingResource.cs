@@ -43,9 +43,10 @@ namespace Service
 
 		public void Reset()
 		{	
-			// Null slots are skipped. Only the textures are unloaded here; the dictionaries are
-			// cleared below.
+			// Null slots, and items whose load has not yet made their slots, are skipped. Only the
+			// textures are unloaded here; the dictionaries are cleared below.
 			foreach(TextureObject t in mItemImageDic.Values){
+				if(t.Textures == null) continue;
 				foreach(TextureData d in t.Textures){
 					if(d != null){
 						Resources.UnloadAsset(d.Image);

@@ -234,5 +234,16 @@ namespace Game.Tests
             WaitForScreen("CraftListSlot(Clone)");
             Assert.DoesNotContain("HousePanel(Clone)", Screen);
         }
+
+        [Fact]
+        public void LeavingTheWorldWhileAHouseItemsTextureLoadsReachesTheCharacterList()
+        {
+            EnterWorld("roof-leave@example.com", "RoofLeaver");
+            // the red roof's texture asked for as a roofed house does; the leave's scene change comes before the frames that load the item
+            object buildings = typeof(Core).Assembly.GetType("Service.BuildingResource").GetProperty("Instance").GetValue(null);
+            buildings.GetType().GetMethod("GetHouseItemTexture").Invoke(buildings, new object[] { 11, 3, null });
+            Core.GameManager.GetBundle<Game.GameBundle.GameBundle>().GetController<Game.GameBundle.Controller.SceneController>().OnCharacterListScene();
+            WaitForScreen("CharacterListPanel(Clone)");
+        }
     }
 }
