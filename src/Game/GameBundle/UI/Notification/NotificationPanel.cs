@@ -18,6 +18,7 @@ namespace Game.GameBundle.UI.Notification
     public class NotificationPanel : BaseUIPanel
     {
         public PacketController cPacket;
+        private PacketBinder mPacketBinder;
 		private const int ITEM_SLOT_SIZE = 8;
 		[UIPath()]
 		private Transform mTFPickUpItem;
@@ -43,9 +44,8 @@ namespace Game.GameBundle.UI.Notification
             // -1 means no slot currently holds the second position.
             mFirstIndex = -1;
             PacketEvent Event = cPacket.GetPacketEvent();
-            // This binder is local and is never cleared in Destroy, unlike the menu listeners.
-            PacketBinder mBinder = cPacket.CreateBinder();
-            mBinder.Add<System.Action<int>>("AnnounmentPickItem", Event.AnnounmentPickItem, OnAnnounmentPickItem);
+            mPacketBinder = cPacket.CreateBinder();
+            mPacketBinder.Add<System.Action<int>>("AnnounmentPickItem", Event.AnnounmentPickItem, OnAnnounmentPickItem);
 			mSlotList = new NotificationSlot[ITEM_SLOT_SIZE];
 
             MainMenuPanel panel = this.GetPanel<MainMenuPanel>();
@@ -58,6 +58,7 @@ namespace Game.GameBundle.UI.Notification
             MainMenuPanel panel = this.GetPanel<MainMenuPanel>();
             panel.RemoveListener(MainMenuPanel.EVENT_SELECT_MAIN_MENU, OnSelectMainMenu);
             panel.RemoveListener(MainMenuPanel.EVENT_DESELECT_MAIN_MENU, OnDeSelectMainMenu);
+            mPacketBinder.Clear();
             base.Destroy();
         }
 
