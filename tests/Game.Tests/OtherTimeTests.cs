@@ -83,6 +83,17 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void RainReplacedByFallingLeavesTakesItsSplashesAway()
+        {
+            EnterInTheRain("ot-leaves@example.com", "Leafy");
+            WaitFor(Splashing, 15f, "a splash");
+
+            mTime = new DateTime(2024, 5, 13, 12, 0, 0);    // meadow.json "climate"[5][6], FALL
+            WaitFor(() => Weather("LeafFall") != null, 30f, "the falling leaves");
+            WaitFor(() => Child(Map.cMap.GetMapWorld().Object, "climates").transform.childCount == 0, 10f, "the splashes gone");
+        }
+
+        [Fact]
         public void AClimateTheMapForbidsClearsTheWeatherAndDoesNotStart()
         {
             GameObject rain = EnterInTheRain("ot-snow@example.com", "Snowless");

@@ -58,7 +58,7 @@ namespace Game.OtherBundle.SystemExtension {
                     OnClimateClear();
                 }
                 // Ten splash coroutines are started here; each keeps running only while mPrefab is
-                // non-null, so clearing the prefab ends them all.
+                // this rain, so clearing or replacing the prefab ends them all.
                 mPrefab = CreatePrefab("rain/RainParticleSystem", new UnityEngine.Vector3(-83.0f, 360.0f, 0.0f));
                 SetRain(10);
                 Service.SoundResource.Instance.LoadSoundAsyncBGM(109, sound => Service.SoundResource.Instance.PlaySoundClimate(sound.Sound));
@@ -126,13 +126,13 @@ namespace Game.OtherBundle.SystemExtension {
             for (int i = 0; i < climates; i++) {
                 var climate = new Game.OtherBundle.DataModel.Climate("rain/rainsplash", 25, 20, 2);
                 climate.transform.SetParent(mClimates.transform);
-                StartCoroutine(RunAnimation(climate));
+                StartCoroutine(RunAnimation(climate, mPrefab));
             }
         }
 
-        private System.Collections.IEnumerator RunAnimation(Game.OtherBundle.DataModel.Climate climate) {
+        private System.Collections.IEnumerator RunAnimation(Game.OtherBundle.DataModel.Climate climate, UnityEngine.GameObject rain) {
             int frames = climate.GetFrames();
-            while (mPrefab != null) {
+            while (mPrefab == rain) {
                 int frame = 1;
                 yield return new UnityEngine.WaitForSeconds(UnityEngine.Random.Range(0f, 1f));
                 // A splash whose map was left is gone with it; the new map has its own.
@@ -159,8 +159,8 @@ namespace Game.OtherBundle.SystemExtension {
                 }
                 climate.Display(false);
             }
-            // Reached only once mPrefab is null, so each splash object is destroyed after its last
-            // pass ends.
+            // Reached only once mPrefab is no longer this rain, so each splash object is destroyed
+            // after its last pass ends.
             climate.Destroy();
             yield return null;
         }
