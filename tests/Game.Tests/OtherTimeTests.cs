@@ -71,6 +71,7 @@ namespace Game.Tests
 
             mTime = new DateTime(2024, 5, 5, 12, 0, 0);
             WaitFor(() => !rain.GetComponent<ParticleSystem>().emission.enabled, 30f, "the rain stopped");
+            Assert.DoesNotContain(Camera.main.GetComponents<AudioSource>(), a => a.isPlaying && a.clip.name == "rain");
             WaitFor(() => rain == null, 15f, "the last drops gone");
         }
 

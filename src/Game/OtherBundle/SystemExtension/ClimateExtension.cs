@@ -96,6 +96,7 @@ namespace Game.OtherBundle.SystemExtension {
                 // the object is only destroyed after ten seconds.
                 var prefab = mPrefab;
                 mPrefab = null;
+                Service.SoundResource.Instance.StopSoundClimate();
                 AddTimer(10.0f, (t, arguments) => {
                     UnityEngine.Object.Destroy(prefab);
                     t.Destory();
@@ -106,6 +107,7 @@ namespace Game.OtherBundle.SystemExtension {
         private void OnClimateClear() {
             UnityEngine.Object.Destroy(mPrefab);
             mPrefab = null;
+            Service.SoundResource.Instance.StopSoundClimate();
         }
 
         private void OnUpdate() {
