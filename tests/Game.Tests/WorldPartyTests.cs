@@ -88,6 +88,25 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ThePartySlotsLoadTheirLooksWithoutAnExceptionWhileTheMatesLookIsStillDrawn()
+        {
+            EnterWorld("jj-looks@example.com", "JjLooks");
+            using (OtherPlayer mate = new OtherPlayer("jj-looked@example.com", "JjLooked"))
+            {
+                System.IO.TextWriter game = Console.Out;
+                System.IO.StringWriter log = new System.IO.StringWriter();
+                Console.SetOut(new Tee(game, log));
+                try
+                {
+                    FormParty(mate, "JjLooked");   // the slots' looks start while the mate's own is drawn in the world
+                    Wait(2f);
+                }
+                finally { Console.SetOut(game); }
+                Assert.DoesNotContain("Exception:", log.ToString());
+            }
+        }
+
+        [Fact]
         public void TheLeaderHandsTheLeadOnThenLeavesAndThePartyIsOver()
         {
             EnterWorld("jj-chief@example.com", "JjChief");

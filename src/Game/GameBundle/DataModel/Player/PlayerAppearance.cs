@@ -127,6 +127,9 @@ namespace Game.GameBundle.DataModel.Player {
             // the slot still holds the old id, color and appearance.
             mView.SetAppearance(type, id, color, mSlots[type],
                 app => {
+                    // Callbacks may run after Destory has cleared the spine reference.
+                    if (mSpine == null) return;
+
                     // Hides only the old attachments that the new part lacks; shared keys stay
                     // visible and are shown again below.
                     if (slot.Appearance != null) {

@@ -145,6 +145,9 @@ namespace Game.GameBundle.DataModel.Player {
 
             mView.SetEquipment(type, id, color, mSlots[type],
                 equip => {
+                    // Callbacks may run after Destory has cleared the spine reference.
+                    if (mSpine == null) return;
+
                     if (slot.Equipment != null) {
                         if (equip != null)
                         {
