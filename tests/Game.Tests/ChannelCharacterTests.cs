@@ -122,16 +122,11 @@ namespace Game.Tests
             WaitForScreen("AlertPanel(Clone)");
             Click(ALERT_OK);
             WaitFor(() => Screen.Contains("AppearanceColorSlot(Clone)"), 15f, "the colour lists");
-            System.IO.TextWriter game = Console.Out;
-            System.IO.StringWriter log = new System.IO.StringWriter();
-            Console.SetOut(new Tee(game, log));
-            try
+            Assert.DoesNotContain("Exception:", LogOf(() =>
             {
                 EngineHost.Click("UI/AppearanceCustomizePanel(Clone)/TapAppearance/Eye");   // the preview is still loading
                 EngineHost.Click("UI/AppearanceColorPanel(Clone)/EyeColorList/Container/AppearanceColorSlot(Clone)#2");
-            }
-            finally { Console.SetOut(game); }
-            Assert.DoesNotContain("Exception:", log.ToString());
+            }));
             WaitForIdle("the create screen");
             Click("UI/AppearanceColorPanel(Clone)/EyeColorList/Container/AppearanceColorSlot(Clone)#3");
             WaitForIdle("the new eye colour");

@@ -30,6 +30,17 @@ namespace Game.Tests
             public override void Flush() { mA.Flush(); }
         }
 
+        /// <summary>The game's log while run runs; it goes on to the console too.</summary>
+        protected static string LogOf(Action run)
+        {
+            TextWriter game = Console.Out;
+            StringWriter log = new StringWriter();
+            Console.SetOut(new Tee(game, log));
+            try { run(); }
+            finally { Console.SetOut(game); }
+            return log.ToString();
+        }
+
         protected static Backend Backend
         {
             get

@@ -93,16 +93,11 @@ namespace Game.Tests
             EnterWorld("jj-looks@example.com", "JjLooks");
             using (OtherPlayer mate = new OtherPlayer("jj-looked@example.com", "JjLooked"))
             {
-                System.IO.TextWriter game = Console.Out;
-                System.IO.StringWriter log = new System.IO.StringWriter();
-                Console.SetOut(new Tee(game, log));
-                try
+                Assert.DoesNotContain("Exception:", LogOf(() =>
                 {
                     FormParty(mate, "JjLooked");   // the slots' looks start while the mate's own is drawn in the world
                     Wait(2f);
-                }
-                finally { Console.SetOut(game); }
-                Assert.DoesNotContain("Exception:", log.ToString());
+                }));
             }
         }
 
